@@ -1,0 +1,14 @@
+namespace Brinevex.Modularity
+{
+    /// <summary>
+    /// Chosen through IModuleCatalog.MissingDependencyStrategy.
+    /// </summary>
+    public enum MissingDependencyStrategy
+    {
+        ThrowException,
+
+        Ignore,
+
+        Remove
+    }
+}

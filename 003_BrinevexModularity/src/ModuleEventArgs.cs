@@ -1,0 +1,9 @@
+using System;
+
+namespace Brinevex.Modularity
+{
+    public class ModuleEventArgs : EventArgs
+    {
+        public CatalogItem CatalogItem { get; set; }
+    }
+}

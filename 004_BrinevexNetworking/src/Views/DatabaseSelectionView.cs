@@ -1,0 +1,47 @@
+using Brinevex.Common.Data;
+using Brinevex.Common.Logging;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Networking.ViewModels;
+using Brinevex.Pos.Common;
+using Brinevex.Pos.Common.Events;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Devices;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Presentation.PlugIns;
+using Brinevex.Pos.Presentation.PlugIns.Events;
+using Brinevex.Pos.Presentation.Themes;
+using Brinevex.Realm.Client;
+using Brinevex.Realm.Client.Configuration;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Brinevex.Networking.Views
+{
+	/// <summary>
+	/// Interaction logic for DatabaseSelectionView.xaml
+	/// </summary>
+	public partial class DatabaseSelectionView : UserControl, Brinevex.Modularity.IPlugin, IConnectionResolver
+	{
+		/// <summary>
+		/// The view model is created by the markup, so it exists once InitializeComponent returns.
+		/// </summary>
+		public DatabaseSelectionView()
+		{
+			InitializeComponent();
+		}
+
+		public void Initialize()
+		{
+		}
+
+		/// <summary>
+		/// Runs at startup to settle the connection; the view's own view model saves whatever the
+		/// user selected.
+		/// </summary>
+		public void Resolve()
+		{
+			viewModel.Save();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Brinevex.Pos.Core.Entities;
+using Brinevex.Pos.Core.Enums;
+
+namespace Brinevex.Pos.Facade.Services
+{
+    /// <summary>
+    /// Declares no members, so references to this type carry no behavior.
+    /// </summary>
+    public class IReceiptService
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Brinevex.Pos.Management.Views;
+
+namespace Brinevex.Pos.Management
+{
+    public class App : System.Windows.Application
+    {
+        public App()
+        { }
+    }
+}

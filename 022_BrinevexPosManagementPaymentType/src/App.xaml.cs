@@ -1,0 +1,13 @@
+using System.Windows;
+using Brinevex.Common.Logging;
+using Brinevex.Common.IO;
+
+namespace Brinevex.Pos.Management.PaymentTypes
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

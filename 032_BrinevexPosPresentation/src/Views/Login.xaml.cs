@@ -1,0 +1,85 @@
+using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common.Events;
+using Brinevex.Pos.Common.PaymentProviders;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.AbstractModules;
+using Brinevex.Pos.Core.Controllers;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Core.Observables;
+using Brinevex.Pos.Facade;
+using Brinevex.Pos.Presentation.Forms;
+using Brinevex.Pos.Presentation.Views.Dialogs;
+using Brinevex.Pos.Presentation.Views.Partials.Settings;
+using Brinevex.Pos.ViewModels;
+using Brinevex.Wpf.Toolkit.Controls;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media.Media3D;
+using System.Windows.Threading;
+
+namespace Brinevex.Pos.Presentation.Views
+{
+    /// <summary>
+    /// Interaction logic for Login.xaml
+    /// </summary>
+    public partial class Login : BrinevexPage
+    {
+        /// <summary>
+        /// Shared by every Login page; resolved once per process in the static constructor, and
+        /// null when no "Logo" media provider is registered.
+        /// </summary>
+        private static readonly IMediaProvider mediaProvider;
+
+        /// <summary>
+        /// Runs once before the first Login is built, so a pluggable provider is initialized a
+        /// single time however often the page is shown.
+        /// </summary>
+        static Login()
+        {
+            mediaProvider = BrinevexContainer.Resolve<ItemsLocator>().GetItems<IMediaProvider>("Logo").FirstOrDefault();
+            (mediaProvider as IPluggable)?.Initialize();
+        }
+
+        public Login()
+        {
+            InitializeComponent();
+
+            // Opening the sign-in page ends any current session by dropping the stored User.
+            Session.Remove<User>();
+
+            SetLogo();
+        }
+
+        private void SetLogo()
+        {
+            // A missing provider and a provider with no data both count as no logo.
+            var noLogo = mediaProvider?.Data == null;
+
+            // logoPanel shows only when there is no logo; with a logo it collapses and the image
+            // is shown instead.
+            this.logoPanel.Visibility = noLogo ? Visibility.Visible : Visibility.Collapsed;
+
+            if (!noLogo)
+            {
+                this.logo.Visibility = Visibility.Visible;
+            }
+        }
+
+        public object Logo => mediaProvider?.Data;
+
+        /// <summary>
+        /// The password goes into the current executor's "Password" variable rather than to a bound
+        /// property.
+        /// </summary>
+        private void OnPasswordEntered(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel)this.DataContext).Executor.Current.SetVariable("Password", this.passwordBox.Password);
+        }
+    }
+}

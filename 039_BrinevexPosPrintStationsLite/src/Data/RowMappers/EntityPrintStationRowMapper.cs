@@ -1,0 +1,40 @@
+using Brinevex.Infrastructure;
+using Brinevex.Data.SQLite;
+using System.Collections.Generic;
+using System.Data;
+
+namespace Brinevex.Pos.Print.Stations.Lite.Data.RowMappers
+{
+    /// <summary>
+    /// Groups two-column rows by the first column: rows (1,7), (1,9) and (2,7) give {1: [7, 9], 2:
+    /// [7]}.
+    /// </summary>
+    public class EntityPrintStationRowMapper : IDataExtractor<Dictionary<object, List<object>>>
+    {
+        public IEnumerable<Dictionary<object, List<object>>> Extract(IDataReader reader)
+        {
+            Dictionary<object, List<object>> entityCollection = new Dictionary<object, List<object>>();
+
+            while (reader.Read())
+            {
+                var column1 = reader.GetValue(0);
+                var column2 = reader.GetValue(1);
+
+                // Dictionary keys are compared with the boxed values' Equals, so equal ids read as
+                // the same type land in one entry, and a NULL first column becomes DBNull.Value,
+                // which also forms its own key.
+                if (!entityCollection.ContainsKey(column1))
+                {
+                    entityCollection.Add(column1, new List<object>() { column2 });
+                }
+                else
+                {
+                    entityCollection[column1].Add(column2);
+                }
+            }
+
+            // Return as list, so we match IDataExtractor interface definition
+            return new List<Dictionary<object, List<object>>>() { entityCollection };
+        }
+    }
+}

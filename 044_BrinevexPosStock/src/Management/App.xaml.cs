@@ -1,0 +1,9 @@
+namespace Brinevex.Pos.Stock.Management
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : System.Windows.Application
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace Brinevex.Pos.Updater {
+    public class App : System.Windows.Application {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Brinevex.Storage.Local.Data
+{
+    class CreditPaymentsRepository
+    {
+        #region Ctor
+
+        public CreditPaymentsRepository()
+        {
+
+        }
+
+        #endregion
+    }
+}

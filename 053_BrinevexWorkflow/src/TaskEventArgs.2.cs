@@ -1,0 +1,7 @@
+namespace Brinevex.Workflow
+{
+    /// <summary>
+    /// Task event handler.
+    /// </summary>
+    public delegate void TaskEventHandler(object sender, TaskEventArgs e);
+}

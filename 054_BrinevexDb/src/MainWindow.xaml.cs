@@ -1,0 +1,17 @@
+using System.Windows;
+using Brinevex.Db;
+
+namespace Brinevex.Db
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            // Loads the XAML layout; must run before touching any named elements.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Brinevex.Common.Settings;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
+using Brinevex.Workflow;
+
+namespace Brinevex.Pos.Common.Tasks
+{
+	public class OnboardTask : BrinevexWorkflowTask
+	{
+		public override bool AcceptsBack
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// On first run, signs in the user with id 1 and starts a new order under the given number
+		/// before taking "Onboard".
+		/// </summary>
+		public override void Execute()
+		{
+            if (Session.Get<bool>("FirstRun"))
+            {
+                Session.Set(Singleton<UserFacade>.Instance.GetUserById(1));
+                var orderNumber = Context.GetVariable<string>("OrderNumber");
+
+                Order = new Order()
+				{
+					OrderNumber = orderNumber
+				};
+
+                ChooseTransition("Onboard");
+            }
+            else
+            {
+                ChooseTransition("Continue");
+            }
+        }
+	}
+}

@@ -1,0 +1,13 @@
+using Brinevex.Modularity;
+using System.Collections.Generic;
+
+namespace Brinevex.Pos.Core
+{
+    /// <summary>
+    /// Printers lists names, so entries are matched by string.
+    /// </summary>
+    public interface IPrinterProvider : IPlugin
+    {
+        IEnumerable<string> Printers { get; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Brinevex.Pos.Core
+{
+    /// <summary>
+    /// None (0) is the default and means no message type.
+    /// </summary>
+    public enum NotificationMessageType
+    {
+        None = 0,
+        Info,
+        Success,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brinevex.Pos.Core
+{
+    public enum PriceChangeOption
+    {
+        Markup = 0,
+        SalePrice
+    }
+}
