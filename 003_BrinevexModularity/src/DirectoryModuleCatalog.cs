@@ -155,7 +155,7 @@ namespace Brinevex.Modularity
             // Without a Pluggable attribute, IModule types start at startup and all other types
             // are loaded on demand.
             InitializationType initializationType = typeof(IModule).IsAssignableFrom(type) ?
-                InitializationType.Startup :
+                InitializationType.WhenAvailable :
                 InitializationType.OnDemand;
 
             string i18nKey = null;

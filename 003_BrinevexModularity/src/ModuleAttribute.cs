@@ -21,7 +21,7 @@ namespace Brinevex.Modularity
         /// <summary>
         /// Defaults to Startup unless InitializeOnDemand is set.
         /// </summary>
-        private InitializationType _initializationType = InitializationType.Startup;
+        private InitializationType _initializationType = InitializationType.WhenAvailable;
 
         /// <summary>
         /// Gets initialization type.
@@ -40,7 +40,7 @@ namespace Brinevex.Modularity
             }
             set
             {
-                this._initializationType = value ? InitializationType.OnDemand : InitializationType.Startup;
+                this._initializationType = value ? InitializationType.OnDemand : InitializationType.WhenAvailable;
             }
         }
     }

@@ -67,7 +67,7 @@ namespace Brinevex.Modularity
         /// <example>
         /// This sample shows how to call the <see cref="MissingDependencyStrategy"/> property.
         /// <code>
-        /// catalog.MissingDependencyStrategy = MissingDependencyStrategy.Throw;
+        /// catalog.MissingDependencyStrategy = MissingDependencyStrategy.ThrowException;
         /// </code>
         /// </example>
         public MissingDependencyStrategy MissingDependencyStrategy
@@ -200,7 +200,7 @@ namespace Brinevex.Modularity
 
                         this.RaiseModuleRemovedEvent(item);
                     }
-                    else if (this.MissingDependencyStrategy == MissingDependencyStrategy.Throw)
+                    else if (this.MissingDependencyStrategy == MissingDependencyStrategy.ThrowException)
                     {
                         throw new MissingDependenciesException(string.Format(
                         "Module \"{0}\" depends on following modules: {1}",
@@ -222,7 +222,7 @@ namespace Brinevex.Modularity
         {
             // find startup items that have an initialize on demand item as dependency
             var offendingItem = this.Items
-                .FirstOrDefault(m => m.InitializationType == InitializationType.Startup &&
+                .FirstOrDefault(m => m.InitializationType == InitializationType.WhenAvailable &&
                     this.GetDependentModules(m).Any(dependency => dependency.InitializationType == InitializationType.OnDemand));
 
             if (offendingItem != null)

@@ -19,4 +19,9 @@ namespace Brinevex.Workflow
         /// <value>The task.</value>
         public Task Task { get; set; }
     }
+
+    /// <summary>
+    /// Task event handler.
+    /// </summary>
+    public delegate void TaskEventHandler(object sender, TaskEventArgs e);
 }

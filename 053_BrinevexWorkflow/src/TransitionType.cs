@@ -20,6 +20,17 @@ namespace Brinevex.Workflow
         /// <summary>
         /// Parallel transition.
         /// </summary>
-        ParallelTransition
+        ParallelTransition,
+        Alternate,
+        Back,
+        Backward,
+        Break,
+        Cancel,
+        Exit,
+        Forward,
+        Negative,
+        Next,
+        Positive,
+        Revert
     }
 }

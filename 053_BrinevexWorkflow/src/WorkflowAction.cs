@@ -20,6 +20,14 @@ namespace Brinevex.Workflow
         /// <summary>
         /// Delete action.
         /// </summary>
-        Delete
+        Delete,
+        /// <summary>
+        /// Moving forward through a sequence.
+        /// </summary>
+        Forward,
+        /// <summary>
+        /// Moving back through a sequence.
+        /// </summary>
+        Reverse
     }
 }

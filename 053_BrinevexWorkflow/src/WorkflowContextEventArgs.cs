@@ -19,4 +19,9 @@ namespace Brinevex.Workflow
         /// </summary>
         public bool Cancel { get; set; }
     }
+
+    /// <summary>
+    /// Workflow context event handler.
+    /// </summary>
+    public delegate void WorkflowContextEventHandler(WorkflowContext sender, WorkflowContextEventArgs e);
 }

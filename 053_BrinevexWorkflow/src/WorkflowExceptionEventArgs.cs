@@ -34,4 +34,9 @@ namespace Brinevex.Workflow
 			set;
 		}
 	}
+
+    /// <summary>
+    /// Workflow exception handler.
+    /// </summary>
+    public delegate void WorkflowErrorEventHandler(WorkflowContext sender, WorkflowExceptionEventArgs e);
 }

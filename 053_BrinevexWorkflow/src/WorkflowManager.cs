@@ -9,7 +9,6 @@ using Brinevex.Workflow.Exceptions;
 
 using Brinevex.Common.Logging;
 using System.Threading;
-using Brinevex.Common.Configuration;
 using System.Text.RegularExpressions;
 using Brinevex.Common.Helpers;
 

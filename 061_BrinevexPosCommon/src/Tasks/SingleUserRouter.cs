@@ -9,7 +9,7 @@ namespace Brinevex.Pos.Common.Tasks
         {
             // Single-user mode follows the default transition; any other mode follows the
             // alternate one.
-            this.ChooseTransition(ApplicationData.Instance.IsSingleUser ? TransitionType.Default : TransitionType.Alternate);
+            this.ChooseTransition(ApplicationData.Instance.IsSingleUser ? TransitionType.DefaultTransition : TransitionType.Alternate);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                     {
                         // On edit only the difference from the saved line is applied: a sale line
                         // changed from 3 to 5 gives -5 - (-3) = -2.
-                        case WorkflowAction.Edit:
+                        case WorkflowAction.Update:
                             // On edit, calculate quantity to add/remove only for changed items.
                             // Find existing item and calculate difference
                             var existing = ExistingDocument.Items.FirstOrDefault(x => x.Id.Equals(item.Id));
@@ -77,7 +77,7 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                 }
 
                 // Update deleted items
-                if (Context.Action == WorkflowAction.Edit && ExistingDocument.Items.Count > 0)
+                if (Context.Action == WorkflowAction.Update && ExistingDocument.Items.Count > 0)
                 {
                     var newItems = Document.Items;
 

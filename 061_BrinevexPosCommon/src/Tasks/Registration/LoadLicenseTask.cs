@@ -98,7 +98,7 @@ namespace Brinevex.Pos.Common.Tasks.Registration
                         }
                         else
                         {
-                            this.ChooseTransition(TransitionType.Default);
+                            this.ChooseTransition(TransitionType.DefaultTransition);
                         }
                     }
                 };

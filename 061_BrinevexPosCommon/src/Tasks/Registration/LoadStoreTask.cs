@@ -104,7 +104,7 @@ namespace Brinevex.Pos.Common.Tasks.Registration
 
             Context.SetVariable("STORE_ID", id);
 
-            this.ChooseTransition(TransitionType.Default);
+            this.ChooseTransition(TransitionType.DefaultTransition);
         }
     }
 }

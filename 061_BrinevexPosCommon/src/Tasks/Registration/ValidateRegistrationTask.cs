@@ -49,7 +49,7 @@ namespace Brinevex.Pos.Common.Tasks.Registration
             }
             else
             {
-                this.ChooseTransition(TransitionType.Default);
+                this.ChooseTransition(TransitionType.DefaultTransition);
             }
         }
 
@@ -169,7 +169,7 @@ namespace Brinevex.Pos.Common.Tasks.Registration
             }
             else
             {
-                this.ChooseTransition(TransitionType.Default);
+                this.ChooseTransition(TransitionType.DefaultTransition);
             }
         }
     }

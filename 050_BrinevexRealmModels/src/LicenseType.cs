@@ -1,0 +1,13 @@
+namespace Brinevex.Realm.Models
+{
+    public enum LicenseType
+    {
+        None,
+
+        Trial,
+
+        Permanent,
+
+        Expression
+    }
+}
