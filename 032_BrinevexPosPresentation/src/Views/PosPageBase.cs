@@ -32,7 +32,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using WpfControls = System.Windows.Controls;
 
 namespace Brinevex.Pos.Presentation.Views

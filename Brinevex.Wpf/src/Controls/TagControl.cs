@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Brinevex.Wpf.Toolkit.Controls
+{
+    /// <summary>
+    /// Shows its items as tags.
+    /// </summary>
+    public class TagControl : ItemsControl
+    {
+    }
+}
