@@ -151,9 +151,9 @@ namespace Brinevex.Pos.Facade
         {
             // All three must hold: stock is created, the category matches the purchase category by
             // Id, and prices are buying prices.
-            return documentType.StockDirection == StockDirection.Create &&
+            return documentType.StockDirection == StockDirection.In &&
                 documentType.DocumentCategory.Id.Equals(DocumentService.GetPurchaseDocumentCategory().Id) &&
-                documentType.PriceType == PriceType.BuyingPrice;
+                documentType.PriceType == PriceType.CostPrice;
         }
 
         private static SaveDocumentResult RunDocumentWorkflow(string workflowName, DocumentPayload payload)

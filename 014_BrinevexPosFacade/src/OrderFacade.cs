@@ -156,7 +156,7 @@ namespace Brinevex.Pos.Facade
 
                 // Only default-applied discounts are reset; any other discount on the item is
                 // kept.
-                if (item.DiscountAppliedType == DiscountAppliedType.Default)
+                if (item.DiscountAppliedType == DiscountAppliedType.None)
                 {
                     item.Discount = product.Discount;
                     item.DiscountAppliedType = product.DiscountAppliedType;

@@ -48,7 +48,7 @@ namespace Brinevex.Pos.Stock
                 // OnValidated(false) has already reached listeners.
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    EventAggregator.Instance.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationMessageType.Information));
+                    EventAggregator.Instance.GetEvent<NotificationEvent>().Publish(new Notification(message, NotificationMessageType.Info));
                 }));
 
                 OnValidated(false);

@@ -9,6 +9,12 @@ namespace Brinevex.Pos.Core
         Info,
         Success,
         Warning,
-        Error
+        Error,
+        Critical,
+        Danger,
+        Alert,
+        Confirmation,
+        Notice,
+        System
     }
 }

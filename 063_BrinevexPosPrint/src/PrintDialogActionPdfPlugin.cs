@@ -73,7 +73,7 @@ namespace Brinevex.Pos.Print
                         {
                             // raise success event
                             EventAggregator.Instance.GetEvent<Pos.Common.Events.NotificationEvent>()
-                                .Publish(new Core.Models.Notification(string.Format(TranslationService.GetTranslation("Invoices.Documents.Print.Pdf.Success"), dialog.FileName), NotificationMessageType.Information));
+                                .Publish(new Core.Models.Notification(string.Format(TranslationService.GetTranslation("Invoices.Documents.Print.Pdf.Success"), dialog.FileName), NotificationMessageType.Info));
                         }
                     }
                     catch (Exception ex)

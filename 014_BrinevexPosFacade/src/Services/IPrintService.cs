@@ -1,6 +1,7 @@
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using FastReport;
+using Report = FastReport.Report;
 using System.Collections.Generic;
 
 namespace Brinevex.Pos.Facade.Services

@@ -1,5 +1,3 @@
-using Brinevex.Pos.Core.Entities;
-using Brinevex.Pos.Core.Enums;
 
 namespace Brinevex.Pos.Facade.Services
 {

@@ -1,4 +1,3 @@
-using Brinevex.Pos.Core.Helpers;
 using System;
 
 namespace Brinevex.Pos.Facade.Services

@@ -569,7 +569,7 @@ namespace Brinevex.Pos.Stock.ViewModels
                 {
                     ShowNotification(
                         string.Format(TranslationService.GetTranslation("Stock.QuickInventory.Success"), document.Number),
-                        NotificationMessageType.Confirm);
+                        NotificationMessageType.Confirmation);
 
                     // The row is replaced by a clone rather than edited, so the list raises a
                     // replace notification and the grid shows the new quantity.
@@ -646,7 +646,7 @@ namespace Brinevex.Pos.Stock.ViewModels
                 {
                     if (e.Result == null)
                     {
-                        ShowNotification(TranslationService.GetTranslation("Stock.Reset.Completed"), NotificationMessageType.Confirm);
+                        ShowNotification(TranslationService.GetTranslation("Stock.Reset.Completed"), NotificationMessageType.Confirmation);
                         LoadStockItems();
                     }
                     else

@@ -65,7 +65,7 @@ namespace Brinevex.Pos.Core.Handlers
             {
                 if (taxable.Discount.DiscountType == DiscountType.Fixed)
                 {
-                    if (item.Discount.DiscountApplyRule == DiscountApplyRule.OnTotal)
+                    if (item.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax)
                     {
                         // Spreads the fixed cart discount in proportion to the item's gross share.
                         // Example: discount 10, item 30 of 100 gives a discount of 3.
@@ -155,7 +155,7 @@ namespace Brinevex.Pos.Core.Handlers
 
                 if (item.Discount.DiscountType == DiscountType.Fixed)
                 {
-                    if (item.Discount.DiscountApplyRule == DiscountApplyRule.OnTotal)
+                    if (item.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax)
                     {
                         // The fixed amount is subtracted and then added back, so the discount is
                         // spread evenly over the units. Math.Abs keeps the per-unit discount
@@ -209,7 +209,7 @@ namespace Brinevex.Pos.Core.Handlers
 
             if (taxable.Discount.IsFixedDiscount)
             {
-                if (taxable.Discount.DiscountApplyRule == DiscountApplyRule.OnTotal)
+                if (taxable.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax)
                 {
                     itemTotal = item.Total;
                     // The denominator rebuilds the gross sum before the discount, without fixed

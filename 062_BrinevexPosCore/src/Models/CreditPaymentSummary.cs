@@ -1,4 +1,3 @@
-using Brinevex.Pos.Core.Enums;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -441,7 +441,7 @@ namespace Brinevex.Pos.Loyalty.ViewModels.Promotions
                     Promotion = Promotion
                 });
 
-                ShowNotification(TranslationService.GetTranslation("Loyalty.Promotions.Promotion.Saved"), NotificationMessageType.Default);
+                ShowNotification(TranslationService.GetTranslation("Loyalty.Promotions.Promotion.Saved"), NotificationMessageType.None);
             }
             catch (Exception ex)
             {

@@ -392,7 +392,7 @@ namespace Brinevex.Pos.PriceLists.Management.Views
                         }
                         else
                         {
-                            viewModel.ShowNotification(string.Format(TranslationService.GetTranslation("PriceLists.Export.Completed"), dialog.FileName), NotificationMessageType.Information);
+                            viewModel.ShowNotification(string.Format(TranslationService.GetTranslation("PriceLists.Export.Completed"), dialog.FileName), NotificationMessageType.Info);
                         }
                     };
                     worker.RunWorkerAsync();

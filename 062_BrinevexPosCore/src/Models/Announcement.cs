@@ -1,0 +1,7 @@
+namespace Brinevex.Pos.Core.Models
+{
+    public class Announcement
+    {
+        public bool IsVisible { get; set; } = true;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brinevex.Pos.Core.Models
+{
+    public class Currency
+    {
+    }
+}

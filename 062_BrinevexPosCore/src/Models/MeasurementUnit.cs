@@ -1,0 +1,12 @@
+namespace Brinevex.Pos.Core.Models
+{
+    public class MeasurementUnit
+    {
+        public string Name { get; set; }
+
+        public override string ToString()
+        {
+            return Name ?? string.Empty;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Brinevex.Pos.Core
+{
+    /// <summary>
+    /// Raised as a long fiscal printer operation advances.
+    /// </summary>
+    public class ProgressEventArgs : EventArgs
+    {
+    }
+}
