@@ -1,10 +1,10 @@
 namespace Brinevex.Modularity
 {
     /// <summary>
-    /// A plug-in that ItemsLocator finds in the loaded modules; it is initialized before it is shown or used.
+    /// A plug-in that the module catalog collects and ItemsLocator hands out; its Initialize is the
+    /// IPluggable one, called before it is shown or used.
     /// </summary>
-    public interface IPlugin
+    public interface IPlugin : IPluggable
     {
-        void Initialize();
     }
 }

@@ -219,6 +219,11 @@ namespace Brinevex.Pos.Facade
             return GetOpenOrders().Any();
         }
 
+        public void Save(Order order)
+        {
+            OrderService.Save(order);
+        }
+
         public void UpdateOrderTotal(Order order)
         {
             OrderService.UpdateOrderTotal(order);

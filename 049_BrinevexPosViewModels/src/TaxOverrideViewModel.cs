@@ -1,5 +1,4 @@
 using Brinevex.Common;
-using Brinevex.Common.Extensions;
 using Brinevex.Common.Helpers;
 using Brinevex.Common.Text;
 using Brinevex.Pos.Common;

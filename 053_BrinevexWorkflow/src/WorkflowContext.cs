@@ -87,6 +87,11 @@ namespace Brinevex.Workflow
             return (T)value;
         }
 
+        /// <summary>
+        /// The variable named after the type, as "User" for User.
+        /// </summary>
+        public T GetVariable<T>() => GetVariable<T>(typeof(T).Name);
+
         public void SetVariable(string name, object value)
         {
             var variable = Variables.FirstOrDefault(v => v.Name.Equals(name, StringComparison.OrdinalIgnoreCase));

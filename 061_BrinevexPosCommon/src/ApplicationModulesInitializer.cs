@@ -23,10 +23,10 @@ namespace Brinevex.Pos.Common
 		{
 			return new CatalogItem
 			{
-				InitializationType = InitializationType.ManualInitialization,
+				InitializationType = InitializationType.OnDemand,
 				Name = type.FullName,
 				Type = type,
-				State = ModuleState.NotStarted,
+				State = ModuleState.None,
 			};
 		}
 	}

@@ -12,7 +12,8 @@ namespace Brinevex.Pos.Common
         Info,
         Question,
         Warning,
-        Error
+        Error,
+        Information
     }
 
     public interface IDialogService

@@ -10,6 +10,8 @@ namespace Brinevex.Pos.Core
         Bold = 0x08,
         DoubleHeight = 0x10,
         DoubleWidth = 0x20,
-        Underline = 0x80
+        Underline = 0x80,
+        Normal = None,
+        Large = DoubleHeight | DoubleWidth
     }
 }

@@ -1,5 +1,4 @@
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.Modules;
 using Brinevex.Realm.Models;
 using System.Collections.Generic;
 

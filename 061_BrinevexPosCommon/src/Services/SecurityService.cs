@@ -5,7 +5,6 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
 using System;
-using Brinevex.Common.Settings;
 using Brinevex.Common.Text;
 using System.Reflection;
 using Brinevex.Workflow;
@@ -108,7 +107,7 @@ namespace Brinevex.Pos.Common.Services
             // Dialog and toast are independent flags, so one, both or neither may appear.
             if (authPayload.Notification.HasFlag(AuthorizationPayload.ErrorNotification.Dialog))
             {
-                BrinevexContainer.Resolve<IDialogService>().ShowDialog(authPayload.UnauthorizedMessage ?? TranslationService.GetTranslation("Security.AccessDenied.Info"), TranslationService.GetTranslation("Security.AccessDenied"), System.Windows.MessageBoxButton.OK, Modularity.Infrastructure.Events.DialogType.Error);
+                BrinevexContainer.Resolve<IDialogService>().ShowDialog(authPayload.UnauthorizedMessage ?? TranslationService.GetTranslation("Security.AccessDenied.Info"), TranslationService.GetTranslation("Security.AccessDenied"), System.Windows.MessageBoxButton.OK, DialogType.Error);
             }
 
             if (authPayload.Notification.HasFlag(AuthorizationPayload.ErrorNotification.ToastMessage))

@@ -55,7 +55,7 @@ namespace Brinevex.Pos.Common.Tasks
                        x.VoidReason == item.VoidReason &&
                        (!item.IsCanceled || x.RoundNumber == item.RoundNumber));
 
-                var orderChange = Context.GetVariable<OrderChangedPayload>();
+                var orderChange = Context.GetVariable<OrderChangedPayload>("ORDER_CHANGE_PAYLOAD_VARIABLE_KEY");
 
                 if (existingItem != null)
                 {
@@ -70,7 +70,7 @@ namespace Brinevex.Pos.Common.Tasks
                     // Split-quantity merges are not reported as an update.
                     if (!isQuantitySplit && orderChange != null)
                     {
-                        orderChange.Action = OrderChangeAction.Update;
+                        orderChange.Action = OrderChangeAction.Replace;
                         orderChange.Items.Add(existingItem);
                     }
                 }

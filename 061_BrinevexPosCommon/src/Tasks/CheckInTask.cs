@@ -1,4 +1,3 @@
-using Brinevex.Common.Diagnostics;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Workflow;

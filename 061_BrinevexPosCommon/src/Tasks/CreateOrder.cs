@@ -1,4 +1,3 @@
-using Brinevex.Modularity.Helpers;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;

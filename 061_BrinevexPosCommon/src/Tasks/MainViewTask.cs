@@ -1,4 +1,3 @@
-using Brinevex.Pos.Common.Bootstrap;
 using Brinevex.Pos.Core;
 using System;
 
@@ -9,7 +8,7 @@ namespace Brinevex.Pos.Common.Tasks
         public override string Uri
         {
             // The Retail layout loads the Retail view; every other layout loads Touch.
-            get { return String.Format("/Brinevex.Pos.Presentation;component/Views/{0}/Default.xaml", ApplicationData.Instance.Layout == MainWindowLayout.Retail ? "Retail" : "Touch"); }
+            get { return String.Format("/Brinevex.Pos.Presentation;component/Views/{0}/Default.xaml", ApplicationData.Instance.Layout == MainWindowLayout.Keyboard ? "Retail" : "Touch"); }
         }
     }
 }

@@ -1,4 +1,3 @@
-using Brinevex.Common.Settings;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;

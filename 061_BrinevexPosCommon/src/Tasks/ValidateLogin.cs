@@ -1,6 +1,5 @@
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Pos.Common.Bootstrap;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;

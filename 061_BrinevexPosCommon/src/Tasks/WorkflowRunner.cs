@@ -1,6 +1,5 @@
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Workflow;
-using Brinevex.Workflow.Common;
 using Brinevex.Workflow.Exceptions;
 using System.Linq;
 

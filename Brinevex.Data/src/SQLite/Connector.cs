@@ -87,6 +87,14 @@ namespace Brinevex.Data.SQLite
         }
 
         /// <summary>
+        /// As above, on the given connection, so that it sees the rows of its open transaction.
+        /// </summary>
+        public T SelectValue<T>(string sql, IEnumerable<SQLiteQueryParameter> parameters, SQLiteConnection connection)
+        {
+            return Run(sql, parameters, connection, command => DataMapper.Convert<T>(command.ExecuteScalar()));
+        }
+
+        /// <summary>
         /// The first column of each row for a plain type, else one object per row filled by column
         /// name.
         /// </summary>

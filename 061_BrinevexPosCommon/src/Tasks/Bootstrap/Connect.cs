@@ -1,5 +1,4 @@
 using Brinevex.Common.Logging;
-using Brinevex.Common.Settings;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core;

@@ -24,7 +24,7 @@ namespace Brinevex.Pos.Common.Tasks.BusinessDay
 
             // Closing for a single user checks only that user's open order; any other option
             // checks all open orders.
-            if (Context.GetVariable<CloseDayOption>("ClosingDayOption") == CloseDayOption.User)
+            if (Context.GetVariable<CloseDayOption>("ClosingDayOption") == CloseDayOption.ClockOut)
             {
                 var openOrder = Singleton<OrderFacade>.Instance.GetOpenOrders(Session.Get<User>().Id);
 

@@ -31,7 +31,7 @@ namespace Brinevex.Pos.Common.Tasks.BusinessDay
 
             // A user closing gets a modal confirmation naming that user; other closings get a
             // toast notification.
-            if (Context.GetVariable<CloseDayOption>("ClosingDayOption") == CloseDayOption.User)
+            if (Context.GetVariable<CloseDayOption>("ClosingDayOption") == CloseDayOption.ClockOut)
             {
                 BrinevexContainer.Resolve<IDialogService>().ShowDialog(
                     string.Format(TranslationService.GetTranslation("Closing.User.Completed"), Session.Get<User>().FullName),

@@ -3,6 +3,7 @@ using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Workflow;
 

@@ -60,7 +60,7 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                 }
                 else
                 {
-                    var saveResult = Singleton<DocumentFacade>.Instance.Save(new DocumentPayload(document, DocumentSource.Pos));
+                    var saveResult = Singleton<DocumentFacade>.Instance.Save(new DocumentPayload(document, DocumentSource.CashRegister));
 
                     if (!saveResult.HasErrors)
                     {

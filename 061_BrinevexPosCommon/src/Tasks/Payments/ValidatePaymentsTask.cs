@@ -22,7 +22,7 @@ namespace Brinevex.Pos.Common.Tasks.Payments
 
         public override void Execute()
         {
-            var order = Context.GetVariable<Order>().GetSummary(false);
+            var order = Context.GetVariable<Order>("Order").GetSummary(false);
             var payments = Context.GetVariable<IEnumerable<Payment>>("PAYMENTS");
 
             if (IsCustomerRequired(payments))

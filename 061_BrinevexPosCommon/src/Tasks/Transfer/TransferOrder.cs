@@ -35,7 +35,7 @@ namespace Brinevex.Pos.Common.Tasks.Transfer
             {
                 logger.Error(ex);
 
-                BrinevexContainer.Resolve<Brinevex.Modularity.IDialogService>().ShowDialog(TranslationService.GetTranslation("Order.Transfer.Failed.Info"), TranslationService.GetTranslation("Order.Transfer.Failed"));
+                BrinevexContainer.Resolve<IDialogService>().ShowDialog(TranslationService.GetTranslation("Order.Transfer.Failed.Info"), TranslationService.GetTranslation("Order.Transfer.Failed"));
 
                 ChooseTransition(TransitionType.Alternate);
             }

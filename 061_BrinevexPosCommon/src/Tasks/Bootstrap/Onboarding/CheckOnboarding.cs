@@ -18,17 +18,17 @@ namespace Brinevex.Pos.Common.Tasks.Bootstrap.Onboarding
 
             // Any unfinished onboarding reruns the workflow; only NotStarted counts as a first
             // run.
-            if (status != OnboardingStatus.Complete)
+            if (status != OnboardingStatus.Completed)
             {
                 // Does not choose a transition here; completion is handled in
                 // OnOnboardingCompleted.
-                RunOnboardingWorkflow(status == OnboardingStatus.NotStarted);
+                RunOnboardingWorkflow(status == OnboardingStatus.NotCompleted);
             }
             else
             {
-                if (status != OnboardingStatus.Complete)
+                if (status != OnboardingStatus.Completed)
                 {
-                    UpdateOnboardingStatus(OnboardingStatus.Complete);
+                    UpdateOnboardingStatus(OnboardingStatus.Completed);
                 }
 
                 ChooseTransition();
@@ -59,7 +59,7 @@ namespace Brinevex.Pos.Common.Tasks.Bootstrap.Onboarding
 
             // An unfinished onboarding is saved as InProgress, so the next start is not treated as
             // a first run.
-            UpdateOnboardingStatus(onboardingCompleted ? OnboardingStatus.Complete : OnboardingStatus.InProgress);
+            UpdateOnboardingStatus(onboardingCompleted ? OnboardingStatus.Completed : OnboardingStatus.Skipped);
 
             ApplicationData.Instance.Save();
         }

@@ -1,0 +1,43 @@
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+
+namespace Brinevex.Pos.ViewModels
+{
+    /// <summary>
+    /// An order for the screen: its lines and its tax summary, which follows changes of the lines.
+    /// </summary>
+    public class OrderViewModel : ViewModelBase
+    {
+        public OrderViewModel(Order order)
+        {
+            Model = order;
+            Model.CollectionChanged += OnItemsChanged;
+        }
+
+        public Order Model { get; }
+
+        public ObservableCollection<OrderItem> Items => Model;
+
+        public TaxSummary Summary => TaxHandlerResolver.GetInstance().GetSummary(Model, Model);
+
+        /// <summary>
+        /// Tells bindings that the summary changed, as after a change of a line's quantity or price.
+        /// </summary>
+        public void Refresh()
+        {
+            OnPropertyChanged(nameof(Summary));
+        }
+
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Refresh();
+        }
+
+        protected override void OnDisposing()
+        {
+            Model.CollectionChanged -= OnItemsChanged;
+        }
+    }
+}
