@@ -15,6 +15,11 @@ namespace Brinevex.Pos.ViewModels
     /// </summary>
     public class InvoicesViewModel : WorkflowViewModel
     {
+        /// <summary>
+        /// The sales history workflow's view model.
+        /// </summary>
+        public static InvoicesViewModel Current => GetCurrent<InvoicesViewModel>();
+
         private List<Document> _documents = new List<Document>();
         private Document _selectedDocument;
         private bool _showAllUsers;
@@ -22,6 +27,11 @@ namespace Brinevex.Pos.ViewModels
         public InvoicesViewModel()
         {
             DeleteDocument = new RelayCommand(x => OnDeleteDocument(), x => SelectedDocument != null);
+
+            if (!IsInDesignMode)
+            {
+                ShowInvoices();
+            }
         }
 
         public RelayCommand DeleteDocument { get; }

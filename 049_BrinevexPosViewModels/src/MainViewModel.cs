@@ -50,7 +50,7 @@ namespace Brinevex.Pos.ViewModels
             ToggleSearchType = new RelayCommand(x => SearchType = (ProductSearchType)(((int)SearchType + 1) % 4));
             ItemSelectCommand = new RelayCommand(x => OnItemSelected(x as Product));
             NavigationCommand = new RelayCommand(x => ShowGroup(x is NavigationItem ? ((PosItem)x).Group : x as ProductGroup));
-            FindProduct = new RelayCommand(x => FindProductByBarcodeOrCode(x as string), x => !IsWildcardSearchEnabled);
+            FindProduct = new RelayCommand(x => FindProductByBarcodeOrCode(x as string));
             ClearSearch = new RelayCommand(x => BarCode = null);
 
             EventAggregator.Instance.GetEvent<NotificationEvent>().Subscribe(OnNotification);

@@ -13,6 +13,11 @@ namespace Brinevex.Pos.ViewModels
     /// </summary>
     public class PaymentViewModel : WorkflowViewModel
     {
+        /// <summary>
+        /// The payment or refund workflow's view model.
+        /// </summary>
+        public static PaymentViewModel Current => GetCurrent<PaymentViewModel>();
+
         private Order _order;
         private Order _orderSummary;
         private ObservableCollection<Payment> _payments = new ObservableCollection<Payment>();

@@ -1,4 +1,3 @@
-using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -29,26 +28,9 @@ namespace Brinevex.Pos.ViewModels
         }
 
         /// <summary>
-        /// The "VIEW_MODEL" of the current workflow; made and stored there when it is not a
-        /// transfer view model yet.
+        /// The transfer workflow's view model.
         /// </summary>
-        public static TransferViewModel Current
-        {
-            get
-            {
-                var context = BrinevexContainer.Resolve<WorkflowExecutor>().Current;
-
-                if (context?.GetVariable("VIEW_MODEL") is TransferViewModel viewModel)
-                {
-                    return viewModel;
-                }
-
-                viewModel = new TransferViewModel();
-                context?.SetVariable("VIEW_MODEL", viewModel);
-
-                return viewModel;
-            }
-        }
+        public static TransferViewModel Current => GetCurrent<TransferViewModel>();
 
         public RelayCommand Transfer { get; }
         public RelayCommand SelectOrder { get; }

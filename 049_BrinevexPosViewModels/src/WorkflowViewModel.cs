@@ -13,6 +13,25 @@ namespace Brinevex.Pos.ViewModels
         public WorkflowExecutor Executor => BrinevexContainer.Resolve<WorkflowExecutor>();
 
         /// <summary>
+        /// The current workflow's "VIEW_MODEL" when it is a T; otherwise a new T stored there, so
+        /// that the pages of one workflow share it.
+        /// </summary>
+        protected static T GetCurrent<T>() where T : WorkflowViewModel, new()
+        {
+            var context = BrinevexContainer.Resolve<WorkflowExecutor>().Current;
+
+            if (context?.GetVariable(Constants.VIEW_MODEL_VARIABLE_KEY) is T viewModel)
+            {
+                return viewModel;
+            }
+
+            viewModel = new T();
+            context?.SetVariable(Constants.VIEW_MODEL_VARIABLE_KEY, viewModel);
+
+            return viewModel;
+        }
+
+        /// <summary>
         /// Takes the named transition of the current task, or its default route when the name is
         /// null or empty.
         /// </summary>

@@ -1,26 +1,10 @@
 using Brinevex.Common.Logging;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Pos.Common.Controls;
-using Brinevex.Pos.Common.Controls.Core;
-using Brinevex.Pos.Common.Plugins;
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Configuration;
-using Brinevex.Pos.Core.Controls;
 using Brinevex.Pos.Core.Events;
-using Brinevex.Pos.Core.Extensions;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.PrintService.Common;
-using Brinevex.Pos.Core.Settings;
-using Brinevex.Pos.Core.Utils;
 using Brinevex.Pos.Facade;
-using Brinevex.Pos.Facade.Models;
 using Brinevex.Pos.Facade.Services;
-using Brinevex.Pos.Facade.Services.Interfaces;
-using Brinevex.Pos.Hardware.Common;
-using Brinevex.Pos.Presentation.Dialogs;
-using Brinevex.Pos.Presentation.Forms;
-using Brinevex.Pos.Presentation.Reports;
-using Brinevex.Pos.Presentation.Utils;
 using Brinevex.Pos.Presentation.Views.Dialogs;
 using Brinevex.Pos.Presentation.Views.Partials;
 using Brinevex.Pos.Presentation.Views.Transfer;
@@ -173,8 +157,8 @@ namespace Brinevex.Pos.Presentation.Views
             {
                 // The click plays only when an item is added or its quantity rises, and only if
                 // both the global and the item-added sound options are on.
-                case OrderChangeAction.ItemAdded:
-                case OrderChangeAction.QuantityIncrease:
+                case OrderChangeAction.Add:
+                case OrderChangeAction.Replace:
                     if (ApplicationData.Instance.PlaySound && ApplicationData.Instance.SoundOptions.PlayItemAddedSound)
                     {
                         this.PlaySound();

@@ -1,10 +1,6 @@
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
-using Brinevex.Pos.Common.Plugins;
-using Brinevex.Pos.Core.Reports;
-using Brinevex.Pos.Presentation.Dialogs;
-using Brinevex.Pos.Presentation.Views.Analytics;
 using Brinevex.Pos.Presentation.Views.Partials.Settings;
 using Brinevex.Pos.ViewModels;
 using System.Windows;

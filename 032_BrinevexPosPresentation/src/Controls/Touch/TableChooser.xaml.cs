@@ -163,7 +163,7 @@ namespace Brinevex.Pos.Presentation.Controls.Touch
             {
                 // Either Shift key moves the table five units per press instead of one. For
                 // example, Shift+Left takes X from 100 to 95.
-                int step = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift) ? 5 : 1;
+                int step = System.Windows.Input.Keyboard.IsKeyDown(Key.LeftShift) || System.Windows.Input.Keyboard.IsKeyDown(Key.RightShift) ? 5 : 1;
 
                 switch (e.Key)
                 {

@@ -1,6 +1,7 @@
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
 using System;
 using System.Linq;
 using System.Windows;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Brinevex.Pos.ViewModels;
-using Brinevex.Pos.Presentation.Views.ManageDocument;
 using System.ComponentModel;
 
 namespace Brinevex.Pos.Presentation.Views.Invoices

@@ -1,5 +1,4 @@
 using Brinevex.Pos.Common;
-using Brinevex.Pos.Presentation.Views.ManageDocument;
 using System.Windows;
 using Brinevex.Pos.ViewModels;
 using System.Windows.Input;

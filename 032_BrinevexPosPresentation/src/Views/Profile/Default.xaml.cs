@@ -1,4 +1,3 @@
-using Brinevex.Pos.Common.Dialogs;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Presentation.Views.Dialogs;

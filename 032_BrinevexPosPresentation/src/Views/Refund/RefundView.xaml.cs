@@ -9,6 +9,8 @@ using System.Windows.Controls.Primitives;
 
 namespace Brinevex.Pos.Presentation.Views.Refund
 {
+    using Payment = Brinevex.Pos.Core.Models.Payment;
+
     public partial class RefundView : BrinevexPage
     {
         public RefundView()

@@ -1,9 +1,4 @@
-using Brinevex.Pos.Presentation.DTO;
-using Brinevex.Pos.Presentation.Navigation;
-using Brinevex.Pos.Presentation.Services;
-using Brinevex.Pos.Presentation.Services.Loggers;
 using Brinevex.Pos.ViewModels;
-using Brinevex.Pos.ViewModels.Args;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.Services;
 using Brinevex.Pos.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

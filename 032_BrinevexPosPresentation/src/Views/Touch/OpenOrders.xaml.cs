@@ -1,6 +1,4 @@
 using Brinevex.Modularity.Infrastructure;
-using Brinevex.Pos.Common.Navigation;
-using Brinevex.Pos.Core.Services;
 using Brinevex.Pos.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

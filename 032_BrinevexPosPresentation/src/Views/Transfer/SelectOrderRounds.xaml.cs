@@ -1,8 +1,6 @@
 using Brinevex.Pos.ViewModels;
 using System.Windows;
-using Brinevex.Pos.Core.Extensions;
 using System.Linq;
-using Brinevex.Pos.Core.Data;
 
 namespace Brinevex.Pos.Presentation.Views.Transfer
 {

@@ -29,6 +29,12 @@ namespace Brinevex.Pos.Presentation.Views.Partials.Settings
             get { return 0; }
         }
 
+        public bool IsRestartRequired => false;
+
+        public bool IsDataConnectionChanged => false;
+
+        public bool AllowSaveAfterDataConnectionChange => true;
+
         public void Initialize()
         {
                      
