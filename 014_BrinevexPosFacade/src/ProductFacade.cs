@@ -26,8 +26,9 @@ namespace Brinevex.Pos.Facade
         public List<Product> ProductList { get; private set; } = new List<Product>();
 
         /// <summary>
-        /// Reads every group and product and lets each post-processor plug-in see each product; a
-        /// product that a post-processor fails on is left out and reported.
+        /// Reads the tree of groups with their enabled products, the root under id 0, and lets each
+        /// post-processor plug-in see each product; a product that a post-processor fails on is left
+        /// out and reported.
         /// </summary>
         public LoadProductsResult LoadProducts()
         {
@@ -38,34 +39,42 @@ namespace Brinevex.Pos.Facade
             var products = new Dictionary<string, Product>();
             var barcodes = new Dictionary<string, Product>();
             var list = new List<Product>();
+            var pending = new Stack<ProductGroup>();
+            pending.Push(Service.GetRootGroupWithEnabledProducts());
 
-            foreach (var group in Service.GetProductGroups())
+            while (pending.Count > 0)
             {
+                var group = pending.Pop();
                 groups[group.Id] = group;
-            }
 
-            foreach (var product in Service.GetProducts())
-            {
-                try
+                foreach (var child in group.Items.OfType<ProductGroup>())
                 {
-                    postprocessors.ForEach(x => x.Process(product));
-                }
-                catch (Exception ex)
-                {
-                    result.FailedItems.Add(new ProductLoadError { Product = product, Message = ex.Message });
-                    continue;
+                    pending.Push(child);
                 }
 
-                list.Add(product);
-
-                if (!string.IsNullOrEmpty(product.Code))
+                foreach (var product in group.Items.OfType<Product>())
                 {
-                    products[product.Code.ToUpper()] = product;
-                }
+                    try
+                    {
+                        postprocessors.ForEach(x => x.Process(product));
+                    }
+                    catch (Exception ex)
+                    {
+                        result.FailedItems.Add(new ProductLoadError { Product = product, Message = ex.Message });
+                        continue;
+                    }
 
-                foreach (var barcode in product.Barcodes.Where(x => !string.IsNullOrEmpty(x.Value)))
-                {
-                    barcodes[barcode.Value] = product;
+                    list.Add(product);
+
+                    if (!string.IsNullOrEmpty(product.Code))
+                    {
+                        products[product.Code.ToUpper()] = product;
+                    }
+
+                    foreach (var barcode in product.Barcodes.Where(x => !string.IsNullOrEmpty(x.Value)))
+                    {
+                        barcodes[barcode.Value] = product;
+                    }
                 }
             }
 

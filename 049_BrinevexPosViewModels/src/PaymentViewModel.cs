@@ -1,6 +1,9 @@
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -22,6 +25,8 @@ namespace Brinevex.Pos.ViewModels
         private Order _orderSummary;
         private ObservableCollection<Payment> _payments = new ObservableCollection<Payment>();
         private List<PaymentType> _paymentTypes;
+        private List<Customer> _customers;
+        private decimal? _amount;
 
         /// <summary>
         /// The "Order" variable of the current workflow unless one is set.
@@ -61,5 +66,70 @@ namespace Brinevex.Pos.ViewModels
 
         public List<PaymentType> PaymentTypes => _paymentTypes ??= BrinevexContainer.Resolve<IDocumentService>().GetPaymentTypes()
             .Where(x => x.IsEnabled).OrderBy(x => x.Ordinal).ToList();
+
+        public List<Customer> Customers => _customers ??= Singleton<CustomerFacade>.Instance.GetEnabledCustomers(false, true)?.ToList();
+
+        /// <summary>
+        /// The amount of the next payment; when none is entered the payment takes what is left to pay.
+        /// </summary>
+        public decimal? Amount
+        {
+            get => _amount;
+            set
+            {
+                _amount = value;
+                OnPropertyChanged(nameof(Amount));
+            }
+        }
+
+        public decimal Total => OrderSummary?.TotalToPay ?? 0;
+
+        public decimal Paid => Payments.Sum(x => x.Amount);
+
+        public decimal Change => Math.Max(0, Paid - Total);
+
+        public void AddPayment(PaymentType paymentType)
+        {
+            var amount = Amount ?? Total - Paid;
+
+            if (amount > 0)
+            {
+                Payments.Add(new Payment(paymentType, amount));
+            }
+
+            _amount = null;
+            OnPropertyChanged(string.Empty);
+        }
+
+        public void ClearPayments()
+        {
+            Payments.Clear();
+            OnPropertyChanged(string.Empty);
+        }
+
+        /// <summary>
+        /// Reads the order again from the workflow, after a discount, tax or customer step changed it.
+        /// </summary>
+        public void Refresh()
+        {
+            _order = null;
+            _orderSummary = null;
+            OnPropertyChanged(string.Empty);
+        }
+
+        public void SelectCustomer(Customer customer)
+        {
+            Order.Customer = customer;
+            OnContinue("Customer");
+        }
+
+        /// <summary>
+        /// Hands the payments to the workflow as "PAYMENTS" and continues with "Pay".
+        /// </summary>
+        public void Pay()
+        {
+            Executor.Current.SetVariable("PAYMENTS", Payments.ToList());
+            OnContinue("Pay");
+        }
     }
 }

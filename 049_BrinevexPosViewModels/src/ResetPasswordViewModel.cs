@@ -21,6 +21,11 @@ namespace Brinevex.Pos.ViewModels
     {
         private static readonly ILogger logger = LoggerFactory.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
+        /// <summary>
+        /// The reset password workflow's view model, shared by its pages.
+        /// </summary>
+        public static ResetPasswordViewModel Current => GetCurrent<ResetPasswordViewModel>();
+
         private const string REQUEST_COUNT_KEY = "Password.Reset.Request.Count";
         private const string LAST_REQUEST_TIME_KEY = "Password.Reset.Request.Time";
 

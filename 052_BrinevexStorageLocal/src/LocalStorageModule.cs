@@ -2,7 +2,6 @@ using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using System;
 using System.Linq;
-using Brinevex.Common.Extensions;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Storage.Local.Services;

@@ -1,5 +1,6 @@
 using Brinevex.Pos.Core.Models;
 using FastReport;
+using Report = FastReport.Report;
 using System.Collections.Generic;
 
 namespace Brinevex.Pos.Print

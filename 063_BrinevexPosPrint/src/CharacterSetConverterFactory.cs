@@ -13,7 +13,7 @@ namespace Brinevex.Pos.Print
         {
             switch (characterSet)
             {
-                case InternationalCharacterSet.UnitedKingdom:
+                case InternationalCharacterSet.UK:
                     return new UnitedKingdomCharacterSetConverter();
                 case InternationalCharacterSet.France:
                     return new FranceCharacterSetConverter();

@@ -13,6 +13,8 @@ namespace Brinevex.Pos.Print
 
         bool IsEnabled { get; }
 
+        new void Initialize();
+
         void Execute(Order order);
     }
 }

@@ -1,4 +1,3 @@
-using Brinevex.Common.Extensions;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity;

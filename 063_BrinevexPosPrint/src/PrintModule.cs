@@ -1,4 +1,5 @@
 using Brinevex.Common;
+using Brinevex.Common.Helpers;
 using Brinevex.Common.Logging;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;

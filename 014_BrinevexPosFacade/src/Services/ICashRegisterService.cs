@@ -31,5 +31,7 @@ namespace Brinevex.Pos.Facade.Services
         int GetLastZReportNumber();
 
         bool StartingCashExists();
+
+        void InsertStartingCash(StartingCashRecord record);
     }
 }

@@ -307,7 +307,7 @@ namespace Brinevex.Pos.Print.Common.Handlers
         /// </summary>
         public PosPrinterType PrinterType
         {
-            get { return PosPrinterType.Custom; }
+            get { return PosPrinterType.EscPos; }
         }
 
 

@@ -34,11 +34,13 @@ namespace Brinevex.Pos.Print.Common.Providers
             }
         }
 
+        public PosPrinterSelectionConfiguration Configuration { get; set; }
+
         public virtual IEnumerable<PosPrinterType> SupportedPrinterTypes
         {
             get
             {
-                return new[] { PosPrinterType.Custom, PosPrinterType.POS58, PosPrinterType.POS80 };
+                return new[] { PosPrinterType.EscPos, PosPrinterType.POS58, PosPrinterType.POS80 };
             }
         }
 
@@ -64,6 +66,8 @@ namespace Brinevex.Pos.Print.Common.Providers
                     };
                 }
             }
+
+            Configuration = new PosPrinterSelectionConfiguration { Key = Key, DisplayName = DisplayName, SupportedPrinterTypes = SupportedPrinterTypes, Selection = Selection };
         }
     }
 }

@@ -178,7 +178,7 @@ namespace Brinevex.Pos.Print.Common.Services
                 printer.PrintLine(string.Empty);
             }
 
-            printer.PrintLine(myCompany.Name, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.LargeText);
+            printer.PrintLine(myCompany.Name, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.Large);
             
             StringBuilder builder = new StringBuilder();
 
@@ -273,15 +273,25 @@ namespace Brinevex.Pos.Print.Common.Services
             Print(payload);
         }
 
-        public void SaveInvoice(Document document, string fileName)
+        public bool SaveInvoice(Document document, string fileName)
         {
             var payload = GetPayload(document);
             payload.Destination = fileName;
 
             Export(payload);
+
+            return true;
         }
 
         public void Export(PrintPayload payload)
+        {
+            using (var report = new FastReport.Report())
+            {
+                Export(payload, report);
+            }
+        }
+
+        public void Export(PrintPayload payload, FastReport.Report report)
         {
             logger.Debug(string.Format("Generate PDF file using provided template {0}", payload.FileName));
 
@@ -291,7 +301,6 @@ namespace Brinevex.Pos.Print.Common.Services
                 payload.ConnectionString = GetConnectionString();
 
             using (var settings = new FastReport.EnvironmentSettings())
-            using (var report = new FastReport.Report())
             {
                 var export = GetExport(payload.ExportType);
 
@@ -382,7 +391,7 @@ namespace Brinevex.Pos.Print.Common.Services
                 printer.PrintLine(string.Empty);
             }
 
-            printer.PrintLine(myCompany.Name, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.LargeText);
+            printer.PrintLine(myCompany.Name, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.Large);
 
             StringBuilder builder = new StringBuilder();
 
@@ -474,6 +483,19 @@ namespace Brinevex.Pos.Print.Common.Services
             return new PrintPayload()
             {
                 FileName = Helpers.ReportFileHelper.GetLocalFileName(document.DocumentType.PrintTemplate),
+                ConnectionString = GetConnectionString(),
+                Parameters = new Dictionary<string, object>() { { "Id", document.Uid } }
+            };
+        }
+
+        /// <summary>
+        /// The document's payload on the given template file.
+        /// </summary>
+        public PrintPayload GetPayload(Document document, string fileName)
+        {
+            return new PrintPayload()
+            {
+                FileName = fileName,
                 ConnectionString = GetConnectionString(),
                 Parameters = new Dictionary<string, object>() { { "Id", document.Uid } }
             };
@@ -644,6 +666,19 @@ namespace Brinevex.Pos.Print.Common.Services
             return export;
         }
 
+
+        public void PrintCreditPaymentReceipt(CreditPaymentSummary paymentSummary)
+        {
+            IPrinter printer = PrinterFactory.Get("CreditPaymentNote");
+
+            if (printer == null)
+                return;
+
+            var printerHandler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
+
+            if (printerHandler != null)
+                printerHandler.PrintCreditPaymentReceipt(paymentSummary, printer);
+        }
 
         public IPrinter GetPrinter(string operation)
         {

@@ -1,4 +1,3 @@
-using Brinevex.Common.Configuration;
 using Brinevex.Data.SQLite;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Storage.Local.Data.RowMappers;

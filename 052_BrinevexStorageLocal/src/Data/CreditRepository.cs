@@ -115,7 +115,7 @@ namespace Brinevex.Storage.Local.Data
                         UPDATE_PAID_STATUS,
                         new[] {
                                 new SQLiteQueryParameter("Id", document.Id),
-                                new SQLiteQueryParameter("Status", (int) DocumentPaidStatus.Paid),
+                                new SQLiteQueryParameter("Status", (int) Pos.Core.PaidStatus.Paid),
                                 new SQLiteQueryParameter("DateUpdated", DateTime.Now)
                         }));
                 }

@@ -29,5 +29,24 @@ namespace Brinevex.Storage.Local.Data
             // checked.
             return lastInsertRowId > 0;
         }
+
+        private readonly static string INSERT_VAT_RATE = "INSERT INTO VATRate (Code, Name, Rate) VALUES (:Code, :Name, :Rate)";
+
+        /// <summary>
+        /// Inserts a VAT rate into the table that <see cref="VATRateRepository"/> reads and sets its
+        /// Uid.
+        /// </summary>
+        internal static bool Insert(this VATRate rate, Connector connector, SQLiteConnection connection)
+        {
+            connector.Execute(INSERT_VAT_RATE, new[] {
+                new SQLiteQueryParameter("Code", rate.Code),
+                new SQLiteQueryParameter("Name", rate.Name),
+                new SQLiteQueryParameter("Rate", rate.Rate) },
+                connection, out long lastInsertRowId);
+
+            rate.Uid = lastInsertRowId;
+
+            return lastInsertRowId > 0;
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Brinevex.Data.SQLite;
 
 using System.Data.SQLite;
-using Brinevex.Pos.Common.ExtensionMethods;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Core;
 using System.Linq;

@@ -11,7 +11,6 @@ using Brinevex.Pos.Core;
 using Brinevex.Storage.Local;
 using Brinevex.Data.SQLite;
 using Brinevex.Pos.Facade.Services;
-using Brinevex.Data.Extensions;
 
 namespace Brinevex.Storage.Local.Services
 {
@@ -130,7 +129,7 @@ namespace Brinevex.Storage.Local.Services
             var onboardingState = GetProperty("Application.OnboardingStatus")?.Value;
 
             if (onboardingState == null)
-                return OnboardingStatus.None;
+                return OnboardingStatus.NotCompleted;
 
             int status = 0;
 
@@ -145,7 +144,7 @@ namespace Brinevex.Storage.Local.Services
             }
             catch
             {
-                return OnboardingStatus.None;
+                return OnboardingStatus.NotCompleted;
             }
         }
 

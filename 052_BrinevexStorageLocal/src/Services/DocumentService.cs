@@ -285,7 +285,7 @@ namespace Brinevex.Storage.Local.Services
                 // type below is the incoming one.
                 _defaultDocumentType = GetDocumentTypes()
                         .First(x => x.DocumentCategory.Id.Equals(2L) &&
-                            x.StockDirection == StockDirection.Outgoing);
+                            x.StockDirection == StockDirection.Out);
             }
 
             return _defaultDocumentType;
@@ -297,7 +297,7 @@ namespace Brinevex.Storage.Local.Services
             {
                 _defaultRefundDocumentType = GetDocumentTypes()
                         .First(x => x.DocumentCategory.Id.Equals(2L) &&
-                            x.StockDirection == StockDirection.Incoming);
+                            x.StockDirection == StockDirection.In);
             }
 
             return _defaultRefundDocumentType;

@@ -4,7 +4,6 @@ using Brinevex.Common.Text;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Core.Models.Import;
-using Brinevex.Pos.Core.Models.Search;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Storage.Local.Data;
@@ -60,12 +59,12 @@ namespace Brinevex.Storage.Local.Services
 
             // A customer discount from an earlier pass is cleared first, so an item that no longer
             // matches ends with no discount instead of a stale one.
-            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.Customer))
+            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.CustomerDiscount))
                 ClearDiscountFor(item);
 
             // An item-level discount is checked before any group discount, so it wins when both
             // exist.
-            var itemDiscount = discounts.FirstOrDefault(x => x.DiscountType == DiscountTarget.Item && x.ItemId.Equals(item.Product.Id));
+            var itemDiscount = discounts.FirstOrDefault(x => x.DiscountType == DiscountTarget.Product && x.ItemId.Equals(item.Product.Id));
 
             if (itemDiscount != null)
             {
@@ -73,7 +72,7 @@ namespace Brinevex.Storage.Local.Services
                 item.Discount = new Discount(itemDiscount.Value);
 
                 // Plain assignment, not a flag combine: the applied type becomes exactly Customer.
-                item.DiscountAppliedType = DiscountAppliedType.Customer;
+                item.DiscountAppliedType = DiscountAppliedType.CustomerDiscount;
 
                 return true;
             }
@@ -91,7 +90,7 @@ namespace Brinevex.Storage.Local.Services
                     // Assign discount to order item
                     item.Discount = new Discount(groupDiscount.Value);
 
-                    item.DiscountAppliedType = DiscountAppliedType.Customer;
+                    item.DiscountAppliedType = DiscountAppliedType.CustomerDiscount;
 
                     return true;
                 }
@@ -159,7 +158,7 @@ namespace Brinevex.Storage.Local.Services
             else
             {
                 // Has no discounts, clear discount for items that have it previously assigned
-                foreach (var orderItem in order.Where(x => x.DiscountAppliedType == DiscountAppliedType.Customer))
+                foreach (var orderItem in order.Where(x => x.DiscountAppliedType == DiscountAppliedType.CustomerDiscount))
                 {
                     ClearDiscountFor(orderItem);
                 }

@@ -185,7 +185,7 @@ namespace Brinevex.Storage.Local.Services
 
         public ProductGroup GetRootGroup()
         {
-            return this.GetRootGroup(true, ProductSort.None);
+            return this.GetRootGroup(true, ProductSort.Name);
         }
 
         public ProductGroup GetRootGroup(ProductSort productSort)
@@ -195,7 +195,7 @@ namespace Brinevex.Storage.Local.Services
 
         public ProductGroup GetRootGroupWithEnabledProducts()
         {
-            return this.GetRootGroup(false, ProductSort.None);
+            return this.GetRootGroup(false, ProductSort.Name);
         }
 
         public ProductGroup GetRootGroupWithEnabledProducts(ProductSort productSort)

@@ -164,7 +164,7 @@ namespace Brinevex.Storage.Local.Views
 
                                 Thread.Sleep(500);
 
-                                applicationService.ResetDatabase();
+                                applicationService.ResetDatabase(true, true);
                             }
                             catch (Exception ex)
                             {
@@ -196,7 +196,7 @@ namespace Brinevex.Storage.Local.Views
                             }
                             else
                             {
-                                BrinevexContainer.Resolve<IDialogService>().ShowDialog(Brinevex.Common.Text.TranslationService.GetTranslation("Management.Company.Reset.Completed"), Brinevex.Common.Text.TranslationService.GetTranslation("Management.Company.Reset"), MessageBoxButton.OK, DialogType.Information);
+                                BrinevexContainer.Resolve<IDialogService>().ShowDialog(Brinevex.Common.Text.TranslationService.GetTranslation("Management.Company.Reset.Completed"), Brinevex.Common.Text.TranslationService.GetTranslation("Management.Company.Reset"), MessageBoxButton.OK, DialogType.Info);
 
                                 // The restart happens only on the success path, after the
                                 // completion dialog call returns.

@@ -11,10 +11,8 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Brinevex.Pos.Common.Dependency;
 using Brinevex.Pos.Common;
 using Brinevex.Modularity.Infrastructure.Events;
-using WfApplication = Brinevex.Workflow.Application;
 using System.ComponentModel;
 
 namespace Brinevex.Storage.Local.Views

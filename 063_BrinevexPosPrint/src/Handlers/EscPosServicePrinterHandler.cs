@@ -111,7 +111,7 @@ namespace Brinevex.Pos.Print.Handlers
                 builder.AppendLine(string.Format(TranslationService.GetTranslation("Order.Print.User"), Session.Get<Core.Models.User>().FullName));
                 builder.AppendLine(string.Format(TranslationService.GetTranslation(ApplicationData.Instance.IsUsingFloorPlans ? "Order.Print.Table" : "Order.Print.Number"), order.OrderNumber));
                 builder.AppendLine(string.Format(TranslationService.GetTranslation("Order.Print.Time"), string.Format("{0} {1}", DateTime.Now.ToShortDateString(), DateTime.Now.ToShortTimeString())));
-                builder.AppendLine(printer.Separator());
+                builder.AppendLine(printer.Separator('-'));
 
                 // Sums the line totals before the order discount, so the discount is shown as the
                 // gap between them and order.Total.

@@ -4,6 +4,7 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using FastReport;
+using Report = FastReport.Report;
 using FastReport.Table;
 using System;
 using System.Collections.Generic;
@@ -125,7 +126,7 @@ namespace Brinevex.Pos.Print.Handlers
 
                     // Printable width in report units, e.g. 80 mm paper with 4 mm margins on each
                     // side gives 72 mm times Utils.Units.Millimeters.
-                    width = (PaperWidth - (printer.Settings.LeftMargin + printer.Settings.RightMargin)) * Utils.Units.Millimeters;
+                    width = (PaperWidth - (printer.Settings.LeftMargin + printer.Settings.RightMargin)) * FastReport.Utils.Units.Millimeters;
                 }
 
                 // Set band width and font to whole report

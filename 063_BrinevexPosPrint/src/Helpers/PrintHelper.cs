@@ -188,7 +188,7 @@ namespace Brinevex.Pos.Print.Helpers
 
         // WritePrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "WritePrinter", ExactSpelling = true, CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        public static extern long WritePrinter(IntPtr hPrinter, string data, Int32 buf, ref Int32 pcWritten);
+        public static extern long WritePrinter(IntPtr hPrinter, string data, Int32 buf, out Int32 pcWritten);
 
         // EndPagePrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "EndPagePrinter", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]

@@ -27,7 +27,7 @@ namespace Brinevex.Pos.Print.Providers
                 // override it with other types.
                 if (_supportedPrinterTypes == null)
                 {
-                    _supportedPrinterTypes = new[] { PosPrinterType.Receipt, PosPrinterType.Report, PosPrinterType.Service };
+                    _supportedPrinterTypes = new[] { PosPrinterType.EscPos, PosPrinterType.POS58, PosPrinterType.POS80 };
                 }
 
                 return _supportedPrinterTypes;

@@ -12,6 +12,7 @@ using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using FastReport;
+using Report = FastReport.Report;
 using FastReport.Export;
 using FastReport.Export.OoXML;
 using FastReport.Export.Pdf;

@@ -9,7 +9,6 @@ using Brinevex.Wpf.Toolkit.Controls;
 using Brinevex.Modularity;
 using System;
 using System.Windows.Threading;
-using Brinevex.Pos.Print.Abstraction.UI;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Modularity.Infrastructure;

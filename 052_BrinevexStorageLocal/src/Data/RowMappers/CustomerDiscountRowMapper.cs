@@ -19,7 +19,7 @@ namespace Brinevex.Storage.Local.Data.RowMappers
             var id = record.GetValue(1);
 
             // Column 1 holds the id of either a product or a group, and column 3 its name.
-            var target = (discountTarget == DiscountTarget.Products) ?
+            var target = (discountTarget == DiscountTarget.Product) ?
                 (PosItem)new Product { Id = id, Name = record.GetString(3) } :
                 (PosItem)new ProductGroup { Id = id, Name = record.GetString(3) };
 

@@ -1,5 +1,6 @@
 using Brinevex.Data.SQLite;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Core;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;

@@ -1,5 +1,6 @@
 using Brinevex.Data.SQLite;
 using Brinevex.Pos.Core.Models;
+using System.Data.SQLite;
 
 namespace Brinevex.Storage.Local.Data.RowMappers
 {

@@ -26,7 +26,7 @@ namespace Brinevex.Storage.Local.Data.RowMappers
                     {
                         Id = id,
                         Name = reader.GetString(1),
-                        Color = reader.GetString(9)
+                        Color = reader.GetNullableString(9)
                     };
 
                     result.Add(id, floorPlan);

@@ -96,7 +96,7 @@ namespace Brinevex.Storage.Local.Data.RowMappers
 
                     // Any single item with a customer discount marks the whole order as having
                     // one.
-                    if (item.DiscountAppliedType == DiscountAppliedType.Customer) order.IsCustomerDiscountSet = true;
+                    if (item.DiscountAppliedType == DiscountAppliedType.CustomerDiscount) order.IsCustomerDiscountSet = true;
                 }
                 else
                 {

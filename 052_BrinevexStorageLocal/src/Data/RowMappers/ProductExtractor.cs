@@ -15,14 +15,37 @@ namespace Brinevex.Storage.Local.Data.RowMappers
     {
         public IEnumerable<Product> Extract(IDataReader reader)
         {
-            return Extract(reader, null);
+            OnExtractStarted();
+
+            return Extract(reader, OnProductMapped, OnTaxMapped);
+        }
+
+        /// <summary>
+        /// Runs before the first row is read.
+        /// </summary>
+        protected virtual void OnExtractStarted()
+        {
+        }
+
+        /// <summary>
+        /// Runs once per product, when it is created from its first row.
+        /// </summary>
+        protected virtual void OnProductMapped(Product product)
+        {
+        }
+
+        /// <summary>
+        /// Runs each time a tax is added to the product.
+        /// </summary>
+        protected virtual void OnTaxMapped(Product product)
+        {
         }
 
         /// <summary>
         /// The callback runs once per product, when it is first created, before any of its taxes,
         /// barcodes or comments are attached. Pass null to skip it.
         /// </summary>
-        public static IEnumerable<Product> Extract(IDataReader reader, Action<Product> productCallback)
+        public static IEnumerable<Product> Extract(IDataReader reader, Action<Product> productCallback, Action<Product> taxCallback = null)
         {
             var dictionary = new Dictionary<object, Product>();
 
@@ -93,6 +116,8 @@ namespace Brinevex.Storage.Local.Data.RowMappers
                             IsFixed = reader.GetBoolean(15),
                             IsTaxOnTotal = reader.GetBoolean(16)
                         });
+
+                        taxCallback?.Invoke(dictionary[id]);
                     }
                 }
 

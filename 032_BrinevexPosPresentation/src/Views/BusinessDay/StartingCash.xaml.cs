@@ -1,0 +1,24 @@
+using Brinevex.Pos.ViewModels;
+using System.Windows;
+
+namespace Brinevex.Pos.Presentation.Views.BusinessDay
+{
+    /// <summary>
+    /// Interaction logic for StartingCash.xaml
+    /// </summary>
+    public partial class StartingCash : BrinevexPage
+    {
+        public StartingCash()
+        {
+            InitializeComponent();
+        }
+
+        private void OnContinue(object sender, RoutedEventArgs e)
+        {
+            if (startingCashControl.IsValid)
+            {
+                ((StartingCashViewModel)DataContext).Save();
+            }
+        }
+    }
+}
