@@ -492,7 +492,7 @@ namespace Brinevex.Pos
         /// <summary>
         /// Event handler for main frame. Stores the source of the loaded page.
         /// </summary>
-        private void OnMainFrameLoadCompleted(object sender, NavigationEventArgs e)
+        private void OnMainFrameLoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             // Null after navigating to an object rather than a URI, so the next URI request never
             // counts as the same page.
@@ -1116,7 +1116,7 @@ namespace Brinevex.Pos
             // the list.
             if (e.Parameter is Announcement announcement)
             {
-                announcement.IsVisile = false;
+                announcement.IsVisible = false;
                 Announcements.Remove(announcement);
             }
         }
