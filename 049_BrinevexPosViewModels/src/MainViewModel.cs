@@ -264,7 +264,9 @@ namespace Brinevex.Pos.ViewModels
                 return;
             }
 
-            Executor.Current.SetVariable("Items", new List<OrderItem> { SelectedItem });
+            // The void is a negative copy of the line, added beside it; ClearVoidItemsTask and
+            // RemoveVoidedItemsTask net the two.
+            Executor.Current.SetVariable("Items", new List<OrderItem> { (OrderItem)SelectedItem.Clone() });
             OnContinue("Void");
         }
 

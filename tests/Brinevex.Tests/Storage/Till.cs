@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
@@ -9,9 +11,11 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Common.Services;
+using Brinevex.Pos.Common.Tasks.Documents;
 using Brinevex.Pos.Common.Views;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Core.Validation;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Persistence;
 using Brinevex.Pos.Facade.Services;
@@ -50,9 +54,14 @@ namespace Brinevex.Tests.Storage
             BrinevexContainer.Register<IDocumentService>(Documents = new DocumentService(file));
             BrinevexContainer.Register<ICustomerService>(new CustomerService(file));
             BrinevexContainer.Register<ICashRegisterService>(new CashRegisterService(file));
+            BrinevexContainer.Register<IFloorPlanService>(new FloorPlanService(file));
+            BrinevexContainer.Register<ICompanyService>(new CompanyService(file));
             BrinevexContainer.Register<IReportingService>(new ReportingService(file));
+            BrinevexContainer.Register<IApplicationService>(new ApplicationService(file));
             BrinevexContainer.Register<IVoidService>(new VoidService(Repository<IVoidedItemsRepository>("VoidedItemRepository", file)));
+            BrinevexContainer.Register<ITemplateService>(new TemplateService(Repository<ITemplateRepository>("TemplateRepository", file)));
             BrinevexContainer.Register<IDocumentNumberService>(new DocumentNumberService());
+            BrinevexContainer.Register<ICreditService>(new CreditService(Repository<ICreditRepository>("CreditRepository", file)));
             BrinevexContainer.Register<IDialogService>(new DialogService());
             BrinevexContainer.Register(new ItemsLocator(new ModuleManager(new DirectoryModuleCatalog(Db.Folder))));
             BrinevexContainer.RegisterType<INumericKeyboard, Keyboard>();
@@ -73,6 +82,14 @@ namespace Brinevex.Tests.Storage
                 root = root.Parent;
             }
             WorkflowManager.Load(Path.Combine(root.FullName, "Brinevex.Pos", "Workflows"));
+
+            // Steps whose own body names a WPF type cannot be compiled here (ValidateOrderItemTask and
+            // ValidateStockDateTask use Application.Current, DisplayItem the XAML StringFormatExtension,
+            // PosDocumentTask MessageBoxButton): their workflows run without them, the document one
+            // with PosDocumentStep.
+            Chain("Brinevex.Pos.Order.Item", "AddItemPreprocessingTask", "PromotionsTask", "AddItem");
+            Chain("Brinevex.Pos.Document", typeof(PosDocumentStep).FullName);
+            Chain("Brinevex.Pos.Document.Create", "Documents.CreateDocumentTask", "Documents.CreateManufacturesTask", "Documents.UpdateStockQuantitiesTask", "Documents.UpdateAveragePriceTask");
         }
 
         public LiteDatabase Db { get; } = new LiteDatabase();
@@ -122,6 +139,56 @@ namespace Brinevex.Tests.Storage
         }
 
         /// <summary>
+        /// Adds the product with the item the sale screen makes (MainViewModel.OnItemSelected),
+        /// through the add-item workflow.
+        /// </summary>
+        public OrderItem Add(Order order, Product product, decimal quantity)
+        {
+            var item = new OrderItem { Product = product, Price = product.Price, Quantity = quantity, Taxes = new TaxList(product.Taxes), RoundNumber = order.RoundNumber };
+            Run("Brinevex.Pos.Order.Item", ("Order", order), ("Item", item));
+            return item;
+        }
+
+        /// <summary>
+        /// The Brinevex.Pos.Order.Save workflow without its kitchen printing.
+        /// </summary>
+        public WorkflowContext SaveOrder(Order order) => Run(Chain("Storage.Order.Save", "RemoveVoidedItemsTask", "SaveOrderTask"), ("Order", order));
+
+        /// <summary>
+        /// The Brinevex.Pos.Payment workflow past its payment view, which sets "PAYMENTS", without
+        /// its display, validation and printing steps; returns the document it stored.
+        /// </summary>
+        public Document Pay(Order order, params Payment[] payments)
+        {
+            var payment = Run(Chain("Storage.Payment", "Payments.ClearVoidItemsTask", "Documents.DocumentWorkflowRunner", "Payments.ClearOrder"),
+                ("Order", order), ("PAYMENTS", payments.ToList()));
+            Assert.False(payment.IsCanceled);
+            return Documents.GetDocument(payment.GetVariable<Document>("Document").Id);
+        }
+
+        /// <summary>
+        /// The rows of a query on the database.
+        /// </summary>
+        public List<object[]> Query(string sql)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new SQLiteConnection("Data Source=" + Db.File))
+            {
+                connection.Open();
+                using (var reader = new SQLiteCommand(sql, connection).ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
         /// Runs the workflow through the executor with the given variables and returns it once it
         /// stops.
         /// </summary>
@@ -137,9 +204,10 @@ namespace Brinevex.Tests.Storage
         }
 
         /// <summary>
-        /// Adds a workflow that runs tasks of Brinevex.Pos.Common one after another, as a .wf file
-        /// chains them without its view and printer steps: Next, Positive and Forward go on to the
-        /// next task; Back, Revert, Exit, Cancel, Negative and Error end it cancelled.
+        /// Adds a workflow that runs tasks one after another, as a .wf file chains them without its
+        /// view and printer steps: Next, Positive and Forward go on to the next task; Back, Revert,
+        /// Exit, Cancel, Negative and Error end it cancelled. A task is a class of
+        /// Brinevex.Pos.Common.Tasks or of this assembly.
         /// </summary>
         public static string Chain(string name, params string[] tasks)
         {
@@ -150,9 +218,10 @@ namespace Brinevex.Tests.Storage
             var xml = $"<Workflow><Name>{name}</Name><Tasks><StartTask id=\"{ids[0]}\" name=\"Start\"><Transitions>{To("DefaultTransition", ids[1])}</Transitions></StartTask>";
             for (int i = 0; i < tasks.Length; i++)
             {
-                string next = ids[i + 2 > tasks.Length ? tasks.Length + 1 : i + 2];
-                xml += $"<ExternalTask id=\"{ids[i + 1]}\" name=\"{tasks[i]}\"><AssemblyName>Brinevex.Pos.Common.dll</AssemblyName><ClassName>Brinevex.Pos.Common.Tasks.{tasks[i]}</ClassName><Transitions>" +
-                    To("DefaultTransition", next, "Next") + To("Next", next) + To("Positive", next) + To("Forward", next) +
+                var own = tasks[i].StartsWith("Brinevex.Tests.");
+                xml += $"<ExternalTask id=\"{ids[i + 1]}\" name=\"{tasks[i]}\"><AssemblyName>{(own ? "Brinevex.Tests.dll" : "Brinevex.Pos.Common.dll")}</AssemblyName>" +
+                    $"<ClassName>{(own ? "" : "Brinevex.Pos.Common.Tasks.")}{tasks[i]}</ClassName><Transitions>" +
+                    string.Concat(new[] { "DefaultTransition", "Next", "Positive", "Forward" }.Select(x => To(x, ids[i + 2], x == "DefaultTransition" ? "Next" : null))) +
                     string.Concat(new[] { "Back", "Revert", "Exit", "Cancel", "Negative" }.Select(x => To(x, abort))) + To("ErrorTransition", abort, "Error") +
                     "</Transitions></ExternalTask>";
             }
@@ -162,6 +231,27 @@ namespace Brinevex.Tests.Storage
             document.LoadXml(xml);
             WorkflowManager.Add(name, document);
             return name;
+        }
+
+        /// <summary>
+        /// What PosDocumentTask.Execute runs for a valid document: the task's own
+        /// CreateDocumentFromOrder on the order's summary and the payments, then the save through
+        /// DocumentFacade; the document goes into the "Document" variable.
+        /// </summary>
+        public static void SaveDocument(PosDocumentTask task)
+        {
+            var payments = task.Context.GetVariable<IEnumerable<Payment>>("PAYMENTS").Select(x => (Payment)x.Clone()).ToList();
+            var order = task.Order.GetSummary(false);
+            task.Order.CopyPropertiesTo(order);
+            var create = typeof(PosDocumentTask).GetMethod("CreateDocumentFromOrder", BindingFlags.NonPublic | BindingFlags.Instance);
+            var document = (Document)create.Invoke(task, new object[] { order, payments });
+
+            Assert.True(ModelValidator.Validate(document).IsValid);
+            var result = DocumentFacade.Instance.Save(new DocumentPayload(document, DocumentSource.CashRegister));
+            Assert.Null(result.Error);
+
+            task.Context.SetVariable("Document", document);
+            task.ChooseTransition();
         }
 
         public void Dispose()
@@ -180,7 +270,7 @@ namespace Brinevex.Tests.Storage
 
             public event EventHandler<NumericKeyboardEventArgs> ValueChanged;
 
-            public event EventHandler Canceled;
+            public event EventHandler Canceled { add { } remove { } }
 
             public string Title { get; set; }
 
@@ -202,7 +292,9 @@ namespace Brinevex.Tests.Storage
                 return DialogResult = true;
             }
 
-            public void Close() => Canceled?.Invoke(this, EventArgs.Empty);
+            public void Close()
+            {
+            }
         }
 
         /// <summary>
@@ -228,5 +320,21 @@ namespace Brinevex.Tests.Storage
             {
             }
         }
+    }
+
+    /// <summary>
+    /// PosDocumentTask, whose Execute cannot be compiled without WPF, as it runs for a valid document.
+    /// </summary>
+    public class PosDocumentStep : PosDocumentTask
+    {
+        public override void Execute() => Till.SaveDocument(this);
+    }
+
+    /// <summary>
+    /// RefundDocumentTask (the refund document type) as it runs for a valid document.
+    /// </summary>
+    public class RefundDocumentStep : RefundDocumentTask
+    {
+        public override void Execute() => Till.SaveDocument(this);
     }
 }

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade.Services;
+using Brinevex.Pos.ViewModels;
+using Xunit;
+
+namespace Brinevex.Tests.Storage
+{
+    [Collection(TillCollection.Name)]
+    public class SaleWorkflowTests
+    {
+        [Fact]
+        public void SaleWithAChangedQuantityPaidByCardIsStoredWithItsItemPaymentAndTax()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var card = new PaymentType { Name = "Card", MarkAsPaid = true };
+                till.Documents.SavePaymentType(card);
+                var order = till.NewOrder();
+
+                var item = till.Add(order, cola, 1);
+                Till.Keyboard.Entry = 3;
+                till.Run("Brinevex.Pos.Order.Item.Quantity", ("Order", order), ("Item", item), ("SELECTED_ITEM", item));
+                till.SaveOrder(order);
+
+                Assert.Equal(3m, till.Orders.GetOrder(order.OrderNumber, till.User.Id).Single().Quantity);
+
+                var document = till.Pay(order, new Payment(card, 7.2m));
+
+                var line = document.Items.Single();
+                Assert.Equal((cola.Id, 3m, 2.4m), (line.Product.Id, line.Quantity, line.Price));
+                Assert.Equal(20m, line.Taxes.Single().Rate);
+                Assert.Equal(7.2m, document.Total);
+                Assert.Equal(PaidStatus.Paid, document.PaidStatus);
+                Assert.Equal(order.OrderNumber, document.OrderNumber);
+                Assert.Equal(("Card", 7.2m), (document.Payments.Single().PaymentType.Name, document.Payments.Single().Amount));
+                var tax = till.Documents.GetDocumentTaxes(document.Id).Single();
+                Assert.Equal((20m, 1.2m), (tax.Tax.Rate, tax.Value));
+                Assert.Empty(till.Orders.GetOrderTotals());
+            }
+        }
+
+        [Fact]
+        public void VoidedItemIsStoredWithTheChosenReasonAndLeavesTheOrder()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var water = till.Product("Water", 1m, 10);
+                var order = till.NewOrder();
+                till.Add(order, cola, 2);
+                till.Add(order, water, 1);
+                till.SaveOrder(order);
+                BrinevexContainer.Resolve<IVoidService>().Save(new List<VoidReason> { new VoidReason { Name = "Spilled", Rank = 1, DateCreated = DateTime.Now } }, new List<VoidReason>());
+                Session.Set("AUTH_USER", till.User);
+                ApplicationData.Instance.RequireVoidReason = true;
+
+                try
+                {
+                    till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order[0].Clone() }));
+                    var view = new VoidViewModel(till.Executor.Current.GetVariable<List<OrderItem>>("Items"));
+                    view.SelectedVoidReason = view.VoidReasons.Single();
+                    view.SelectVoidReason.Execute(null);
+                }
+                finally
+                {
+                    ApplicationData.Instance.RequireVoidReason = false;
+                }
+
+                Assert.Null(till.Executor.Current);
+                var voided = order.Single(x => x.IsCanceled);
+                Assert.Equal((-2m, "Spilled"), (voided.Quantity, voided.VoidReason));
+
+                till.SaveOrder(order);
+
+                var row = till.Query("SELECT OrderNumber, ProductName, Quantity, Total, Reason, VoidedByName, IsConfirmed FROM PosVoid").Single();
+                Assert.Equal(new object[] { order.OrderNumber, "Cola", 2m, 4.8m, "Spilled", till.User.FullName, true }, row);
+                Assert.Equal("Water", till.Orders.GetOrder(order.OrderNumber, till.User.Id).Single().Product.Name);
+            }
+        }
+
+        [Fact]
+        public void VoidedLinePaidWithoutSavingIsNettedOffTheDocument()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var water = till.Product("Water", 1m, 10);
+                var card = new PaymentType { Name = "Card" };
+                till.Documents.SavePaymentType(card);
+                var order = till.NewOrder();
+                till.Add(order, cola, 2);
+                till.Add(order, water, 1);
+                till.SaveOrder(order);
+                Session.Set("AUTH_USER", till.User);
+
+                till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order[0].Clone() }));
+                var document = till.Pay(order, new Payment(card, 1m));
+
+                Assert.Equal(("Water", 1m), (document.Items.Single().Product.Name, document.Total));
+            }
+        }
+
+        [Fact]
+        public void RefundOfAnUnpaidSaleIsARefundDocumentOfTheSaleNumberAndMarksBothPaid()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var transfer = new PaymentType { Name = "Transfer" };
+                till.Documents.SavePaymentType(transfer);
+                var order = till.NewOrder();
+                till.Add(order, cola, 3);
+                var sale = till.Pay(order, new Payment(transfer, 7.2m));
+
+                // The receipt's items and payments as the refund screen hands them on, copying the
+                // sale's payment types.
+                var refund = new Order { User = till.User };
+                sale.Items.ForEach(x => refund.Add(new OrderItem { Product = cola, Quantity = x.Quantity, Price = x.Price, Taxes = x.Taxes }));
+                var payments = sale.Payments.Select(x => { var copy = (Payment)x.Clone(); copy.Id = null; copy.PaymentType = transfer; return copy; }).ToList();
+                var context = till.Run(Till.Chain("Storage.Refund", typeof(RefundDocumentStep).FullName, "Documents.RefundPaymentsTask"),
+                    ("Order", refund), ("PAYMENTS", payments), ("MarkDocumentPaid", true), ("ReferenceDocumentNumber", sale.Number), ("ReferenceDocumentId", sale.Id));
+
+                Assert.False(context.IsCanceled);
+                var stored = till.Documents.GetDocuments(new DocumentSearchParameters { ReferenceDocumentNumber = sale.Number }).Single();
+                Assert.Equal(("REF", StockDirection.In), (stored.DocumentType.Code, stored.DocumentType.StockDirection));
+                Assert.NotEqual(sale.Number, stored.Number);
+                Assert.Equal((3m, 7.2m), (stored.Items.Single().Quantity, stored.Total));
+                Assert.Equal(PaidStatus.Paid, stored.PaidStatus);
+                Assert.Equal(PaidStatus.Paid, till.Documents.GetDocument(sale.Id).PaidStatus);
+                Assert.Equal(7.2m, till.Documents.GetDocument(stored.Id).Payments.Single().Amount);
+                Assert.Equal(0m, till.Documents.GetShiftReport(till.User.Id).Total);
+            }
+        }
+    }
+}
