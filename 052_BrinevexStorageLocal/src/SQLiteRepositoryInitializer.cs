@@ -41,10 +41,13 @@ namespace Brinevex.Storage.Local
                                 break;
                             }
                         }
+
+                        // On the first start there is no file yet: migrations create it in the
+                        // application directory.
+                        _defaultDatabaseFile = _defaultDatabaseFile ?? possibleFilePaths[0];
                     }
                 }
 
-                // May be null if no configured path and no database file are found.
                 return _defaultDatabaseFile;
             }
         }
