@@ -45,6 +45,7 @@ namespace Brinevex.Pos.Presentation.Views.Dialogs
             frame = new DispatcherFrame();
             OnShown();
             Dispatcher.PushFrame(frame);
+            OnClosed();
 
             if (RestoreFocus)
             {
@@ -69,6 +70,13 @@ namespace Brinevex.Pos.Presentation.Views.Dialogs
             {
                 FocusContent();
             }
+        }
+
+        /// <summary>
+        /// Runs once the dialog is closed, however it was closed, before ShowDialog returns.
+        /// </summary>
+        protected virtual void OnClosed()
+        {
         }
 
         protected virtual void FocusContent()
