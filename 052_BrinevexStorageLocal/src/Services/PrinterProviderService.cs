@@ -19,6 +19,11 @@ namespace Brinevex.Storage.Local.Services
             repo = InitializeRepository<PrinterRepository>();
         }
 
+        public PrinterProviderService(string dataFile) : base(dataFile)
+        {
+            repo = InitializeRepository<PrinterRepository>();
+        }
+
         public PosPrinterSelection GetPrinterSelection(string key)
         {
             return repo.GetPrinterSelection(key);

@@ -9,31 +9,14 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Services;
+using Brinevex.Tests.Storage;
 using Xunit;
 
 namespace Brinevex.Tests.Print
 {
-    /// <summary>
-    /// Answers an interface's calls by method name; used for the services the print service reads.
-    /// </summary>
-    public class ServiceStub : DispatchProxy
-    {
-        private Func<string, object> answer;
-
-        public static T Of<T>(Func<string, object> answer)
-        {
-            var proxy = Create<T, ServiceStub>();
-            ((ServiceStub)(object)proxy).answer = answer;
-            return proxy;
-        }
-
-        protected override object Invoke(MethodInfo method, object[] args) => answer(method.Name);
-    }
-
     /// <summary>
     /// Keeps what would go to the device: GenericTextPrinter sends the same text to the spooler.
     /// </summary>
@@ -54,52 +37,50 @@ namespace Brinevex.Tests.Print
         public void PrintQRCode(string text, int size) { }
     }
 
+    [Collection(TillCollection.Name)]
     public class ReceiptPrintingTests
     {
         private const int Width = 32;
-        private static readonly TextCapturePrinter printer = new TextCapturePrinter();
-        private static readonly Customer walkIn = new Customer { Id = 1L, Name = "Walk-in" };
+        private readonly TextCapturePrinter printer = new TextCapturePrinter();
 
         public ReceiptPrintingTests()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.Total"] = "Total";
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.Tax"] = "Tax";
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.TotalAmount"] = "Total amount";
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.Customer"] = "Customer";
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.Address"] = "Address";
-            TranslationService.LanguageDictionary["Invoices.Documents.Print.CashReceipt.ReceiptNumber"] = "Receipt";
-
-            var settings = new PosPrinterSettings { PrinterName = "Counter", PaperWidth = Width, NumberOfCopies = 1 };
-            BrinevexContainer.Register(ServiceStub.Of<IPrinterProviderService>(name => name == "GetPosPrinter" ? settings
-                : (object)new PosPrinterSelection { Key = "Service", PrinterName = "Counter", IsEnabled = true }));
-            BrinevexContainer.Register(ServiceStub.Of<ICompanyService>(_ => new Company { Name = "Corner Shop", StreetName = "Main street", City = "Split", TaxNumber = "HR-1" }));
-            BrinevexContainer.Register(ServiceStub.Of<ICustomerService>(_ => walkIn));
-            BrinevexContainer.Register(ServiceStub.Of<IDocumentService>(_ => "R-7"));
-            BrinevexContainer.Register(ServiceStub.Of<ITemplateService>(_ => "%STREET_NAME%, %CITY%"));
-            new CustomerFacade();
-            new DocumentFacade();
-            printer.Lines.Clear();
-        }
-
-        private static Document PaidDocument(Customer customer, decimal sign)
-        {
-            var document = new Document { Number = "7", Customer = customer, PaidStatus = PaidStatus.Paid };
-            document.Items.Add(new DocumentItem { Product = new Product { Name = "Tea" }, Quantity = 2 * sign, Price = 11m, Taxes = new TaxList(new[] { new Tax { Id = 1L, Rate = 10 } }) });
-            document.Items.Add(new DocumentItem { Product = new Product { Name = "Cake" }, Quantity = 1 * sign, Price = 24m, Taxes = new TaxList(new[] { new Tax { Id = 2L, Rate = 20 } }) });
-            document.Total = document.Items.Sum(x => x.Total);
-            document.Payments.Add(new Payment(new PaymentType("Cash"), document.Total));
-            return document;
+            foreach (var key in new[] { "Refund", "CashReceipt.Total", "CashReceipt.Tax", "CashReceipt.TotalAmount:Total amount", "CashReceipt.Customer", "CashReceipt.Address", "CashReceipt.ReceiptNumber:Receipt" })
+            {
+                TranslationService.LanguageDictionary["Invoices.Documents.Print." + key.Split(':')[0]] = key.Split(':', '.').Last();
+            }
         }
 
         private static string Line(string left, string right) => left + new string(' ', Width - left.Length - right.Length) + right;
 
-        private static void PrintWithCapture(Action<PrintService> print)
+        /// <summary>
+        /// The shop as the settings screens store it (company, address pattern, "Service" printer
+        /// and its settings), then a cash sale of two teas at 10% and a cake at 20% tax.
+        /// </summary>
+        private static Document Sell(Till till)
+        {
+            BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = "Corner Shop", StreetName = "Main street", BuildingNumber = "4", City = "Split", TaxNumber = "HR-1", Country = new Country { Name = "Croatia", Code = "HR" } });
+            BrinevexContainer.Resolve<ITemplateService>().SaveTemplate("Address.Pattern", "%STREET_NAME% %BUILDING_NUMBER%, %CITY%");
+
+            var printers = BrinevexContainer.Resolve<IPrinterProviderService>();
+            var selection = new PosPrinterSelection { Key = "Service", PrinterName = "Counter", IsEnabled = true };
+            printers.SaveSelection(selection);
+            printers.Save(selection, new PosPrinterSettings { PaperWidth = Width, NumberOfCopies = 1 });
+
+            var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+            till.Documents.SavePaymentType(cash);
+            var order = till.NewOrder();
+            till.Add(order, till.Product("Tea", 11m, 10), 2);
+            till.Add(order, till.Product("Cake", 24m, 20), 1);
+            return till.Pay(order, new Payment(cash, 46m));
+        }
+
+        private void PrintWithCapture(Action<PrintService> print)
         {
             // The lookup event is how a module hands its own printer to PrinterFactory.
-            Action<PosPrinterLookupEventArgs> lookup = e => { e.Printer = printer; e.IsHandled = true; };
+            Action<PosPrinterLookupEventArgs> lookup = e => { e.Printer = printer; e.IsHandled = e.PrinterName == "Counter"; };
             EventAggregator.Instance.GetEvent<PosPrinterLookupEvent>().Subscribe(lookup);
-
             try
             {
                 print(new PrintService());
@@ -107,19 +88,23 @@ namespace Brinevex.Tests.Print
             finally
             {
                 EventAggregator.Instance.GetEvent<PosPrinterLookupEvent>().Unsubscribe(lookup);
+                typeof(PrinterFactory).GetMethod("ClearCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
         }
 
         [Fact]
-        public void CashReceiptOfPaidDocumentListsHeaderItemsTaxesAndTotal()
+        public void CashReceiptOfPaidSaleListsHeaderItemsTaxesAndTotal()
         {
-            PrintWithCapture(service => service.PrintCashReceipt(PaidDocument(new Customer { Id = 5L, Name = "Ann Lee", TaxNumber = "C-9" }, 1)));
+            using (var till = new Till())
+            {
+                var sale = Sell(till);
+                PrintWithCapture(service => service.PrintCashReceipt(sale));
+            }
 
             var lines = printer.Lines;
-            Assert.Equal("Corner Shop", lines[0]);
-            Assert.Contains("Address: Main street, Split", lines);
-            Assert.Contains("Receipt: R-7", lines);
-            Assert.Contains("Customer: Ann Lee", lines);
+            Assert.Equal(("Corner Shop", Width), (lines[0], printer.Settings.PaperWidth));
+            Assert.Contains("Address: Main street 4, Split", lines);
+            Assert.Contains("Receipt: 1", lines);
             Assert.Equal(new[] { "Tea", Line("2 *", "11.00"), "Cake", Line("1 *", "24.00") }, lines.SkipWhile(x => x != "Tea").Take(4));
             Assert.Contains(Line("Total:", "40.00"), lines);
             Assert.Contains(Line("Tax:", "6.00"), lines);
@@ -128,23 +113,32 @@ namespace Brinevex.Tests.Print
         }
 
         [Fact]
-        public void RefundPrintsReturnedQuantitiesAsPositiveAndLeavesTheWalkInCustomerOff()
+        public void RefundSlipOfAStoredRefundNegatesItsLinesAndTotalsAndLeavesTheDefaultCustomerOff()
         {
-            PrintWithCapture(service => service.PrintRefund(PaidDocument(walkIn, -1)));
-
-            var lines = printer.Lines;
-            Assert.DoesNotContain(lines, x => x.StartsWith("Customer:"));
-            Assert.Equal(new[] { "Tea", Line("2 *11.00", "22.00"), "Cake", Line("1 *24.00", "24.00") }, lines.SkipWhile(x => x != "Tea").Take(4));
-            Assert.Contains(Line("Total:", "40.00"), lines);
-            Assert.Contains(Line("Tax:", "6.00"), lines);
-            Assert.Contains(Line("Total amount:", "46.00"), lines);
+            using (var till = new Till())
+            {
+                // The whole sale returned to its payment type, as the refund screen hands it on.
+                var sale = Sell(till);
+                var order = new Order { User = till.User };
+                sale.Items.ForEach(x => order.Add(new OrderItem { Product = x.Product, Quantity = x.Quantity, Price = x.Price, Taxes = x.Taxes }));
+                var context = till.Run(Till.Chain("Storage.Refund", typeof(RefundDocumentStep).FullName), ("Order", order),
+                    ("PAYMENTS", sale.Payments.Select(x => new Payment(x.PaymentType, x.Amount)).ToList()), ("ReferenceDocumentNumber", sale.Number));
+                var refund = till.Documents.GetDocument(context.GetVariable<Document>("Document").Id);
+                PrintWithCapture(service => service.PrintRefund(refund));
+                var lines = printer.Lines;
+                Assert.Contains("Refund: " + refund.Number, lines);
+                Assert.DoesNotContain(lines, x => x.StartsWith("Customer:"));
+                Assert.Equal(new[] { "Tea", Line("-2 *11.00", "-22.00"), "Cake", Line("-1 *24.00", "-24.00") }, lines.SkipWhile(x => x != "Tea").Take(4));
+                Assert.Contains(Line("Total:", "-40.00"), lines);
+                Assert.Contains(Line("Tax:", "-6.00"), lines);
+                Assert.Contains(Line("Total amount:", "-46.00"), lines);
+            }
         }
 
         [Fact]
         public void TextPrinterWithoutPrinterNameRefusesToStartAJob()
         {
             var error = Assert.Throws<ArgumentException>(() => new GenericTextPrinter(new PosPrinterSettings()).Print("text"));
-
             Assert.Equal("Printer name is not specified.", error.Message);
         }
     }

@@ -56,6 +56,7 @@ namespace Brinevex.Tests.Storage
             BrinevexContainer.Register<ICashRegisterService>(new CashRegisterService(file));
             BrinevexContainer.Register<IFloorPlanService>(new FloorPlanService(file));
             BrinevexContainer.Register<ICompanyService>(new CompanyService(file));
+            BrinevexContainer.Register<IPrinterProviderService>(new PrinterProviderService(file));
             BrinevexContainer.Register<IReportingService>(new ReportingService(file));
             BrinevexContainer.Register<IApplicationService>(new ApplicationService(file));
             BrinevexContainer.Register<IVoidService>(new VoidService(Repository<IVoidedItemsRepository>("VoidedItemRepository", file)));
