@@ -45,6 +45,10 @@ namespace Brinevex.Pos.ViewModels
             Transfer = new RelayCommand(x => OnContinue("Transfer"), x => HasItems);
             NewOrder = new RelayCommand(x => OnNewOrder());
             CreateOrderCommand = new RelayCommand(x => OnContinue("CreateOrder"));
+            SaveOrder = new RelayCommand(x => OnContinue("Save"));
+            Continue = new RelayCommand(x => OnContinue(x as string));
+            CloseDay = new RelayCommand(x => OnCloseDay(CloseDayOption.CloseBusinessDay));
+            ClockOut = new RelayCommand(x => OnCloseDay(CloseDayOption.ClockOut));
             PaymentCommand = new RelayCommand(x => OnPayment(x as PaymentType), x => HasItems);
             QuickPaymentCommand = new RelayCommand(x => OnPayment(x as PaymentType), x => HasItems);
             ToggleSearchType = new RelayCommand(x => SearchType = (ProductSearchType)(((int)SearchType + 1) % 4));
@@ -64,6 +68,13 @@ namespace Brinevex.Pos.ViewModels
         public RelayCommand Transfer { get; }
         public RelayCommand NewOrder { get; }
         public RelayCommand CreateOrderCommand { get; }
+        public RelayCommand SaveOrder { get; }
+        /// <summary>
+        /// Takes the main screen's transition named by the parameter (Logout, OpenOrders, Invoices, ...).
+        /// </summary>
+        public RelayCommand Continue { get; }
+        public RelayCommand CloseDay { get; }
+        public RelayCommand ClockOut { get; }
         public RelayCommand PaymentCommand { get; }
         public RelayCommand QuickPaymentCommand { get; }
         public RelayCommand ToggleSearchType { get; }
@@ -255,6 +266,24 @@ namespace Brinevex.Pos.ViewModels
         /// <summary>
         /// Removes a line that is not saved yet; a saved line is voided through the void workflow.
         /// </summary>
+        /// <summary>
+        /// Hands the closing workflows what they read: the option and the business day's shift
+        /// reports, only the signed-in user's when clocking out.
+        /// </summary>
+        private void OnCloseDay(CloseDayOption option)
+        {
+            var reports = BrinevexContainer.Resolve<IDocumentService>().GetShiftReports(BusinessDay).ToList();
+
+            if (option == CloseDayOption.ClockOut)
+            {
+                reports = reports.Where(x => x.User.Id.Equals(Session.Get<User>().Id)).ToList();
+            }
+
+            Executor.Current.SetVariable("ClosingDayOption", option);
+            Executor.Current.SetVariable("ShiftReports", reports);
+            OnContinue(option == CloseDayOption.ClockOut ? "ClockOut" : "CloseDay");
+        }
+
         public void OnDeleteSelectedItem()
         {
             if (SelectedItem.IsNew)

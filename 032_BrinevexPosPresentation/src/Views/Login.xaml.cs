@@ -75,6 +75,7 @@ namespace Brinevex.Pos.Presentation.Views
         private void OnPasswordEntered(object sender, RoutedEventArgs e)
         {
             ((MainViewModel)this.DataContext).Executor.Current.SetVariable("Password", this.passwordBox.Password);
+            ((MainViewModel)this.DataContext).OnContinue();
         }
     }
 }
