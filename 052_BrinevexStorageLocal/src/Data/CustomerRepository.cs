@@ -72,11 +72,11 @@ namespace Brinevex.Storage.Local.Data
         private static readonly string INSERT_CSV_CUSTOMER = @"INSERT INTO Customer (Code, Name, TaxNumber, StreetName, AdditionalStreetName, BuildingNumber, PlotIdentification, CitySubdivisionName, CountrySubentity, PostalCode, City,
                                                                                      CountryId, Email, PhoneNumber, IsEnabled, IsCustomer, IsTaxExempt, DateCreated, DateUpdated)
                                                                VALUES (:Code, :Name, :TaxNumber, :StreetName, :AdditionalStreetName, :BuildingNumber, :PlotIdentification, :CitySubdivisionName, :CountrySubentity, :PostalCode, :City,
-                                                                       :CountryId, :Email, :PhoneNumber, :IsEnabled, :IsCustomer, :IsTaxExempt, :DateUpdated, :DateUpdated)";
+                                                                       :CountryId, :Email, :PhoneNumber, :IsEnabled, :IsCustomer, :IsTaxExempt, :CurrentDate, :CurrentDate)";
 
         private static readonly string UPDATE_CSV_CUSTOMER = @"UPDATE Customer SET Code=:Code, Name=:Name, TaxNumber=:TaxNumber, StreetName=:StreetName, AdditionalStreetName=:AdditionalStreetName, BuildingNumber=:BuildingNumber,
                                                                       PlotIdentification=:PlotIdentification, CitySubdivisionName=:CitySubdivisionName, CountrySubentity=:CountrySubentity, PostalCode=:PostalCode, City=:City,
-                                                                      CountryId=:CountryId, Email=:Email, PhoneNumber=:PhoneNumber, IsEnabled=:IsEnabled, IsCustomer=:IsCustomer, IsTaxExempt=:IsTaxExempt, DateUpdated=:DateUpdated
+                                                                      CountryId=:CountryId, Email=:Email, PhoneNumber=:PhoneNumber, IsEnabled=:IsEnabled, IsCustomer=:IsCustomer, IsTaxExempt=:IsTaxExempt, DateUpdated=:CurrentDate
                                                                WHERE Id=:Id";
 
         private static readonly CustomerRowMapper customerRowMapper = new CustomerRowMapper();
@@ -241,27 +241,7 @@ namespace Brinevex.Storage.Local.Data
             {
                 foreach (var customer in customers)
                 {
-                    var parameters = new List<SQLiteQueryParameter>
-                    {
-                        new SQLiteQueryParameter("Code", customer.Code),
-                        new SQLiteQueryParameter("Name", customer.Name),
-                        new SQLiteQueryParameter("TaxNumber", customer.TaxNumber),
-                        new SQLiteQueryParameter("StreetName", customer.StreetName),
-                        new SQLiteQueryParameter("AdditionalStreetName", customer.AdditionalStreetName),
-                        new SQLiteQueryParameter("BuildingNumber", customer.BuildingNumber),
-                        new SQLiteQueryParameter("PlotIdentification", customer.PlotIdentification),
-                        new SQLiteQueryParameter("CitySubdivisionName", customer.CitySubdivisionName),
-                        new SQLiteQueryParameter("CountrySubentity", customer.CountrySubentity),
-                        new SQLiteQueryParameter("PostalCode", customer.PostalCode),
-                        new SQLiteQueryParameter("City", customer.City),
-                        new SQLiteQueryParameter("CountryId", customer.Country?.Id),
-                        new SQLiteQueryParameter("Email", customer.Email),
-                        new SQLiteQueryParameter("PhoneNumber", customer.PhoneNumber),
-                        new SQLiteQueryParameter("IsEnabled", customer.IsEnabled),
-                        new SQLiteQueryParameter("IsCustomer", customer.IsCustomer),
-                        new SQLiteQueryParameter("IsTaxExempt", customer.IsTaxExempt),
-                        new SQLiteQueryParameter("DateUpdated", DateTime.Now)
-                    };
+                    var parameters = GetQueryArguments(customer);
 
                     if (!string.IsNullOrEmpty(customer.Code))
                     {

@@ -1,5 +1,6 @@
+using System.Linq;
 using System.Windows;
-using System.Windows.Media;
+using Brinevex.Wpf.Toolkit;
 
 namespace Brinevex.Pos.Common.Extensions
 {
@@ -18,31 +19,11 @@ namespace Brinevex.Pos.Common.Extensions
         }
 
         /// <summary>
-        /// First descendant of type T in the visual tree, searched breadth-first; null when none.
+        /// First descendant of type T in the visual tree; null when none.
         /// </summary>
         public static T FindChild<T>(this DependencyObject parent) where T : DependencyObject
         {
-            var queue = new System.Collections.Generic.Queue<DependencyObject>();
-            queue.Enqueue(parent);
-
-            while (queue.Count > 0)
-            {
-                var current = queue.Dequeue();
-
-                for (var i = 0; i < VisualTreeHelper.GetChildrenCount(current); i++)
-                {
-                    var child = VisualTreeHelper.GetChild(current, i);
-
-                    if (child is T found)
-                    {
-                        return found;
-                    }
-
-                    queue.Enqueue(child);
-                }
-            }
-
-            return null;
+            return parent.FindVisualChildren<T>().FirstOrDefault();
         }
     }
 }
