@@ -99,13 +99,15 @@ namespace Brinevex.Pos.Facade
 
         public Order GetOrder(string orderNumber, object userId)
         {
-            // A null number means a new, unsaved order bound to this register rather than a
-            // lookup.
+            // A null number means a new, unsaved order of this user bound to this register rather
+            // than a lookup; it takes the next order number.
             if (orderNumber == null)
             {
                 return new Order()
                 {
-                    CashRegister = GetCashRegister()
+                    CashRegister = GetCashRegister(),
+                    OrderNumber = GetNextOrderNumber(),
+                    User = new User { Id = userId }
                 };
             }
 

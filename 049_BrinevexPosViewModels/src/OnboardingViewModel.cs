@@ -17,11 +17,14 @@ namespace Brinevex.Pos.ViewModels
         {
             Next = new RelayCommand(x => OnContinue());
             Back = new RelayCommand(x => OnContinue("Back"));
+            Cancel = new RelayCommand(x => OnAbort());
         }
 
         public RelayCommand Next { get; }
 
         public RelayCommand Back { get; }
+
+        public RelayCommand Cancel { get; }
 
         /// <summary>
         /// Languages with a translation file in the Lang folder.

@@ -44,6 +44,11 @@ namespace Brinevex.Workflow
         /// </summary>
         public bool IsCanceled { get; private set; }
 
+        // Set while the workflow runs; a Dispose meanwhile waits for its end, so a workflow that
+        // goes on through the dispatcher still reports its completion.
+        private bool isRunning;
+        private bool isDisposePending;
+
         /// <summary>
         /// Starts the workflow at its start task.
         /// </summary>
@@ -56,6 +61,7 @@ namespace Brinevex.Workflow
                 throw new Exceptions.TaskNotFoundException(typeof(StartTask).Name);
             }
 
+            isRunning = true;
             OnExecutingTask(start);
             CurrentTask = start;
             start.Execute();
@@ -131,6 +137,7 @@ namespace Brinevex.Workflow
         {
             OnTaskExecuted(task);
             Completed?.Invoke(this, new WorkflowContextEventArgs { CurrentTask = task });
+            OnEnded();
         }
 
         /// <summary>
@@ -141,10 +148,27 @@ namespace Brinevex.Workflow
             IsCanceled = isCanceled;
             OnTaskExecuted(CurrentTask);
             Completed?.Invoke(this, new WorkflowContextEventArgs { CurrentTask = CurrentTask, Cancel = isCanceled });
+            OnEnded();
+        }
+
+        private void OnEnded()
+        {
+            isRunning = false;
+
+            if (isDisposePending)
+            {
+                Dispose();
+            }
         }
 
         public void Dispose()
         {
+            if (isRunning)
+            {
+                isDisposePending = true;
+                return;
+            }
+
             Completed = null;
             Error = null;
             TaskExecuting = null;

@@ -1,11 +1,13 @@
 using System.Windows;
 using System.Windows.Controls;
+using Brinevex.Api;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events.Bootstrap;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.Facade.Services;
 
 namespace Brinevex.Pos
 {
@@ -26,6 +28,8 @@ namespace Brinevex.Pos
             TranslationService.Language = ApplicationData.Instance.Language;
 
             BrinevexContainer.Register(new WorkflowExecutor());
+            // The cloud account service's stand-in (stubs/Brinevex.Api).
+            BrinevexContainer.Register<IApiService>(new ApiService());
 
             progressText = new TextBlock { Margin = new Thickness(24), TextWrapping = TextWrapping.Wrap };
             progressWindow = new Window

@@ -1,6 +1,7 @@
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -49,6 +50,9 @@ namespace Brinevex.Pos.Presentation.Views
             Session.Remove<User>();
 
             SetLogo();
+
+            // A failed sign-in comes back to this page with the error ValidateLogin set.
+            errorMessage.Text = BrinevexContainer.Resolve<WorkflowExecutor>().Current?.GetVariable<string>("ErrorMessage");
         }
 
         private void SetLogo()
@@ -76,6 +80,11 @@ namespace Brinevex.Pos.Presentation.Views
         {
             ((MainViewModel)this.DataContext).Executor.Current.SetVariable("Password", this.passwordBox.Password);
             ((MainViewModel)this.DataContext).OnContinue();
+        }
+
+        private void OnResetPassword(object sender, RoutedEventArgs e)
+        {
+            ((WorkflowViewModel)this.DataContext).OnContinue("ResetPassword");
         }
     }
 }

@@ -228,7 +228,8 @@ namespace Brinevex.Storage.Local.Services
         }
 
         /// <summary>
-        /// Never returns null: an unknown number yields a new empty order carrying that number.
+        /// Never returns null: an unknown number yields a new empty order of the user carrying that
+        /// number.
         /// </summary>
         public Order GetOrder(string orderNumber, object userId)
         {
@@ -244,7 +245,8 @@ namespace Brinevex.Storage.Local.Services
 
             return new Order()
             {
-                OrderNumber = orderNumber
+                OrderNumber = orderNumber,
+                User = new User { Id = userId }
             };
         }
 

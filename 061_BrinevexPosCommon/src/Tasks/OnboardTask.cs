@@ -13,8 +13,8 @@ namespace Brinevex.Pos.Common.Tasks
 		}
 
 		/// <summary>
-		/// On first run, signs in the user with id 1 and starts a new order under the given number
-		/// before taking "Onboard".
+		/// On first run, signs in the user with id 1 and starts a new order of that user under the
+		/// given number, or the next one, before taking "Onboard".
 		/// </summary>
 		public override void Execute()
 		{
@@ -25,7 +25,8 @@ namespace Brinevex.Pos.Common.Tasks
 
                 Order = new Order()
 				{
-					OrderNumber = orderNumber
+					OrderNumber = orderNumber ?? Singleton<OrderFacade>.Instance.GetNextOrderNumber(),
+					User = Session.Get<User>()
 				};
 
                 ChooseTransition("Onboard");

@@ -32,7 +32,7 @@ namespace Brinevex.Tests.Program
         private static readonly string Root = AppContext.BaseDirectory;
 
         [Fact]
-        public void NonVisualBootstrapTasksMigrateConnectAndLoadProductsInOrder()
+        public void NonVisualBootstrapTasksMigrateConnectAndLoadProductsInOrderAndCompleteAfterTheContextIsDisposed()
         {
             var folder = Directory.CreateTempSubdirectory("bootstrap").FullName;
             var previous = Configuration<Config>.Instance.DatabasePath;
@@ -45,11 +45,13 @@ namespace Brinevex.Tests.Program
                 new ProductFacade();
 
                 // Brinevex.Pos.Bootstrap.wf with only its tasks that need no window: each goes on
-                // to the next one kept, every other transition to Abort. Connect is left out (it
-                // runs on Application.Current.Dispatcher): its connection service is called where
-                // it would run, before the products are loaded.
+                // to the next one kept, every other transition to Abort. Connect, which defers its
+                // work to Application.Current.Dispatcher, is DeferredConnect.
                 var tasks = XDocument.Load(Path.Combine(Root, "Workflows", "Brinevex.Pos.Bootstrap.wf")).Root.Element("Tasks");
-                var kept = new[] { typeof(MigrationsTask).FullName, typeof(ProductLoader).FullName };
+                var connect = tasks.Elements("ExternalTask").Single(x => (string)x.Element("ClassName") == typeof(Connect).FullName);
+                connect.Element("AssemblyName").Value = "Brinevex.Tests.dll";
+                connect.Element("ClassName").Value = typeof(DeferredConnect).FullName;
+                var kept = new[] { typeof(MigrationsTask).FullName, typeof(DeferredConnect).FullName, typeof(ProductLoader).FullName };
                 tasks.Elements("ExternalTask").Where(x => !kept.Contains((string)x.Element("ClassName"))).ToList().ForEach(x => x.Remove());
                 var chain = tasks.Elements().ToList();
                 var abort = (string)tasks.Element("AbortTask").Attribute("id");
@@ -61,30 +63,36 @@ namespace Brinevex.Tests.Program
                 tasks.Document.Save(Path.Combine(workflows, "Brinevex.Pos.Bootstrap.wf"));
                 WorkflowManager.Load(workflows);
 
-                var context = WorkflowManager.GetInstance("Brinevex.Pos.Bootstrap");
                 var executed = new List<string>();
-                var connected = false;
                 var group = new ProductGroup { Name = "Drinks" };
                 var completed = new ManualResetEventSlim();
-                context.TaskExecuting += (sender, e) =>
-                {
-                    executed.Add(e.Task.GetType().Name);
-                    if (e.Task is ProductLoader)
-                    {
-                        connected = BrinevexContainer.Resolve<IConnectionService>().Connect();
-                        var products = BrinevexContainer.Resolve<IProductService>();
-                        products.Save(group);
-                        products.Save(new Product { Name = "Cola", Code = "100", Price = 2.5m, Group = group });
-                    }
-                };
-                context.Completed += (sender, e) => completed.Set();
+                DeferredConnect.Pending = null;
 
-                new WorkflowExecutor().Execute(new WorkflowExecutorPayload(context));
+                // As Bootstrap.RunBootstrapWorkflow runs it: the context is disposed when Execute
+                // returns, while Connect's work still waits for the dispatcher.
+                using (var context = WorkflowManager.GetInstance("Brinevex.Pos.Bootstrap"))
+                {
+                    context.TaskExecuting += (sender, e) =>
+                    {
+                        executed.Add(e.Task.GetType().Name);
+                        if (e.Task is ProductLoader)
+                        {
+                            var products = BrinevexContainer.Resolve<IProductService>();
+                            products.Save(group);
+                            products.Save(new Product { Name = "Cola", Code = "100", Price = 2.5m, Group = group });
+                        }
+                    };
+                    context.Completed += (sender, e) => { Assert.False(e.Cancel); completed.Set(); };
+
+                    new WorkflowExecutor().Execute(new WorkflowExecutorPayload(context));
+                }
+
+                Assert.True(SpinWait.SpinUntil(() => DeferredConnect.Pending != null, TimeSpan.FromSeconds(60)));
+                Assert.False(completed.IsSet);
+                DeferredConnect.Pending();
 
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(60)));
-                Assert.Equal(new[] { nameof(StartTask), nameof(MigrationsTask), nameof(ProductLoader), nameof(EndTask) }, executed);
-                Assert.False(context.IsCanceled);
-                Assert.True(connected);
+                Assert.Equal(new[] { nameof(StartTask), nameof(MigrationsTask), nameof(DeferredConnect), nameof(ProductLoader), nameof(EndTask) }, executed);
 
                 var scripts = Directory.GetFiles(Path.Combine(Root, "Migrations", "Lite"), "*.sql").Select(Path.GetFileName).OrderBy(x => x, StringComparer.OrdinalIgnoreCase);
                 Assert.Equal(scripts, Select(Configuration<Config>.Instance.DatabasePath, "SELECT Script FROM MigrationHistory ORDER BY Script"));
@@ -119,6 +127,17 @@ namespace Brinevex.Tests.Program
             }
 
             Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
+        }
+
+        /// <summary>
+        /// Connect as the dispatcher runs it: its work waits in <see cref="Pending"/> until the
+        /// test runs it, then connects and goes on.
+        /// </summary>
+        public class DeferredConnect : Task
+        {
+            public static Action Pending;
+
+            public override void Execute() => Pending = () => ChooseTransition(BrinevexContainer.Resolve<IConnectionService>().Connect() ? TransitionType.DefaultTransition : TransitionType.Exit);
         }
 
         private static List<string> Select(string database, string sql)

@@ -128,16 +128,9 @@ namespace Brinevex.Tests.Storage
         }
 
         /// <summary>
-        /// A new open order of the signed-in user, numbered by the order counter as the floor plan
-        /// names it.
+        /// A new open order of the signed-in user, as LoadOrder opens it without an order number.
         /// </summary>
-        public Order NewOrder()
-        {
-            var order = OrderFacade.Instance.GetOrder(null, User.Id);
-            order.User = User;
-            order.OrderNumber = OrderFacade.Instance.GetNextOrderNumber();
-            return order;
-        }
+        public Order NewOrder() => Run(Chain("Storage.Order.Load", "LoadOrder"), ("OrderNumber", null)).GetVariable<Order>("Order");
 
         /// <summary>
         /// Adds the product with the item the sale screen makes (MainViewModel.OnItemSelected),

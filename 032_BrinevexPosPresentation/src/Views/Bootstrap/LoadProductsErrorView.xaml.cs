@@ -41,7 +41,18 @@ namespace Brinevex.Pos.Presentation.Views.Bootstrap
             // Each failure becomes one line, as "Name (Message)", one per product.
             Clipboard.SetText(string.Join(Environment.NewLine, result.FailedItems.Select(x => $"{x.Product.Name} ({x.Message})")));
         }
-            
+
+        // Next starts the program without the failed products; Cancel ends the start.
+        void OnContinue(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition();
+        }
+
+        void OnCancel(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition("Cancel");
+        }
+
         #endregion
     }
 }

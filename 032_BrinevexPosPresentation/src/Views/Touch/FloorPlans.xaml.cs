@@ -38,6 +38,11 @@ namespace Brinevex.Pos.Presentation.Views.Touch
             (this.DataContext as WorkflowViewModel).OnContinue();
         }
 
+        private void OnLogout(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as WorkflowViewModel).OnContinue("Logout");
+        }
+
         protected override void OnPageUnloaded()
         {
             base.OnPageUnloaded();

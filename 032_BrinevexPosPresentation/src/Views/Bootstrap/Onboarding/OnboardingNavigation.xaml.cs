@@ -28,6 +28,11 @@ namespace Brinevex.Pos.Presentation.Views.Bootstrap.Onboarding
 
         public static readonly DependencyProperty BackCommandProperty = DependencyProperty.Register("BackCommand", typeof(ICommand), typeof(OnboardingNavigation));
 
+        /// <summary>
+        /// Leaves the onboarding through its "Cancel" transition; it is then stored as skipped.
+        /// </summary>
+        public static readonly DependencyProperty CancelCommandProperty = DependencyProperty.Register("CancelCommand", typeof(ICommand), typeof(OnboardingNavigation));
+
         public OnboardingNavigation()
         {
             InitializeComponent();
@@ -55,6 +60,12 @@ namespace Brinevex.Pos.Presentation.Views.Bootstrap.Onboarding
             {
                 SetValue(BackCommandProperty, value);
             }
+        }
+
+        public ICommand CancelCommand
+        {
+            get => (ICommand)GetValue(CancelCommandProperty);
+            set => SetValue(CancelCommandProperty, value);
         }
     }
 }
