@@ -387,11 +387,9 @@ namespace Brinevex.Pos.ViewModels
         /// </summary>
         private void OnPayment(PaymentType paymentType)
         {
-            if (paymentType != null)
-            {
-                Executor.Current.SetVariable("PAYMENTS", new List<Payment> { new Payment(paymentType, Order.Model.TotalToPay) });
-                Executor.Current.SetVariable("QuickPayment", true);
-            }
+            // A payment type pays the whole order at once; without one the payment screen starts empty.
+            Executor.Current.SetVariable("PAYMENTS", paymentType == null ? null : new List<Payment> { new Payment(paymentType, Order.Model.TotalToPay) });
+            Executor.Current.SetVariable("QuickPayment", paymentType != null);
 
             OnContinue("Payment");
         }

@@ -46,13 +46,23 @@ namespace Brinevex.Pos.Presentation.Views
         {
             InitializeComponent();
 
-            // Opening the sign-in page ends any current session by dropping the stored User.
-            Session.Remove<User>();
+            var workflow = BrinevexContainer.Resolve<WorkflowExecutor>().Current;
+
+            // Opening the sign-in page ends any current session by dropping the stored User; shown
+            // to authorize an action or to choose another user, it leaves the signed-in user.
+            if (workflow?.Name == Constants.POS_APP_WORKFLOW_KEY)
+            {
+                Session.Remove<User>();
+            }
+            else
+            {
+                resetPasswordButton.Visibility = Visibility.Collapsed;
+            }
 
             SetLogo();
 
-            // A failed sign-in comes back to this page with the error ValidateLogin set.
-            errorMessage.Text = BrinevexContainer.Resolve<WorkflowExecutor>().Current?.GetVariable<string>("ErrorMessage");
+            // A wrong password comes back to this page with the error its check set.
+            errorMessage.Text = workflow?.GetVariable<string>("ErrorMessage");
         }
 
         private void SetLogo()
@@ -78,8 +88,8 @@ namespace Brinevex.Pos.Presentation.Views
         /// </summary>
         private void OnPasswordEntered(object sender, RoutedEventArgs e)
         {
-            ((MainViewModel)this.DataContext).Executor.Current.SetVariable("Password", this.passwordBox.Password);
-            ((MainViewModel)this.DataContext).OnContinue();
+            ((WorkflowViewModel)this.DataContext).Executor.Current.SetVariable("Password", this.passwordBox.Password);
+            ((WorkflowViewModel)this.DataContext).OnContinue();
         }
 
         private void OnResetPassword(object sender, RoutedEventArgs e)

@@ -25,7 +25,7 @@ namespace Brinevex.Pos.Common.Tasks
             {
                 Context.SetVariable("ErrorMessage", null);
 
-                Session.Set(user);
+                OnAuthenticated(user);
 
                 ChooseTransition(TransitionType.Forward);
             }
@@ -35,6 +35,14 @@ namespace Brinevex.Pos.Common.Tasks
 
                 ChooseTransition(TransitionType.Revert);
             }
+        }
+
+        /// <summary>
+        /// The user signs in: the session's user.
+        /// </summary>
+        protected virtual void OnAuthenticated(User user)
+        {
+            Session.Set(user);
         }
     }
 }

@@ -6,6 +6,8 @@ using Xunit;
 
 namespace Brinevex.Tests.Foundation
 {
+    // Alone: the log file and its settings are the process's, shared with every other test.
+    [Collection(Brinevex.Tests.Storage.TillCollection.Name)]
     public class CommonTests
     {
         [Fact]

@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.ViewModels;
+using Brinevex.Workflow;
 using Xunit;
 
 namespace Brinevex.Tests.Storage
@@ -46,6 +49,38 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void QuickPaymentByCardFromTheMainScreenPaysTheWholeOrderWithoutThePaymentScreen()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var card = new PaymentType { Name = "Card", MarkAsPaid = true };
+                till.Documents.SavePaymentType(card);
+                var order = till.NewOrder();
+                till.Add(order, cola, 2);
+                till.Replace("Brinevex.Pos.Payment", "Payments.DisplayTotal", "Payments.ValidatePaymentsTask", "Payments.PrintFiscalReceipt");
+                var views = new List<string>();
+                Action<ViewRequestPayload> shown = x => views.Add(x.Uri);
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Subscribe(shown);
+
+                // The main screen's Payment step with what MainViewModel.OnPayment sets for a card.
+                var main = WorkflowManager.GetInstance("Brinevex.Pos");
+                main.SetVariable("Order", order);
+                main.SetVariable("PAYMENTS", new List<Payment> { new Payment(card, order.TotalToPay) });
+                main.SetVariable("QuickPayment", true);
+                main.Tasks.Single(x => x.Name == "Payment").Execute();
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Unsubscribe(shown);
+
+                Assert.Null(till.Executor.Current);
+                Assert.DoesNotContain(views, x => x.EndsWith("Payment/Default.xaml"));
+                var document = till.Documents.GetDocument(till.Query("SELECT Id FROM Document").Single()[0]);
+                Assert.Equal((4.8m, PaidStatus.Paid), (document.Total, document.PaidStatus));
+                Assert.Equal(("Card", 4.8m), (document.Payments.Single().PaymentType.Name, document.Payments.Single().Amount));
+                Assert.Empty(till.Orders.GetOrderTotals());
+            }
+        }
+
+        [Fact]
         public void VoidedItemIsStoredWithTheChosenReasonAndLeavesTheOrder()
         {
             using (var till = new Till())
@@ -57,7 +92,7 @@ namespace Brinevex.Tests.Storage
                 till.Add(order, water, 1);
                 till.SaveOrder(order);
                 BrinevexContainer.Resolve<IVoidService>().Save(new List<VoidReason> { new VoidReason { Name = "Spilled", Rank = 1, DateCreated = DateTime.Now } }, new List<VoidReason>());
-                Session.Set("AUTH_USER", till.User);
+                Assert.True(till.Authorize("Void", "admin").Single().IsAuthorized);
                 ApplicationData.Instance.RequireVoidReason = true;
 
                 try

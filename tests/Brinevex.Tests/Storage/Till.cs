@@ -82,7 +82,7 @@ namespace Brinevex.Tests.Storage
             {
                 root = root.Parent;
             }
-            WorkflowManager.Load(Path.Combine(root.FullName, "Brinevex.Pos", "Workflows"));
+            WorkflowManager.Load(Workflows = Path.Combine(root.FullName, "Brinevex.Pos", "Workflows"));
 
             // Steps whose own body names a WPF type cannot be compiled here (ValidateOrderItemTask and
             // ValidateStockDateTask use Application.Current, DisplayItem the XAML StringFormatExtension,
@@ -104,6 +104,27 @@ namespace Brinevex.Tests.Storage
         public DocumentService Documents { get; }
 
         public User User { get; }
+
+        public string Workflows { get; }
+
+        /// <summary>
+        /// Loads the program's workflow with the steps of the given classes (Brinevex.Pos.Common.Tasks.*),
+        /// whose bodies name WPF types, replaced by <see cref="FirstTransitionStep"/>.
+        /// </summary>
+        public void Replace(string workflow, params string[] tasks)
+        {
+            var document = new XmlDocument();
+            document.Load(Path.Combine(Workflows, workflow + ".wf"));
+            foreach (XmlNode node in document.SelectNodes("//ExternalTask"))
+            {
+                if (tasks.Any(x => node["ClassName"].InnerText == "Brinevex.Pos.Common.Tasks." + x))
+                {
+                    node["AssemblyName"].InnerText = "Brinevex.Tests.dll";
+                    node["ClassName"].InnerText = typeof(FirstTransitionStep).FullName;
+                }
+            }
+            WorkflowManager.Add(workflow, document);
+        }
 
         /// <summary>
         /// A repository of Brinevex.Storage.Local.Data that the module creates with
@@ -158,6 +179,25 @@ namespace Brinevex.Tests.Storage
                 ("Order", order), ("PAYMENTS", payments.ToList()));
             Assert.False(payment.IsCanceled);
             return Documents.GetDocument(payment.GetVariable<Document>("Document").Id);
+        }
+
+        /// <summary>
+        /// Runs SecurityService's authorization of the key and enters the passwords one by one on
+        /// its page, as the login page hands them on. The list gets what AuthorizationCompleted
+        /// reports.
+        /// </summary>
+        public List<AuthorizationEventArgs> Authorize(string securityKey, params string[] passwords)
+        {
+            var completed = new List<AuthorizationEventArgs>();
+            var security = new SecurityService();
+            security.AuthorizationCompleted += (sender, e) => completed.Add(e);
+            security.Authorize(new AuthorizationPayload(securityKey));
+            foreach (var password in passwords)
+            {
+                Executor.Current.SetVariable("Password", password);
+                Executor.CurrentTask.ChooseTransition(null as string);
+            }
+            return completed;
         }
 
         /// <summary>
@@ -314,6 +354,14 @@ namespace Brinevex.Tests.Storage
             {
             }
         }
+    }
+
+    /// <summary>
+    /// A step that goes on through its first transition, as the step it replaces does on good input.
+    /// </summary>
+    public class FirstTransitionStep : Task
+    {
+        public override void Execute() => ChooseTransition(Transitions.First().Name);
     }
 
     /// <summary>
