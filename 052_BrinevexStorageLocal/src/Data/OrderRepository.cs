@@ -103,6 +103,8 @@ namespace Brinevex.Storage.Local.Data
         private static readonly string INSERT_ORDER = "INSERT INTO PosOrder (UserId, Number, Discount, DiscountType, Total, CustomerId) VALUES (:UserId, :Number, :Discount, :DiscountType, :Total, :CustomerId)";
         private static readonly string UPDATE_ORDER = "UPDATE PosOrder SET Discount=:Discount, DiscountType=:DiscountType, Total=:Total, CustomerId=:CustomerId WHERE Id=:Id";
         private static readonly string INSERT_ORDER_ITEM = "INSERT INTO PosOrderItem (PosOrderId, ProductId, RoundNumber, Quantity, Price, Discount, DiscountType, IsFeatured, DateCreated, IsLocked, VoidedBy, Comment, Bundle, DiscountAppliedType) VALUES (:PosOrderId, :ProductId, :RoundNumber, :Quantity, :Price, :Discount, :DiscountType, :IsFeatured,  :DateCreated, :IsLocked, :VoidedBy, :Comment, :Bundle, :DiscountAppliedType)";
+        // UPDATE_ORDER_ITEM leaves the quantity as it is; a changed quantity is stored with this one.
+        private static readonly string UPDATE_ORDER_ITEM_QUANTITY = "UPDATE PosOrderItem SET Quantity=:Quantity WHERE Id=:Id";
         private static readonly string UPDATE_ORDER_ITEM = "UPDATE PosOrderItem SET Price=:Price, Discount=:Discount, DiscountType=:DiscountType, IsFeatured=:IsFeatured, Comment=:Comment, Bundle=:Bundle, DiscountAppliedType=:DiscountAppliedType WHERE Id=:Id";
 
         /// <summary>
@@ -235,6 +237,7 @@ namespace Brinevex.Storage.Local.Data
                                     args.Add(new SQLiteQueryParameter("id", item.Id));
 
                                     connector.Execute(UPDATE_ORDER_ITEM, args, connection);
+                                    connector.Execute(UPDATE_ORDER_ITEM_QUANTITY, new[] { new SQLiteQueryParameter("Quantity", item.Quantity), new SQLiteQueryParameter("Id", item.Id) }, connection);
                                 }
                             }
 

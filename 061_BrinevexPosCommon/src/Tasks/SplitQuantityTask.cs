@@ -59,6 +59,7 @@ namespace Brinevex.Pos.Common.Tasks
             else
             {
                 item.Quantity = quantity;
+                item.HasChanges = true;
             }
 
             ChooseTransition();

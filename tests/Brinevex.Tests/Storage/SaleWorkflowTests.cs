@@ -49,6 +49,39 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void QuantityChangeAndVoidOfSavedLinesAreStoredWhenTheItemStepGoesOnLater()
+        {
+            using (var till = new Till())
+            {
+                Till.Chain("Brinevex.Pos.Order.Item", typeof(DispatchedStep).FullName, "AddItemPreprocessingTask", "PromotionsTask", "AddItem");
+                var cola = till.Product("Cola", 2.4m, 20);
+                var water = till.Product("Water", 1m, 10);
+                var order = till.NewOrder();
+                till.Add(order, cola, 1);
+                DispatchedStep.RunPending();
+                till.Add(order, water, 1);
+                DispatchedStep.RunPending();
+                till.SaveOrder(order);
+
+                var line = order.Single(x => x.Product.Name == "Cola");
+                Till.Keyboard.Entry = 3;
+                till.Run("Brinevex.Pos.Order.Item.Quantity", ("Order", order), ("Item", line), ("SELECTED_ITEM", line));
+                DispatchedStep.RunPending();
+                Assert.Null(till.Executor.Current);
+
+                Assert.True(till.Authorize("Void", "admin").Single().IsAuthorized);
+                till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order.Single(x => x.Product.Name == "Water").Clone() }));
+                DispatchedStep.RunPending();
+                Assert.Null(till.Executor.Current);
+                till.SaveOrder(order);
+
+                var stored = till.Orders.GetOrder(order.OrderNumber, till.User.Id).Single();
+                Assert.Equal(("Cola", 3m), (stored.Product.Name, stored.Quantity));
+                Assert.Equal(new object[] { "Water", till.User.FullName }, till.Query("SELECT ProductName, VoidedByName FROM PosVoid").Single());
+            }
+        }
+
+        [Fact]
         public void QuickPaymentByCardFromTheMainScreenPaysTheWholeOrderWithoutThePaymentScreen()
         {
             using (var till = new Till())

@@ -357,6 +357,25 @@ namespace Brinevex.Tests.Storage
     }
 
     /// <summary>
+    /// A step that goes on later, as ValidateOrderItemTask does through the dispatcher:
+    /// <see cref="RunPending"/> is the dispatcher's turn.
+    /// </summary>
+    public class DispatchedStep : Task
+    {
+        private static readonly Queue<Action> pending = new Queue<Action>();
+
+        public override void Execute() => pending.Enqueue(() => ChooseTransition());
+
+        public static void RunPending()
+        {
+            while (pending.Count > 0)
+            {
+                pending.Dequeue()();
+            }
+        }
+    }
+
+    /// <summary>
     /// A step that goes on through its first transition, as the step it replaces does on good input.
     /// </summary>
     public class FirstTransitionStep : Task

@@ -83,6 +83,7 @@ namespace Brinevex.Pos.Presentation.Views.Dialogs
             {
                 SelectedItem.Discount = discount;
                 SelectedItem.DiscountAppliedType = discount.IsSet() ? DiscountAppliedType.Manual : DiscountAppliedType.None;
+                SelectedItem.HasChanges = true;
             }
 
             DiscountApplied?.Invoke(this, args);
