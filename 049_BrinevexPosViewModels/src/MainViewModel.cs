@@ -42,6 +42,11 @@ namespace Brinevex.Pos.ViewModels
             SetDiscount = new RelayCommand(x => OnSetDiscount(), x => HasItems);
             SearchProducts = new RelayCommand(x => SearchType = ProductSearchType.Name);
             ChangeQuantity = new RelayCommand(x => OnChangeQuantity(), x => SelectedItem != null && !SelectedItem.IsCanceled);
+            Comment = new RelayCommand(x => OnComment(), x => SelectedItem != null && !SelectedItem.IsCanceled);
+            Estimate = new RelayCommand(x => OnContinue("Estimate"), x => HasItems && !Order.Model.IsLocked);
+            EstimateClear = new RelayCommand(x => OnContinue("EstimateClear"), x => Order?.Model?.IsLocked == true);
+            DeleteOrder = new RelayCommand(x => OnContinue("DeleteOrder"), x => Order?.Model?.Id != null);
+            Settings = new RelayCommand(x => EventAggregator.Instance.GetEvent<ViewRequestEvent>().Publish(new ViewRequestPayload("/Brinevex.Pos.Presentation;component/Views/Settings.xaml")));
             Transfer = new RelayCommand(x => OnContinue("Transfer"), x => HasItems);
             NewOrder = new RelayCommand(x => OnNewOrder());
             CreateOrderCommand = new RelayCommand(x => OnContinue("CreateOrder"));
@@ -65,6 +70,17 @@ namespace Brinevex.Pos.ViewModels
         public RelayCommand SetDiscount { get; }
         public RelayCommand SearchProducts { get; }
         public RelayCommand ChangeQuantity { get; }
+        /// <summary>
+        /// The comment of the selected line.
+        /// </summary>
+        public RelayCommand Comment { get; }
+        public RelayCommand Estimate { get; }
+        public RelayCommand EstimateClear { get; }
+        public RelayCommand DeleteOrder { get; }
+        /// <summary>
+        /// Opens the settings over the main view; closing them shows the main view again.
+        /// </summary>
+        public RelayCommand Settings { get; }
         public RelayCommand Transfer { get; }
         public RelayCommand NewOrder { get; }
         public RelayCommand CreateOrderCommand { get; }
@@ -375,6 +391,12 @@ namespace Brinevex.Pos.ViewModels
             OnContinue("Quantity");
         }
 
+        private void OnComment()
+        {
+            Executor.Current.SetVariable("Item", SelectedItem);
+            OnContinue("Comment");
+        }
+
         private void OnNewOrder()
         {
             Executor.Current.SetVariable("OrderNumber", null);
@@ -387,7 +409,6 @@ namespace Brinevex.Pos.ViewModels
         /// </summary>
         private void OnPayment(PaymentType paymentType)
         {
-            // A payment type pays the whole order at once; without one the payment screen starts empty.
             Executor.Current.SetVariable("PAYMENTS", paymentType == null ? null : new List<Payment> { new Payment(paymentType, Order.Model.TotalToPay) });
             Executor.Current.SetVariable("QuickPayment", paymentType != null);
 

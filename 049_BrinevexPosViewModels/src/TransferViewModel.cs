@@ -2,6 +2,7 @@ using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -19,7 +20,7 @@ namespace Brinevex.Pos.ViewModels
 
         public TransferViewModel()
         {
-            Transfer = new RelayCommand(x => OnTransfer(Order), x => CanTransfer);
+            Transfer = new RelayCommand(x => OnTransfer(item => true), x => CanTransfer);
             SelectOrder = new RelayCommand(x => OnContinue("SelectOrder"));
             Rounds = new RelayCommand(x => OnContinue("Rounds"), x => CanTransfer);
             SelectUser = new RelayCommand(x => OnContinue("SelectUser"));
@@ -96,22 +97,36 @@ namespace Brinevex.Pos.ViewModels
         /// </summary>
         public void TransferRounds(IEnumerable<int> rounds)
         {
-            var source = (Order)Order.Clone();
+            var moved = rounds.ToList();
 
-            foreach (var item in source.Where(x => !rounds.Contains(x.RoundNumber)).ToList())
-            {
-                source.Remove(item);
-            }
-
-            OnTransfer(source, null);
+            OnTransfer(item => moved.Contains(item.RoundNumber), null);
         }
 
-        private void OnTransfer(Order source, string transitionName = "Transfer")
+        /// <summary>
+        /// Hands OrderRepository.Transfer the lines that stay as "Source" and the lines that move
+        /// as "Target", on the target order (the stored one's id, if any). An unsaved order is
+        /// saved first, so that it has its id.
+        /// </summary>
+        private void OnTransfer(Func<OrderItem, bool> moves, string transitionName = "Transfer")
         {
             var user = User ?? Session.Get<User>();
 
+            if (Order.Id == null)
+            {
+                OrderFacade.Instance.Save(Order);
+            }
+
+            var source = (Order)Order.Clone();
+            var target = new Order { Id = OrderFacade.Instance.GetOrder(OrderNumber, user.Id).Id, OrderNumber = OrderNumber, User = user };
+
+            foreach (var item in source.Where(moves).ToList())
+            {
+                source.Remove(item);
+                target.Add(item);
+            }
+
             Executor.Current.SetVariable("Source", source);
-            Executor.Current.SetVariable("Target", OrderFacade.Instance.GetOrder(OrderNumber, user.Id));
+            Executor.Current.SetVariable("Target", target);
 
             OnContinue(transitionName);
         }

@@ -5,7 +5,8 @@ using System;
 namespace Brinevex.Pos.Common
 {
 	/// <summary>
-	/// Adds the built-in cost price validators to the module catalog for manual initialization.
+	/// Adds the built-in cost price validators and sales history actions to the module catalog for
+	/// manual initialization.
 	/// </summary>
 	class ApplicationModulesInitializer
 	{
@@ -17,6 +18,10 @@ namespace Brinevex.Pos.Common
 		{
 			manager.Catalog.Add(GetCatalogItemFrom(typeof(CostPriceValidator)));
 			manager.Catalog.Add(GetCatalogItemFrom(typeof(CostPriceDiscountValidator)));
+			manager.Catalog.Add(GetCatalogItemFrom(typeof(SalesHistory.ReprintPlugin)));
+			manager.Catalog.Add(GetCatalogItemFrom(typeof(SalesHistory.RefundPlugin)));
+			manager.Catalog.Add(GetCatalogItemFrom(typeof(SalesHistory.ChangeCustomerPlugin)));
+			manager.Catalog.Add(GetCatalogItemFrom(typeof(SalesHistory.CreditPaymentsPlugin)));
 		}
 
 		private static CatalogItem GetCatalogItemFrom(Type type)

@@ -64,6 +64,15 @@ namespace Brinevex.Pos.Presentation.Views
             base.OnPreviewKeyDown(e);
         }
 
+        /// <summary>
+        /// The main view requested again, after its order was loaded anew (a new order, a reload),
+        /// shows that order.
+        /// </summary>
+        public override void Activate()
+        {
+            this.ViewModel.ReloadCurrentOrder();
+        }
+
         protected abstract void SelectLastItem();
         protected abstract void SelectFirstItem();
 

@@ -22,6 +22,10 @@ INSERT INTO DocumentType (Id, Name, Code, StockDirection, EditorType, PriceType,
 INSERT INTO DocumentType (Id, Name, Code, StockDirection, EditorType, PriceType, DocumentCategoryId, WarehouseId, LanguageKey) VALUES (3, 'Inventory count', 'CNT', 1, 1, 0, 3, 1, 'DocumentType.InventoryCount');
 INSERT INTO DocumentType (Id, Name, Code, StockDirection, EditorType, PriceType, DocumentCategoryId, WarehouseId, LanguageKey) VALUES (4, 'Refund', 'REF', 1, 0, 1, 2, 1, 'DocumentType.Refund');
 
+-- The default payment type (MainViewModel.DefaultPaymentType, the first enabled one by ordinal),
+-- so that a fresh database has something to pay with.
+INSERT INTO PaymentType (Id, Name, Code, IsChangeAllowed, Ordinal, IsEnabled, OpenCashDrawer, MarkAsPaid) VALUES (1, 'Cash', 'CASH', 1, 0, 1, 1, 1);
+
 -- The Z report 0 that SystemRepository.ResetDatabase also puts back: open documents are those
 -- after the last report's ToDocumentId.
 INSERT INTO ZReport (Number, FromDocumentId, ToDocumentId) VALUES (0, 0, 0);

@@ -4,14 +4,17 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Brinevex.Common.Text;
+using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Services;
+using Brinevex.Pos.Facade;
 using Brinevex.Tests.Storage;
 using Xunit;
 
@@ -132,6 +135,51 @@ namespace Brinevex.Tests.Print
                 Assert.Contains(Line("Total:", "-40.00"), lines);
                 Assert.Contains(Line("Tax:", "-6.00"), lines);
                 Assert.Contains(Line("Total amount:", "-46.00"), lines);
+            }
+        }
+
+        [Fact]
+        public void PastSaleIsReprintedAndRefundedFromTheSalesHistory()
+        {
+            using (var till = new Till())
+            {
+                var sale = Sell(till);
+
+                // The sales history's actions as Bootstrap puts them into the module catalog.
+                var manager = new ModuleManager(new DirectoryModuleCatalog(till.Db.Folder));
+                typeof(WorkflowExecutor).Assembly.GetType("Brinevex.Pos.Common.ApplicationModulesInitializer").GetMethod("InitializeWith", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { manager });
+                var locator = new ItemsLocator(manager);
+                BrinevexContainer.Register(locator);
+                BrinevexContainer.Register<IPrintService>(new PrintService());
+                till.Replace("Brinevex.Pos.Refund", ("Documents.ValidateRefundTask", typeof(FirstTransitionStep)), ("Documents.RefundDocumentTask", typeof(RefundDocumentStep)));
+                till.Run("Brinevex.Pos.Invoices");
+                // The documents of the day that the sales history lists (InvoicesViewModel.ShowInvoices).
+                var listed = DocumentFacade.Instance.GetDocuments(OrderFacade.Instance.GetCashRegister(), DateTime.Today, DateTime.Today.AddDays(1), true);
+                var actions = locator.GetItems<ISalesHistoryPlugin>().ToDictionary(x => x.GetType().Name);
+
+                void Act(string action)
+                {
+                    actions[action].Document = listed.Single(x => x.Number == sale.Number);
+                    PrintWithCapture(service => actions[action].Initialize());
+                }
+
+                Act("ReprintPlugin");
+                Assert.Contains(Line("Total amount:", "46.00"), printer.Lines);
+                Assert.Equal("Invoices", till.Executor.CurrentTask.Name);
+
+                // The refund page with the sale's lines and payments, as it hands them on.
+                printer.Lines.Clear();
+                Act("RefundPlugin");
+                var refundPage = till.Executor.Current;
+                Assert.Equal((sale.Number, 2), (refundPage.GetVariable<string>("ReferenceDocumentNumber"), refundPage.GetVariable<Order>("Order").Count));
+                refundPage.SetVariable("MarkDocumentPaid", true);
+                refundPage.SetVariable("PAYMENTS", sale.Payments.Select(x => new Payment(x.PaymentType, x.Amount)).ToList());
+                PrintWithCapture(service => till.Executor.CurrentTask.ChooseTransition(null as string));
+
+                Assert.Contains(Line("Total amount:", "-46.00"), printer.Lines);
+                Assert.Equal("Invoices", till.Executor.CurrentTask.Name);
+                var refund = till.Documents.GetDocument(till.Query("SELECT Id FROM Document WHERE ReferenceDocumentNumber IS NOT NULL").Single()[0]);
+                Assert.Equal(("REF", sale.Number, -46m), (refund.DocumentType.Code, refund.ReferenceDocumentNumber, -refund.Total));
             }
         }
 

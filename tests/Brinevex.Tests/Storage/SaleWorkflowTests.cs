@@ -6,6 +6,7 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.ViewModels;
 using Brinevex.Workflow;
@@ -82,6 +83,49 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void SavedOrderIsListedInOpenOrdersAndReopenedWithItsLines()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 2);
+                till.SaveOrder(order);
+                till.NewOrder();
+
+                // What the open orders page lists, and the order its choice reloads.
+                var listed = OrderFacade.Instance.GetOrdersTotals(till.User.Id).Single();
+                var reopened = till.Run(Till.Chain("Storage.Order.Load", "LoadOrder"), ("OrderNumber", listed.OrderNumber)).GetVariable<Order>("Order");
+
+                Assert.Equal((order.OrderNumber, 4.8m), (listed.OrderNumber, listed.Total));
+                Assert.Equal((order.Id, "Cola", 2m, till.User.FirstName), (reopened.Id, reopened.Single().Product.Name, reopened.Single().Quantity, reopened.User.FirstName));
+            }
+        }
+
+        [Fact]
+        public void TransferOfTheSecondRoundToAnotherTableMovesItsTwoLinesAndLeavesTheFirst()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                till.SaveOrder(order);
+                order = till.Run(Till.Chain("Storage.Order.Load", "LoadOrder"), ("OrderNumber", order.OrderNumber)).GetVariable<Order>("Order");
+                till.Add(order, till.Product("Water", 1m, 10), 1);
+                till.Add(order, till.Product("Beer", 3m, 20), 1);
+
+                till.Run("Brinevex.Pos.Order.Transfer", ("Order", order));
+                var transfer = TransferViewModel.Current;
+                transfer.OrderNumber = "Table 5";
+                transfer.Rounds.Execute(null);
+                transfer.TransferRounds(new[] { 2 });
+
+                Assert.Null(till.Executor.Current);
+                Assert.Equal(new[] { "Cola" }, till.Orders.GetOrder(order.OrderNumber, till.User.Id).Select(x => x.Product.Name));
+                Assert.Equal(new[] { "Beer", "Water" }, till.Orders.GetOrder("Table 5", till.User.Id).Select(x => x.Product.Name).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
         public void QuickPaymentByCardFromTheMainScreenPaysTheWholeOrderWithoutThePaymentScreen()
         {
             using (var till = new Till())
@@ -91,7 +135,7 @@ namespace Brinevex.Tests.Storage
                 till.Documents.SavePaymentType(card);
                 var order = till.NewOrder();
                 till.Add(order, cola, 2);
-                till.Replace("Brinevex.Pos.Payment", "Payments.DisplayTotal", "Payments.ValidatePaymentsTask", "Payments.PrintFiscalReceipt");
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)), ("Payments.ValidatePaymentsTask", typeof(FirstTransitionStep)), ("Payments.PrintFiscalReceipt", typeof(FirstTransitionStep)));
                 var views = new List<string>();
                 Action<ViewRequestPayload> shown = x => views.Add(x.Uri);
                 EventAggregator.Instance.GetEvent<ViewRequestEvent>().Subscribe(shown);

@@ -109,18 +109,18 @@ namespace Brinevex.Tests.Storage
 
         /// <summary>
         /// Loads the program's workflow with the steps of the given classes (Brinevex.Pos.Common.Tasks.*),
-        /// whose bodies name WPF types, replaced by <see cref="FirstTransitionStep"/>.
+        /// whose bodies name WPF types, replaced by steps of this assembly.
         /// </summary>
-        public void Replace(string workflow, params string[] tasks)
+        public void Replace(string workflow, params (string Task, Type Step)[] steps)
         {
             var document = new XmlDocument();
             document.Load(Path.Combine(Workflows, workflow + ".wf"));
             foreach (XmlNode node in document.SelectNodes("//ExternalTask"))
             {
-                if (tasks.Any(x => node["ClassName"].InnerText == "Brinevex.Pos.Common.Tasks." + x))
+                foreach (var step in steps.Where(x => node["ClassName"].InnerText == "Brinevex.Pos.Common.Tasks." + x.Task))
                 {
                     node["AssemblyName"].InnerText = "Brinevex.Tests.dll";
-                    node["ClassName"].InnerText = typeof(FirstTransitionStep).FullName;
+                    node["ClassName"].InnerText = step.Step.FullName;
                 }
             }
             WorkflowManager.Add(workflow, document);

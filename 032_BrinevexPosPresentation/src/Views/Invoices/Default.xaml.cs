@@ -89,6 +89,25 @@ namespace Brinevex.Pos.Presentation.Views.Invoices
             ViewModel.ShowInvoices();
         }
 
+        /// <summary>
+        /// A plug-in acts on the selected document.
+        /// </summary>
+        private void OnPlugin(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel.SelectedDocument != null)
+            {
+                var plugin = (ISalesHistoryPlugin)((FrameworkElement)sender).DataContext;
+
+                plugin.Document = ViewModel.SelectedDocument;
+                plugin.Initialize();
+            }
+        }
+
+        private void OnClose(object sender, RoutedEventArgs e)
+        {
+            ViewModel.OnContinue("Close");
+        }
+
         private void ToggleAllUsers(object sender, RoutedEventArgs e)
         {
             ViewModel.ShowAllUsers = !ViewModel.ShowAllUsers;

@@ -1,4 +1,7 @@
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
 using Brinevex.Pos.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,6 +21,17 @@ namespace Brinevex.Pos.Presentation.Views.Touch
         {
             InitializeComponent();
 
+            ordersControl.ItemsSource = OrderFacade.Instance.GetOrdersTotals(Session.Get<User>().Id);
+        }
+
+        /// <summary>
+        /// The chosen order becomes the workflow's "OrderNumber", which the reload opens.
+        /// </summary>
+        private void OnOrderSelected(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<Brinevex.Pos.Common.WorkflowExecutor>().Current.SetVariable("OrderNumber", ((OrderTotal)((FrameworkElement)sender).DataContext).OrderNumber);
+
+            OnClose(sender, e);
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Common.Views;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Facade;
 using System;
@@ -22,7 +24,21 @@ namespace Brinevex.Pos.Common.Tasks.Bootstrap
             try
             {
                 logger.Debug("Loading cash register");
-                Singleton<OrderFacade>.Instance.GetCashRegister();
+
+                // A program that runs on no register yet lets the user choose one of the
+                // registers; closing the choice ends the start.
+                if (Singleton<OrderFacade>.Instance.GetCashRegister() == null)
+                {
+                    var selection = BrinevexContainer.GetInstance<ICashRegisterSelection>();
+
+                    selection.Selected += (sender, e) => BrinevexContainer.Register(e.CashRegister);
+
+                    if (BrinevexContainer.Resolve<IDialogService>().ShowDialog(selection) != true)
+                    {
+                        ChooseTransition(Workflow.TransitionType.Exit);
+                        return;
+                    }
+                }
 
                 ChooseTransition();
             }

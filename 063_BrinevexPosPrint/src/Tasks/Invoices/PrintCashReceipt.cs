@@ -20,9 +20,9 @@ namespace Brinevex.Pos.Print.Tasks.Invoices
 
             try
             {
-                // Only inbound stock documents get a cash receipt; every other direction prints a
-                // refund.
-                if (document.DocumentType.StockDirection == Core.StockDirection.In)
+                // A sale (stock going out) gets a cash receipt; a refund (stock coming back) its
+                // refund slip.
+                if (document.DocumentType.StockDirection == Core.StockDirection.Out)
                 {
                     BrinevexContainer.Resolve<IPrintService>().PrintCashReceipt(document);
                 }

@@ -1,0 +1,12 @@
+namespace Brinevex.Pos.Common.SalesHistory
+{
+    /// <summary>
+    /// Opens the customers' credit payments.
+    /// </summary>
+    public class CreditPaymentsPlugin : SalesHistoryPluginBase
+    {
+        public CreditPaymentsPlugin() : base("CreditPayments", 3, "/Brinevex.Pos.Presentation;component/Views/Invoices/ManageCreditPayments.xaml")
+        {
+        }
+    }
+}
