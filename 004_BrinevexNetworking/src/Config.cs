@@ -16,6 +16,13 @@ namespace Brinevex.Networking
         public int Timeout { get; set; } = 30;
 
         /// <summary>
+        /// The SQL Server login; when empty the Windows login is used.
+        /// </summary>
+        public string Username { get; set; }
+
+        public string Password { get; set; }
+
+        /// <summary>
         /// All three must be present; a server and database alone do not count as a configured
         /// connection.
         /// </summary>

@@ -21,13 +21,13 @@ namespace Brinevex.Networking
         {
             if (IsRunningOlderVersion(out Version version))
             {
-                // The first argument true marks the version check as failed; the message shows the
+                // The first argument false marks the version check as failed; the message shows the
                 // database's version.
-                Validated?.Invoke(this, new VersionValidatedEventArgs(true, global::System.String.Format(TranslationService.GetTranslation("Bootstrap.Compatibility.Errors.OlderVersion"), version)));
+                Validated?.Invoke(this, new VersionValidatedEventArgs(false, global::System.String.Format(TranslationService.GetTranslation("Bootstrap.Compatibility.Errors.OlderVersion"), version)));
             }
             else
             {
-                Validated?.Invoke(this, new VersionValidatedEventArgs(false));
+                Validated?.Invoke(this, new VersionValidatedEventArgs(true));
             }
         }
 

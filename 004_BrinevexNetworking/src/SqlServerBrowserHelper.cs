@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Brinevex.Data;
-using Brinevex.Data.Entity;
 using Brinevex.Pos.Core;
 using Microsoft.SqlServer.Management.Smo;
 using Microsoft.Win32;

@@ -3,7 +3,6 @@ namespace Brinevex.Networking.Data
     using Brinevex.Data;
     using Brinevex.Networking.Data.RowMappers;
     using Brinevex.Pos.Core.Models;
-    using Brinevex.Pos.Core.Models.Identifiers;
     using System;
     using System.Linq;
 

@@ -4,7 +4,6 @@ using Brinevex.Data;
 using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -443,6 +442,104 @@ namespace Brinevex.Networking.Data
 							logger.Error("Error occured while trying to rollback transaction", ex2);
 						}
 
+						throw;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Saves the document, its items and payments in one transaction: stored items and
+		/// payments the document no longer has are deleted, those without Id inserted, the others
+		/// updated with their taxes written again.
+		/// </summary>
+		public void Update(Document document)
+		{
+			var storedItemIds = GetItemIds(document.Id).ToList();
+			var storedPaymentIds = GetPayments(document.Id).Select(x => x.Id).ToList();
+
+			using (var connector = new Connector())
+			using (var connection = new SqlConnection(Connector.ConnectionString))
+			{
+				connection.Open();
+
+				using (var transaction = connection.BeginTransaction())
+				{
+					try
+					{
+						connector.Execute(UPDATE_DOCUMENT, new[] {
+							new QueryParameter("Id", document.Id),
+							new QueryParameter("Date", document.Date),
+							new QueryParameter("DueDate", document.DueDate),
+							new QueryParameter("StockDate", document.StockDate),
+							new QueryParameter("CustomerId", document.Customer?.Id),
+							new QueryParameter("ReferenceDocumentNumber", document.ReferenceDocumentNumber),
+							new QueryParameter("Discount", document.Discount.Value),
+							new QueryParameter("DiscountType", (int)document.Discount.DiscountType),
+							new QueryParameter("DiscountApplyRule", (int)document.Discount.DiscountApplyRule),
+							new QueryParameter("Total", document.Total),
+							new QueryParameter("Note", document.Note),
+							new QueryParameter("InternalNote", document.InternalNote),
+							new QueryParameter("PaidStatus", (int)document.PaidStatus),
+							new QueryParameter("DateUpdated", DateTime.Now)}, transaction);
+
+						foreach (var id in storedItemIds.Where(id => !document.Items.Any(x => id.Equals(x.Id))))
+						{
+							connector.Execute(DELETE_DOCUMENT_ITEM_TAXES, new[] { new QueryParameter("id", id) }, transaction);
+							connector.Execute(DELETE_DOCUMENT_ITEM, new[] { new QueryParameter("Id", id) }, transaction);
+						}
+
+						foreach (var item in document.Items)
+						{
+							if (item.Id == null)
+							{
+								InsertDocumentItem(document, connector, transaction, item);
+								continue;
+							}
+
+							connector.Execute(UPDATE_DOCUMENT_ITEM, new[] {
+								new QueryParameter("Id", item.Id),
+								new QueryParameter("Quantity", item.Quantity),
+								new QueryParameter("ExpectedQuantity", item.ExpectedQuantity),
+								new QueryParameter("PriceBeforeTax", item.PriceBeforeTax),
+								new QueryParameter("Discount", item.Discount.Value),
+								new QueryParameter("PriceBeforeTaxAfterDiscount", item.PriceBeforeTaxWithDiscount),
+								new QueryParameter("DiscountType", item.Discount.DiscountType),
+								new QueryParameter("DiscountApplyRule", item.Discount.DiscountApplyRule),
+								new QueryParameter("Price", item.Price),
+								new QueryParameter("PriceAfterDiscount", item.PriceWithDiscount),
+								new QueryParameter("Total", item.Total),
+								new QueryParameter("TotalAfterDocumentDiscount", TaxHandlerResolver.GetInstance().GetItemTotalAfterCartDiscount(document, document.Items, item))}, transaction);
+							connector.Execute(DELETE_DOCUMENT_ITEM_TAXES, new[] { new QueryParameter("id", item.Id) }, transaction);
+							InsertDocumentItemTaxes(document, item, connector, transaction);
+						}
+
+						foreach (var id in storedPaymentIds.Where(id => !document.Payments.Any(x => id.Equals(x.Id))))
+						{
+							connector.Execute(DELETE_PAYMENT, new[] { new QueryParameter("Id", id) }, transaction);
+						}
+
+						foreach (var payment in document.Payments)
+						{
+							if (payment.Id == null)
+							{
+								InsertPayment(document, connector, transaction, payment);
+								continue;
+							}
+
+							connector.Execute(UPDATE_PAYMENT, new[] {
+								new QueryParameter("Id", payment.Id),
+								new QueryParameter("PaymentTypeId", payment.PaymentType.Id),
+								new QueryParameter("Amount", payment.Amount),
+								new QueryParameter("Date", payment.Date)}, transaction);
+						}
+
+						transaction.Commit();
+					}
+					catch (Exception ex)
+					{
+						logger.Error(ex);
+						transaction.Rollback();
 						throw;
 					}
 				}

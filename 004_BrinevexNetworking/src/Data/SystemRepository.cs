@@ -1,4 +1,3 @@
-using Brinevex.Networking.Properties;
 using System.Data.SqlClient;
 using Brinevex.Pos.Core;
 
@@ -22,7 +21,7 @@ namespace Brinevex.Networking.Data
                 {
                     // The reindex script comes from project resources, so it must be a single
                     // batch the server can run without GO separators.
-                    cmd.CommandText = Resources.Reindex;
+                    cmd.CommandText = Properties.Resources.Reindex;
 
                     cmd.ExecuteNonQuery();
                 }

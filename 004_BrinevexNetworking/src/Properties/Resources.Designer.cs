@@ -48,7 +48,7 @@ namespace Brinevex.Networking.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to BACKUP DATABASE brinevex_data_latest TO DISK = &apos;C:\Temp\test.bak&apos;;.
+        ///   Looks up a localized string similar to DECLARE @sql nvarchar(max) = N&apos;&apos;; SELECT @sql = @sql + N&apos;ALTER INDEX ALL ON &apos; + ... REBUILD; EXEC sp_executesql @sql;.
         /// </summary>
         internal static string Reindex {
             get {

@@ -3,8 +3,6 @@ using Brinevex.Data;
 using Brinevex.Networking.Data;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.Network.Sync;
-using Brinevex.Pos.Core.Network.Sync.Data;
 using Brinevex.Pos.Facade.Services;
 using System;
 using System.IO;
@@ -121,7 +119,7 @@ namespace Brinevex.Networking.Services
 
             if(status == null)
             {
-                return OnboardingStatus.NotStarted;
+                return OnboardingStatus.NotCompleted;
             }
 
             int number = 0;
@@ -136,7 +134,7 @@ namespace Brinevex.Networking.Services
             }
             catch
             {
-                return OnboardingStatus.NotStarted;
+                return OnboardingStatus.NotCompleted;
             }
         }
 

@@ -48,17 +48,17 @@ namespace Brinevex.Networking.Services
 
             // A previous customer discount is cleared first, so if no rule matches now the item
             // ends up with no discount instead of a stale one.
-            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.Customer))
+            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.CustomerDiscount))
             {
                 ClearDiscountFor(item);
             }
 
             // 1. Get item level discount
-            var itemDiscount = discounts.FirstOrDefault(x => x.DiscountType == DiscountTarget.Item && x.ItemId.Equals(item.Product.Id));
+            var itemDiscount = discounts.FirstOrDefault(x => x.DiscountType == DiscountTarget.Product && x.ItemId.Equals(item.Product.Id));
             if (itemDiscount != null)
             {
                 item.Discount = new Discount(itemDiscount.Value);
-                item.DiscountAppliedType = DiscountAppliedType.Customer;
+                item.DiscountAppliedType = DiscountAppliedType.CustomerDiscount;
                 return true;
             }
 
@@ -75,7 +75,7 @@ namespace Brinevex.Networking.Services
                 if (groupDiscount != null)
                 {
                     item.Discount = new Discount(groupDiscount.Value);
-                    item.DiscountAppliedType = DiscountAppliedType.Customer;
+                    item.DiscountAppliedType = DiscountAppliedType.CustomerDiscount;
                     return true;
                 }
 
@@ -94,7 +94,7 @@ namespace Brinevex.Networking.Services
 
         private static bool IsManualOrPromotionDiscountAppliedFor(OrderItem item)
         {
-            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.Item) ||
+            if (item.DiscountAppliedType.HasFlag(DiscountAppliedType.Manual) ||
                 item.DiscountAppliedType.HasFlag(DiscountAppliedType.Promotion))
             {
                 logger.Debug($"Manual or promotion discount already applied to [{item}]. Ignoring any customer discounts.");
@@ -129,7 +129,7 @@ namespace Brinevex.Networking.Services
             }
             else
             {
-                foreach(var item in order.Where(x => x.DiscountAppliedType == DiscountAppliedType.Customer))
+                foreach(var item in order.Where(x => x.DiscountAppliedType == DiscountAppliedType.CustomerDiscount))
                 {
                     ClearDiscountFor(item);
                 }

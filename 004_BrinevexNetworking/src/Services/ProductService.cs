@@ -162,7 +162,7 @@ namespace Brinevex.Networking.Services
         /// <returns>ProductGroup instance.</returns>
         public ProductGroup GetRootGroup()
         {
-            return GetRootGroup(true, ProductSort.Random);
+            return GetRootGroup(true, ProductSort.Name);
         }
 
         public ProductGroup GetRootGroup(ProductSort productSort)
@@ -176,7 +176,7 @@ namespace Brinevex.Networking.Services
         /// <returns>ProductGroup instance.</returns>
         public ProductGroup GetRootGroupWithEnabledProducts()
         {
-            return GetRootGroup(false, ProductSort.Random);
+            return GetRootGroup(false, ProductSort.Name);
         }
 
         public ProductGroup GetRootGroupWithEnabledProducts(ProductSort productSort)
@@ -310,6 +310,21 @@ namespace Brinevex.Networking.Services
         public string GetNextCode()
         {
             return productRepository.GetNextCode();
+        }
+
+        /// <summary>
+        /// Packages are not kept in this database, as in the Lite storage.
+        /// </summary>
+        public IEnumerable<Package> GetPackages()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Average prices are kept by the moving average price module, as in the Lite storage.
+        /// </summary>
+        public void SetAveragePrice(Warehouse warehouse, Product product, DateTime date, decimal price)
+        {
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Extensions;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Core.Models.Reporting;
 using Brinevex.Pos.Facade.Services;

@@ -6,7 +6,6 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Globalization;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.ViewModels;

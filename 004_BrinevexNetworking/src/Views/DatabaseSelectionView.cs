@@ -1,4 +1,3 @@
-using Brinevex.Common.Data;
 using Brinevex.Common.Logging;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
@@ -6,13 +5,8 @@ using Brinevex.Networking.ViewModels;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Devices;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Presentation.PlugIns;
-using Brinevex.Pos.Presentation.PlugIns.Events;
-using Brinevex.Pos.Presentation.Themes;
 using Brinevex.Realm.Client;
-using Brinevex.Realm.Client.Configuration;
 using System.Windows;
 using System.Windows.Controls;
 

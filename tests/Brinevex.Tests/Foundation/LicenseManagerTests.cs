@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Brinevex.Tests.Foundation
 {
+    [Collection("Licence file")]
     public class LicenseManagerTests
     {
         [Fact]

@@ -66,7 +66,7 @@ namespace Brinevex.Networking.Data.RowMappers
                             FirstName = reader.GetNullableString(27),
                             LastName = reader.GetNullableString(28),
                         },
-                        PaidStatus = PaidStatus.UNPAID
+                        PaidStatus = PaidStatus.Unpaid
                     };
 
                     documents.Add(id, document);

@@ -1,6 +1,3 @@
-using Brinevex.Core;
-using Brinevex.Core.Models;
-using Brinevex.Pos.Localization;
 using Brinevex.Pos.Presentation.Views.Dialogs;
 using System;
 

@@ -1,7 +1,4 @@
-using Brinevex.Core;
-using Brinevex.Core.Models;
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Resource;
 using Brinevex.Pos.Presentation.Views.Dialogs;
 using System;
 using System.Windows;
