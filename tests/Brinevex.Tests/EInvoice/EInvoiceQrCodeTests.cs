@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.EInvoice.Ksa;
+using Brinevex.Pos.Facade.Services;
+using Brinevex.Pos.Print;
+using Config = Brinevex.Pos.EInvoice.Ksa.Config;
+using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Tests.Storage;
+using Report = FastReport.Report;
+using Xunit;
+
+namespace Brinevex.Tests.EInvoice
+{
+    [Collection(TillCollection.Name)]
+    public class EInvoiceQrCodeTests
+    {
+        /// <summary>
+        /// Reads the tag-length-value entries of the Base64 text (one-byte tags and lengths).
+        /// </summary>
+        private static Dictionary<int, string> Decode(string base64)
+        {
+            var bytes = Convert.FromBase64String(base64);
+            var fields = new Dictionary<int, string>();
+            for (int i = 0; i < bytes.Length; i += 2 + bytes[i + 1])
+            {
+                fields.Add(bytes[i], Encoding.UTF8.GetString(bytes, i + 2, bytes[i + 1]));
+            }
+            return fields;
+        }
+
+        [Fact]
+        public void ReceiptOfASaleCarriesTheQrCodeOfSellerTaxNumberTimeTotalAndTax()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            using (var till = new Till())
+            {
+                BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = "متجر الزاوية", TaxNumber = "310122393500003", Country = new Country { Name = "Saudi Arabia", Code = "SA" } });
+                var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+                till.Documents.SavePaymentType(cash);
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Tea", 23m, 15), 1);
+                var sale = till.Pay(order, new Payment(cash, 23m));
+
+                // The module as the program starts it, then the receipt template's two events as the
+                // print service publishes them (its later steps take System.Drawing, which doesn't load
+                // here); the title text object takes Windows Forms types, so it is left off.
+                Configuration<Config>.Instance.PrintDocumentTitle = false;
+                new EInvoiceModule().Initialize();
+                var template = Path.Combine(till.Db.Folder, "Receipt.frx");
+                File.WriteAllText(template, "<Report />");
+                using (var report = Report.FromFile(template))
+                {
+                    var parameters = new Dictionary<string, object>();
+                    EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Publish(new LoadedReportPayload(template, report));
+                    EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = sale, Parameters = parameters, Report = report });
+
+                    var barcode = (FastReport.Barcode.BarcodeObject)report.FindObject("E_INVOICE_QR_CODE");
+                    Assert.True(barcode.Visible);
+                    var value = (string)parameters["E_INVOICE_QR_CODE_GENERATED_VALUE"];
+                    var fields = Decode(value);
+                    Assert.Equal(new[] { "متجر الزاوية", "310122393500003", sale.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss"), "23" }, new[] { fields[1], fields[2], fields[3], fields[4] });
+                    // The tax as the document's unrounded tax summary gives it.
+                    Assert.Equal(3, double.Parse(fields[5], CultureInfo.InvariantCulture), 6);
+                    Assert.Equal(5, fields.Count);
+                }
+            }
+        }
+    }
+}
