@@ -1,4 +1,4 @@
-using Brinevex.Realm;
+using Brinevex.Realm.Client;
 using System;
 using System.Collections;
 using System.Globalization;

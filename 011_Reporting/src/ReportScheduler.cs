@@ -47,7 +47,7 @@ internal class ReportScheduler
 
     private void Start(object status)
     {
-        if (!this.mailSender.k)
+        if (!this.mailSender.CanSend)
             return;
         // Continues only when the status string equals the text form of IsEnabled.
         if (status.Equals((object)this.IsEnabled.ToString()))
@@ -70,10 +70,10 @@ internal class ReportScheduler
                         string str = BrinevexContainer.Resolve<IApplicationService>().GetProperty(i.a(15081))?.Value;
                         // Catch-up send: if the stored last-send time is older than one interval,
                         // a report goes out right away instead of waiting a full interval.
-                        if (str != null && (DateTime.Now - DateTime.ParseExact(str, i.a(15044), (IFormatProvider)CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal)).TotalMinutes > (double)((Config)Config.Instance).Interval)
+                        if (str != null && (DateTime.Now - DateTime.ParseExact(str, i.a(15044), (System.IFormatProvider)CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal)).TotalMinutes > (double)((Config)Config.Instance).Interval)
                         {
                             ReportScheduler.logger.Info(i.a(15056));
-                            this.mailSender.a();
+                            this.mailSender.SendBusinessDayReport();
                         }
                     }
                     catch (Exception ex)
@@ -96,14 +96,14 @@ internal class ReportScheduler
 
     private void OnTimerElapsed(object sender, ElapsedEventArgs e)
     {
-        this.mailSender.a();
+        this.mailSender.SendBusinessDayReport();
     }
 
     private void OnDayClosed(DayCloseEvenPayload payload)
     {
         // The log line tolerates a null Report.
         ReportScheduler.logger.Info(string.Format(i.a(14846), (object)payload.Report?.Number));
-        this.mailSender.b(payload.Date, new int?(payload.Report.Number));
+        this.mailSender.StartReportJob(payload.Date, new int?(payload.Report.Number));
     }
 
     public bool IsEnabled

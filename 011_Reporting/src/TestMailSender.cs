@@ -3,7 +3,6 @@ using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Pos.Common.Errors;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Common.Helpers;
 using Brinevex.Pos.Core;
@@ -269,10 +268,10 @@ internal class TestMailSender : IDisposable
         {
             var businessDayReport = fiscalDay.HasValue
                 ? BrinevexContainer.Resolve<IReportingService>().GetBusinessDayReport(fiscalDay.Value)
-                : BrinevexContainer.Resolve<IReportingService>().GetBusinessDayReport(FiscalReports.X);
+                : BrinevexContainer.Resolve<IReportingService>().GetBusinessDayReport(FiscalReports.XReport);
 
-            subject = ReplaceFiscalTokens(subject, businessDayReport, fiscalDay.HasValue ? FiscalReports.Z : FiscalReports.X);
-            message = ReplaceFiscalTokens(message, businessDayReport, fiscalDay.HasValue ? FiscalReports.Z : FiscalReports.X);
+            subject = ReplaceFiscalTokens(subject, businessDayReport, fiscalDay.HasValue ? FiscalReports.ZReport : FiscalReports.XReport);
+            message = ReplaceFiscalTokens(message, businessDayReport, fiscalDay.HasValue ? FiscalReports.ZReport : FiscalReports.XReport);
         }
 
         // Recipients may be separated by commas or semicolons, and empty entries are dropped.

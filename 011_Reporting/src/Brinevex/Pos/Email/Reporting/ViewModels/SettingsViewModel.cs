@@ -8,7 +8,6 @@ using Brinevex.Common.Text;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Core;
-using Brinevex.Common.App;
 using Brinevex.Common.Logging;
 using Brinevex.Pos.Common;
 
@@ -290,7 +289,7 @@ namespace Brinevex.Pos.Email.Reporting.ViewModels
 			using (var tester = new TestMailSender())
 			{
 				// If the check fails, the user gets an error and no save or send happens.
-				if (!tester.k)
+				if (!tester.CanSend)
 				{
 					ShowNotification(TranslationService.GetTranslation(i.a(13295)), NotificationMessageType.Error);
 
@@ -307,7 +306,7 @@ namespace Brinevex.Pos.Email.Reporting.ViewModels
 						// worker thread.
 						Save();
 
-						tester.iv();
+						tester.SendDailyEmail();
 					};
 
 					// The completion handler runs on the thread that started the worker, so it can

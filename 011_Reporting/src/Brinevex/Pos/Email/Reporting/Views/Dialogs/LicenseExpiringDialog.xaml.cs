@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Brinevex.Pos.Core;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Brinevex.Common.App;
 
 namespace Brinevex.Pos.Email.Reporting.Views.Dialogs
 {
