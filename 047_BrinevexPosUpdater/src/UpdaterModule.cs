@@ -166,7 +166,7 @@ namespace Brinevex.Pos.Updater
                 License lic = null;
                 if (LicenseManager.License.Data?.StoreId != null)
                 {
-                    lic = ApiService.GetLicense(LicenseManager.License.Data.StoreId.Value)?.License;
+                    lic = ApiService.GetLicense(LicenseManager.License.Data.StoreId)?.License;
                 }
 
                 if (lic != null)
@@ -239,7 +239,7 @@ namespace Brinevex.Pos.Updater
                 data.NumberOfInventoryCounts = documentService.GetNumberOfInventoryCounts();
 
                 data.IsUsingPricesBeforeTax = !ApplicationData.Instance.UseTaxInclusiveSalesPrice;
-                data.IsUsingDiscountsBeforeTax = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.Subtotal;
+                data.IsUsingDiscountsBeforeTax = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.BeforeTax;
                 data.IsUsingCustomInvoiceTemplate = ReportFileHelper.IsUsingCustomTemplate(INVOICE_TEMPLATE_NAME);
 
                 var eventPayloadMovingAverage = new Common.Events.UserDataQueryPayload<bool>(IS_MOVING_AVERAGE_PRICE_ENABLED_PROPERTY);

@@ -27,5 +27,15 @@ namespace Brinevex.Pos.Facade.Services
         /// Asks the server to e-mail the user a password reset code.
         /// </summary>
         ResponseMessage SendResetPasswordRequest(User user);
+
+        /// <summary>
+        /// Reports how this installation is set up and used.
+        /// </summary>
+        void SendUserData(UserData data);
+
+        /// <summary>
+        /// Sends the user's feedback message.
+        /// </summary>
+        void SendFeedback(UserFeedback feedback);
     }
 }

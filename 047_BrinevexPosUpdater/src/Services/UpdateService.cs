@@ -3,7 +3,6 @@ using Brinevex.Common.Logging;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Common.Helpers;
-using Brinevex.Pos.Common.Models;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Realm.Client;

@@ -22,6 +22,18 @@ namespace Brinevex.Pos.Common.Helpers
         }
 
         /// <summary>
+        /// The MD5 hash of the file as lowercase hex, the form in which an update names it.
+        /// </summary>
+        public static string GetMD5HashFor(string fileName)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            using (var stream = System.IO.File.OpenRead(fileName))
+            {
+                return Convert.ToHexString(md5.ComputeHash(stream)).ToLowerInvariant();
+            }
+        }
+
+        /// <summary>
         /// Shuts the program down and starts it again once it has exited.
         /// </summary>
         public static void Restart()

@@ -57,6 +57,10 @@ namespace Brinevex.Api
 
         public ResponseMessage SendResetPasswordRequest(User user) => throw Unreachable();
 
+        public void SendUserData(UserData data) => throw Unreachable();
+
+        public void SendFeedback(UserFeedback feedback) => throw Unreachable();
+
         private static WebException Unreachable() => new WebException("The account service can't be reached.", WebExceptionStatus.ConnectFailure);
 
         private static WebException Refused() => new WebException("The licence server refuses the request.", WebExceptionStatus.ProtocolError);
