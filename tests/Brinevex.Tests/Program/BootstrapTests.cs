@@ -126,7 +126,7 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.EInvoice.Ksa.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Email.Reporting.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email", "Brinevex.Pos.Email.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Updater", "Brinevex.Pos.Updater.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
+            Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.EInvoice.Ksa.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Email.Reporting.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email", "Brinevex.Pos.Email.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Feedback", "Brinevex.Pos.Feedback.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Updater", "Brinevex.Pos.Updater.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
         }
 
         /// <summary>

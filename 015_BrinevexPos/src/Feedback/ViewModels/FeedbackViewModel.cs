@@ -12,6 +12,7 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
+using LicenseManager = Brinevex.Realm.Client.LicenseManager;
 
 namespace Brinevex.Pos.Feedback.ViewModels
 {

@@ -6,7 +6,7 @@ namespace Brinevex.Pos.Presentation.Views.Partials
 {
     /// <summary>
     /// The main screen's menu, shared by the touch and keyboard layouts: the plugins of the
-    /// "FlyoutTop" region, then the screen's own ways out.
+    /// "FlyoutTop" region, the screen's own ways out, then the plugins of the "Flyout" region.
     /// </summary>
     public partial class MainMenu : UserControl
     {
