@@ -57,12 +57,20 @@ namespace Brinevex.Pos.Presentation.Views
             else
             {
                 resetPasswordButton.Visibility = Visibility.Collapsed;
+                cancelButton.Visibility = Visibility.Visible;
             }
 
             SetLogo();
+            Activate();
+        }
 
-            // A wrong password comes back to this page with the error its check set.
-            errorMessage.Text = workflow?.GetVariable<string>("ErrorMessage");
+        /// <summary>
+        /// A wrong password requests this page again: it shows the error its check set.
+        /// </summary>
+        public override void Activate()
+        {
+            passwordBox.Clear();
+            errorMessage.Text = BrinevexContainer.Resolve<WorkflowExecutor>().Current?.GetVariable<string>("ErrorMessage");
         }
 
         private void SetLogo()
@@ -95,6 +103,11 @@ namespace Brinevex.Pos.Presentation.Views
         private void OnResetPassword(object sender, RoutedEventArgs e)
         {
             ((WorkflowViewModel)this.DataContext).OnContinue("ResetPassword");
+        }
+
+        private void OnCancel(object sender, RoutedEventArgs e)
+        {
+            ((WorkflowViewModel)this.DataContext).OnAbort();
         }
     }
 }
