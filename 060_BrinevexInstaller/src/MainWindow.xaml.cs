@@ -15,6 +15,8 @@ namespace Brinevex.Installer
         public MainWindow()
         {
             InitializeComponent();
+
+            DataContext = new MainViewModel();
         }
 
         /// <summary>
@@ -38,6 +40,11 @@ namespace Brinevex.Installer
             // browser; Handled stops any further navigation.
             System.Diagnostics.Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
             e.Handled = true;
+        }
+
+        private void OnUpdates(object sender, RoutedEventArgs e)
+        {
+            new UpdaterWindow { Owner = this, DataContext = new UpdaterWindowViewModel { AvailableUpdates = ViewModel.GetAvailableUpdates() } }.ShowDialog();
         }
 
         private void OnUninstall(object sender, RoutedEventArgs e)

@@ -64,5 +64,15 @@ namespace Brinevex.Installer.Models
         public object Icon { get; set; }
 
         public string Version { get; set; }
+
+        /// <summary>
+        /// The module's folder name under Modules, which names its files and its updates.
+        /// </summary>
+        public string ModuleName => System.IO.Path.GetFileName(Path);
+
+        /// <summary>
+        /// The newer version that the update source offers, if any.
+        /// </summary>
+        public Brinevex.Realm.Models.Update Update { get; set; }
     }
 }

@@ -12,5 +12,16 @@ namespace Brinevex.Installer.Properties {
                 return defaultInstance;
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string UpdateSource {
+            get {
+                return ((string)(this["UpdateSource"]));
+            }
+            set {
+                this["UpdateSource"] = value;
+            }
+        }
     }
 }

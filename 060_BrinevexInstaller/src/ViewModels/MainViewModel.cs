@@ -1,5 +1,6 @@
 using Brinevex.Common.Text;
 using Brinevex.Installer.Models;
+using Brinevex.Installer.Updates;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -303,24 +304,7 @@ namespace Brinevex.Installer.ViewModels
 
             try
             {
-                foreach (var item in items)
-                {
-                    // Each item leaves Items only after its folder and dependencies are deleted.
-                    // If a delete throws, the loop stops: items already processed are gone from
-                    // the list, while the failing item and later ones stay listed.
-                    Directory.Delete(item.Path, true);
-
-                    if (item.Dependencies?.Any() == true)
-                    {
-                        // Dependency folders that are already gone are skipped.
-                        foreach (var directory in item.Dependencies.Where(x => Directory.Exists(x)))
-                        {
-                            Directory.Delete(directory, true);
-                        }
-                    }
-
-                    Items.Remove(item);
-                }
+                Remove(items);
 
                 MessageBox.Show("Selected plugins uninstalled successfully.", "Uninstall complete", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
@@ -333,6 +317,47 @@ namespace Brinevex.Installer.ViewModels
             // was removed.
             OnPropertyChanged(nameof(SelectedModules));
             OnPropertyChanged(nameof(this.SelectedModulesCount));
+        }
+
+        /// <summary>
+        /// Deletes each module's folder and its dependencies' folders.
+        /// </summary>
+        internal void Remove(IEnumerable<ApplicationModule> items)
+        {
+            foreach (var item in items)
+            {
+                // Each item leaves Items only after its folder and dependencies are deleted.
+                // If a delete throws, the loop stops: items already processed are gone from
+                // the list, while the failing item and later ones stay listed.
+                Directory.Delete(item.Path, true);
+
+                if (item.Dependencies?.Any() == true)
+                {
+                    // Dependency folders that are already gone are skipped.
+                    foreach (var directory in item.Dependencies.Where(x => Directory.Exists(x)))
+                    {
+                        Directory.Delete(directory, true);
+                    }
+                }
+
+                Items.Remove(item);
+            }
+        }
+
+        /// <summary>
+        /// The listed modules for which the update source (the UpdateSource setting) offers a
+        /// newer version, each with that Update.
+        /// </summary>
+        public List<ApplicationModule> GetAvailableUpdates()
+        {
+            var server = new UpdateServer(Properties.Settings.Default.UpdateSource);
+
+            foreach (var module in _items ?? Enumerable.Empty<ApplicationModule>())
+            {
+                module.Update = server.GetUpdate(module.ModuleName, module.Version);
+            }
+
+            return _items?.Where(x => x.Update != null).ToList() ?? new List<ApplicationModule>();
         }
 
         public bool IsBusy

@@ -2,8 +2,10 @@ using Brinevex.Common.Logging;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Windows;
 
 namespace Brinevex.Pos.Common.Helpers
@@ -60,6 +62,19 @@ namespace Brinevex.Pos.Common.Helpers
             };
 
             worker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// The MD5 hash of the file's content as lower-case hex, the form in which an update
+        /// gives the hash its file must have.
+        /// </summary>
+        public static string GetMD5HashFor(string fileName)
+        {
+            using (var md5 = MD5.Create())
+            using (var stream = File.OpenRead(fileName))
+            {
+                return Convert.ToHexString(md5.ComputeHash(stream)).ToLowerInvariant();
+            }
         }
     }
 }
