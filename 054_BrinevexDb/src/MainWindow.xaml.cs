@@ -1,5 +1,5 @@
 using System.Windows;
-using Brinevex.Db;
+using Brinevex.Db.ViewModels;
 
 namespace Brinevex.Db
 {
@@ -12,6 +12,8 @@ namespace Brinevex.Db
         {
             // Loads the XAML layout; must run before touching any named elements.
             InitializeComponent();
+
+            DataContext = new MainViewModel();
         }
     }
 }

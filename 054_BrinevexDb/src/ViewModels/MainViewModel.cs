@@ -198,7 +198,7 @@ namespace Brinevex.Db.ViewModels
             ExecuteQuery(sql);
             System.Threading.Thread.Sleep(100);
 
-            ExecuteQuery(Properties.Resources.T1.Replace("[Path]", f.fm));
+            ExecuteQuery(Properties.Resources.T1.Replace("[Path]", DatabaseName));
 
             Message = "Creating log device...";
             ExecuteQuery(Properties.Resources.T2.Replace("[DatabaseName]", DatabaseName));
