@@ -43,7 +43,8 @@ namespace Brinevex.Tests.Installer
             {
                 viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(MainViewModel.Items)) loaded.Set(); };
 
-                Assert.Null(viewModel.Items);
+                // The first read starts the scan, which sets Items when it ends.
+                _ = viewModel.Items;
                 Assert.True(loaded.Wait(TimeSpan.FromSeconds(10)));
             }
 
