@@ -1,6 +1,5 @@
 using System.Windows;
 using Brinevex.Common.Logging;
-using Brinevex.Common.IO;
 
 namespace Brinevex.Pos.Management.PaymentTypes
 {

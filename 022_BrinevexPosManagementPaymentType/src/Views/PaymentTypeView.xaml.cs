@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ValidationResult = Brinevex.Pos.Core.Models.ValidationResult;
 
 namespace Brinevex.Pos.Management.PaymentTypes.Views
 {

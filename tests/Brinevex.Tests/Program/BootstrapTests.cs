@@ -118,7 +118,8 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
+            var modules = new[] { "Brinevex.Pos.Management", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Print", "Brinevex.Storage.Local" };
+            Assert.Equal(modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false)).OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 
         private static List<string> Select(string database, string sql)

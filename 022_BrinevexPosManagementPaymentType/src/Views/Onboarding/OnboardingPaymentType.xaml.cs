@@ -1,7 +1,4 @@
-using Brinevex.Pos.Core.Mvvm;
-using Brinevex.Pos.Core.Services;
 using Brinevex.Pos.Management.Core;
-using Brinevex.Pos.Management.Core.Views;
 using Brinevex.Pos.Management.PaymentTypes.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

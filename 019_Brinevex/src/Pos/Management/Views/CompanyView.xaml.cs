@@ -1,4 +1,3 @@
-using Brinevex.Management.Views;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;

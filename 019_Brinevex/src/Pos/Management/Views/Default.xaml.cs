@@ -1,9 +1,10 @@
 using Brinevex.Common.Logging;
 using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Modularity.Infrastructure.Menu;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.Facade;
 using Brinevex.Pos.Management.Core;
 using Brinevex.Pos.Presentation.Views;
 using Brinevex.Pos.ViewModels;
@@ -28,6 +29,11 @@ namespace Brinevex.Pos.Management.Views
         {
             this.InitializeComponent();
 
+            // One tab for each management plugin whose access key the user holds
+            this.tabControlMain.ItemsSource = BrinevexContainer.Resolve<ItemsLocator>()
+                .GetItems<IManagementPlugin>(x => !x.Type.IsAbstract && !x.Type.IsInterface && typeof(IManagementPlugin).IsAssignableFrom(x.Type) && IsAccessible(x.Type))
+                .OrderBy(x => x.DisplayIndex).ToList();
+
             // Dialog handling
             EventAggregator.Instance.GetEvent<DialogViewEvent>().Subscribe(this.OnDialogRequest);
             this.tabControlMain.SelectionChanged += this.OnTabItemChanged;
@@ -42,6 +48,13 @@ namespace Brinevex.Pos.Management.Views
             {
                 AddGuidedTour();
             }), System.Windows.Threading.DispatcherPriority.ContextIdle);
+        }
+
+        private static bool IsAccessible(Type type)
+        {
+            var accessKey = type.GetCustomAttribute<AccessKeyAttribute>();
+
+            return accessKey == null || Singleton<UserFacade>.Instance.IsAuthorized(accessKey.Key);
         }
 
         private void AddGuidedTour()
@@ -162,7 +175,7 @@ namespace Brinevex.Pos.Management.Views
 
                     if (this.dialogContentPresenter.Content is FrameworkElement el &&
                         el.DataContext is ViewModelBase vm &&
-                        !(el.DataContext is Pos.Management.ViewModels.ManagementViewModel))
+                        !(el.DataContext is Pos.Management.ViewModels.ManagementViewModelBase))
                     {
                         vm.Dispose();
                     }
@@ -182,6 +195,11 @@ namespace Brinevex.Pos.Management.Views
         protected override void OnPageUnloaded()
         {
             base.OnPageUnloaded();
+
+            foreach (var plugin in this.tabControlMain.Items.OfType<IManagementPlugin>())
+            {
+                plugin.Close();
+            }
 
             this.tabControlMain.SelectionChanged -= this.OnTabItemChanged;
             EventAggregator.Instance.GetEvent<DialogViewEvent>().Unsubscribe(this.OnDialogRequest);
