@@ -1,5 +1,6 @@
 using Brinevex.Common.Text;
 using Brinevex.Pos.Core;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -32,9 +33,15 @@ namespace Brinevex.Pos.ViewModels
 
         public bool IsValid => Error == null;
 
+        /// <summary>
+        /// Names of properties that are required beside those marked with RequiredAttribute; a view
+        /// model adds and removes them as its state changes.
+        /// </summary>
+        protected List<string> RequiredFields { get; } = new List<string>();
+
         private string Validate(PropertyInfo property)
         {
-            if (!property.IsDefined(typeof(RequiredAttribute), true) || property.GetIndexParameters().Length > 0)
+            if (!(property.IsDefined(typeof(RequiredAttribute), true) || RequiredFields.Contains(property.Name)) || property.GetIndexParameters().Length > 0)
             {
                 return null;
             }
