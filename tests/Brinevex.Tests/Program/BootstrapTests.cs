@@ -118,7 +118,7 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            var modules = new[] { "Brinevex.Pos.Management", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Print", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.Management", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Print", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
             Assert.Equal(modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false)).OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 
