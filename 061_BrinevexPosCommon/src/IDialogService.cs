@@ -13,7 +13,11 @@ namespace Brinevex.Pos.Common
         Question,
         Warning,
         Error,
-        Information
+        Information,
+        /// <summary>
+        /// A question whose yes destroys something, such as a delete.
+        /// </summary>
+        Negative
     }
 
     public interface IDialogService

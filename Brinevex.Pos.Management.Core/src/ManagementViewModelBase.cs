@@ -1,3 +1,6 @@
+using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common.Events;
+using Brinevex.Pos.Core;
 using Brinevex.Pos.ViewModels;
 
 namespace Brinevex.Pos.Management.ViewModels
@@ -8,5 +11,17 @@ namespace Brinevex.Pos.Management.ViewModels
     /// </summary>
     public abstract class ManagementViewModelBase : ViewModelBase
     {
+        /// <summary>
+        /// Shows the view in the management screen's dialog under the title.
+        /// </summary>
+        protected void OpenView(string title, object view)
+        {
+            EventAggregator.Instance.GetEvent<DialogViewEvent>().Publish(new DialogViewPayload { Title = title, Content = view });
+        }
+
+        protected void ToggleKeyboard(bool isVisible, bool canClose, bool isUpperCase)
+        {
+            EventAggregator.Instance.GetEvent<KeyboardEvent>().Publish(new KeyboardVisibilityPayload(isVisible, canClose) { IsUpperCase = isUpperCase });
+        }
     }
 }

@@ -5,7 +5,6 @@ using Brinevex.Pos.Common.Extensions;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
-using Brinevex.Pos.Facade.FacadeModels;
 using Brinevex.Pos.Management;
 using Brinevex.Pos.Management.Core;
 using Brinevex.Pos.Management.Customers;

@@ -3,7 +3,6 @@ using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common.Extensions;
 using Brinevex.Pos.Core;
-using Brinevex.Pos.Core.Extensions;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;

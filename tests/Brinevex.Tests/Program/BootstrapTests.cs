@@ -118,8 +118,10 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.Management", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Print", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
-            Assert.Equal(modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false)).OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
+            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Print", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
+                .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false));
+            Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 
         private static List<string> Select(string database, string sql)
