@@ -116,6 +116,26 @@ namespace Brinevex.Pos.Facade
             Service.DeleteTax(tax);
         }
 
+        public IEnumerable<VATRate> GetVATRates()
+        {
+            return Service.GetVATRates();
+        }
+
+        public VATRate GetVATRate(object uid)
+        {
+            return Service.GetVATRate(uid);
+        }
+
+        public void SaveVATRate(VATRate rate)
+        {
+            Service.SaveVATRate(rate);
+        }
+
+        public void DeleteVATRate(VATRate rate)
+        {
+            Service.DeleteVATRate(rate);
+        }
+
         public string GetNextCode()
         {
             return Service.GetNextCode();

@@ -1,11 +1,12 @@
 namespace Brinevex.Pos.Core
 {
     /// <summary>
-    /// Where a sales document originated: the cash register or management.
+    /// Where a sales document originated: the cash register, management, or an import.
     /// </summary>
     public enum DocumentSource
     {
         CashRegister,
-        Management
+        Management,
+        Import
     }
 }

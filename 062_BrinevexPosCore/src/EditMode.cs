@@ -2,7 +2,7 @@ namespace Brinevex.Pos.Core
 {
     /// <summary>
     /// Create is the default value, so an unset EditMode means creating. New and Add are other
-    /// names of Create.
+    /// names of Create, Updated of Edit and Deleted of Delete.
     /// </summary>
     public enum EditMode
     {
@@ -10,6 +10,8 @@ namespace Brinevex.Pos.Core
         Edit,
         Delete,
         New = Create,
-        Add = Create
+        Add = Create,
+        Updated = Edit,
+        Deleted = Delete
     }
 }

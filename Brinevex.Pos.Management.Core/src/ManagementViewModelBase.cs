@@ -19,7 +19,7 @@ namespace Brinevex.Pos.Management.ViewModels
             EventAggregator.Instance.GetEvent<DialogViewEvent>().Publish(new DialogViewPayload { Title = title, Content = view });
         }
 
-        protected void ToggleKeyboard(bool isVisible, bool canClose, bool isUpperCase)
+        protected void ToggleKeyboard(bool isVisible, bool canClose = true, bool isUpperCase = false)
         {
             EventAggregator.Instance.GetEvent<KeyboardEvent>().Publish(new KeyboardVisibilityPayload(isVisible, canClose) { IsUpperCase = isUpperCase });
         }

@@ -145,6 +145,17 @@ namespace Brinevex.Pos.Facade.Services
         IEnumerable<Tax> GetTaxes();
 
         /// <summary>
+        /// The VAT rates, one by its Uid, and saving (inserted when it has no Uid) and deleting one.
+        /// </summary>
+        IEnumerable<VATRate> GetVATRates();
+
+        VATRate GetVATRate(object uid);
+
+        void SaveVATRate(VATRate rate);
+
+        void DeleteVATRate(VATRate rate);
+
+        /// <summary>
         /// Saves the product.
         /// </summary>
         /// <param name="product">Product</param>

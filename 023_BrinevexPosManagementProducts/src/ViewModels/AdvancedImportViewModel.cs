@@ -731,7 +731,9 @@ namespace Brinevex.Pos.Management.Products.ViewModels
 
         private bool IsColumnSelected(string columnName)
         {
-            return columnsDictionary[columnName].IsSelected;
+            // Quantity is offered only by a products import plugin (the stock module); without
+            // it the column counts as not selected.
+            return columnsDictionary.TryGetValue(columnName, out var column) && column.IsSelected;
         }
 
         private bool CheckFileAndNotifyIfMissing()

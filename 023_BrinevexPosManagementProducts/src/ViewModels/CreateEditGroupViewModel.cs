@@ -6,7 +6,6 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Core.Validation;
 using Brinevex.Pos.Facade.Services;
-using Brinevex.Pos.Management.Core.Common.Events;
 using Brinevex.Pos.Management.Products.Views;
 using Brinevex.Pos.ViewModels;
 using Microsoft.Win32;
@@ -47,7 +46,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
             ClearImage = new RelayCommand((x) => OnClearImage(), (x) => ProductGroup?.HasImage == true);
         }
 
-        [Core.RequiredAttribute]
+        [Pos.Core.RequiredAttribute]
         public string Name
         {
             get

@@ -1,4 +1,3 @@
-using Brinevex.Common.Extensions;
 using Brinevex.Common.Helpers;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
@@ -7,7 +6,6 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Core.Models.Import;
 using Brinevex.Pos.Facade;
-using Brinevex.Pos.Management.Core.Common.Events;
 using Brinevex.Pos.ViewModels;
 using Microsoft.VisualBasic.FileIO;
 using System;

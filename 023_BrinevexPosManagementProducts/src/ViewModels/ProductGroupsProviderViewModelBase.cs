@@ -1,4 +1,5 @@
 using Brinevex.Common.Text;
+using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Management.ViewModels;
@@ -157,7 +158,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
         /// </summary>
         private IEnumerable<ProductEntityViewModelBase> GetChildGroups(ProductGroupViewModel parent)
         {
-            foreach (var group in parent.ProductGroup.Items.Where(x => x.IsGroup))
+            foreach (ProductGroup group in parent.ProductGroup.Items.Where(x => x.IsGroup))
             {
                 var viewModel = new ProductGroupViewModel(group)
                 {

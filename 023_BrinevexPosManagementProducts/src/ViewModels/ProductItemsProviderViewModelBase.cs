@@ -90,7 +90,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
                 return;
             }
 
-            foreach (var product in group.ProductGroup.Items.Where(x => !x.IsGroup))
+            foreach (Product product in group.ProductGroup.Items.Where(x => !x.IsGroup))
             {
                 group.Items.Add(new ProductViewModel(product)
                 {

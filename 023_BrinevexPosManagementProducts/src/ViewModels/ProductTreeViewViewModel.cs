@@ -1,4 +1,5 @@
 using Brinevex.Common.Helpers;
+using Brinevex.Common.Text;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;

@@ -13,7 +13,6 @@ using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Management.Core;
 using Brinevex.Pos.Management.Products.Views;
 using Brinevex.Pos.Management.Products.Views.Dialogs;
-using Brinevex.Pos.Management.Services;
 using Brinevex.Pos.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -18,6 +18,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Report = FastReport.Report;
 
 namespace Brinevex.Pos.Management.Products.Views
 {

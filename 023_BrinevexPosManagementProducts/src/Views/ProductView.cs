@@ -59,7 +59,7 @@ namespace Brinevex.Pos.Management.Products.Views
                 {
                     // Only removals need hooking: a removed fixed tax lowers the minimum
                     // tax-inclusive price, so the rule has to be rebuilt.
-                    this.taxesItemsControl.Items.CollectionChanged += OnTaxCollectionChanged;
+                    ((INotifyCollectionChanged)this.taxesItemsControl.Items).CollectionChanged += OnTaxCollectionChanged;
                 }
 
                 var ageRestrictionBinding = new Binding("Product.AgeRestriction")
@@ -174,7 +174,7 @@ namespace Brinevex.Pos.Management.Products.Views
             // application property, so it is not offered again.
             Session.Set("GuidedTour.Management.Products.Add", false);
 
-            BrinevexContainer.Resolve<IApplicationService>().AddProperty(new Core.Models.ApplicationProperty("GuidedTour.Management.Products.Add", "1"));
+            BrinevexContainer.Resolve<IApplicationService>().AddProperty(new Pos.Core.Models.ApplicationProperty("GuidedTour.Management.Products.Add", "1"));
 
             var guidedTour = (e.Source as GuidedTour);
 
@@ -215,7 +215,7 @@ namespace Brinevex.Pos.Management.Products.Views
                 tour.Finished -= OnTourClosedOrFinished;
             }
 
-            this.taxesItemsControl.Items.CollectionChanged -= OnTaxCollectionChanged;
+            ((INotifyCollectionChanged)this.taxesItemsControl.Items).CollectionChanged -= OnTaxCollectionChanged;
 
             this.viewModel.Dispose();
         }

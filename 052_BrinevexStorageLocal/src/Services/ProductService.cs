@@ -21,6 +21,7 @@ namespace Brinevex.Storage.Local.Services
         private ProductGroupRepository productGroupRepository;
         private ProductRepository productRepository;
         private TaxRepository taxRateRepository;
+        private VATRateRepository vatRateRepository;
 
         public ProductService() : base()
         {
@@ -37,6 +38,7 @@ namespace Brinevex.Storage.Local.Services
             this.productGroupRepository = InitializeRepository<ProductGroupRepository>();
             this.productRepository = InitializeRepository<ProductRepository>();
             this.taxRateRepository = InitializeRepository<TaxRepository>();
+            this.vatRateRepository = InitializeRepository<VATRateRepository>();
         }
 
         /// <summary>
@@ -358,6 +360,29 @@ namespace Brinevex.Storage.Local.Services
         public void DeleteTax(Tax tax)
         {
             this.taxRateRepository.Delete(tax.Id);
+        }
+
+        public IEnumerable<VATRate> GetVATRates()
+        {
+            return this.vatRateRepository.All();
+        }
+
+        public VATRate GetVATRate(object uid)
+        {
+            return this.vatRateRepository.GetById(uid);
+        }
+
+        public void SaveVATRate(VATRate rate)
+        {
+            if (rate.Uid == null)
+                this.vatRateRepository.Insert(rate);
+            else
+                this.vatRateRepository.Update(rate);
+        }
+
+        public void DeleteVATRate(VATRate rate)
+        {
+            this.vatRateRepository.Delete(rate.Uid);
         }
 
         public void SaveTax(Tax tax)

@@ -25,5 +25,14 @@ namespace Brinevex.Pos.Common.Extensions
         {
             return parent.FindVisualChildren<T>().FirstOrDefault();
         }
+
+        /// <summary>
+        /// True when the element or one of its descendants shows a validation error, such as a
+        /// value its binding could not convert.
+        /// </summary>
+        public static bool HasValidationErrors(this DependencyObject element)
+        {
+            return System.Windows.Controls.Validation.GetHasError(element) || element.FindVisualChildren<DependencyObject>().Any(System.Windows.Controls.Validation.GetHasError);
+        }
     }
 }

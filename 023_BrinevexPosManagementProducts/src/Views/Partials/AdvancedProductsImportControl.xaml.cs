@@ -2,6 +2,10 @@ using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Pos.Presentation;
 using Microsoft.Win32;
+using Brinevex.Common.Text;
+using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,7 +14,8 @@ namespace Brinevex.Pos.Management.Products.Views.Partials
     /// <summary>
     /// Interaction logic for AdvancedProductsImportControl.xaml
     /// </summary>
-    public partial class AdvancedProductsImportControl : UserControl
+    [Region(Constants.REGION_IMPORT_PRODUCTS)]
+    public partial class AdvancedProductsImportControl : UserControl, IVisualPlugin
     {
         AdvancedImportViewModel ViewModel
         {
@@ -22,6 +27,14 @@ namespace Brinevex.Pos.Management.Products.Views.Partials
         public AdvancedProductsImportControl()
         {
             InitializeComponent();
+        }
+
+        public string DisplayName => TranslationService.GetTranslation("Management.Products.Import.Advanced");
+
+        public int DisplayIndex => 10;
+
+        public void Initialize()
+        {
         }
 
         private void OnSelectFile(object sender, RoutedEventArgs e)

@@ -1,6 +1,10 @@
 using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Pos.Presentation;
 using Microsoft.Win32;
+using Brinevex.Common.Text;
+using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,11 +13,20 @@ namespace Brinevex.Pos.Management.Products.Views.Partials
     /// <summary>
     /// Interaction logic for ImportProductsControl.xaml
     /// </summary>
-    public partial class ImportProductsControl : UserControl
+    [Region(Constants.REGION_IMPORT_PRODUCTS)]
+    public partial class ImportProductsControl : UserControl, IVisualPlugin
     {
         public ImportProductsControl()
         {
             InitializeComponent();
+        }
+
+        public string DisplayName => TranslationService.GetTranslation("Management.Products.Import.Csv");
+
+        public int DisplayIndex => 0;
+
+        public void Initialize()
+        {
         }
 
         private void OnSelectFile(object sender, RoutedEventArgs e)

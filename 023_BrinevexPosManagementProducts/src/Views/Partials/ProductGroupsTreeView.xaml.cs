@@ -1,6 +1,5 @@
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
-using Brinevex.Pos.Presentation.Input;
 using System.Windows;
 using System.Windows.Controls;
 
