@@ -1,7 +1,6 @@
 using Brinevex.Pos.Core;
 using System.Configuration;
 using System.Xml.Serialization;
-using Brinevex.Common.Globalization;
 using Brinevex.Common.Text;
 
 namespace Brinevex.Pos.Management.Documents

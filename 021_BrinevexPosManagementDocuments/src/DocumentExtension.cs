@@ -7,7 +7,6 @@ using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Management.Documents.Views;
-using Brinevex.Pos.Common.ViewModel;
 using System.Windows;
 using Brinevex.Pos.Common.Helpers;
 using System.Reflection;
@@ -16,9 +15,6 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.ViewModels;
-using Brinevex.Common.Diagnostic;
-using Brinevex.Management.Common.Views;
-using Brinevex.Pos.Management.Documents.Models;
 using Brinevex.Pos.Management.Documents.Helpers;
 
 namespace Brinevex.Pos.Management.Documents

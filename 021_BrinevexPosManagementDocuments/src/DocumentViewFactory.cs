@@ -1,6 +1,5 @@
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Documents;
-using Brinevex.Pos.Management.Documents.Models;
 
 namespace Brinevex.Pos.Management.Documents
 {
@@ -14,9 +13,9 @@ namespace Brinevex.Pos.Management.Documents
         {
             switch(document.DocumentType.EditorType)
             {
-                case Core.EditorType.Stocktake:
+                case Pos.Core.EditorType.Stocktake:
                     return new Views.InventoryCountView(document);
-                case Core.EditorType.CreditNote:
+                case Pos.Core.EditorType.CreditNote:
                     return new Views.LossAndDamageDocumentView(document);
                 default:
                     return new Views.DocumentView(document);

@@ -1,10 +1,6 @@
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
-using Brinevex.Modularity.Resources.Service;
 using Brinevex.Pos.Common;
-using Brinevex.Pos.Common.ContactAutocomplete.Providers;
-using Brinevex.Pos.Core.Services;
-using Brinevex.Pos.Management.Documents.Contacts;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Markup;

@@ -1,4 +1,3 @@
-using Brinevex.Common.Identification;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Core.Models;
 

@@ -14,7 +14,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
     {
         private bool _isSelected;
 
-        public DocumentDisplayViewModel(Core.Models.Document document)
+        public DocumentDisplayViewModel(Pos.Core.Models.Document document)
         {
             this.Document = document;
         }

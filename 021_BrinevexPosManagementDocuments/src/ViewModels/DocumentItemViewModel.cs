@@ -209,7 +209,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             {
                 if (this.Item != null)
                 {
-                    return this.Item.Discount.DiscountType == Core.DiscountType.Fixed ? this.CurrencySymbol : "%";
+                    return this.Item.Discount.DiscountType == Pos.Core.DiscountType.Fixed ? this.CurrencySymbol : "%";
                 }
 
                 return "%";

@@ -1,7 +1,7 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Pos.Common.Views;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Documents.Views.Dialogs;
 using Brinevex.Pos.Management.Core;
 using Brinevex.Pos.Management.Documents.ViewModels;
 using Brinevex.Pos.Management.Documents.Views.Dialogs;
@@ -21,12 +21,10 @@ using Brinevex.Common.Text;
 using Brinevex.Pos.Common;
 using System.Reflection;
 using Brinevex.Pos.Facade.Services;
-using Brinevex.Pos.Util.Helpers;
 using System.Windows.Threading;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Brinevex.Pos.Common.Views.Dialogs;
 
 namespace Brinevex.Pos.Management.Documents.Views
 {

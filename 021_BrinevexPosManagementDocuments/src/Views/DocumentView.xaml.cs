@@ -1,3 +1,5 @@
+using Brinevex.Pos.Management.Documents.Helpers;
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;

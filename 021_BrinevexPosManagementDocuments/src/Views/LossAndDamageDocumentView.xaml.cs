@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -16,7 +17,6 @@ using Brinevex.Pos.Management.Products.Views.Partials;
 using Brinevex.Pos.ViewModels;
 using Brinevex.Wpf.Toolkit.Controls;
 using Keyboard = System.Windows.Input.Keyboard;
-using MessageBox = Brinevex.Pos.Presentation.Services.MessageBox;
 
 namespace Brinevex.Pos.Management.Documents.Views
 {

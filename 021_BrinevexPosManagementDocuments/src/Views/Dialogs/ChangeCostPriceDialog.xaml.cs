@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Pos.Management.Documents.ViewModels;
 using Brinevex.Pos.Core;
 using System;

@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Documents.ViewModels;
@@ -8,7 +9,7 @@ using System.Windows.Threading;
 
 namespace Brinevex.Pos.Management.Documents.Views.Dialogs
 {
-    [Core.MapType(typeof(ISelectDocumentTypeDialog))]
+    [Pos.Core.MapType(typeof(ISelectDocumentTypeDialog))]
     public partial class SelectDocumentType : ModalDialog, ISelectDocumentTypeDialog
     {
         public SelectDocumentType() : base()

@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

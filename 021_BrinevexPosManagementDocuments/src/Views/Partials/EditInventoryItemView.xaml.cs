@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Documents.ViewModels;

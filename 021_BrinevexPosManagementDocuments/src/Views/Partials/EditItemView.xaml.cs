@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
@@ -30,6 +31,8 @@ namespace Brinevex.Pos.Management.Documents.Views.Partials
         /// </summary>
         private Dictionary<string, object> extraData;
         private List<IDocumentItemPlugin> _plugins;
+
+        private List<IDocumentItemPlugin> Plugins => _plugins ?? (_plugins = BrinevexContainer.Resolve<ItemsLocator>().GetItems<IDocumentItemPlugin>().ToList());
         private static readonly ILogger logger = LoggerFactory.GetLogger(typeof(EditDocumentItemView));
 
         private Document document;

@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Events;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;

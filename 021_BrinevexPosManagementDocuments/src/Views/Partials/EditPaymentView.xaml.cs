@@ -1,3 +1,4 @@
+using Brinevex.Pos.Management.Documents.Helpers;
 using Brinevex.Pos.Core;
 using System;
 using System.Windows;
