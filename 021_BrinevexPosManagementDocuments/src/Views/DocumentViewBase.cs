@@ -12,7 +12,6 @@ using Brinevex.Wpf.Toolkit.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,7 +24,7 @@ namespace Brinevex.Pos.Management.Documents.Views
     /// markup), saving, adding an item for a chosen product and editing the selected one in the
     /// flyout, the stock date, the tab header (its number, marked while unsaved) and closing.
     /// </summary>
-    public abstract class DocumentViewBase : UserControl, IDocumentView
+    public abstract class DocumentViewBase : UserControl, IDocumentView, IDisposable
     {
         private List<IDocumentItemExtraDataHandler> extraDataHandlers;
 
@@ -220,7 +219,8 @@ namespace Brinevex.Pos.Management.Documents.Views
         }
 
         /// <summary>
-        /// Unsaved changes are saved, dropped or keep the tab open, as the user answers.
+        /// Unsaved changes are saved, dropped or keep the tab open, as the user answers; the
+        /// documents screen disposes the view once its tab closes.
         /// </summary>
         public bool Close()
         {
@@ -235,12 +235,12 @@ namespace Brinevex.Pos.Management.Documents.Views
                 }
             }
 
-            if (!DesignerProperties.GetIsInDesignMode(this))
-            {
-                OnDispose();
-            }
-
             return true;
+        }
+
+        public void Dispose()
+        {
+            OnDispose();
         }
 
         private void RemoveSelectedItem()

@@ -57,6 +57,33 @@ namespace Brinevex.Tests.Management
         }
 
         /// <summary>
+        /// A purchase at another cost gives the product that cost (before tax); with the
+        /// documents' default settings the sale price stays and the markup follows.
+        /// </summary>
+        [Fact]
+        public void PurchaseAtAnotherCostChangesTheProductsCostAndMarkup()
+        {
+            using (var till = new Till())
+            {
+                var editor = NewDocument(till, "PUR");
+                var item = editor.CreateItem(till.Product("Oil", 20m, 10m));
+                item.Price = 11m;
+                editor.AddItem(item);
+                Assert.True(editor.Save());
+
+                var changed = editor.GetChangedCostPrices();
+                Assert.Equal(10m, changed.Single().Cost);
+
+                editor.ChangeCostPrices(changed);
+
+                var oil = till.Products.GetProduct(item.Product.Id);
+                Assert.Equal(10m, oil.Cost);
+                Assert.Equal(20m, oil.Price);
+                Assert.Equal(100m, oil.Markup);
+            }
+        }
+
+        /// <summary>
         /// A new document shows the next number of its type; saving one moves that type on, and
         /// another type counts on its own.
         /// </summary>
