@@ -207,6 +207,38 @@ namespace Brinevex.Networking.Services
             return taxRepository.GetById(id);
         }
 
+        // Pro keeps its VAT rates as its taxes.
+        public IEnumerable<VATRate> GetVATRates()
+        {
+            return GetTaxes().Select(ToVATRate).ToList();
+        }
+
+        public VATRate GetVATRate(object uid)
+        {
+            var tax = GetTax(uid);
+
+            return tax == null ? null : ToVATRate(tax);
+        }
+
+        public void SaveVATRate(VATRate rate)
+        {
+            var tax = rate.Uid == null ? new Tax { IsEnabled = true } : GetTax(rate.Uid);
+
+            tax.Name = rate.Name;
+            tax.Code = rate.Code;
+            tax.Rate = rate.Rate;
+            SaveTax(tax);
+
+            rate.Uid = tax.Id;
+        }
+
+        public void DeleteVATRate(VATRate rate)
+        {
+            taxRepository.Delete(rate.Uid);
+        }
+
+        private static VATRate ToVATRate(Tax tax) => new VATRate { Uid = tax.Id, Name = tax.Name, Code = tax.Code, Rate = tax.Rate };
+
         /// <summary>
         /// Imports product instances to database.
         /// </summary>

@@ -126,7 +126,10 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.EInvoice.Ksa.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Email.Reporting.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Email", "Brinevex.Pos.Email.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Feedback", "Brinevex.Pos.Feedback.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Pos.Updater", "Brinevex.Pos.Updater.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
+            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.Email", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Feedback", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.Print", "Brinevex.Pos.Updater", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
+                .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false));
+            Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 
         /// <summary>
