@@ -153,7 +153,7 @@ namespace Brinevex.Export
                     string.Join("|", item.Barcodes),
                     item.MeasurementUnit?.Name,
                     ToNumberString(item.Cost),
-                    ToNumberString(item.Margin),
+                    ToNumberString(item.Markup),
                     ToNumberString(item.Price),
 
                     string.Join("|", item.Taxes.Select(x => string.Format("{0}{1}", ToNumberString(x.Rate), x.IsFixed ? "F" : string.Empty))),

@@ -65,7 +65,7 @@ namespace Brinevex.Export
         /// </summary>
         public static IEnumerable<T> Flatten<T>(IEnumerable<T> source, Func<T, IEnumerable<T>> childPropertySelector)
         {
-            return source.Flatten((itemBeingFlattened, objectsBeingFlattened) => childPropertySelector(itemBeingFlattened));
+            return Flatten(source, (itemBeingFlattened, objectsBeingFlattened) => childPropertySelector(itemBeingFlattened));
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Brinevex.Export
             // set yields. A null child set is treated as a leaf.
             return source.Concat(
                 source.Where(item => childPropertySelector(item, source) != null)
-                      .SelectMany(itemBeingFlattened => childPropertySelector(itemBeingFlattened, source).Flatten(childPropertySelector)));
+                      .SelectMany(itemBeingFlattened => Flatten(childPropertySelector(itemBeingFlattened, source), childPropertySelector)));
         }
 
         public ExportProductsResult Export()
@@ -131,7 +131,7 @@ namespace Brinevex.Export
                     }
 
                     // The import reads the file back with the same extra type, typeof(Product).
-                    Serializer.ToFile(dlg.FileName, root, typeof(Product));
+                    Serializer.ToFile(dlg.FileName, root, new[] { typeof(Product) });
 
                     result.IsCompleted = true;
 

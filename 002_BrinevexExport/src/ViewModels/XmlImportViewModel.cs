@@ -48,7 +48,7 @@ namespace Brinevex.Export.ViewModels
             {
                 worker.DoWork += (sender, e) =>
                 {
-                    var group = Serializer.FromFile<ProductGroup>(FileName, typeof(Product));
+                    var group = Serializer.FromFile<ProductGroup>(FileName, new[] { typeof(Product) });
 
                     //filter out root products; each product not inside a group wil be imported to root group
                     foreach (ProductGroup subgroup in group.Items.Where(x => x.IsGroup))

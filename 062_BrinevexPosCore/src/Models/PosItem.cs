@@ -22,8 +22,10 @@ namespace Brinevex.Pos.Core.Models
         public string Name { get; set; }
 
         /// <summary>
-        /// The group the item is in; null for a top group.
+        /// The group the item is in; null for a top group. Left out of XML, where an item stands
+        /// inside its group (the products export), so the parent is not written again.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public ProductGroup Group { get; set; }
 
         public string Color { get; set; }

@@ -126,7 +126,7 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.Email", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Feedback", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.Print", "Brinevex.Pos.Updater", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            var modules = new[] { "Brinevex.Export", "Brinevex.Pos.CashRegisters", "Brinevex.Pos.EInvoice.Ksa", "Brinevex.Pos.Email", "Brinevex.Pos.Email.Reporting", "Brinevex.Pos.Feedback", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.Print", "Brinevex.Pos.Updater", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
             var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false));
             Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
