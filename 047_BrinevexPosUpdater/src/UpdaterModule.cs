@@ -16,6 +16,7 @@ using Brinevex.Realm.Client;
 using Brinevex.Realm.Models;
 using Brinevex.Common.Logging;
 using Brinevex.Pos.Common.Helpers;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Views;
 using Brinevex.Pos.Updater.Services;
 
@@ -283,6 +284,20 @@ namespace Brinevex.Pos.Updater
             {
                 Application.Current.Shutdown();
                 Process.Start(payload.FileName, "/SILENT");
+            }
+            else
+            {
+                // A downloaded installer is offered in the update dialog; running it comes back here.
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    var dialog = BrinevexContainer.Resolve<IUpdateDialog>();
+                    dialog.Version = Path.GetFileNameWithoutExtension(payload.FileName);
+
+                    if (BrinevexContainer.Resolve<IDialogService>().ShowDialog(dialog) == true)
+                    {
+                        EventAggregator.Instance.GetEvent<UpdateEvent>().Publish(new UpdateEventPayload(true, payload.FileName));
+                    }
+                }));
             }
         }
     }

@@ -6,7 +6,8 @@ using System.Windows.Controls;
 namespace Brinevex.Pos.Presentation.Views.Partials.Settings
 {
     /// <summary>
-    /// The program's version.
+    /// The program's version, and the plugins of the "SystemSettings" region (updates, database
+    /// location).
     /// </summary>
     public partial class About : UserControl, ISettingsPlugin
     {
