@@ -35,6 +35,25 @@ namespace Brinevex.Tests.EInvoice
             return fields;
         }
 
+        /// <summary>
+        /// Runs the body with the module initialized as the program starts it, then takes its two
+        /// print handlers off the events again.
+        /// </summary>
+        private static void WithModule(Action body)
+        {
+            var module = new EInvoiceModule();
+            module.Initialize();
+            try
+            {
+                body();
+            }
+            finally
+            {
+                EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Unsubscribe((Action<LoadedReportPayload>)Delegate.CreateDelegate(typeof(Action<LoadedReportPayload>), module, "OnReportLoaded"));
+                EventAggregator.Instance.GetEvent<BeforePrintEvent>().Unsubscribe((Action<BeforePrintPayload>)Delegate.CreateDelegate(typeof(Action<BeforePrintPayload>), module, "OnBeforePrintReceipt"));
+            }
+        }
+
         [Fact]
         public void ReceiptOfASaleCarriesTheQrCodeOfSellerTaxNumberTimeTotalAndTax()
         {
@@ -52,25 +71,77 @@ namespace Brinevex.Tests.EInvoice
                 // print service publishes them (its later steps take System.Drawing, which doesn't load
                 // here); the title text object takes Windows Forms types, so it is left off.
                 Configuration<Config>.Instance.PrintDocumentTitle = false;
-                new EInvoiceModule().Initialize();
-                var template = Path.Combine(till.Db.Folder, "Receipt.frx");
-                File.WriteAllText(template, "<Report />");
-                using (var report = Report.FromFile(template))
+                WithModule(() =>
                 {
-                    var parameters = new Dictionary<string, object>();
-                    EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Publish(new LoadedReportPayload(template, report));
-                    EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = sale, Parameters = parameters, Report = report });
+                    var template = Path.Combine(till.Db.Folder, "Receipt.frx");
+                    File.WriteAllText(template, "<Report />");
+                    using (var report = Report.FromFile(template))
+                    {
+                        var parameters = new Dictionary<string, object>();
+                        EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Publish(new LoadedReportPayload(template, report));
+                        EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = sale, Parameters = parameters, Report = report });
 
-                    var barcode = (FastReport.Barcode.BarcodeObject)report.FindObject("E_INVOICE_QR_CODE");
-                    Assert.True(barcode.Visible);
-                    var value = (string)parameters["E_INVOICE_QR_CODE_GENERATED_VALUE"];
-                    var fields = Decode(value);
-                    Assert.Equal(new[] { "متجر الزاوية", "310122393500003", sale.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss"), "23" }, new[] { fields[1], fields[2], fields[3], fields[4] });
-                    // The tax as the document's unrounded tax summary gives it.
-                    Assert.Equal(3, double.Parse(fields[5], CultureInfo.InvariantCulture), 6);
-                    Assert.Equal(5, fields.Count);
+                        var barcode = (FastReport.Barcode.BarcodeObject)report.FindObject("E_INVOICE_QR_CODE");
+                        Assert.True(barcode.Visible);
+                        var value = (string)parameters["E_INVOICE_QR_CODE_GENERATED_VALUE"];
+                        var fields = Decode(value);
+                        Assert.Equal(new[] { "متجر الزاوية", "310122393500003", sale.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss"), "23" }, new[] { fields[1], fields[2], fields[3], fields[4] });
+                        // The tax as the document's unrounded tax summary gives it.
+                        Assert.Equal(3, double.Parse(fields[5], CultureInfo.InvariantCulture), 6);
+                        Assert.Equal(5, fields.Count);
+                    }
+                });
+            }
+        }
+
+        [Fact]
+        public void QrCodeOfASellerNameOverItsLimitIsHiddenAndReported()
+        {
+            using (var till = new Till())
+            {
+                BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = new string('م', 65), TaxNumber = "1", Country = new Country { Name = "Saudi Arabia", Code = "SA" } });
+                Configuration<Config>.Instance.PrintDocumentTitle = false;
+                var errors = new List<Notification>();
+                Action<Notification> shown = errors.Add;
+                EventAggregator.Instance.GetEvent<Pos.Common.Events.NotificationEvent>().Subscribe(shown);
+                try
+                {
+                    WithModule(() =>
+                    {
+                        var template = Path.Combine(till.Db.Folder, "Receipt.frx");
+                        File.WriteAllText(template, "<Report />");
+                        using (var report = Report.FromFile(template))
+                        {
+                            var parameters = new Dictionary<string, object>();
+                            EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Publish(new LoadedReportPayload(template, report));
+                            EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = new Document { Total = 1 }, Parameters = parameters, Report = report });
+
+                            // 130 bytes of UTF-8: over the 128 that the code takes.
+                            Assert.False(((FastReport.Barcode.BarcodeObject)report.FindObject("E_INVOICE_QR_CODE")).Visible);
+                            Assert.Equal(NotificationMessageType.Error, Assert.Single(errors).Type);
+                            Assert.True(parameters.ContainsKey("E_INVOICE_QR_CODE_GENERATED_VALUE"));
+                        }
+                    });
+                }
+                finally
+                {
+                    EventAggregator.Instance.GetEvent<Pos.Common.Events.NotificationEvent>().Unsubscribe(shown);
                 }
             }
+        }
+
+        [Fact]
+        public void StoredSalesAndRefundsAreReadOnlyAndOtherDocumentsAreNot()
+        {
+            var plugin = new EInvoiceDocumentEditPlugin();
+            plugin.Document = new Document { DocumentType = new DocumentType { Code = "200" } };
+            Assert.False(plugin.IsReadOnly);
+            plugin.Document = new Document { Id = 1, DocumentType = new DocumentType { Code = "220" } };
+            Assert.True(plugin.IsReadOnly);
+            Assert.NotNull(plugin.Notification);
+            plugin.Document = new Document { Id = 2, DocumentType = new DocumentType { Code = "300" } };
+            Assert.False(plugin.IsReadOnly);
+            Assert.Null(plugin.Notification);
         }
     }
 }
