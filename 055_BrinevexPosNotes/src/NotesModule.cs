@@ -1,7 +1,5 @@
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Modularity.Infrastructure.Logging;
-using Brinevex.Modularity.Infrastructure.Regions;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;

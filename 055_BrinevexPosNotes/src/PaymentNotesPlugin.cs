@@ -1,6 +1,6 @@
 using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Modularity.Infrastructure.Regions;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using System.Windows.Media;

@@ -6,7 +6,6 @@ using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Presentation.Views;
 using System;
 using System.Windows.Input;
-using Brinevex.Modularity.Infrastructure.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Pos.Core;
 

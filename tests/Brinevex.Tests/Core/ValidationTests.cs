@@ -46,6 +46,8 @@ namespace Brinevex.Tests.Core
         }
     }
 
+    // Registers its own ItemsLocator in the shared container, so it runs apart from the Till tests.
+    [Collection(Brinevex.Tests.Storage.TillCollection.Name)]
     public class ValidationTests
     {
         private class TestCatalog : ModuleCatalog

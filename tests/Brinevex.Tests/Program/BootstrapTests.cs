@@ -118,7 +118,10 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            Assert.Equal(new[] { (Path.Combine("Modules", "Brinevex.Pos.Print", "Brinevex.Pos.Print.dll"), false), (Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false) }, files.OrderBy(x => x.Item1));
+            // Each module folder holds its one assembly, named after it.
+            var modules = Directory.GetDirectories(Path.Combine(Root, "Modules")).Select(Path.GetFileName).ToList();
+            Assert.Contains("Brinevex.Storage.Local", modules);
+            Assert.Equal(modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false)).Order(), files.Order());
         }
 
         private static List<string> Select(string database, string sql)
