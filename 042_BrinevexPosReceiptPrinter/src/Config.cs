@@ -38,11 +38,11 @@ namespace Brinevex.Pos.ReceiptPrinter
     /// The enum itself is excluded from XML; it is stored as an integer through ReportsOption.
     /// </summary>
     [XmlIgnore]
-    public FiscalReports Reports { get; set; } = FiscalReports.Open | FiscalReports.Close;
+    public FiscalReports Reports { get; set; } = FiscalReports.XReport | FiscalReports.ZReport;
 
     /// <summary>
     /// Serialized under the element name PrintReports as the numeric value of the flags, so the
-    /// default Open | Close is saved as the bitwise OR of both flag values.
+    /// default XReport | ZReport is saved as the bitwise OR of both flag values.
     /// </summary>
     [XmlElement("PrintReports")]
     public int ReportsOption

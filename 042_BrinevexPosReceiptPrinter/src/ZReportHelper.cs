@@ -8,6 +8,7 @@ using Brinevex.Pos.Core.Models.Reporting;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using FastReport;
+using Report = FastReport.Report;
 
 namespace Brinevex.Pos.ReceiptPrinter
 {

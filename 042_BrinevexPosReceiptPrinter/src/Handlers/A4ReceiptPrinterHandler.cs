@@ -23,7 +23,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
 
         private const string CREDIT_PAYMENT_TEMPLATE = "CreditPaymentA4";
 
-        public override PosPrinterType PrinterType { get => PosPrinterType.Html; }
+        public override PosPrinterType PrinterType { get => PosPrinterType.A4; }
         protected override string ReceiptTemplateName => RECEIPT_TEMPLATE;
         protected override string ItemsReportTemplateName => ITEMS_REPORT_TEMPLATE;
         protected override float PaperWidth { get; }

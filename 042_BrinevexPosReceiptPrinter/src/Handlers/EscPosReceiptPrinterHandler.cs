@@ -2,6 +2,7 @@ using Brinevex.Common.Helpers;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -159,7 +160,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             {
                 if (printer.Settings.IsFormattingEnabled)
                 {
-                    printer.PrintLine("\n" + printer.WrapText(company.Name), PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.Size1 | PrintLineFormat.Size2);
+                    printer.PrintLine("\n" + printer.WrapText(company.Name), PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.DoubleHeight | PrintLineFormat.DoubleWidth);
                 }
                 else
                 {
@@ -195,7 +196,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
 
                 if (address.Length > 0)
                 {
-                    printer.PrintLine(printer.WrapText(address.ToString()), PrintLineAlignment.Center, PrintLineFormat.Size1);
+                    printer.PrintLine(printer.WrapText(address.ToString()), PrintLineAlignment.Center, PrintLineFormat.DoubleHeight);
                 }
             }
             else
@@ -270,7 +271,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
 
             string title = TranslationService.GetTranslation("ReceiptPrinter.DailyReport." + reportType.ToString());
 
-            printer.PrintLine(title, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.Size1 | PrintLineFormat.Size2);
+            printer.PrintLine(title, PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.DoubleHeight | PrintLineFormat.DoubleWidth);
 
             buffer.AppendLine();
 
@@ -319,12 +320,12 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                 buffer.AppendLine(PrintHelper.AddSpaces(
                     printer,
                     TranslationService.GetTranslation("ReceiptPrinter.DailyReport.CashIn"),
-                    ToMoneyString(report.StartingCashRecords.Where(x => x.StartingCashType == StartingCashType.In)
+                    ToMoneyString(report.StartingCashRecords.Where(x => x.StartingCashType == StartingCashType.CashIn)
                         .Sum(x => x.ActualAmount))));
                 buffer.AppendLine(PrintHelper.AddSpaces(
                     printer,
                     TranslationService.GetTranslation("ReceiptPrinter.DailyReport.CashOut"),
-                    ToMoneyString(report.StartingCashRecords.Where(x => x.StartingCashType == StartingCashType.Out)
+                    ToMoneyString(report.StartingCashRecords.Where(x => x.StartingCashType == StartingCashType.CashOut)
                         .Sum(x => x.ActualAmount))));
             }
 
@@ -618,7 +619,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             if (itemPayload.Item.Discount.IsSet())
             {
                 itemPriceString += " (-" +
-                    (itemPayload.Item.Discount.DiscountType == DiscountType.Percentage
+                    (itemPayload.Item.Discount.DiscountType == DiscountType.Percent
                         ? itemPayload.Item.Discount.Value.ToString("0.##") + "%"
                         : ToMoneyString(itemPayload.Item.Discount.Value)) + ")";
             }
@@ -638,7 +639,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             string lineString = PrintHelper.AddSpaces(printer, totalText, ToMoneyString(total));
             if (printer.Settings.IsFormattingEnabled)
             {
-                printer.PrintLine(lineString, PrintLineFormat.Bold | PrintLineFormat.Size1 | PrintLineFormat.Size2);
+                printer.PrintLine(lineString, PrintLineFormat.Bold | PrintLineFormat.DoubleHeight | PrintLineFormat.DoubleWidth);
             }
             else
             {
@@ -663,9 +664,9 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
         {
             LoadCurrencyFormats();
 
-            // A document whose type moves stock out is treated as a refund; a null document type
-            // is always printed as a sale.
-            bool isRefund = document.DocumentType != null && document.DocumentType.StockDirection == StockDirection.Out;
+            // A document whose type moves stock in (back to the shop) is a refund; a null document
+            // type is always printed as a sale.
+            bool isRefund = document.DocumentType != null && document.DocumentType.StockDirection == StockDirection.In;
 
             // Every amount taken from the document is multiplied by this sign, so a refund of
             // 10.00 prints as -10.00 while the stored values stay positive.
@@ -731,7 +732,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                 }
 
                 // A due date is shown only for documents that are not paid at all.
-                if (document.PaidStatus == PaidStatus.NotPaid)
+                if (document.PaidStatus == PaidStatus.Unpaid)
                 {
                     buffer.AppendLine(string.Format("{0}: {1}",
                         Configuration<Config>.Instance.DueDateText ?? TranslationService.GetTranslation("ReceiptPrinter.Receipt.DueDate"), document.DueDate.ToShortDateString()));
@@ -856,14 +857,14 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
 
                 if (document.Discount.IsSet())
                 {
-                    if (document.Discount.DiscountType == DiscountType.Percentage)
+                    if (document.Discount.DiscountType == DiscountType.Percent)
                     {
                         // The discount amount is not stored, so it is derived: for discounts
                         // applied to items it is the gap between the item totals and the document
                         // total, otherwise the gap between the item subtotals and the document
                         // subtotal. Absolute values keep refunds from flipping the sign; with
                         // items summing to 100.00 and a total of 90.00 it prints 10.00.
-                        decimal discountValue = document.Discount.DiscountApplyRule == DiscountApplyRule.Items
+                        decimal discountValue = document.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax
                             ? Math.Abs(itemsPayload.ItemsTotal) - Math.Abs(document.Total)
                             : Math.Abs(itemsPayload.ItemsSubtotal) - Math.Abs(subtotal);
 
@@ -1008,7 +1009,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                 {
                     printer.PrintLine(string.Empty);
 
-                    printer.PrintBarcode(document.Number, printQrInstead: true);
+                    printer.PrintQRCode(document.Number, 6);
                 }
 
                 PrintFooter(printer);
@@ -1038,7 +1039,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                 });
 
             printer.BeginJob();
-            printer.PrintLine(TranslationService.GetTranslation("ReceiptPrinter.DailyReport.Items"), PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.Size1 | PrintLineFormat.Size2);
+            printer.PrintLine(TranslationService.GetTranslation("ReceiptPrinter.DailyReport.Items"), PrintLineAlignment.Center, PrintLineFormat.Bold | PrintLineFormat.DoubleHeight | PrintLineFormat.DoubleWidth);
 
             buffer.AppendLine();
 
@@ -1141,7 +1142,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             {
                 BusinessDayReport report = BrinevexContainer.Resolve<IReportingService>().GetBusinessDayReport(zReport.Number);
 
-                PrintDailyReport(FiscalReports.Z_Daily, printer, report);
+                PrintDailyReport(FiscalReports.ZReport, printer, report);
             }
             catch (Exception ex)
             {

@@ -17,6 +17,7 @@ using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Handlers;
 using FastReport;
+using Report = FastReport.Report;
 
 namespace Brinevex.Pos.ReceiptPrinter.Handlers
 {
@@ -180,9 +181,9 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             optionsRow["IsHeaderCentered"] = printer.Settings.HeaderAlignment == PrintLineAlignment.Center;
             optionsRow["IsFooterCentered"] = printer.Settings.FooterAlignment == PrintLineAlignment.Center;
             optionsRow["IsTaxInclusivePrice"] = ApplicationData.Instance.UseTaxInclusiveSalesPrice;
-            // True only for the TaxFirst rule; every other discount rule is passed to the template
-            // as false.
-            optionsRow["IsTaxBeforeDiscount"] = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.TaxFirst;
+            // True only for the AfterTax rule (tax first, then the discount); the other rule is
+            // passed to the template as false.
+            optionsRow["IsTaxBeforeDiscount"] = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.AfterTax;
             optionsRow["Header"] = printer.Settings.Header.TrimToNull();
             optionsRow["Footer"] = printer.Settings.Footer.TrimToNull();
 
@@ -415,7 +416,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
         {
             try
             {
-                PrintDailyReportFromTemplate(FiscalReports.Daily, printer, ZReportCopyTemplateName, report);
+                PrintDailyReportFromTemplate(FiscalReports.ZReport, printer, ZReportCopyTemplateName, report);
             }
             catch (Exception ex)
             {

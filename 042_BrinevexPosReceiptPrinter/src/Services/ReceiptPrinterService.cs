@@ -8,17 +8,14 @@ using Brinevex.Pos.Core.Models.Reporting;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
-using Brinevex.Pos.Print.Printers;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Modularity.Infrastructure.Loaders;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using FastReport;
-using Brinevex.Common.Environment;
-using Brinevex.Pos.Core.Models.Template;
+using Report = FastReport.Report;
 
 namespace Brinevex.Pos.ReceiptPrinter.Services
 {
@@ -70,12 +67,12 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
         {
             get
             {
-                // Every read clears Standalone and sets AfterPeriod on the shared configuration,
-                // so callers never see Standalone set and always see AfterPeriod. The change is
+                // Every read clears XReport and sets ZReport on the shared configuration,
+                // so callers never see XReport set and always see ZReport. The change is
                 // made in memory only and is not saved here.
-                Configuration<Config>.Instance.Reports &= ~FiscalReports.Standalone;
+                Configuration<Config>.Instance.Reports &= ~FiscalReports.XReport;
 
-                Configuration<Config>.Instance.Reports |= FiscalReports.AfterPeriod;
+                Configuration<Config>.Instance.Reports |= FiscalReports.ZReport;
 
                 return Configuration<Config>.Instance.Reports;
             }
@@ -172,7 +169,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
                     {
                         // An unknown printer type gives a null handler, and nothing is printed,
                         // but Completed still fires.
-                        IPrintable handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
+                        IReceiptPrinterHandler handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
 
                         handler?.PrintXZReport(reportType, printer);
                     };
@@ -263,7 +260,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
         public void PrintZReport()
         {
-            PrintXZReport(FiscalReports.AfterPeriod);
+            PrintXZReport(FiscalReports.ZReport);
         }
 
         public void PrintItemsReport()
@@ -283,7 +280,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
             var zReportNumber = reporting.GetNextZReportNumber();
 
-            IPrintable handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
+            IReceiptPrinterHandler handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
 
             handler?.PrintItemsReport(items, zReportNumber, printer);
 
@@ -340,7 +337,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
         public void PrintXReport()
         {
-            PrintXZReport(FiscalReports.Standalone);
+            PrintXZReport(FiscalReports.XReport);
         }
 
         public void PrintText(string text)
@@ -389,7 +386,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
                 if (printer != null)
                 {
-                    IPrintable handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
+                    IReceiptPrinterHandler handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
 
                     handler?.PrintReceipt(document, printer);
                 }
@@ -406,7 +403,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
             if (printer != null)
             {
-                IPrintable handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
+                IReceiptPrinterHandler handler = PrinterHandlerFactory.GetReceiptPrinterHandler(printer.Settings.PrinterType);
 
                 handler?.PrintZReport(report, printer);
             }
@@ -427,8 +424,8 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
         public void SaveXZReport(string filePath, Core.Models.ZReport zReport = null)
         {
-            // A stored Z report uses the ZReportA4 template and the AfterPeriod type; otherwise
-            // the XZReportA4 template and the Standalone type are used. A right-to-left language
+            // A stored Z report uses the ZReportA4 template and the ZReport type; otherwise
+            // the XZReportA4 template and the XReport type are used. A right-to-left language
             // picks the localized file variant.
             var fileName = ReportFileHelper.GetLocalFileName(zReport != null ? "ZReportA4" : "XZReportA4", TranslationService.IsRightToLeft);
 
@@ -437,7 +434,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
             {
                 report.Load(fileName);
 
-                ZReportHelper.PrepareTemplate(report, zReport != null ? FiscalReports.AfterPeriod : FiscalReports.Standalone, zReport);
+                ZReportHelper.PrepareTemplate(report, zReport != null ? FiscalReports.ZReport : FiscalReports.XReport, zReport);
 
                 var printService = BrinevexContainer.Resolve<IPrintService>();
 

@@ -21,20 +21,21 @@ namespace Brinevex.Tests.Modules
         {
             var file = typeof(SQLiteRepositoryInitializer).GetField("_defaultDatabaseFile", BindingFlags.NonPublic | BindingFlags.Static);
             var previous = file.GetValue(null);
-            using (var db = new LiteDatabase())
+            using (var till = new Till())
             {
-                file.SetValue(null, db.File);
+                file.SetValue(null, till.Db.File);
                 try
                 {
-                    var product = new Product { Name = "Water", Price = 1m };
-                    new Brinevex.Storage.Local.Services.ProductService(db.File).Save(product);
-                    var sale = new Sale(db.File);
-                    var document = sale.Insert(product, 1);
+                    var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+                    till.Documents.SavePaymentType(cash);
+                    var order = till.NewOrder();
+                    till.Add(order, till.Product("Water", 1m, 10), 1);
+                    var document = till.Pay(order, new Payment(cash, 1m));
 
                     new LocalNotesModule().Initialize();
                     BrinevexContainer.Resolve<IDocumentNotesService>().SaveNotes(document, "Thank you", "Paid late");
 
-                    var stored = sale.Service.GetDocument(document.Id);
+                    var stored = till.Documents.GetDocument(document.Id);
                     Assert.Equal(("Thank you", "Paid late"), (stored.Note, stored.InternalNote));
                 }
                 finally
