@@ -6,7 +6,6 @@ using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common.Helpers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
-using Brinevex.Pos.Core.Services;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Stations;
@@ -118,7 +117,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
         // not print.
         if (itemsByStation.ContainsKey(stationAny) && itemsByStation[stationAny].Any())
         {
-            IPrinter printerForApp = PrinterFactory.Get(IPrinterExtensions.StationDefaultPrinterId);
+            IPrinter printerForApp = PrinterFactory.Get(IPrinterExtension.StationDefaultPrinterId);
 
             if (printerForApp != null)
             {

@@ -22,7 +22,7 @@ internal partial class LicenseChecker
 	const string LicenseEndGracePeriodDays = "LicenseEndGracePeriodDays";
 	const string LicenseExpirationDate = "LicenseExpirationDate";
 
-	internal static readonly string fallbackPropertyName = "IsContentEnabled";
+	internal static readonly string fallbackPropertyName = "IsEnabled";
 	internal static readonly string productExistsPropertyName = "ProductExists";
 
 	static LicensedProduct licensedProduct = null;
@@ -223,7 +223,7 @@ internal partial class LicenseChecker
 
 	private static IModalDialog GetLicenseExpiringDialog(string messagePart1, string messagePart2)
 	{
-		return new LicenseExpiringDialog(messagePart2, DateTime.Today, messagePart1);
+		return new LicenseGracePeriodDialog(messagePart2, DateTime.Today, messagePart1);
 	}
 
 	/// <summary>
@@ -288,6 +288,6 @@ internal partial class LicenseChecker
 
 	private static IModalDialog GetLicenseExpiringDialog(string messagePart1, DateTime expirationDate)
 	{
-		return new LicenseExpiringDialog(messagePart1, expirationDate);
+		return new LicenseGracePeriodDialog(messagePart1, expirationDate);
 	}
 }

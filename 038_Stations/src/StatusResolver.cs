@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Globalization;
-using Brinevex.Realm;
+using Brinevex.Realm.Client;
 
 /// <summary>
 /// Status strings are compared by value; callers use Equals against these fields.

@@ -8,6 +8,12 @@ namespace Brinevex.Pos.Print
     public static class IPrinterExtension
     {
         /// <summary>
+        /// The operation whose printer gets the kitchen items that no print station takes: the
+        /// kitchen ticket printer.
+        /// </summary>
+        public const string StationDefaultPrinterId = "KitchenTicket";
+
+        /// <summary>
         /// A full-width line, one character per paper column.
         /// </summary>
         public static string Separator(this IPrinter printer, char separator)

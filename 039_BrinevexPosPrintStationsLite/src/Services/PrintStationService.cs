@@ -1,4 +1,3 @@
-using Brinevex.Infrastructure;
 using Brinevex.Pos.Print.Stations.Lite.Data;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Print.Stations.Models;

@@ -1,4 +1,3 @@
-using Brinevex.Infrastructure;
 using Brinevex.Data.SQLite;
 using System.Collections.Generic;
 using System.Data;

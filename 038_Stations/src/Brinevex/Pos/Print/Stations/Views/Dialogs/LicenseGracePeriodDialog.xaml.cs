@@ -26,6 +26,14 @@ namespace Brinevex.Pos.Print.Stations.Views.Dialogs
             Loaded += LicenseGracePeriodDialog_Loaded;
 		}
 
+        /// <summary>
+        /// The title goes on the first line, above the message.
+        /// </summary>
+        public LicenseGracePeriodDialog(string message, DateTime expiredAt, string title)
+            : this(title + Environment.NewLine + message, expiredAt)
+        {
+        }
+
         void LicenseGracePeriodDialog_Loaded(object sender, RoutedEventArgs e)
         {
             // Unhooked so focus is set only on the first load.
