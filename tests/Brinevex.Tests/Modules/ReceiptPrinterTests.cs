@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Xml;
 using Brinevex.Common.Text;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
@@ -16,8 +15,8 @@ using Brinevex.Pos.Print;
 using Brinevex.Pos.ReceiptPrinter;
 using Brinevex.Pos.ReceiptPrinter.Handlers;
 using Brinevex.Pos.ReceiptPrinter.Services;
+using Brinevex.Storage.Local.Services;
 using Brinevex.Tests.Storage;
-using Brinevex.Workflow;
 using Xunit;
 
 namespace Brinevex.Tests.Modules
@@ -33,54 +32,66 @@ namespace Brinevex.Tests.Modules
         }
 
         /// <summary>
-        /// The end of Brinevex.Pos.Payment.wf past its views: the document, the cash drawer, then
-        /// the receipt; each task's way on leads to the next one.
+        /// The receipt printer module on a till: its service registered as the module registers
+        /// it, its ESC/POS handler found by PrinterHandlerFactory, and the receipt printer as the
+        /// settings screen stores it. The printer is a file that the spooler stand-in writes.
         /// </summary>
-        private static string PaymentEnd()
+        private sealed class ReceiptPrinter : IDisposable
         {
-            var tasks = new[] { ("Brinevex.Pos.Common", "Brinevex.Pos.Common.Tasks.Documents.DocumentWorkflowRunner"), ("Brinevex.Pos.Print", "Brinevex.Pos.Print.Tasks.OpenCashDrawerTask"), ("Brinevex.Pos.Common", "Brinevex.Pos.Common.Tasks.Payments.PrintFiscalReceipt") };
-            var id = Enumerable.Range(0, tasks.Length + 3).Select(x => Guid.NewGuid().ToString()).ToList();
-            string To(string type, string name, int target) => $"<{type} id=\"{Guid.NewGuid()}\" name=\"{name}\"><Target>{id[target]}</Target></{type}>";
-            var xml = $"<Workflow><Name>ReceiptPrinter.Payment</Name><Tasks><StartTask id=\"{id[0]}\" name=\"Start\"><Transitions>{To("DefaultTransition", "Next", 1)}</Transitions></StartTask>";
-            for (int i = 1; i <= tasks.Length; i++)
-            {
-                xml += $"<ExternalTask id=\"{id[i]}\" name=\"{i}\"><AssemblyName>{tasks[i - 1].Item1}.dll</AssemblyName><ClassName>{tasks[i - 1].Item2}</ClassName><Transitions>" +
-                    To("DefaultTransition", "Next", i + 1) + To("Next", "Success", i + 1) + To("ErrorTransition", "Error", tasks.Length + 2) + To("Cancel", "Cancel", tasks.Length + 2) + "</Transitions></ExternalTask>";
-            }
-            xml += $"<EndTask id=\"{id[tasks.Length + 1]}\" name=\"End\" /><AbortTask id=\"{id[tasks.Length + 2]}\" name=\"Abort\" /></Tasks></Workflow>";
-            var document = new XmlDocument();
-            document.LoadXml(xml);
-            WorkflowManager.Add("ReceiptPrinter.Payment", document);
-            return "ReceiptPrinter.Payment";
-        }
+            private static readonly FieldInfo Handlers = typeof(PrinterHandlerFactory).GetField("_receiptHandlers", BindingFlags.NonPublic | BindingFlags.Static);
+            private readonly ReceiptPrinterService service = new ReceiptPrinterService();
 
-        [Fact]
-        public void PaidOrderWithADiscountAndTwoTaxesReachesThePrinterAsTextCutAndDrawerKick()
-        {
-            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            culture.NumberFormat.CurrencySymbol = "$";
-            CultureInfo.CurrentCulture = culture;
-            foreach (var key in new[] { "Number", "User", "OrderNumber", "ItemsCount", "Discount", "Subtotal", "Tax", "Total", "PaidAmount", "TotalSavings", "Company.TaxNumber" })
+            public ReceiptPrinter(Till till, PosPrinterSettings settings)
             {
-                TranslationService.LanguageDictionary["ReceiptPrinter.Receipt." + key] = key.Split('.').Last();
-            }
-            using (var till = new Till())
-            {
-                // The receipt printer as the settings screen stores it; the printer is a file
-                // that the spooler stand-in writes.
-                var device = Path.Combine(till.Db.Folder, "receipt-printer");
+                var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+                culture.NumberFormat.CurrencySymbol = "$";
+                CultureInfo.CurrentCulture = culture;
+
+                Device = Path.Combine(till.Db.Folder, "receipt-printer");
                 var printers = BrinevexContainer.Resolve<IPrinterProviderService>();
-                var selection = new PosPrinterSelection { Key = "ReceiptPrinter", PrinterName = device, IsEnabled = true };
+                var selection = new PosPrinterSelection { Key = "ReceiptPrinter", PrinterName = Device, IsEnabled = true };
                 printers.SaveSelection(selection);
-                printers.Save(selection, new PosPrinterSettings { PrinterType = PosPrinterType.EscPos, PaperWidth = 32, NumberOfCopies = 1, IsFormattingEnabled = true, CutPaper = true, OpenCashDrawer = true, CashDrawerCommand = "27,112,0,50,50" });
+                settings.PrinterType = PosPrinterType.EscPos;
+                settings.PaperWidth = 32;
+                settings.NumberOfCopies = 1;
+                printers.Save(selection, settings);
                 BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = "Corner Shop", TaxNumber = "HR-1", Country = new Country { Name = "Croatia", Code = "HR" } });
 
                 var catalog = new TestCatalog();
                 catalog.Add(new CatalogItem("EscPos", typeof(EscPosReceiptPrinterHandler)));
                 BrinevexContainer.Register(new ItemsLocator(new ModuleManager(catalog)));
-                var service = new ReceiptPrinterService();
+                Handlers.SetValue(null, null);
                 BrinevexContainer.Register<IFiscalPrinterService>(service);
+            }
 
+            public string Device { get; }
+
+            /// <summary>
+            /// What the printer got, one character a byte.
+            /// </summary>
+            public string Sent => File.Exists(Device) ? Encoding.Latin1.GetString(File.ReadAllBytes(Device)) : string.Empty;
+
+            public void Dispose()
+            {
+                typeof(PrinterFactory).GetMethod("ClearCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                Handlers.SetValue(null, null);
+
+                // The service prints every later receipt and refund while it listens.
+                EventAggregator.Instance.GetEvent<PrintDocumentEvent>().Unsubscribe((Action<PrintDocumentPayload>)Delegate.CreateDelegate(typeof(Action<PrintDocumentPayload>), service, "OnPrintReceipt"));
+                EventAggregator.Instance.GetEvent<PrintRefundEvent>().Unsubscribe((Action<PrintDocumentPayload>)Delegate.CreateDelegate(typeof(Action<PrintDocumentPayload>), service, "OnPrintRefund"));
+            }
+        }
+
+        [Fact]
+        public void PaidOrderWithADiscountAndTwoTaxesReachesThePrinterAsTextCutAndDrawerKick()
+        {
+            foreach (var key in new[] { "Number", "User", "OrderNumber", "ItemsCount", "Discount", "Subtotal", "Tax", "Total", "PaidAmount", "TotalSavings", "Company.TaxNumber" })
+            {
+                TranslationService.LanguageDictionary["ReceiptPrinter.Receipt." + key] = key.Split('.').Last();
+            }
+            using (var till = new Till())
+            using (var printer = new ReceiptPrinter(till, new PosPrinterSettings { IsFormattingEnabled = true, CutPaper = true, OpenCashDrawer = true, CashDrawerCommand = "27,112,0,50,50" }))
+            {
                 var cash = new PaymentType { Name = "Cash", MarkAsPaid = true, IsFiscal = true, OpenCashDrawer = true };
                 till.Documents.SavePaymentType(cash);
                 var order = till.NewOrder();
@@ -88,29 +99,17 @@ namespace Brinevex.Tests.Modules
                 till.Add(order, till.Product("Cake", 24m, 20), 1);
                 order.Discount = new Discount(10m, DiscountType.Percent, DiscountApplyRule.AfterTax);
 
-                // The handlers that PrinterHandlerFactory keeps are read again from this catalog.
-                var handlers = typeof(PrinterHandlerFactory).GetField("_receiptHandlers", BindingFlags.NonPublic | BindingFlags.Static);
-                handlers.SetValue(null, null);
-                try
-                {
-                    var run = till.Run(PaymentEnd(), ("Order", order), ("PAYMENTS", new[] { new Payment(cash, 41.4m) }.ToList()));
-                    Assert.False(run.IsCanceled);
-                }
-                finally
-                {
-                    typeof(PrinterFactory).GetMethod("ClearCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                    handlers.SetValue(null, null);
-
-                    // The service prints every later receipt and refund while it listens.
-                    EventAggregator.Instance.GetEvent<PrintDocumentEvent>().Unsubscribe((Action<PrintDocumentPayload>)Delegate.CreateDelegate(typeof(Action<PrintDocumentPayload>), service, "OnPrintReceipt"));
-                    EventAggregator.Instance.GetEvent<PrintRefundEvent>().Unsubscribe((Action<PrintDocumentPayload>)Delegate.CreateDelegate(typeof(Action<PrintDocumentPayload>), service, "OnPrintRefund"));
-                }
+                // The end of Brinevex.Pos.Payment.wf past its views: the document, the cash
+                // drawer, then the receipt.
+                var payment = Flow.Add("ReceiptPrinter.Payment", ("Brinevex.Pos.Common.dll", "Brinevex.Pos.Common.Tasks.Documents.DocumentWorkflowRunner"),
+                    ("Brinevex.Pos.Print.dll", "Brinevex.Pos.Print.Tasks.OpenCashDrawerTask"), ("Brinevex.Pos.Common.dll", "Brinevex.Pos.Common.Tasks.Payments.PrintFiscalReceipt"));
+                Assert.False(Flow.Run(till, payment, ("Order", order), ("PAYMENTS", new[] { new Payment(cash, 41.4m) }.ToList())).IsCanceled);
 
                 // The drawer kick comes first, as the payment workflow opens the drawer before it
                 // prints; each chunk starts with ESC @, the shop's name is centered (ESC a 1) in
                 // bold double size (ESC ! 0x38), the total in bold double size, and the job ends
                 // with a feed and the cut (ESC i).
-                var sent = Encoding.Latin1.GetString(File.ReadAllBytes(device));
+                var sent = printer.Sent;
                 Assert.StartsWith("\u001b@\u001bp\0" + "22\u001b@", sent);
                 Assert.Contains("\u001b@\u001ba\u0001\u001b!8\nCorner Shop\n", sent);
                 Assert.Contains("\u001b@\u001ba\0\u001b!8" + Line("Total:", "$41.40") + "\n", sent);
@@ -122,6 +121,43 @@ namespace Brinevex.Tests.Modules
                 Assert.Contains(Line("Discount(10%):", "-$4.60"), lines);
                 Assert.Equal(new[] { Line("Subtotal:", "$36.00"), Line("Tax 10%:", "$1.80"), Line("Tax 20%:", "$3.60") }, lines.SkipWhile(x => !x.StartsWith("Subtotal")).Take(3));
                 Assert.Contains(Line("Cash:", "$41.40"), lines);
+            }
+        }
+
+        /// <summary>
+        /// The fiscal steps of Brinevex.Pos.BusinessDay.Close.wf, with the reports chosen as the
+        /// selection dialog of CloseFiscalDay hands them on, run on the receipt printer's service,
+        /// the program's fiscal printer service; then the day closes.
+        /// </summary>
+        [Fact]
+        public void DayCloseRunsItsFiscalStepsOnTheFiscalPrinterBeforeTheDayCloses()
+        {
+            TranslationService.LanguageDictionary["ReceiptPrinter.DailyReport.Items"] = "ITEMS";
+            TranslationService.LanguageDictionary["ReceiptPrinter.DailyReport.Items.Products"] = "PRODUCTS";
+            TranslationService.LanguageDictionary["ReceiptPrinter.DailyReport.Items.ReportNumber"] = "Z report";
+            using (var till = new Till())
+            using (var printer = new ReceiptPrinter(till, new PosPrinterSettings { CutPaper = true }))
+            {
+                var cash = new PaymentType { Name = "Cash", MarkAsPaid = true, IsFiscal = true };
+                till.Documents.SavePaymentType(cash);
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Tea", 11m, 10), 2);
+                till.Pay(order, new Payment(cash, 22m));
+
+                const string FiscalPrinter = "Modules/Brinevex.Pos.FiscalPrinter/Brinevex.Pos.FiscalPrinter.dll";
+                var close = Flow.Add("FiscalPrinter.BusinessDay.Close", (FiscalPrinter, "Brinevex.Pos.FiscalPrinter.Tasks.Reports.PrintItemsReport"),
+                    (FiscalPrinter, "Brinevex.Pos.FiscalPrinter.Tasks.Reports.PrintPaymentsReport"), (FiscalPrinter, "Brinevex.Pos.FiscalPrinter.Tasks.Reports.PrintDailyReport"),
+                    ("Brinevex.Pos.Common.dll", "Brinevex.Pos.Common.Tasks.BusinessDay.CloseDay"));
+                Assert.False(Flow.Run(till, close, ("PRINT_ITEMS_REPORT", true), ("PRINT_PAYMENTS_REPORT", true), ("PRINT_DAILY_REPORT", true)).IsCanceled);
+
+                // The items report is labelled with the Z report that closes this period. The X and
+                // Z reports go through the handler's PrintXZReport, whose error path names the WPF
+                // dispatcher, so they cannot be read here.
+                var lines = printer.Sent.Split('\n');
+                Assert.Contains("\u001b@\u001b@\u001ba\u0001\u001b!8ITEMS", lines);
+                Assert.Contains(Line("Z report", "1"), lines);
+                Assert.Equal(Line("Tea", "2"), lines.SkipWhile(x => x != "PRODUCTS").ElementAt(2));
+                Assert.Equal(1, new CashRegisterService(till.Db.File).GetLastZReportNumber());
             }
         }
 

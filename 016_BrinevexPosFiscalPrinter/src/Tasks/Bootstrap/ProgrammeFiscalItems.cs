@@ -4,7 +4,6 @@ using System.Linq;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
-using Brinevex.Pos.Common.Application;
 using Brinevex.Pos.Common.Events.Bootstrap;
 using Brinevex.Pos.Common.Tasks.Bootstrap;
 using Brinevex.Pos.Core;

@@ -28,7 +28,7 @@ namespace Brinevex.Pos.FiscalPrinter.Tasks.Reports
 
         protected override void OnPrint()
         {
-            this.Service.PrintDailyReport();
+            this.Service.PrintZReport();
         }
 
         protected override bool ShouldPrintReport()

@@ -24,7 +24,7 @@ namespace Brinevex.Pos.FiscalPrinter.Tasks.Reports
 
         protected override void OnPrint()
         {
-            this.Service.PrintSubReport();
+            this.Service.PrintXReport();
         }
 
         protected override bool ShouldPrintReport()

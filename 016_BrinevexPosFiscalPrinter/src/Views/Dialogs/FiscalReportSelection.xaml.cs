@@ -36,8 +36,8 @@ namespace Brinevex.Pos.FiscalPrinter.Views.Dialogs
             }
             else
             {
-                this.PrintDailyReport = service.FiscalReports.HasFlag(FiscalReports.DailyReport);
-                this.PrintSubReport = service.FiscalReports.HasFlag(FiscalReports.SubReport);
+                this.PrintDailyReport = service.FiscalReports.HasFlag(FiscalReports.ZReport);
+                this.PrintSubReport = service.FiscalReports.HasFlag(FiscalReports.XReport);
                 this.PrintItemsReport = service.FiscalReports.HasFlag(FiscalReports.ItemsReport);
 
                 // When the session disables the X report, the payments report is cleared and its
@@ -82,11 +82,11 @@ namespace Brinevex.Pos.FiscalPrinter.Views.Dialogs
 
                 if(this.PrintDailyReport)
                 {
-                    reports |= FiscalReports.DailyReport;
+                    reports |= FiscalReports.ZReport;
                 }
                 if (this.PrintSubReport)
                 {
-                    reports |= FiscalReports.SubReport;
+                    reports |= FiscalReports.XReport;
                 }
                 if (this.PrintItemsReport)
                 {
