@@ -13,6 +13,7 @@ using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Handlers;
 using Brinevex.Pos.Print.Stations;
 using Brinevex.Pos.Print.Stations.Lite;
+using Brinevex.Pos.Print.Stations.Management.ViewModels;
 using Brinevex.Pos.Print.Stations.Models;
 using Brinevex.Pos.Print.Stations.ViewModels;
 using Brinevex.Storage.Local;
@@ -108,6 +109,46 @@ namespace Brinevex.Tests.Modules
                     defaultFile.SetValue(null, previous);
                     handlers.SetValue(null, null);
                     typeof(PrinterFactory).GetMethod("ClearCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The print stations plugin of the product editor stores the stations chosen for a
+        /// product, and a group's plugin reads back only the group's own.
+        /// </summary>
+        [Fact]
+        public void StationsChosenInTheProductEditorAreStoredForTheProductAlone()
+        {
+            var defaultFile = typeof(SQLiteRepositoryInitializer).GetField("_defaultDatabaseFile", BindingFlags.NonPublic | BindingFlags.Static);
+            var previous = defaultFile.GetValue(null);
+            using (var till = new Till())
+            {
+                defaultFile.SetValue(null, till.Db.File);
+                try
+                {
+                    new PrintStationsLiteModule().Initialize();
+                    var stations = BrinevexContainer.Resolve<IPrintStationService>();
+                    var kitchen = new PrintStation { Name = "Kitchen" };
+                    var bar = new PrintStation { Name = "Bar" };
+                    stations.Insert(kitchen);
+                    stations.Insert(bar);
+                    var group = new ProductGroup { Name = "Drinks" };
+                    till.Products.Save(group);
+                    var beer = till.Product("Beer", 3m, 10);
+
+                    var editor = new ProductPrintStationsViewModel { Product = beer };
+                    Assert.Empty(editor.Items);
+                    editor.Items.Add(bar);
+                    editor.Items.Add(kitchen);
+                    Assert.True(editor.Save());
+
+                    Assert.Equal(new[] { "Bar", "Kitchen" }, new ProductPrintStationsViewModel { Product = beer }.Items.Select(x => x.Name));
+                    Assert.Empty(new ProductGroupPrintStationsViewModel { ProductGroup = group }.Items);
+                }
+                finally
+                {
+                    defaultFile.SetValue(null, previous);
                 }
             }
         }

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Print.Stations.Models;
+using Brinevex.Pos.ViewModels;
+
+namespace Brinevex.Pos.Print.Stations.Management.ViewModels
+{
+    /// <summary>
+    /// The print stations assigned to what a product or group editor shows: Items holds them, and
+    /// the derived Save stores Items for it.
+    /// </summary>
+    public abstract class AssignablePrintStationsViewModelBase : ViewModelBase
+    {
+        private ObservableCollection<PrintStation> _items = new ObservableCollection<PrintStation>();
+
+        protected IPrintStationService Service => BrinevexContainer.Resolve<IPrintStationService>();
+
+        public ObservableCollection<PrintStation> Items
+        {
+            get { return _items; }
+            private set
+            {
+                _items = value;
+                OnPropertyChanged(nameof(Items));
+            }
+        }
+
+        /// <summary>
+        /// Every print station, for choosing which are assigned.
+        /// </summary>
+        public IEnumerable<PrintStation> PrintStations => Service.GetPrintStations();
+
+        protected void LoadPrintStations()
+        {
+            Items = new ObservableCollection<PrintStation>(GetAssignedStations());
+        }
+
+        internal abstract IEnumerable<PrintStation> GetAssignedStations();
+
+        /// <summary>
+        /// Any set of stations, none included, can be saved.
+        /// </summary>
+        public bool Validate(out string message)
+        {
+            message = null;
+
+            return true;
+        }
+    }
+}
