@@ -71,6 +71,15 @@ namespace Brinevex.Pos.DualCurrency
             return string.Format(NumberFormat, GetNegativePattern(NumberFormat), NumberFormat.CurrencySymbol, Math.Abs(value));
         }
 
+        /// <summary>
+        /// An amount of the shop's currency in the second currency: one unit of the second
+        /// currency costs Rate of the shop's.
+        /// </summary>
+        public static string FormatInSecondCurrency(decimal amount)
+        {
+            return Format(amount / Configuration<Config>.Instance.Rate);
+        }
+
         private static string GetPositivePattern(NumberFormatInfo numberFormat)
         {
             switch (numberFormat.CurrencyPositivePattern)
@@ -160,6 +169,9 @@ namespace Brinevex.Pos.DualCurrency
             cultureInfo.NumberFormat.CurrencySymbol = Configuration<Config>.Instance.CurrencySymbol;
             cultureInfo.NumberFormat.CurrencyDecimalSeparator = CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
             cultureInfo.NumberFormat.CurrencyGroupSeparator = CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator;
+            // Format writes the amount with N, which reads the number separators.
+            cultureInfo.NumberFormat.NumberDecimalSeparator = CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            cultureInfo.NumberFormat.NumberGroupSeparator = CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator;
             cultureInfo.NumberFormat.CurrencyNegativePattern = Configuration<Config>.Instance.NegativePattern;
             cultureInfo.NumberFormat.CurrencyPositivePattern = Configuration<Config>.Instance.PositivePattern;
             cultureInfo.NumberFormat.CurrencyDecimalDigits = FormatProviderResolver.GetInstance().NumberOfDecimalPlacesDisplay;
