@@ -15,13 +15,22 @@ namespace Brinevex.Tests.Installer
 {
     /// <summary>
     /// The installer lists the Modules folder beside the entry assembly (the test host here), which
-    /// the program's tests also read, so these run in their collection.
+    /// holds the program's modules that its tests read: these run in their collection, with that
+    /// folder set aside.
     /// </summary>
     [Collection(Brinevex.Tests.Storage.TillCollection.Name)]
     public class InstallerTests : IDisposable
     {
         private static readonly string Modules = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Modules");
         private readonly List<string> created = new List<string>();
+
+        public InstallerTests()
+        {
+            if (Directory.Exists(Modules))
+            {
+                Directory.Move(Modules, Modules + ".program");
+            }
+        }
 
         private string Folder(string name, string fileName = null, string content = null)
         {
@@ -163,6 +172,12 @@ namespace Brinevex.Tests.Installer
             foreach (var folder in created.Where(Directory.Exists))
             {
                 Directory.Delete(folder, true);
+            }
+
+            if (Directory.Exists(Modules + ".program"))
+            {
+                Directory.Delete(Modules, true);
+                Directory.Move(Modules + ".program", Modules);
             }
         }
     }

@@ -126,10 +126,13 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.Print", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            // Every assembly of every module folder: the module's own, named after its folder,
+            // and one that a module ships beside it (customer checks beside the customers).
+            var modules = Directory.GetDirectories(Path.Combine(Root, "Modules")).Select(Path.GetFileName).ToList();
+            Assert.Contains("Brinevex.Storage.Local", modules);
             var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false));
-            Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
+            Assert.Equal(expected.Order(), files.Order());
         }
 
         /// <summary>

@@ -163,6 +163,14 @@ namespace Brinevex.Pos.Presentation.Views.Partials
             this.ContentGrid.Children.Add(tour);
         }
 
+        /// <summary>
+        /// A plugin of the "ButtonBar" region runs its action.
+        /// </summary>
+        private void OnPluginSelected(object sender, RoutedEventArgs e)
+        {
+            ((Brinevex.Modularity.IPluggable)((FrameworkElement)sender).DataContext).Initialize();
+        }
+
         private void OnShowSettings(object sender, RoutedEventArgs e)
         {
             // Flyout is optional; without one the menu button does nothing.
