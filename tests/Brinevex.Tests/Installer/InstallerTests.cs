@@ -15,13 +15,22 @@ namespace Brinevex.Tests.Installer
 {
     /// <summary>
     /// The installer lists the Modules folder beside the entry assembly (the test host here), which
-    /// the program's tests also read, so these run in their collection.
+    /// holds the program's modules that its tests read: these run in their collection, with that
+    /// folder set aside.
     /// </summary>
     [Collection(Brinevex.Tests.Storage.TillCollection.Name)]
     public class InstallerTests : IDisposable
     {
         private static readonly string Modules = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Modules");
         private readonly List<string> created = new List<string>();
+
+        public InstallerTests()
+        {
+            if (Directory.Exists(Modules))
+            {
+                Directory.Move(Modules, Modules + ".program");
+            }
+        }
 
         private string Folder(string name, string fileName = null, string content = null)
         {
@@ -65,8 +74,7 @@ namespace Brinevex.Tests.Installer
             var viewModel = new MainViewModel();
             var modules = Load(viewModel);
 
-            // Beside them, the program's modules that the installer knows as add-ons.
-            Assert.Equal(new[] { "Acme", "Email reporting", "Notes", "Saudi Arabia E-Invoice" }, modules.Select(x => x.Name).OrderBy(x => x));
+            Assert.Equal(new[] { "Acme", "Notes" }, modules.Select(x => x.Name).OrderBy(x => x));
             var acme = modules.Single(x => x.Name == "Acme");
             Assert.Equal(plugin, acme.Path);
             Assert.Equal("3.1", acme.Version);
@@ -83,7 +91,7 @@ namespace Brinevex.Tests.Installer
             Assert.False(Directory.Exists(local));
             Assert.False(Directory.Exists(networking));
             Assert.True(Directory.Exists(plugin));
-            Assert.Equal(new[] { "Acme", "Email reporting", "Saudi Arabia E-Invoice" }, viewModel.Items.Select(x => x.Name).OrderBy(x => x));
+            Assert.Equal(new[] { "Acme" }, viewModel.Items.Select(x => x.Name));
             Assert.Equal(0, viewModel.SelectedModulesCount);
         }
 
@@ -164,6 +172,12 @@ namespace Brinevex.Tests.Installer
             foreach (var folder in created.Where(Directory.Exists))
             {
                 Directory.Delete(folder, true);
+            }
+
+            if (Directory.Exists(Modules + ".program"))
+            {
+                Directory.Delete(Modules, true);
+                Directory.Move(Modules + ".program", Modules);
             }
         }
     }
