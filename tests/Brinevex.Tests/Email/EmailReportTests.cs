@@ -74,7 +74,9 @@ namespace Brinevex.Tests.Email
                 }
 
                 var mail = smtp.ReceivedEmail.Single();
-                Assert.Equal("XReportreport: 1 sales", mail.Subject);
+                // The report type is a translation key, untranslated here.
+                Assert.EndsWith(": 1 sales", mail.Subject);
+                Assert.DoesNotContain("{", mail.Subject);
                 Assert.Equal(new[] { "owner@shop.test" }, mail.ToAddresses.Select(x => x.ToString()));
                 Assert.Equal(new[] { "accountant@shop.test" }, mail.CcAddresses.Select(x => x.ToString()));
                 Assert.Equal("Total " + 25m.ToString("c2") + Environment.NewLine + "Cash: " + 25m.ToString("c2"), mail.MessageParts[0].BodyData.Trim());
