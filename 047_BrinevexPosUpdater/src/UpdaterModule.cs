@@ -16,6 +16,7 @@ using Brinevex.Realm.Client;
 using Brinevex.Realm.Models;
 using Brinevex.Common.Logging;
 using Brinevex.Pos.Common.Helpers;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Views;
 using Brinevex.Pos.Updater.Services;
 
@@ -166,7 +167,7 @@ namespace Brinevex.Pos.Updater
                 License lic = null;
                 if (LicenseManager.License.Data?.StoreId != null)
                 {
-                    lic = ApiService.GetLicense(LicenseManager.License.Data.StoreId.Value)?.License;
+                    lic = ApiService.GetLicense(LicenseManager.License.Data.StoreId)?.License;
                 }
 
                 if (lic != null)
@@ -239,7 +240,7 @@ namespace Brinevex.Pos.Updater
                 data.NumberOfInventoryCounts = documentService.GetNumberOfInventoryCounts();
 
                 data.IsUsingPricesBeforeTax = !ApplicationData.Instance.UseTaxInclusiveSalesPrice;
-                data.IsUsingDiscountsBeforeTax = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.Subtotal;
+                data.IsUsingDiscountsBeforeTax = ApplicationData.Instance.DiscountApplyRule == DiscountApplyRule.BeforeTax;
                 data.IsUsingCustomInvoiceTemplate = ReportFileHelper.IsUsingCustomTemplate(INVOICE_TEMPLATE_NAME);
 
                 var eventPayloadMovingAverage = new Common.Events.UserDataQueryPayload<bool>(IS_MOVING_AVERAGE_PRICE_ENABLED_PROPERTY);
@@ -283,6 +284,20 @@ namespace Brinevex.Pos.Updater
             {
                 Application.Current.Shutdown();
                 Process.Start(payload.FileName, "/SILENT");
+            }
+            else
+            {
+                // A downloaded installer is offered in the update dialog; running it comes back here.
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    var dialog = BrinevexContainer.Resolve<IUpdateDialog>();
+                    dialog.Version = Path.GetFileNameWithoutExtension(payload.FileName);
+
+                    if (BrinevexContainer.Resolve<IDialogService>().ShowDialog(dialog) == true)
+                    {
+                        EventAggregator.Instance.GetEvent<UpdateEvent>().Publish(new UpdateEventPayload(true, payload.FileName));
+                    }
+                }));
             }
         }
     }
