@@ -1,6 +1,7 @@
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.StockControl;
 using Brinevex.Pos.StockControl.Local.Services;
 using Brinevex.Pos.StockControl.Services;
@@ -20,6 +21,7 @@ namespace Brinevex.Pos.StockControl.Local
         public void Initialize()
         {
             BrinevexContainer.Register<IStockControlService>(new StockControlService());
+            BrinevexContainer.Register<IStockService>(new StockService());
         }
     }
 }

@@ -103,6 +103,7 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                     Total = order.Total,
                     DateCreated = DateTime.Now,
                     DateUpdated = DateTime.Now,
+                    StockDate = DateTime.Now,
                     DocumentType = documentType,
                     User = Session.Get<User>(),
                     Date = Session.BusinessDay,

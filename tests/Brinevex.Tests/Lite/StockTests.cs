@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
+using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade.Services;
+using Brinevex.Pos.Management.Documents.ViewModels;
+using Brinevex.Pos.StockControl.Local.Services;
+using Brinevex.Tests.Storage;
+using Xunit;
+
+namespace Brinevex.Tests.Lite
+{
+    [Collection(TillCollection.Name)]
+    public class StockTests
+    {
+        /// <summary>
+        /// The Lite stock control module's stock service behind the document workflow's stock task:
+        /// a purchase saved in the back office raises the stock, a sale paid at the till lowers it,
+        /// and both are in the product's stock history on their stock dates.
+        /// </summary>
+        [Fact]
+        public void PurchaseRaisesAndSaleLowersStockWithTheirHistory()
+        {
+            using (var till = new Till())
+            {
+                var stock = new StockService(till.Db.File);
+                BrinevexContainer.Register<IStockService>(stock);
+                try
+                {
+                    var tea = till.Product("Tea", 2m, 10m);
+                    var type = till.Documents.GetDocumentTypes().Single(x => x.Code == "PUR");
+                    var purchase = new DocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now.AddMinutes(-1), User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
+                    var line = purchase.CreateItem(tea);
+                    line.Quantity = 10;
+                    purchase.AddItem(line);
+                    Assert.True(purchase.Save());
+                    Assert.Equal(10m, stock.GetStockQuantity(tea.Id, 1));
+
+                    var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+                    till.Documents.SavePaymentType(cash);
+                    var order = till.NewOrder();
+                    till.Add(order, tea, 3);
+                    var sale = till.Pay(order, new Payment(cash, 6m));
+
+                    Assert.Equal(7m, stock.GetStockQuantity(tea.Id, 1));
+                    Assert.Equal(10m, stock.GetStockQuantity(tea.Id, 1, sale.StockDate.AddSeconds(-1)));
+                    var history = stock.GetStockHistory(tea, type.Warehouse, DateTime.Today, DateTime.Today.AddDays(1)).Select(x => x.Document.Id.ToString());
+                    Assert.Equal(new[] { purchase.Document.Id.ToString(), sale.Id.ToString() }, history);
+                    Assert.Equal(7m, stock.GetStockItems(new StockFilter { Name = "Tea" }).Single().Quantity);
+                }
+                finally
+                {
+                    BrinevexContainer.Register<IStockService>(null);
+                }
+            }
+        }
+    }
+}
