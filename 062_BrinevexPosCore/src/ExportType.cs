@@ -1,11 +1,12 @@
 namespace Brinevex.Pos.Core
 {
     /// <summary>
-    /// Pdf is the default, so an unset ExportType exports a PDF.
+    /// Pdf is the default, so an unset ExportType exports a PDF. PDF is another name of Pdf.
     /// </summary>
     public enum ExportType
     {
         Pdf,
-        Excel
+        Excel,
+        PDF = Pdf
     }
 }

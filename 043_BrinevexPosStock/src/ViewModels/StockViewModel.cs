@@ -201,10 +201,10 @@ namespace Brinevex.Pos.Stock.ViewModels
                     Quantity = e.Value,
                     ExpectedQuantity = stockQuantity,
                     Price = SelectedItem.Product.Cost,
-                    VATRate = SelectedItem.Product.VATRate
+                    Taxes = SelectedItem.Product.Taxes
                 });
 
-                DocumentFacade.Instance.Save(newDoc);
+                DocumentFacade.Instance.Save(new DocumentPayload(newDoc, DocumentSource.Management));
 
                 ShowNotification(String.Format(
                     TranslationService.GetTranslation("Stock.QuickInventory.Success"), newDoc.Number), NotificationMessageType.Success);

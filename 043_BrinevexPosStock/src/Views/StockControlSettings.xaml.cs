@@ -1,4 +1,5 @@
 using Brinevex.Modularity;
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using System.Windows.Controls;

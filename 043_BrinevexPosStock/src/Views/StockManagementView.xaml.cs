@@ -1,11 +1,9 @@
-using Brinevex.Common.Extensions;
 using Brinevex.Common.Logging;
 using Brinevex.Common.Text;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Core;
 using Brinevex.Pos.Management.Products;
-using Brinevex.Pos.Management.Products.Lookup;
 using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Pos.Stock.ViewModels;
 using Brinevex.Pos.Stock.Views;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Brinevex.Pos.Core.Models
 {
@@ -16,6 +17,14 @@ namespace Brinevex.Pos.Core.Models
         public void Add(PosItem item)
         {
             Items.Add(item);
+        }
+
+        /// <summary>
+        /// The subgroups of this group and theirs, each followed by its own.
+        /// </summary>
+        public IEnumerable<PosItem> GetChildren()
+        {
+            return Items.OfType<ProductGroup>().SelectMany(x => x.GetChildren().Prepend(x));
         }
     }
 }
