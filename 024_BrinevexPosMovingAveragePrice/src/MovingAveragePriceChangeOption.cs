@@ -6,6 +6,8 @@ namespace Brinevex.Pos.MovingAveragePrice
     public enum MovingAveragePriceChangeOption
     {
         Markup,
-        SalePrice
+        SalePrice,
+        MarkupStaysTheSame = Markup,
+        SalePriceStaysTheSame = SalePrice
     }
 }

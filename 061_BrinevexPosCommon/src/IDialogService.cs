@@ -17,7 +17,8 @@ namespace Brinevex.Pos.Common
         /// <summary>
         /// A question whose yes destroys something, such as a delete.
         /// </summary>
-        Negative
+        Negative,
+        YesNo = Question
     }
 
     public interface IDialogService

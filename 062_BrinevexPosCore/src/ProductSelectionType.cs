@@ -6,6 +6,8 @@ namespace Brinevex.Pos.Core
     public enum ProductSelectionType
     {
         Products,
-        ProductGroups
+        ProductGroups,
+        All,
+        GroupProducts = ProductGroups
     }
 }

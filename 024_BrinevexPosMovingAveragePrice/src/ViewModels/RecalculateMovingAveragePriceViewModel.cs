@@ -278,6 +278,11 @@ namespace Brinevex.Pos.MovingAveragePrice.ViewModels
             }
         }
 
+        /// <summary>
+        /// The stock dates recalculated: from the start date to today.
+        /// </summary>
+        public string Period => StartDate.ToShortDateString() + " - " + DateTime.Today.ToShortDateString();
+
         private int _overallProgressValue;
 
         public int OverallProgressValue

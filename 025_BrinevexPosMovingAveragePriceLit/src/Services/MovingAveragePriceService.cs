@@ -18,6 +18,11 @@ namespace Brinevex.Pos.MovingAveragePrice.Lite.Services
             repo = InitializeRepository<MovingAveragePriceRepository>();
         }
 
+        public MovingAveragePriceService(string dataFile) : base(dataFile)
+        {
+            repo = InitializeRepository<MovingAveragePriceRepository>();
+        }
+
         /// <summary>
         /// A missing property counts as disabled, and so does a value that bool.TryParse rejects,
         /// because value is then false.

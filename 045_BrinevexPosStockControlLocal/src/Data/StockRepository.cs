@@ -22,7 +22,7 @@ namespace Brinevex.Pos.StockControl.Local.Data
         private static readonly string SELECT_QUANTITY = "SELECT Quantity FROM Stock WHERE ProductId = :ProductId";
         private static readonly string RESET_QUANTITY = "UPDATE Stock SET Quantity = 0 WHERE ProductId = :ProductId";
         private static readonly string RESET_QUANTITIES = "DELETE FROM Stock";
-        private static readonly string SELECT_CHANGE_AFTER = "SELECT SUM(" + CHANGE + ")" + MOVEMENTS + "WHERE DI.ProductId = :ProductId AND D.StockDate > :Date";
+        private static readonly string SELECT_CHANGE_AFTER = "SELECT SUM(" + CHANGE + ")" + MOVEMENTS + "WHERE DI.ProductId = :ProductId AND D.StockDate >= :Date";
         private static readonly string SELECT_HISTORY = "SELECT DISTINCT D.Id, D.Number, D.Date, D.StockDate, DT.Id, DT.Name, DT.StockDirection, DT.EditorType" + MOVEMENTS +
             "WHERE DI.ProductId = :ProductId AND D.StockDate >= :Start AND D.StockDate < :End AND (DT.StockDirection <> 0 OR DT.EditorType = 1) ORDER BY D.StockDate";
         private static readonly string SELECT_LAST_COUNT = "SELECT D.Id, D.Number, D.Date, D.StockDate, DT.Id, DT.Name, DT.StockDirection, DT.EditorType" + MOVEMENTS +
@@ -52,6 +52,9 @@ namespace Brinevex.Pos.StockControl.Local.Data
             return Get<decimal>(SELECT_QUANTITY, SQLiteQueryParameter.Single("ProductId", productId));
         }
 
+        /// <summary>
+        /// The quantity before the documents of the date and after it moved the stock.
+        /// </summary>
         internal decimal GetQuantity(object productId, DateTime date)
         {
             return GetQuantity(productId) - Get<decimal>(SELECT_CHANGE_AFTER, new SQLiteQueryParameter("ProductId", productId), new SQLiteQueryParameter("Date", date));

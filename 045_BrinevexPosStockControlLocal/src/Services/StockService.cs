@@ -87,8 +87,7 @@ namespace Brinevex.Pos.StockControl.Local.Services
         {
             foreach (var line in item.Document.Items.Where(x => x.Id != null))
             {
-                var counted = line.Quantity - line.ExpectedQuantity;
-                repo.UpdateExpectedQuantity(line.Id, repo.GetQuantity(line.Product.Id, item.Document.StockDate) - counted);
+                repo.UpdateExpectedQuantity(line.Id, repo.GetQuantity(line.Product.Id, item.Document.StockDate));
             }
         }
     }

@@ -80,7 +80,11 @@ namespace Brinevex.Storage.Local.Services
             // database rejected.
             if (repo.Insert(property))
             {
-                if (PROPERTIES.ContainsKey(property.Name))
+                // Before the first read there is no cache: that read loads the row with the rest.
+                if (PROPERTIES == null)
+                {
+                }
+                else if (PROPERTIES.ContainsKey(property.Name))
                 {
                     PROPERTIES[property.Name] = property;
                 }

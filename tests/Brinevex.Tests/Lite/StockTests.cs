@@ -44,7 +44,7 @@ namespace Brinevex.Tests.Lite
                     var sale = till.Pay(order, new Payment(cash, 6m));
 
                     Assert.Equal(7m, stock.GetStockQuantity(tea.Id, 1));
-                    Assert.Equal(10m, stock.GetStockQuantity(tea.Id, 1, sale.StockDate.AddSeconds(-1)));
+                    Assert.Equal(10m, stock.GetStockQuantity(tea.Id, 1, sale.StockDate));
                     var history = stock.GetStockHistory(tea, type.Warehouse, DateTime.Today, DateTime.Today.AddDays(1)).Select(x => x.Document.Id.ToString());
                     Assert.Equal(new[] { purchase.Document.Id.ToString(), sale.Id.ToString() }, history);
                     Assert.Equal(7m, stock.GetStockItems(new StockFilter { Name = "Tea" }).Single().Quantity);
