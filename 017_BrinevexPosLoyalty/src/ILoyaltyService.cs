@@ -1,4 +1,3 @@
-using Brinevex.Common.Data;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Loyalty.Models;
 using System;

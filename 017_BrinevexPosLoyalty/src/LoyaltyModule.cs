@@ -2,7 +2,6 @@ using Brinevex.Common.Logging;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
-using Brinevex.Modularity.Infrastructure.Services;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Loyalty.Services;

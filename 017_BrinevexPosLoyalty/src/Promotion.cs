@@ -22,6 +22,16 @@ namespace Brinevex.Pos.Loyalty.Models
         List<PromotionItem> _items;
 
         public object Uid { get; set; }
+
+        /// <summary>
+        /// Same value as Uid.
+        /// </summary>
+        public object Id
+        {
+            get => Uid;
+            set => Uid = value;
+        }
+
         public string Name { get; set; }
 
         /// <summary>

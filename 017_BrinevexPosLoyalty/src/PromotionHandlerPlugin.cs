@@ -256,7 +256,7 @@ namespace Brinevex.Pos.Loyalty
         /// </summary>
         private static void Apply(OrderItem item, PromotionItem promotionItem, string bundle = null)
         {
-            if (promotionItem.PriceType == PricingType.Discount)
+            if (promotionItem.PriceType == PromotionPriceType.Discount)
             {
                 item.Discount.Value = promotionItem.Value;
             }

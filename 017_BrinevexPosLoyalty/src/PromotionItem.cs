@@ -5,7 +5,7 @@ using System;
 namespace Brinevex.Pos.Loyalty
 {
     public enum PromotionPriceType { Discount, FixedPrice }
-    public enum PromotionConditionType { ApplyToAll, Limit }
+    public enum PromotionConditionType { ApplyToAll, Limit, Config }
 }
 
 namespace Brinevex.Pos.Loyalty.Models

@@ -6,6 +6,7 @@ namespace Brinevex.Pos.Core
     public enum DiscountTarget
     {
         Product,
-        Group
+        Group,
+        ProductGroup = Group
     }
 }

@@ -74,6 +74,14 @@ namespace Brinevex.Pos.Loyalty.ViewModels.Promotions
             CloseDialog();
         }
 
+        /// <summary>
+        /// Hides the management screen's dialog, where the promotion editor is shown.
+        /// </summary>
+        private static void CloseDialog()
+        {
+            Modularity.Infrastructure.Events.EventAggregator.Instance.GetEvent<DialogViewEvent>().Publish(new DialogViewPayload(false));
+        }
+
         private void OnDeletePromotion(PromotionListItemViewModel item)
         {
             var result = this.ShowDialog(string.Format(TranslationService.GetTranslation("Loyalty.Promotions.Delete.Confirmation"), item.Promotion.Name), TranslationService.GetTranslation("Loyalty.Promotions.Delete"),
