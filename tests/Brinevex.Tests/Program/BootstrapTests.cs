@@ -118,13 +118,14 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.ExpirationDate", "Brinevex.Pos.Loyalty", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.MovingAveragePrice", "Brinevex.Pos.Print", "Brinevex.Pos.Stock", "Brinevex.Pos.StockControl", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
+            var modules = new[] { "Brinevex.Pos.CashRegisters", "Brinevex.Pos.ExpirationDate", "Brinevex.Pos.Loyalty", "Brinevex.Pos.Management", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Documents", "Brinevex.Pos.Management.PaymentTypes", "Brinevex.Pos.Management.Products", "Brinevex.Pos.MovingAveragePrice", "Brinevex.Pos.Print", "Brinevex.Pos.PriceLists", "Brinevex.Pos.Stock", "Brinevex.Pos.StockControl", "Brinevex.Pos.Users", "Brinevex.Storage.Local" };
             var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.ExpirationDate", "Brinevex.Pos.ExpirationDate.Lite.dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.StockControl", "Brinevex.Pos.StockControl.Local.dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.MovingAveragePrice", "Brinevex.Pos.MovingAveragePrice.Lite.dll"), false))
-                .Append((Path.Combine("Modules", "Brinevex.Pos.Loyalty", "Brinevex.Pos.Loyalty.Local.dll"), false));
+                .Append((Path.Combine("Modules", "Brinevex.Pos.Loyalty", "Brinevex.Pos.Loyalty.Local.dll"), false))
+                .Append((Path.Combine("Modules", "Brinevex.Pos.PriceLists", "Brinevex.Pos.PriceLists.Lite.dll"), false));
             Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 
