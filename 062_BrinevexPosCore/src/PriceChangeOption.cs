@@ -3,6 +3,8 @@ namespace Brinevex.Pos.Core
     public enum PriceChangeOption
     {
         Markup = 0,
-        SalePrice
+        SalePrice,
+        UpdateMarkup = Markup,
+        UpdateSalePrice = SalePrice
     }
 }

@@ -125,7 +125,8 @@ namespace Brinevex.Tests.Program
                 .Append((Path.Combine("Modules", "Brinevex.Pos.StockControl", "Brinevex.Pos.StockControl.Local.dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.MovingAveragePrice", "Brinevex.Pos.MovingAveragePrice.Lite.dll"), false))
                 .Append((Path.Combine("Modules", "Brinevex.Pos.Loyalty", "Brinevex.Pos.Loyalty.Local.dll"), false))
-                .Append((Path.Combine("Modules", "Brinevex.Pos.PriceLists", "Brinevex.Pos.PriceLists.Lite.dll"), false));
+                .Append((Path.Combine("Modules", "Brinevex.Pos.PriceLists", "Brinevex.Pos.PriceLists.Lite.dll"), false))
+                .Append((Path.Combine("Modules", "Brinevex.Pos.PriceLists", "Brinevex.Pos.PriceLists.Management.dll"), false));
             Assert.Equal(expected.OrderBy(x => x.Item1), files.OrderBy(x => x.Item1));
         }
 

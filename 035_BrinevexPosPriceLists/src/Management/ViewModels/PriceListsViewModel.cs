@@ -13,7 +13,6 @@ using Brinevex.Pos.PriceLists.Events;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Common.Text;
-using Brinevex.Pos.Management.Products.Filters;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Core.Models;
 using System.Windows;

@@ -118,7 +118,7 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
                     {
                         // For tax-inclusive products the cost is shown with tax added, so it
                         // compares with the displayed sale prices.
-                        DisplayCostPrice = TaxHandlerResolver.GetInstance().GetPriceAfterTax(product.Cost, product.Taxes).Round();
+                        DisplayCostPrice = DecimalHelper.Round(TaxHandlerResolver.GetInstance().GetPriceAfterTax(product.Cost, product.Taxes));
                     }
                     else
                     {
