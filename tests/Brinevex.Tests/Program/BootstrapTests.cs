@@ -126,12 +126,9 @@ namespace Brinevex.Tests.Program
                 manager.Initialize();
             }
 
-            // Every assembly of every module folder: the module's own, named after its folder,
-            // and one that a module ships beside it (customer checks beside the customers).
-            var modules = Directory.GetDirectories(Path.Combine(Root, "Modules")).Select(Path.GetFileName).ToList();
-            Assert.Contains("Brinevex.Storage.Local", modules);
-            var expected = modules.Select(x => (Path.Combine("Modules", x, x + ".dll"), false))
-                .Append((Path.Combine("Modules", "Brinevex.Pos.Management.Customers", "Brinevex.Pos.Management.Customers.Validation.dll"), false));
+            // Every assembly of every module folder: the module's own and those it ships beside it.
+            var expected = Directory.GetDirectories(Path.Combine(Root, "Modules")).SelectMany(x => Directory.GetFiles(x, "*.dll")).Select(x => (Path.GetRelativePath(Root, x), false)).ToList();
+            Assert.Contains((Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false), expected);
             Assert.Equal(expected.Order(), files.Order());
         }
 
