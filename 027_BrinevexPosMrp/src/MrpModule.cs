@@ -152,6 +152,17 @@ namespace Brinevex.Pos.Mrp
             payload.HasChanges = true;
         }
 
+        /// <summary>
+        /// The template's item band takes the partial's data source, which holds the MRP column.
+        /// </summary>
+        private static void ReplaceItemsSource(LoadedReportPayload payload, Report partial, string dataBandName)
+        {
+            if (partial.FindObject(dataBandName) is DataBand source && payload.Report.FindObject(dataBandName) is DataBand band)
+            {
+                band.DataSource = source.DataSource;
+            }
+        }
+
         private TemplateType GetTemplateType(string templateName)
         {
             // Comparison is case-insensitive; both full and A5 invoices share the invoice layout
