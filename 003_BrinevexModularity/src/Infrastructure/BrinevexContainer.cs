@@ -24,8 +24,8 @@ namespace Brinevex.Modularity.Infrastructure
             }
 
             // An exact type match means that derived instances are never returned from this
-            // fallback.
-            return (T)items.Values.Where(x => x.GetType() == typeof(T)).FirstOrDefault();
+            // fallback; a name registered with null matches no type.
+            return (T)items.Values.Where(x => x?.GetType() == typeof(T)).FirstOrDefault();
         }
 
         public static T Resolve<T>()
