@@ -5,6 +5,7 @@ using System.Linq;
 using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Print.Stations.Pro.Data.RowMappers;
 using Xunit;
 
 namespace Brinevex.Tests.Networking
@@ -78,6 +79,18 @@ namespace Brinevex.Tests.Networking
             Assert.Equal((2m, 2.5m, "Cola", 6), (item.Quantity, item.Price, item.Product.Name, item.Product.Group.Id));
             Assert.Equal("VAT", item.Product.Taxes.Single().Name);
             Assert.Empty(item.Taxes);
+        }
+
+        [Fact]
+        public void PrintStationConfigurationMapperReadsTheStationAndItsPrinterSelection()
+        {
+            var reader = Rows(Row(6, (0, 4), (1, "Kitchen"), (2, 9), (3, "Kitchen printer"), (4, null), (5, true)));
+            reader.Read();
+
+            var configuration = new PrintStationPrinterSelectionConfigurationMapper().Map(reader);
+
+            Assert.Equal((4, "Kitchen", "Kitchen printer"), ((int)configuration.PrintStation.Id, configuration.PrintStation.Name, configuration.Key));
+            Assert.Equal((9, "Kitchen printer", null, true), ((int)configuration.Selection.Id, configuration.Selection.Key, configuration.Selection.PrinterName, configuration.Selection.IsEnabled));
         }
 
         private static object[] Row(int width, params (int, object)[] values)
