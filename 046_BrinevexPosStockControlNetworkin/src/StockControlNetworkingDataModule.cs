@@ -2,6 +2,7 @@ using Brinevex.Pos.StockControl.Networking.Services;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.StockControl.Services;
 
 namespace Brinevex.Pos.StockControl.Networking
 {

@@ -1,5 +1,4 @@
 using Brinevex.Data;
-using Brinevex.Pos.Core.Data.RowMappers;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.StockControl.Models;
 using Brinevex.Pos.StockControl.Networking.Data.RowMappers;

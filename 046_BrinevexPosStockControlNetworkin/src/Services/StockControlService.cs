@@ -1,5 +1,6 @@
 using Brinevex.Pos.StockControl.Networking.Data;
 using Brinevex.Pos.StockControl.Models;
+using Brinevex.Pos.StockControl.Services;
 using System.Collections.Generic;
 using Brinevex.Modularity.Infrastructure;
 

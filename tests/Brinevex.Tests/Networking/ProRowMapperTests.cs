@@ -6,6 +6,7 @@ using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Print.Stations.Pro.Data.RowMappers;
+using Brinevex.Pos.StockControl.Networking.Data.RowMappers;
 using Xunit;
 
 namespace Brinevex.Tests.Networking
@@ -91,6 +92,21 @@ namespace Brinevex.Tests.Networking
 
             Assert.Equal((4, "Kitchen", "Kitchen printer"), ((int)configuration.PrintStation.Id, configuration.PrintStation.Name, configuration.Key));
             Assert.Equal((9, "Kitchen printer", null, true), ((int)configuration.Selection.Id, configuration.Selection.Key, configuration.Selection.PrinterName, configuration.Selection.IsEnabled));
+        }
+
+        [Fact]
+        public void StockControlRuleMapperReadsTheRuleOfAProductWithOrWithoutASupplier()
+        {
+            var reader = Rows(Row(7, (0, 1), (1, 50), (2, 5), (3, 10), (4, 24.5m), (5, true), (6, 3)), Row(7, (0, 2), (1, 51), (3, 0), (4, 0), (5, false), (6, 0)));
+            var mapper = new StockControlRuleRowMapper();
+
+            reader.Read();
+            var rule = mapper.Map(reader);
+            reader.Read();
+            var withoutSupplier = mapper.Map(reader);
+
+            Assert.Equal((50, 5, 10m, 24.5m, true, 3m), ((int)rule.Product.Id, (int)rule.Supplier.Id, rule.ReorderPoint, rule.PreferredQuantity, rule.IsLowStockWarningEnabled, rule.LowStockWarningQuantity));
+            Assert.Null(withoutSupplier.Supplier);
         }
 
         private static object[] Row(int width, params (int, object)[] values)
