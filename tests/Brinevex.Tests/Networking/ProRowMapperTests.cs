@@ -6,6 +6,7 @@ using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Print.Stations.Pro.Data.RowMappers;
+using Brinevex.Pos.PriceLists.Pro.Data.RowMappers;
 using Brinevex.Pos.StockControl.Networking.Data.RowMappers;
 using Xunit;
 
@@ -107,6 +108,22 @@ namespace Brinevex.Tests.Networking
 
             Assert.Equal((50, 5, 10m, 24.5m, true, 3m), ((int)rule.Product.Id, (int)rule.Supplier.Id, rule.ReorderPoint, rule.PreferredQuantity, rule.IsLowStockWarningEnabled, rule.LowStockWarningQuantity));
             Assert.Null(withoutSupplier.Supplier);
+        }
+
+        [Fact]
+        public void PriceListItemExtractorGivesOneItemAProductWithItsBarcodesAndTaxesOnce()
+        {
+            (int, object)[] Item(string barcode, int taxId) => new (int, object)[]
+            {
+                (0, 9), (1, 50), (2, "P-50"), (3, "Cola"), (4, 1.5m), (5, true), (6, 20m), (7, 2.5m), (8, taxId), (9, 22m), (10, false), (11, false), (13, barcode)
+            };
+
+            var item = new PriceListItemExtractor().Extract(Rows(Row(14, Item("ab1", 1)), Row(14, Item("AB1", 2)), Row(14, Item("c2", 1)))).Single();
+
+            Assert.Equal(("Cola", 2.5m, 20m), (item.Product.Name, item.Price, item.Markup));
+            Assert.Null(item.Product.Group);
+            Assert.Equal(new[] { "ab1", "c2" }, item.Product.Barcodes.Select(x => x.Value));
+            Assert.Equal(new object[] { 1, 2 }, item.Product.Taxes.Select(x => x.Id));
         }
 
         private static object[] Row(int width, params (int, object)[] values)
