@@ -5,6 +5,9 @@ using System.Linq;
 using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Print.Stations.Pro.Data.RowMappers;
+using Brinevex.Pos.PriceLists.Pro.Data.RowMappers;
+using Brinevex.Pos.StockControl.Networking.Data.RowMappers;
 using Xunit;
 
 namespace Brinevex.Tests.Networking
@@ -78,6 +81,49 @@ namespace Brinevex.Tests.Networking
             Assert.Equal((2m, 2.5m, "Cola", 6), (item.Quantity, item.Price, item.Product.Name, item.Product.Group.Id));
             Assert.Equal("VAT", item.Product.Taxes.Single().Name);
             Assert.Empty(item.Taxes);
+        }
+
+        [Fact]
+        public void PrintStationConfigurationMapperReadsTheStationAndItsPrinterSelection()
+        {
+            var reader = Rows(Row(6, (0, 4), (1, "Kitchen"), (2, 9), (3, "Kitchen printer"), (4, null), (5, true)));
+            reader.Read();
+
+            var configuration = new PrintStationPrinterSelectionConfigurationMapper().Map(reader);
+
+            Assert.Equal((4, "Kitchen", "Kitchen printer"), ((int)configuration.PrintStation.Id, configuration.PrintStation.Name, configuration.Key));
+            Assert.Equal((9, "Kitchen printer", null, true), ((int)configuration.Selection.Id, configuration.Selection.Key, configuration.Selection.PrinterName, configuration.Selection.IsEnabled));
+        }
+
+        [Fact]
+        public void StockControlRuleMapperReadsTheRuleOfAProductWithOrWithoutASupplier()
+        {
+            var reader = Rows(Row(7, (0, 1), (1, 50), (2, 5), (3, 10), (4, 24.5m), (5, true), (6, 3)), Row(7, (0, 2), (1, 51), (3, 0), (4, 0), (5, false), (6, 0)));
+            var mapper = new StockControlRuleRowMapper();
+
+            reader.Read();
+            var rule = mapper.Map(reader);
+            reader.Read();
+            var withoutSupplier = mapper.Map(reader);
+
+            Assert.Equal((50, 5, 10m, 24.5m, true, 3m), ((int)rule.Product.Id, (int)rule.Supplier.Id, rule.ReorderPoint, rule.PreferredQuantity, rule.IsLowStockWarningEnabled, rule.LowStockWarningQuantity));
+            Assert.Null(withoutSupplier.Supplier);
+        }
+
+        [Fact]
+        public void PriceListItemExtractorGivesOneItemAProductWithItsBarcodesAndTaxesOnce()
+        {
+            (int, object)[] Item(string barcode, int taxId) => new (int, object)[]
+            {
+                (0, 9), (1, 50), (2, "P-50"), (3, "Cola"), (4, 1.5m), (5, true), (6, 20m), (7, 2.5m), (8, taxId), (9, 22m), (10, false), (11, false), (13, barcode)
+            };
+
+            var item = new PriceListItemExtractor().Extract(Rows(Row(14, Item("ab1", 1)), Row(14, Item("AB1", 2)), Row(14, Item("c2", 1)))).Single();
+
+            Assert.Equal(("Cola", 2.5m, 20m), (item.Product.Name, item.Price, item.Markup));
+            Assert.Null(item.Product.Group);
+            Assert.Equal(new[] { "ab1", "c2" }, item.Product.Barcodes.Select(x => x.Value));
+            Assert.Equal(new object[] { 1, 2 }, item.Product.Taxes.Select(x => x.Id));
         }
 
         private static object[] Row(int width, params (int, object)[] values)
