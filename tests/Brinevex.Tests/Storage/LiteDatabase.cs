@@ -42,7 +42,22 @@ namespace Brinevex.Tests.Storage
         public void Dispose()
         {
             SQLiteConnection.ClearAllPools();
-            Directory.Delete(Folder, true);
+
+            // Work that a test started in the background (a report sent) may write to the
+            // database a moment longer.
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    Directory.Delete(Folder, true);
+                    return;
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    SQLiteConnection.ClearAllPools();
+                }
+            }
         }
     }
 }
