@@ -64,8 +64,14 @@ namespace Brinevex.Pos.Presentation.Views.Bootstrap.Onboarding
 
         public ICommand CancelCommand
         {
-            get => (ICommand)GetValue(CancelCommandProperty);
-            set => SetValue(CancelCommandProperty, value);
+            get
+            {
+                return (ICommand)GetValue(CancelCommandProperty);
+            }
+            set
+            {
+                SetValue(CancelCommandProperty, value);
+            }
         }
     }
 }
