@@ -10,7 +10,8 @@ namespace Brinevex.Pos.Presentation.Views.Partials
         /// Summary may be null until assigned, as no default value is given.
         /// </summary>
         public static readonly DependencyProperty SummaryProperty =
-            DependencyProperty.Register("Summary", typeof(TaxSummary), typeof(TotalAmountsControl));
+            DependencyProperty.Register("Summary", typeof(TaxSummary), typeof(TotalAmountsControl),
+                new PropertyMetadata(null, OnSummaryChanged));
 
         public static readonly DependencyProperty ShowTaxBreakdownProperty =
             DependencyProperty.Register("ShowTaxBreakdown", typeof(bool), typeof(TotalAmountsControl));
@@ -27,6 +28,16 @@ namespace Brinevex.Pos.Presentation.Views.Partials
             InitializeComponent();
 
             (Content as FrameworkElement).DataContext = this;
+        }
+
+        /// <summary>
+        /// The discount is what the items came to before their discounts less the total.
+        /// </summary>
+        private static void OnSummaryChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var summary = e.NewValue as TaxSummary;
+
+            ((TotalAmountsControl)d).tbDiscountAmount.Text = summary == null ? null : (summary.TotalBeforeDiscount - summary.Total).ToString("N2");
         }
 
         public TaxSummary Summary
