@@ -2,6 +2,7 @@ using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -27,6 +28,11 @@ namespace Brinevex.Pos.ViewModels
         public ObservableCollection<ISettingsPlugin> Items { get; } = new ObservableCollection<ISettingsPlugin>();
 
         /// <summary>
+        /// The settings panels that the pages show, saved with them.
+        /// </summary>
+        public List<ISettingsPartialPlugin> Partials { get; } = new List<ISettingsPartialPlugin>();
+
+        /// <summary>
         /// Saves every page, stopping at the first that fails, then the partial settings; true
         /// when all were saved. Listeners learn whether a page needs a restart.
         /// </summary>
@@ -37,7 +43,7 @@ namespace Brinevex.Pos.ViewModels
                 return false;
             }
 
-            if (BrinevexContainer.Resolve<ItemsLocator>().GetItems<ISettingsPartialPlugin>().Any(x => !x.Save()))
+            if (Partials.Any(x => !x.Save()))
             {
                 return false;
             }

@@ -3,6 +3,8 @@ using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Presentation.Views.Partials.Settings;
 using Brinevex.Pos.ViewModels;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -49,7 +51,17 @@ namespace Brinevex.Pos.Presentation.Views
             foreach (ISettingsPlugin item in viewModel.Items)
             {
                 this.mainTabControl.Items.Add(item);
+                this.ViewModel.Partials.AddRange(PartialsOf(item));
             }
+        }
+
+        /// <summary>
+        /// The settings panels that the plugin presenters of a page hold, the ones the user edits.
+        /// </summary>
+        private static IEnumerable<ISettingsPartialPlugin> PartialsOf(object element)
+        {
+            return element is PluginPresenter presenter ? presenter.Items.OfType<ISettingsPartialPlugin>()
+                : element is DependencyObject parent ? LogicalTreeHelper.GetChildren(parent).Cast<object>().SelectMany(PartialsOf) : Enumerable.Empty<ISettingsPartialPlugin>();
         }
 
         private void OnSave(object sender, ExecutedRoutedEventArgs e)
