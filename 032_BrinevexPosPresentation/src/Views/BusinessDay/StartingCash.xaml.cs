@@ -20,5 +20,10 @@ namespace Brinevex.Pos.Presentation.Views.BusinessDay
                 ((StartingCashViewModel)DataContext).Save();
             }
         }
+
+        private void OnPluginSelected(object sender, RoutedEventArgs e)
+        {
+            ((Brinevex.Modularity.IPluggable)((FrameworkElement)sender).DataContext).Initialize();
+        }
     }
 }
