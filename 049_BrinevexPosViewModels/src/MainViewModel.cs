@@ -40,7 +40,7 @@ namespace Brinevex.Pos.ViewModels
             }
 
             SetDiscount = new RelayCommand(x => OnSetDiscount(), x => HasItems);
-            SearchProducts = new RelayCommand(x => SearchType = ProductSearchType.Name);
+            SearchProducts = new RelayCommand(x => OnSearchProducts());
             ChangeQuantity = new RelayCommand(x => OnChangeQuantity(), x => SelectedItem != null && !SelectedItem.IsCanceled);
             Comment = new RelayCommand(x => OnComment(), x => SelectedItem != null && !SelectedItem.IsCanceled);
             Estimate = new RelayCommand(x => OnContinue("Estimate"), x => HasItems && !Order.Model.IsLocked);
@@ -413,6 +413,19 @@ namespace Brinevex.Pos.ViewModels
             Executor.Current.SetVariable("QuickPayment", paymentType != null);
 
             OnContinue("Payment");
+        }
+
+        /// <summary>
+        /// The product chosen in the product search goes onto the order.
+        /// </summary>
+        private void OnSearchProducts()
+        {
+            var dialog = BrinevexContainer.GetInstance<IProductSearchDialog>();
+
+            if (ShowDialog(dialog) == true)
+            {
+                OnItemSelected(dialog.SelectedProduct);
+            }
         }
 
         private void OnSetDiscount()
