@@ -6,6 +6,7 @@ using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Common.Events.Bootstrap;
+using Brinevex.Pos.Common.Tasks.Bootstrap;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Facade.Services;
 
@@ -63,8 +64,17 @@ namespace Brinevex.Pos
             progressWindow.Close();
         }
 
+        /// <summary>
+        /// A step's error that the start goes on from, to its error pages, is no failed start:
+        /// the start fails when its workflow ends cancelled.
+        /// </summary>
         private void OnBootstrapError(object sender, BootstrapErrorEventArgs e)
         {
+            if (BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask is BootstrapTaskBase)
+            {
+                return;
+            }
+
             logger.Error("The program could not start", e.Exception ?? new System.Exception(TranslationService.GetTranslation("Bootstrap.Error")));
 
             MessageBox.Show(e.Exception?.Message ?? TranslationService.GetTranslation("Bootstrap.Error"), "Brinevex", MessageBoxButton.OK, MessageBoxImage.Error);

@@ -1,3 +1,6 @@
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Common;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Brinevex.Pos.FiscalPrinter.Views
@@ -15,6 +18,17 @@ namespace Brinevex.Pos.FiscalPrinter.Views
             // Loads the page markup, which creates failedItemsList before any code in this class
             // can reach it.
             InitializeComponent();
+        }
+
+        // Next starts the program without the failed items; Cancel ends the start.
+        private void OnContinue(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition();
+        }
+
+        private void OnCancel(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition("Cancel");
         }
     }
 }

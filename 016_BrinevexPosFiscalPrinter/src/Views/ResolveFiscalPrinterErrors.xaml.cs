@@ -1,3 +1,4 @@
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Presentation.Views;
 using System.Linq;
@@ -30,6 +31,17 @@ namespace Brinevex.Pos.FiscalPrinter.Views
             // resolver that changes Items does not break the loop. Resolvers run in presenter
             // order, and one that throws stops the rest.
             pluginPresenterResolveIssues.Items.Cast<Modularity.IPlugin>().Where(x => x is IErrorResolverPlugin).Cast<IErrorResolverPlugin>().ToList().ForEach(plugin => { plugin.Resolve(); });
+        }
+
+        // Next starts the program without the fiscal printer's items; Cancel ends the start.
+        private void OnContinue(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition();
+        }
+
+        private void OnCancel(object sender, RoutedEventArgs e)
+        {
+            BrinevexContainer.Resolve<WorkflowExecutor>().CurrentTask.ChooseTransition("Cancel");
         }
     }
 }
