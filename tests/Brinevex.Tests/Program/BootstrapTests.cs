@@ -7,8 +7,10 @@ using System.Threading;
 using System.Xml.Linq;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos;
 using Brinevex.Pos.Common;
+using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Common.Tasks.Bootstrap;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -44,15 +46,16 @@ namespace Brinevex.Tests.Program
                 BrinevexContainer.Register<IProductService>(new ProductService());
                 new ProductFacade();
 
-                // Brinevex.Pos.Bootstrap.wf with only its tasks that need no window: each goes on
-                // to the next one kept, every other transition to Abort. Connect, which defers its
-                // work to Application.Current.Dispatcher, is DeferredConnect.
+                // Brinevex.Pos.Bootstrap.wf with only its tasks that need no window, without the
+                // router to the fiscal items' error pages: each goes on to the next one kept, every
+                // other transition to Abort. Connect, which defers its work to
+                // Application.Current.Dispatcher, is DeferredConnect.
                 var tasks = XDocument.Load(Path.Combine(Root, "Workflows", "Brinevex.Pos.Bootstrap.wf")).Root.Element("Tasks");
                 var connect = tasks.Elements("ExternalTask").Single(x => (string)x.Element("ClassName") == typeof(Connect).FullName);
                 connect.Element("AssemblyName").Value = "Brinevex.Tests.dll";
                 connect.Element("ClassName").Value = typeof(DeferredConnect).FullName;
                 var kept = new[] { typeof(MigrationsTask).FullName, typeof(DeferredConnect).FullName, typeof(ProductLoader).FullName };
-                tasks.Elements("ExternalTask").Where(x => !kept.Contains((string)x.Element("ClassName"))).ToList().ForEach(x => x.Remove());
+                tasks.Elements("ExternalTask").Where(x => !kept.Contains((string)x.Element("ClassName"))).Concat(tasks.Elements("RouterTask")).ToList().ForEach(x => x.Remove());
                 var chain = tasks.Elements().ToList();
                 var abort = (string)tasks.Element("AbortTask").Attribute("id");
                 for (int i = 0; i < chain.Count - 2; i++)
@@ -130,6 +133,35 @@ namespace Brinevex.Tests.Program
             var expected = Directory.GetDirectories(Path.Combine(Root, "Modules")).SelectMany(x => Directory.GetFiles(x, "*.dll")).Select(x => (Path.GetRelativePath(Root, x), false)).ToList();
             Assert.Contains((Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false), expected);
             Assert.Equal(expected.Order(), files.Order());
+        }
+
+        /// <summary>
+        /// ProgrammeFiscalItems ends with FAILED_FISCAL_ITEMS set, null when the printer failed
+        /// before any item, and takes Break: the start shows the page of the failed items or of the
+        /// printer's errors.
+        /// </summary>
+        [Fact]
+        public void FiscalItemsBreakShowsTheFailedItemsOrThePrinterErrors()
+        {
+            WorkflowManager.Load(Path.Combine(Root, "Workflows"));
+            var views = new List<string>();
+            Action<ViewRequestPayload> shown = x => views.Add(x.Uri);
+            EventAggregator.Instance.GetEvent<ViewRequestEvent>().Subscribe(shown);
+            try
+            {
+                foreach (var failed in new[] { new List<Product> { new Product { Name = "Tea" } }, null })
+                {
+                    var bootstrap = WorkflowManager.GetInstance("Brinevex.Pos.Bootstrap");
+                    bootstrap.SetVariable("FAILED_FISCAL_ITEMS", failed);
+                    bootstrap.Tasks.Single(x => x.Name == "Programme fiscal items").ChooseTransition(TransitionType.Break);
+                }
+            }
+            finally
+            {
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Unsubscribe(shown);
+            }
+
+            Assert.Equal(new[] { "/Brinevex.Pos.FiscalPrinter;component/Views/ResolveFiscalItemsErrors.xaml", "/Brinevex.Pos.FiscalPrinter;component/Views/ResolveFiscalPrinterErrors.xaml" }, views);
         }
 
         /// <summary>
