@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SqlClient;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -7,30 +9,54 @@ using System.Linq;
 namespace Brinevex.Migration
 {
     /// <summary>
-    /// Applies the *.sql scripts of a folder in name order to a SQLite file, each in its own
-    /// transaction, and records every applied script in the MigrationHistory table so that none
-    /// runs twice. A failing script is rolled back and stops the run.
+    /// Applies the *.sql scripts of a folder in name order to a SQLite file or a SQL Server
+    /// database, each in its own transaction, and records every applied script in the
+    /// MigrationHistory table so that none runs twice. A failing script is rolled back and stops
+    /// the run.
     /// </summary>
     public class Migrator
     {
         private const string CREATE_HISTORY = "CREATE TABLE IF NOT EXISTS MigrationHistory (Script TEXT PRIMARY KEY, DateApplied DATETIME NOT NULL)";
+        private const string CREATE_HISTORY_SQL_SERVER = "IF OBJECT_ID(N'MigrationHistory', N'U') IS NULL CREATE TABLE MigrationHistory (Script NVARCHAR(450) PRIMARY KEY, DateApplied DATETIME NOT NULL)";
         private const string SELECT_APPLIED = "SELECT Script FROM MigrationHistory";
         private const string INSERT_APPLIED = "INSERT INTO MigrationHistory (Script, DateApplied) VALUES (@Script, @DateApplied)";
 
-        private readonly string databaseFile;
+        private readonly string database;
         private readonly string directory;
         private readonly TextWriter output;
+        private readonly Func<DbConnection> connect;
+        private readonly string createHistory;
 
         public Migrator(string databaseFile, string directory, TextWriter output)
         {
-            this.databaseFile = Path.GetFullPath(databaseFile);
+            database = Path.GetFullPath(databaseFile);
             this.directory = directory;
             this.output = output;
+            createHistory = CREATE_HISTORY;
+            connect = () =>
+            {
+                // The file and its folder are created when missing.
+                Directory.CreateDirectory(Path.GetDirectoryName(database));
+
+                return new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = database, Version = 3 }.ConnectionString);
+            };
         }
 
         /// <summary>
-        /// Creates the file and its folder when missing, then applies the scripts not yet
-        /// recorded; returns how many it applied.
+        /// The SQL Server database of the Pro edition, opened with the Windows login as the Pro
+        /// MigrationService names only the server and the database.
+        /// </summary>
+        public Migrator(string server, string database, string directory, TextWriter output)
+        {
+            this.database = database + " on " + server;
+            this.directory = directory;
+            this.output = output;
+            createHistory = CREATE_HISTORY_SQL_SERVER;
+            connect = () => new SqlConnection(new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, IntegratedSecurity = true }.ConnectionString);
+        }
+
+        /// <summary>
+        /// Applies the scripts not yet recorded; returns how many it applied.
         /// </summary>
         public int Up()
         {
@@ -39,19 +65,17 @@ namespace Brinevex.Migration
                 throw new DirectoryNotFoundException("Migrations folder not found: " + directory);
             }
 
-            Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
+            output.WriteLine("Database " + database);
 
-            output.WriteLine("Database " + databaseFile);
-
-            using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = databaseFile, Version = 3 }.ConnectionString))
+            using (var connection = connect())
             {
                 connection.Open();
 
-                Execute(connection, CREATE_HISTORY);
+                Execute(connection, null, createHistory);
 
                 var applied = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-                using (var command = new SQLiteCommand(SELECT_APPLIED, connection))
+                using (var command = Command(connection, null, SELECT_APPLIED))
                 using (var reader = command.ExecuteReader())
                 {
                     while (reader.Read())
@@ -72,12 +96,12 @@ namespace Brinevex.Migration
 
                     using (var transaction = connection.BeginTransaction())
                     {
-                        Execute(connection, File.ReadAllText(Path.Combine(directory, script)));
+                        Execute(connection, transaction, File.ReadAllText(Path.Combine(directory, script)));
 
-                        using (var command = new SQLiteCommand(INSERT_APPLIED, connection))
+                        using (var command = Command(connection, transaction, INSERT_APPLIED))
                         {
-                            command.Parameters.AddWithValue("@Script", script);
-                            command.Parameters.AddWithValue("@DateApplied", DateTime.Now);
+                            Add(command, "@Script", script);
+                            Add(command, "@DateApplied", DateTime.Now);
                             command.ExecuteNonQuery();
                         }
 
@@ -91,9 +115,29 @@ namespace Brinevex.Migration
             }
         }
 
-        private static void Execute(SQLiteConnection connection, string sql)
+        /// <summary>
+        /// SQL Server runs a command of an open transaction only when it names that transaction.
+        /// </summary>
+        private static DbCommand Command(DbConnection connection, DbTransaction transaction, string sql)
         {
-            using (var command = new SQLiteCommand(sql, connection))
+            var command = connection.CreateCommand();
+            command.CommandText = sql;
+            command.Transaction = transaction;
+
+            return command;
+        }
+
+        private static void Add(DbCommand command, string name, object value)
+        {
+            var parameter = command.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.Value = value;
+            command.Parameters.Add(parameter);
+        }
+
+        private static void Execute(DbConnection connection, DbTransaction transaction, string sql)
+        {
+            using (var command = Command(connection, transaction, sql))
             {
                 command.ExecuteNonQuery();
             }

@@ -4,29 +4,31 @@ namespace Brinevex.Migration
 {
     /// <summary>
     /// migration up -database "file" -dir "folder": brings the SQLite file up to date with the
-    /// folder's scripts. Prints what it does on standard output; exits with 1 on bad arguments or
+    /// folder's scripts; migration up -server "server" -database "name" -dir "folder" (the Pro
+    /// MigrationService's form) does so for that SQL Server database. Prints what it does on standard output; exits with 1 on bad arguments or
     /// a failing script, else 0.
     /// </summary>
     public static class Program
     {
-        private const string Usage = "Usage: migration up -database <file> -dir <folder>";
+        private const string Usage = "Usage: migration up [-server <server>] -database <file or database> -dir <folder>";
 
         public static int Main(string[] args)
         {
-            string database = null, directory = null;
-            var valid = args.Length == 5 && string.Equals(args[0], "up", StringComparison.OrdinalIgnoreCase);
+            string server = null, database = null, directory = null;
+            var valid = (args.Length == 5 || args.Length == 7) && string.Equals(args[0], "up", StringComparison.OrdinalIgnoreCase);
 
             for (var i = 1; valid && i < args.Length; i += 2)
             {
                 switch (args[i].ToLowerInvariant())
                 {
+                    case "-server": server = args[i + 1]; break;
                     case "-database": database = args[i + 1]; break;
                     case "-dir": directory = args[i + 1]; break;
                     default: valid = false; break;
                 }
             }
 
-            if (!valid || string.IsNullOrWhiteSpace(database) || string.IsNullOrWhiteSpace(directory))
+            if (!valid || string.IsNullOrWhiteSpace(database) || string.IsNullOrWhiteSpace(directory) || (args.Length == 7 && string.IsNullOrWhiteSpace(server)))
             {
                 Console.WriteLine(Usage);
 
@@ -35,7 +37,7 @@ namespace Brinevex.Migration
 
             try
             {
-                new Migrator(database, directory, Console.Out).Up();
+                (server == null ? new Migrator(database, directory, Console.Out) : new Migrator(server, database, directory, Console.Out)).Up();
 
                 return 0;
             }

@@ -76,15 +76,17 @@ namespace Brinevex.Tests.Db
         }
 
         /// <summary>
-        /// Every table that the Pro repositories' SQL names is created by T1 to T4, and every column
-        /// that they insert or update is one of its columns.
+        /// Every table that the SQL of the Pro repositories and of the Pro modules names is created
+        /// by T1 to T4 or by the Pro migration scripts that migration.exe applies, and every column
+        /// that they insert, update or name through a table or its alias is one of its columns.
         /// </summary>
         [Fact]
-        public void TheCreateScriptsHoldTheTablesAndColumnsOfTheProRepositories()
+        public void TheCreateAndProMigrationScriptsHoldTheTablesAndColumnsOfTheProRepositoriesAndModules()
         {
             var created = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
             var creation = new Statements();
-            foreach (var script in new[] { Resources.T1, Resources.T2, Resources.T3, Resources.T4 })
+            var migrations = Directory.GetFiles(Path.Combine(Root(), "004_BrinevexNetworking", "Migrations", "Pro"), "*.sql").Order().Select(File.ReadAllText);
+            foreach (var script in new[] { Resources.T1, Resources.T2, Resources.T3, Resources.T4 }.Concat(migrations))
             {
                 Parse(script.Replace("[Path]", "Pos").Replace("[DatabaseName]", "Pos")).Accept(creation);
             }
@@ -92,52 +94,86 @@ namespace Brinevex.Tests.Db
             {
                 created[table.SchemaObjectName.BaseIdentifier.Value] = new HashSet<string>(table.Definition.ColumnDefinitions.Select(c => c.ColumnIdentifier.Value), StringComparer.OrdinalIgnoreCase);
             }
+            foreach (var alter in creation.Alters)
+            {
+                created[alter.SchemaObjectName.BaseIdentifier.Value].UnionWith(alter.Definition.ColumnDefinitions.Select(c => c.ColumnIdentifier.Value));
+            }
             created["DocumentItemPriceView"] = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "DocumentItemId", "Price" };
 
-            var used = new Statements();
-            var parsed = 0;
-            Type[] types;
+            var modules = new[]
+            {
+                typeof(Brinevex.Pos.ExpirationDate.Pro.ExpirationDateDataModule), typeof(Brinevex.Pos.MovingAveragePrice.Pro.MovingAveragePriceProModule),
+                typeof(Brinevex.Pos.Mrp.Pro.Data.MrpRepository), typeof(Brinevex.Pos.Notes.Networking.Data.NotesRepository),
+                typeof(Brinevex.Pos.PriceLists.Pro.Data.PriceListRepository), typeof(Brinevex.Pos.Print.Stations.Pro.Data.PrintStationRepository),
+                typeof(Brinevex.Pos.StockControl.Networking.Data.StockControlRepository),
+            };
+            var used = Types(typeof(Brinevex.Networking.Data.UserRepository)).Where(t => t.Namespace == "Brinevex.Networking.Data")
+                .Concat(modules.SelectMany(Types))
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => f.FieldType == typeof(string))
+                .Select(f => Parse((string)f.GetValue(null) ?? ""))
+                .Where(sql => sql != null)
+                .Select(sql => { var statements = new Statements(); sql.Accept(statements); return statements; })
+                .ToList();
+
+            Assert.True(used.Count > 150);
+            var missing = used.SelectMany(s => s.Tables).Where(t => !created.ContainsKey(t)).Distinct().ToList();
+            Assert.Empty(missing);
+            var missingColumns = used.SelectMany(s => s.Columns).Where(c => !created[c.Table].Contains(c.Column)).Select(c => c.Table + "." + c.Column).Distinct().ToList();
+            Assert.Empty(missingColumns);
+        }
+
+        private static Type[] Types(Type type)
+        {
             try
             {
-                types = typeof(Brinevex.Networking.Data.UserRepository).Assembly.GetTypes();
+                return type.Assembly.GetTypes();
             }
             catch (ReflectionTypeLoadException ex)
             {
                 // The screens' types need WPF, which does not load here.
-                types = ex.Types.Where(t => t != null).ToArray();
+                return ex.Types.Where(t => t != null).ToArray();
             }
-            foreach (var field in types
-                .Where(t => t.Namespace == "Brinevex.Networking.Data")
-                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                .Where(f => f.FieldType == typeof(string)))
-            {
-                var sql = Parse((string)field.GetValue(null) ?? "");
-                if (sql != null)
-                {
-                    sql.Accept(used);
-                    parsed++;
-                }
-            }
+        }
 
-            Assert.True(parsed > 100);
-            var missing = used.Tables.Where(t => !created.ContainsKey(t)).Distinct().ToList();
-            Assert.Empty(missing);
-            var missingColumns = used.Columns.Where(c => !created[c.Table].Contains(c.Column)).Select(c => c.Table + "." + c.Column).Distinct().ToList();
-            Assert.Empty(missingColumns);
+        private static string Root()
+        {
+            var directory = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(directory.FullName, "004_BrinevexNetworking")))
+            {
+                directory = directory.Parent;
+            }
+            return directory.FullName;
         }
 
         private class Statements : TSqlFragmentVisitor
         {
             private readonly HashSet<string> cteNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             private readonly List<string> tables = new List<string>();
+            private readonly Dictionary<string, string> aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            private readonly List<(string Qualifier, string Column)> references = new List<(string, string)>();
+            private readonly List<(string Table, string Column)> columns = new List<(string, string)>();
 
             public List<CreateTableStatement> Creates { get; } = new List<CreateTableStatement>();
 
-            public List<(string Table, string Column)> Columns { get; } = new List<(string, string)>();
+            public List<AlterTableAddTableElementStatement> Alters { get; } = new List<AlterTableAddTableElementStatement>();
 
-            public IEnumerable<string> Tables => tables.Where(t => !cteNames.Contains(t));
+            /// <summary>
+            /// The columns inserted and updated, and those named through a table of the statement or
+            /// its alias.
+            /// </summary>
+            public IEnumerable<(string Table, string Column)> Columns => columns
+                .Concat(references.Where(r => aliases.ContainsKey(r.Qualifier)).Select(r => (Table: aliases[r.Qualifier], r.Column)))
+                .Where(c => !cteNames.Contains(c.Table));
+
+            /// <summary>
+            /// The tables named, without the aliases that a DELETE or UPDATE names as its target.
+            /// </summary>
+            public IEnumerable<string> Tables => tables.Where(t => !cteNames.Contains(t) && (!aliases.TryGetValue(t, out var table) || string.Equals(table, t, StringComparison.OrdinalIgnoreCase)));
 
             public override void Visit(CreateTableStatement node) => Creates.Add(node);
+
+            public override void Visit(AlterTableAddTableElementStatement node) => Alters.Add(node);
 
             public override void Visit(CommonTableExpression node) => cteNames.Add(node.ExpressionName.Value);
 
@@ -147,6 +183,23 @@ namespace Brinevex.Tests.Db
                 if (name.SchemaIdentifier == null && name.DatabaseIdentifier == null)
                 {
                     tables.Add(name.BaseIdentifier.Value);
+                    if (node.Alias != null)
+                    {
+                        aliases[node.Alias.Value] = name.BaseIdentifier.Value;
+                    }
+                    else
+                    {
+                        aliases.TryAdd(name.BaseIdentifier.Value, name.BaseIdentifier.Value);
+                    }
+                }
+            }
+
+            public override void Visit(ColumnReferenceExpression node)
+            {
+                var identifiers = node.MultiPartIdentifier?.Identifiers;
+                if (identifiers?.Count == 2)
+                {
+                    references.Add((identifiers[0].Value, identifiers[1].Value));
                 }
             }
 
@@ -154,7 +207,7 @@ namespace Brinevex.Tests.Db
             {
                 if (node.InsertSpecification.Target is NamedTableReference target)
                 {
-                    Columns.AddRange(node.InsertSpecification.Columns.Select(c => (target.SchemaObject.BaseIdentifier.Value, c.MultiPartIdentifier.Identifiers.Last().Value)));
+                    columns.AddRange(node.InsertSpecification.Columns.Select(c => (target.SchemaObject.BaseIdentifier.Value, c.MultiPartIdentifier.Identifiers.Last().Value)));
                 }
             }
 
@@ -162,7 +215,7 @@ namespace Brinevex.Tests.Db
             {
                 if (node.UpdateSpecification.Target is NamedTableReference target && node.UpdateSpecification.FromClause == null)
                 {
-                    Columns.AddRange(node.UpdateSpecification.SetClauses.OfType<AssignmentSetClause>().Select(c => (target.SchemaObject.BaseIdentifier.Value, c.Column.MultiPartIdentifier.Identifiers.Last().Value)));
+                    columns.AddRange(node.UpdateSpecification.SetClauses.OfType<AssignmentSetClause>().Select(c => (target.SchemaObject.BaseIdentifier.Value, c.Column.MultiPartIdentifier.Identifiers.Last().Value)));
                 }
             }
         }

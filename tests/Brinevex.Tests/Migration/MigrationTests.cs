@@ -4,6 +4,9 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Brinevex.Networking;
+using Brinevex.Networking.Services;
+using Brinevex.Pos.Core;
 using Xunit;
 
 namespace Brinevex.Tests.Migration
@@ -11,6 +14,7 @@ namespace Brinevex.Tests.Migration
     /// <summary>
     /// Runs the built migration program (dotnet migration.dll) as MigrationsTask does.
     /// </summary>
+    [Collection("Pro settings")]
     public class MigrationTests : IDisposable
     {
         private static readonly string Root = FindRoot();
@@ -71,13 +75,43 @@ namespace Brinevex.Tests.Migration
             Assert.False(File.Exists(Path.Combine(folder, "pos.db")));
         }
 
-        private static (int, List<string>) Run(params string[] args)
+        /// <summary>
+        /// The Pro edition's MigrationService names the SQL Server and database of the Pro settings
+        /// and the program's Migrations/Pro folder. No SQL Server runs here, so the run ends failing
+        /// to open that database, after the folder was found.
+        /// </summary>
+        [Fact]
+        public void TheProMigrationServicesArgumentsNameTheSqlServerDatabaseToMigrate()
+        {
+            var config = Configuration<Config>.Instance;
+            var (server, database) = (config.Server, config.Database);
+            try
+            {
+                (config.Server, config.Database) = (@"(localdb)\MSSQLLocalDB", "Pos");
+
+                var (exitCode, output) = Start("up " + new MigrationService().GetMigrationArguments());
+
+                Assert.Equal(1, exitCode);
+                Assert.Equal(@"Database Pos on (localdb)\MSSQLLocalDB", output[0]);
+                Assert.StartsWith("Migration failed: ", output[1]);
+                Assert.DoesNotContain("Migrations folder not found", output[1]);
+            }
+            finally
+            {
+                (config.Server, config.Database) = (server, database);
+            }
+        }
+
+        private static (int, List<string>) Run(params string[] args) => Start(string.Join(" ", args.Select(x => $"\"{x}\"")));
+
+        /// <summary>
+        /// Starts the program with the arguments as one command line, as MigrationsTask does.
+        /// </summary>
+        private static (int, List<string>) Start(string arguments)
         {
             var baseDirectory = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             var program = Path.Combine(Root, "Brinevex.Migration", "bin", Path.GetFileName(Path.GetDirectoryName(baseDirectory)), Path.GetFileName(baseDirectory), "migration.dll");
-            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            start.ArgumentList.Add(program);
-            args.ToList().ForEach(start.ArgumentList.Add);
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", $"\"{program}\" {arguments}") { RedirectStandardOutput = true, UseShellExecute = false };
 
             using (var process = Process.Start(start))
             {

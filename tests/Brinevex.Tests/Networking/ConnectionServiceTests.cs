@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Brinevex.Tests.Networking
 {
+    [Collection("Pro settings")]
     public class ConnectionServiceTests
     {
         [Fact]
