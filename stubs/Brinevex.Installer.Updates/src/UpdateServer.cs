@@ -1,11 +1,15 @@
 // Stand-in for the vendor's module update server, which can't be had here. For a module it offers
 // the newest "<version>.exe" of the "<source>/<module name>" folder, when that version is newer
-// than the installed one (or the installed one is unknown), with the file's URL and MD5 hash.
+// than the installed one (or the installed one is unknown), with the file's URL and MD5 hash. The
+// installed version is the one the installer shows: an assembly's product version, to which the SDK
+// appends "+<source revision>", or a manifest's "3.1 (1.0.0+<source revision>)"; its leading
+// numbers count, a missing part as 0.
 using Brinevex.Pos.Common.Helpers;
 using Brinevex.Realm.Models;
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Brinevex.Installer.Updates
 {
@@ -31,7 +35,7 @@ namespace Brinevex.Installer.Updates
                 .OrderByDescending(x => x.Version)
                 .FirstOrDefault();
 
-            if (newest.File == null || (Version.TryParse(installedVersion, out var installed) && newest.Version <= installed))
+            if (newest.File == null || (Version.TryParse(Regex.Match(installedVersion ?? "", @"^\d+\.\d+(\.\d+){0,2}").Value, out var installed) && Normalize(newest.Version) <= Normalize(installed)))
             {
                 return null;
             }
@@ -43,5 +47,7 @@ namespace Brinevex.Installer.Updates
                 MD5Hash = SystemHelper.GetMD5HashFor(newest.File)
             };
         }
+
+        private static Version Normalize(Version version) => new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
     }
 }

@@ -105,13 +105,19 @@ namespace Brinevex.Tests.Installer
             var previous = Settings.Default.UpdateSource;
             string downloaded = null;
 
-            Folder("Brinevex.Pos.Notes");
+            // The add-ons as the program builds them: their product version is "1.0.0+<commit>".
+            foreach (var name in new[] { "Brinevex.Pos.Notes", "Brinevex.Pos.NamedOrder" })
+            {
+                File.Copy(Path.Combine(Modules + ".program", name, name + ".dll"), Path.Combine(Folder(name), name + ".dll"));
+                Directory.CreateDirectory(Path.Combine(source, name));
+            }
             Folder("Acme.Plugin", "Acme.Plugin.manifest", "<ApplicationModule><Name>Acme</Name><Version>3.1</Version></ApplicationModule>");
-            Directory.CreateDirectory(Path.Combine(source, "Brinevex.Pos.Notes"));
             Directory.CreateDirectory(Path.Combine(source, "Acme.Plugin"));
             File.WriteAllText(Path.Combine(source, "Brinevex.Pos.Notes", $"{version}.exe"), "installer");
             File.WriteAllText(Path.Combine(source, "Brinevex.Pos.Notes", "1.0.exe"), "older installer");
-            // Not newer than the installed 3.1, so not offered.
+            // Not newer than the installed 1.0.0 and 3.1, so not offered.
+            File.WriteAllText(Path.Combine(source, "Brinevex.Pos.NamedOrder", "0.5.exe"), "older installer");
+            File.WriteAllText(Path.Combine(source, "Brinevex.Pos.NamedOrder", "1.0.0.exe"), "same installer");
             File.WriteAllText(Path.Combine(source, "Acme.Plugin", "3.0.exe"), "older installer");
 
             try
