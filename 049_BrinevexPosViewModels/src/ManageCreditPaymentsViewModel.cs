@@ -40,14 +40,13 @@ namespace Brinevex.Pos.ViewModels
                 {
                     var paymentAmount = document.Payments.Sum(x => x.Amount);
 
-                    // The sign follows the stock direction: In keeps the amount positive and any
-                    // other direction negates it. Payments of 30 and 20 on an outgoing document
-                    // give a balance of -50.
-                    Balance = document.DocumentType.StockDirection == StockDirection.In ? paymentAmount : -paymentAmount;
+                    // The sign follows the stock direction: a sale (Out) keeps the amount positive
+                    // and a refund negates it. Payments of 30 and 20 on a sale give a balance of 50.
+                    Balance = document.DocumentType.StockDirection == StockDirection.Out ? paymentAmount : -paymentAmount;
                 }
                 else
                 {
-                    Balance = document.DocumentType.StockDirection == StockDirection.In ? document.Total : -document.Total;
+                    Balance = document.DocumentType.StockDirection == StockDirection.Out ? document.Total : -document.Total;
                     IsEnabled = false;
                 }
             }
