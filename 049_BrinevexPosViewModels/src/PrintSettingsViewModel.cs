@@ -1,4 +1,7 @@
+using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Core;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Brinevex.Pos.ViewModels
 {
@@ -15,8 +18,13 @@ namespace Brinevex.Pos.ViewModels
             }
         }
 
+        /// <summary>
+        /// The printers to choose from are those that the printer providers (the system's printers
+        /// and any module's) list.
+        /// </summary>
         public PrintSettingsViewModel()
         {
+            Printers = BrinevexContainer.Resolve<ItemsLocator>()?.GetItems<IPrinterProvider>().SelectMany(x => x.Printers).ToList();
         }
     }
 }

@@ -198,6 +198,22 @@ namespace Brinevex.Pos.Print.Views
             tabControlPrinterSettings.SelectedIndex = 0;
         }
 
+        /// <summary>
+        /// The "..." of a printer row, a provider's or a selection plugin's (a print station's),
+        /// opens the printer settings of that row's selection.
+        /// </summary>
+        private void OnPrinterSettings(object sender, RoutedEventArgs e)
+        {
+            var row = ((FrameworkElement)e.OriginalSource).DataContext;
+            var configuration = (row as IPrinterSelectionProvider)?.Configuration ?? row as PosPrinterSelectionConfiguration;
+
+            if (e.OriginalSource is Button && configuration != null)
+            {
+                viewModel.Configuration = configuration;
+                flyout.Show();
+            }
+        }
+
         private void OnPrinterSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (shouldDisplayGuidedTour)

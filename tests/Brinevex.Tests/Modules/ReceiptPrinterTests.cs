@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,7 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
+using Brinevex.Pos.Print.ViewModels;
 using Brinevex.Pos.ReceiptPrinter;
 using Brinevex.Pos.ReceiptPrinter.Handlers;
 using Brinevex.Pos.ReceiptPrinter.Services;
@@ -32,9 +34,23 @@ namespace Brinevex.Tests.Modules
         }
 
         /// <summary>
+        /// The system's printers as the spooler stand-in has them: the receipt printer's file.
+        /// </summary>
+        public class Spooler : IPrinterProvider
+        {
+            public static string Device;
+
+            public IEnumerable<string> Printers => new[] { Device };
+
+            public void Initialize()
+            {
+            }
+        }
+
+        /// <summary>
         /// The receipt printer module on a till: its service registered as the module registers
-        /// it, its ESC/POS handler found by PrinterHandlerFactory, and the receipt printer as the
-        /// settings screen stores it. The printer is a file that the spooler stand-in writes.
+        /// it, its ESC/POS handler found by PrinterHandlerFactory, and the receipt printer chosen
+        /// on the print settings page. The printer is a file that the spooler stand-in writes.
         /// </summary>
         private sealed class ReceiptPrinter : IDisposable
         {
@@ -47,9 +63,21 @@ namespace Brinevex.Tests.Modules
                 culture.NumberFormat.CurrencySymbol = "$";
                 CultureInfo.CurrentCulture = culture;
 
-                Device = Path.Combine(till.Db.Folder, "receipt-printer");
+                Device = Spooler.Device = Path.Combine(till.Db.Folder, "receipt-printer");
+                var catalog = new TestCatalog();
+                catalog.Add(new CatalogItem("EscPos", typeof(EscPosReceiptPrinterHandler)));
+                catalog.Add(new CatalogItem("Spooler", typeof(Spooler)));
+                BrinevexContainer.Register(new ItemsLocator(new ModuleManager(catalog)));
+
+                // The module's row of the print settings page, initialized as the page shows it:
+                // the printer chosen from those the page lists and switched on, then saved as the
+                // page saves it; the printer's settings as its flyout stores them.
+                var page = new PrintSettingsViewModel();
+                var row = new GenericFiscalPrinterProvider();
+                row.Initialize();
+                var selection = row.Configuration.Selection;
+                (selection.PrinterName, selection.IsEnabled) = (page.Printers.Single(), true);
                 var printers = BrinevexContainer.Resolve<IPrinterProviderService>();
-                var selection = new PosPrinterSelection { Key = "ReceiptPrinter", PrinterName = Device, IsEnabled = true };
                 printers.SaveSelection(selection);
                 settings.PrinterType = PosPrinterType.EscPos;
                 settings.PaperWidth = 32;
@@ -57,9 +85,6 @@ namespace Brinevex.Tests.Modules
                 printers.Save(selection, settings);
                 BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = "Corner Shop", TaxNumber = "HR-1", Country = new Country { Name = "Croatia", Code = "HR" } });
 
-                var catalog = new TestCatalog();
-                catalog.Add(new CatalogItem("EscPos", typeof(EscPosReceiptPrinterHandler)));
-                BrinevexContainer.Register(new ItemsLocator(new ModuleManager(catalog)));
                 Handlers.SetValue(null, null);
                 BrinevexContainer.Register<IFiscalPrinterService>(service);
             }
