@@ -68,8 +68,8 @@ namespace Brinevex.Tests.EInvoice
                 var sale = till.Pay(order, new Payment(cash, 23m));
 
                 // The module as the program starts it, then the receipt template's two events as the
-                // print service publishes them (its later steps take System.Drawing, which doesn't load
-                // here); the title text object takes Windows Forms types, so it is left off.
+                // print service publishes them; the title text object takes Windows Forms types, so it
+                // is left off.
                 Configuration<Config>.Instance.PrintDocumentTitle = false;
                 WithModule(() =>
                 {

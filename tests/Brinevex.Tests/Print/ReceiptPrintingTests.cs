@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Brinevex.Common.Text;
@@ -16,6 +17,7 @@ using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Services;
 using Brinevex.Pos.Facade;
 using Brinevex.Tests.Storage;
+using Report = FastReport.Report;
 using Xunit;
 
 namespace Brinevex.Tests.Print
@@ -180,6 +182,42 @@ namespace Brinevex.Tests.Print
                 Assert.Equal("Invoices", till.Executor.CurrentTask.Name);
                 var refund = till.Documents.GetDocument(till.Query("SELECT Id FROM Document WHERE ReferenceDocumentNumber IS NOT NULL").Single()[0]);
                 Assert.Equal(("REF", sale.Number, -46m), (refund.DocumentType.Code, refund.ReferenceDocumentNumber, -refund.Total));
+            }
+        }
+
+        /// <summary>
+        /// A sale's invoice through the print service that the print module registers, with the
+        /// module's shipped language file and the sale's document type's shipped template, each
+        /// under the name the program opens it by on Windows (where '\' parts folders).
+        /// </summary>
+        [Fact]
+        public void InvoiceOfASaleIsPrintedWithItsDocumentTypesTemplateAndTheLabels()
+        {
+            var root = AppContext.BaseDirectory;
+            var opened = new[] { ("Modules/Brinevex.Pos.Print/Lang/en.lang", @"Modules\Brinevex.Pos.Print\Lang\en.lang"), ("Templates/Ltr/Invoice.frx", root + @"\Templates\Ltr\Invoice.frx") };
+            Report printed = null;
+            Action<LoadedReportPayload> loaded = x => printed = x.Report;
+            EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Subscribe(loaded);
+            try
+            {
+                foreach (var (shipped, name) in opened)
+                {
+                    File.Copy(Path.Combine(root, shipped), name, true);
+                }
+                using (var till = new Till())
+                {
+                    var sale = Sell(till);
+                    new PrintModule().Initialize();
+                    BrinevexContainer.Resolve<IPrintService>().PrintInvoice(sale);
+                }
+
+                Assert.Equal(opened[1].Item2, printed.FileName);
+                Assert.Contains(printed.Dictionary.ChildObjects, x => x.Name == "Labels");
+            }
+            finally
+            {
+                EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Unsubscribe(loaded);
+                Array.ForEach(opened, x => File.Delete(x.Item2));
             }
         }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using System.Threading;
 using System.Xml.Linq;
 using Brinevex.Modularity;
@@ -130,6 +132,31 @@ namespace Brinevex.Tests.Program
             var expected = Directory.GetDirectories(Path.Combine(Root, "Modules")).SelectMany(x => Directory.GetFiles(x, "*.dll")).Select(x => (Path.GetRelativePath(Root, x), false)).ToList();
             Assert.Contains((Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false), expected);
             Assert.Equal(expected.Order(), files.Order());
+        }
+
+        /// <summary>
+        /// Every library of the build (unsigned) that a module's assembly references is in the
+        /// program's own output folder or one of its module folders, not only beside the tests.
+        /// </summary>
+        [Fact]
+        public void ProgramOutputHoldsTheLibrariesEachModuleReferences()
+        {
+            var tests = Path.GetFullPath(Path.Combine(Root, "..", "..", ".."));
+            var program = Path.Combine(tests, "..", "..", "Brinevex.Pos", Path.GetRelativePath(tests, Root));
+            var modules = Directory.GetFiles(Path.Combine(program, "Modules"), "*.dll", SearchOption.AllDirectories);
+            var shipped = Directory.GetFiles(program, "*.dll").Concat(modules).Select(Path.GetFileNameWithoutExtension).ToHashSet();
+
+            var missing = new List<string>();
+            foreach (var module in modules)
+            {
+                using (var file = new PEReader(File.OpenRead(module)))
+                {
+                    var metadata = file.GetMetadataReader();
+                    missing.AddRange(metadata.AssemblyReferences.Select(metadata.GetAssemblyReference).Where(x => x.PublicKeyOrToken.IsNil)
+                        .Select(x => metadata.GetString(x.Name)).Where(x => !shipped.Contains(x)).Select(x => Path.GetFileName(module) + ": " + x));
+                }
+            }
+            Assert.Empty(missing);
         }
 
         /// <summary>
