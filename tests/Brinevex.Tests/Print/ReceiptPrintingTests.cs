@@ -194,7 +194,8 @@ namespace Brinevex.Tests.Print
         public void InvoiceOfASaleIsPrintedWithItsDocumentTypesTemplateAndTheLabels()
         {
             var root = AppContext.BaseDirectory;
-            var opened = new[] { ("Modules/Brinevex.Pos.Print/Lang/en.lang", @"Modules\Brinevex.Pos.Print\Lang\en.lang"), ("Templates/Ltr/Invoice.frx", root + @"\Templates\Ltr\Invoice.frx") };
+            var direction = TranslationService.IsRightToLeft ? "Rtl" : "Ltr";
+            var opened = new[] { ("Modules/Brinevex.Pos.Print/Lang/en.lang", @"Modules\Brinevex.Pos.Print\Lang\en.lang"), ($"Templates/{direction}/Invoice.frx", root + $@"\Templates\{direction}\Invoice.frx") };
             Report printed = null;
             Action<LoadedReportPayload> loaded = x => printed = x.Report;
             EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Subscribe(loaded);
