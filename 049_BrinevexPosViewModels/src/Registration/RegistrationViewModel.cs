@@ -15,10 +15,22 @@ namespace Brinevex.Pos.ViewModels.Registration
 
         public RegistrationViewModel()
         {
+            Next = new RelayCommand(x => OnContinue());
+            Skip = new RelayCommand(x => OnContinue("Skip"));
             Continue = new RelayCommand(x => OnSelectStore(), x => SelectedStore != null);
             Back = new RelayCommand(x => OnContinue("Back"));
             Cancel = new RelayCommand(x => OnAbort());
         }
+
+        /// <summary>
+        /// Registration page: signs in to load the account's stores.
+        /// </summary>
+        public RelayCommand Next { get; }
+
+        /// <summary>
+        /// Registration page: goes on without registering.
+        /// </summary>
+        public RelayCommand Skip { get; }
 
         public RelayCommand Continue { get; }
 

@@ -7,8 +7,10 @@ using System.Threading;
 using System.Xml.Linq;
 using Brinevex.Modularity;
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos;
 using Brinevex.Pos.Common;
+using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Common.Tasks.Bootstrap;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -130,6 +132,57 @@ namespace Brinevex.Tests.Program
             var expected = Directory.GetDirectories(Path.Combine(Root, "Modules")).SelectMany(x => Directory.GetFiles(x, "*.dll")).Select(x => (Path.GetRelativePath(Root, x), false)).ToList();
             Assert.Contains((Path.Combine("Modules", "Brinevex.Storage.Local", "Brinevex.Storage.Local.dll"), false), expected);
             Assert.Equal(expected.Order(), files.Order());
+        }
+
+        [Fact]
+        public void WithoutALicenceTheRegistrationStepGoesOnPastTheOptionalModulesWithoutItsPage()
+        {
+            using (var till = new Till())
+            {
+                BrinevexContainer.Register<IModuleManager>(new LicensedModules());
+                var views = new List<string>();
+                Action<ViewRequestPayload> shown = x => views.Add(x.Uri);
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Subscribe(shown);
+
+                // The bootstrap with its Registration step alone, then its end: the login follows.
+                var bootstrap = WorkflowManager.GetInstance("Brinevex.Pos.Bootstrap");
+                var registration = bootstrap.Tasks.Single(x => x.Name == "Registration");
+                bootstrap.Tasks.OfType<StartTask>().Single().Transitions.Single().TaskID = registration.ID.ToString();
+                registration.Transitions.Single(x => x.Type == TransitionType.DefaultTransition).TaskID = bootstrap.Tasks.OfType<EndTask>().Single().ID.ToString();
+                var completed = false;
+                bootstrap.Completed += (sender, e) => completed = !e.Cancel;
+                till.Executor.Execute(new WorkflowExecutorPayload(bootstrap));
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Unsubscribe(shown);
+
+                Assert.True(completed);
+                Assert.Empty(views);
+            }
+        }
+
+        /// <summary>
+        /// The module manager with the Lite program's licensed modules, print stations and e-mail
+        /// reports, both optional: their assemblies name WPF types, so a catalog of the module
+        /// folder cannot list them here.
+        /// </summary>
+        private class LicensedModules : IModuleManager
+        {
+            public event EventHandler<AssemblyLoadingEventArgs> AssemblyLoading { add { } remove { } }
+            public event EventHandler<ModuleLoadingEventArgs> ModuleLoading { add { } remove { } }
+            public event EventHandler<ModuleEventArgs> ModuleLoaded { add { } remove { } }
+            public event EventHandler<ModuleLoadingEventArgs> ModuleInitializing { add { } remove { } }
+            public event EventHandler<ModuleEventArgs> ModuleInitialized { add { } remove { } }
+            public event EventHandler<ModuleEventArgs> ModuleValidated { add { } remove { } }
+            public event EventHandler<ModuleEventArgs> ModuleRemoved { add { } remove { } }
+
+            public IModuleCatalog Catalog => null;
+
+            public IEnumerable<IModule> Modules { get; } = new IModule[] { new PrintStationsModule(), new EmailReportingModule() };
+
+            public T CreateInstance<T>(CatalogItem item) => default;
+
+            public void Initialize()
+            {
+            }
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
-using System.Windows.Controls;
+using Brinevex.Pos.Presentation.Views.Registration;
 
 namespace Brinevex.Pos.Presentation.Views.Bootstrap.Onboarding
 {
     /// <summary>
     /// Interaction logic for Registration.xaml
     /// </summary>
-    public partial class Registration : Page
+    public partial class Registration : RegistrationPageBase
     {
         public Registration()
         {
