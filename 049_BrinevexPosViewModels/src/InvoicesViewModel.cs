@@ -26,7 +26,7 @@ namespace Brinevex.Pos.ViewModels
 
         public InvoicesViewModel()
         {
-            DeleteDocument = new RelayCommand(x => OnDeleteDocument(), x => SelectedDocument != null);
+            DeleteDocument = new RelayCommand(x => OnDeleteDocument(), x => SelectedDocument != null, Constants.SECURITY_KEY_DELETE_DOCUMENT);
 
             if (!IsInDesignMode)
             {

@@ -46,12 +46,15 @@ namespace Brinevex.Pos.ViewModels
             Estimate = new RelayCommand(x => OnContinue("Estimate"), x => HasItems && !Order.Model.IsLocked);
             EstimateClear = new RelayCommand(x => OnContinue("EstimateClear"), x => Order?.Model?.IsLocked == true);
             DeleteOrder = new RelayCommand(x => OnContinue("DeleteOrder"), x => Order?.Model?.Id != null);
-            Settings = new RelayCommand(x => EventAggregator.Instance.GetEvent<ViewRequestEvent>().Publish(new ViewRequestPayload("/Brinevex.Pos.Presentation;component/Views/Settings.xaml")));
+            Settings = new RelayCommand(x => EventAggregator.Instance.GetEvent<ViewRequestEvent>().Publish(new ViewRequestPayload("/Brinevex.Pos.Presentation;component/Views/Settings.xaml")), null, Constants.SECURITY_KEY_SETTINGS);
             Transfer = new RelayCommand(x => OnContinue("Transfer"), x => HasItems);
             NewOrder = new RelayCommand(x => OnNewOrder());
             CreateOrderCommand = new RelayCommand(x => OnContinue("CreateOrder"));
             SaveOrder = new RelayCommand(x => OnContinue("Save"));
             Continue = new RelayCommand(x => OnContinue(x as string));
+            OpenOrders = new RelayCommand(x => OnContinue("OpenOrders"), null, Constants.SECURITY_KEY_OPEN_ORDERS);
+            Invoices = new RelayCommand(x => OnContinue("Invoices"), null, Constants.SECURITY_KEY_SALES_HISTORY);
+            Refund = new RelayCommand(x => OnContinue("Refund"), null, Constants.SECURITY_KEY_REFUND);
             CloseDay = new RelayCommand(x => OnCloseDay(CloseDayOption.CloseBusinessDay));
             ClockOut = new RelayCommand(x => OnCloseDay(CloseDayOption.ClockOut));
             PaymentCommand = new RelayCommand(x => OnPayment(x as PaymentType), x => HasItems);
@@ -86,9 +89,12 @@ namespace Brinevex.Pos.ViewModels
         public RelayCommand CreateOrderCommand { get; }
         public RelayCommand SaveOrder { get; }
         /// <summary>
-        /// Takes the main screen's transition named by the parameter (Logout, OpenOrders, Invoices, ...).
+        /// Takes the main screen's transition named by the parameter (Logout, ...).
         /// </summary>
         public RelayCommand Continue { get; }
+        public RelayCommand OpenOrders { get; }
+        public RelayCommand Invoices { get; }
+        public RelayCommand Refund { get; }
         public RelayCommand CloseDay { get; }
         public RelayCommand ClockOut { get; }
         public RelayCommand PaymentCommand { get; }

@@ -1,4 +1,5 @@
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
@@ -27,6 +28,16 @@ namespace Brinevex.Pos.ViewModels
         private List<PaymentType> _paymentTypes;
         private List<Customer> _customers;
         private decimal? _amount;
+
+        public PaymentViewModel()
+        {
+            Discount = new RelayCommand(x => OnContinue("Discount"), null, Constants.SECURITY_KEY_DISCOUNT);
+            TaxOverride = new RelayCommand(x => OnContinue("TaxOverride"), null, Constants.SECURITY_KEY_TAX_OVERRIDE);
+        }
+
+        public RelayCommand Discount { get; }
+
+        public RelayCommand TaxOverride { get; }
 
         /// <summary>
         /// The "Order" variable of the current workflow unless one is set.
@@ -108,12 +119,14 @@ namespace Brinevex.Pos.ViewModels
         }
 
         /// <summary>
-        /// Reads the order again from the workflow, after a discount, tax or customer step changed it.
+        /// Reads the order again from the workflow, after a discount, tax or customer step changed it,
+        /// and the customers, which a new customer joins.
         /// </summary>
         public void Refresh()
         {
             _order = null;
             _orderSummary = null;
+            _customers = null;
             OnPropertyChanged(string.Empty);
         }
 

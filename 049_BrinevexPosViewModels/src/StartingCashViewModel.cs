@@ -1,4 +1,5 @@
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
@@ -14,6 +15,16 @@ namespace Brinevex.Pos.ViewModels
     {
         private decimal _amount;
         private bool _isCashOut;
+
+        public StartingCashViewModel()
+        {
+            Continue = new RelayCommand(x => Save(), null, Constants.SECURITY_KEY_OPEN_STARTING_CASH);
+        }
+
+        /// <summary>
+        /// Saves the starting cash.
+        /// </summary>
+        public RelayCommand Continue { get; }
 
         /// <summary>
         /// The amount; it cannot be negative, cash out is chosen by IsCashOut.

@@ -1,3 +1,5 @@
+using Brinevex.Pos.Core;
+
 namespace Brinevex.Pos.Common.SalesHistory
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace Brinevex.Pos.Common.SalesHistory
     /// </summary>
     public class CreditPaymentsPlugin : SalesHistoryPluginBase
     {
-        public CreditPaymentsPlugin() : base("CreditPayments", 3, "/Brinevex.Pos.Presentation;component/Views/Invoices/ManageCreditPayments.xaml")
+        public CreditPaymentsPlugin() : base("CreditPayments", 3, "/Brinevex.Pos.Presentation;component/Views/Invoices/ManageCreditPayments.xaml", Constants.SECURITY_KEY_CREDIT_PAYMENTS)
         {
         }
     }

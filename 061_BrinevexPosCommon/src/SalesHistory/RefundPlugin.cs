@@ -10,7 +10,7 @@ namespace Brinevex.Pos.Common.SalesHistory
     /// </summary>
     public class RefundPlugin : SalesHistoryPluginBase
     {
-        public RefundPlugin() : base("Refund", 1)
+        public RefundPlugin() : base("Refund", 1, securityKey: Constants.SECURITY_KEY_REFUND)
         {
         }
 

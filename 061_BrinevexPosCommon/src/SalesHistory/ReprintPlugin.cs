@@ -1,3 +1,5 @@
+using Brinevex.Pos.Core;
+
 namespace Brinevex.Pos.Common.SalesHistory
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace Brinevex.Pos.Common.SalesHistory
     /// </summary>
     public class ReprintPlugin : SalesHistoryPluginBase
     {
-        public ReprintPlugin() : base("CashReceipt", 0)
+        public ReprintPlugin() : base("CashReceipt", 0, securityKey: Constants.SECURITY_KEY_REPRINT_RECEIPT)
         {
         }
     }

@@ -18,11 +18,13 @@ namespace Brinevex.Pos.Common.SalesHistory
     {
         private readonly string transition;
         private readonly string uri;
+        private readonly string securityKey;
 
-        protected SalesHistoryPluginBase(string transition, int displayIndex, string uri = null)
+        protected SalesHistoryPluginBase(string transition, int displayIndex, string uri = null, string securityKey = null)
         {
             this.transition = transition;
             this.uri = uri;
+            this.securityKey = securityKey;
             DisplayIndex = displayIndex;
         }
 
@@ -32,7 +34,10 @@ namespace Brinevex.Pos.Common.SalesHistory
 
         public Geometry Icon => null;
 
-        public bool IsEnabled => true;
+        /// <summary>
+        /// Offered to a user who holds the action's security key, when it has one.
+        /// </summary>
+        public bool IsEnabled => securityKey == null || UserFacade.Instance.IsAuthorized(securityKey);
 
         public Document Document { get; set; }
 

@@ -17,7 +17,8 @@ namespace Brinevex.Pos.Common.Tasks
         private static readonly ILogger logger = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Saves the "Customer" variable; on failure, shows the error message and reverts.
+        /// Saves the "Customer" variable and puts it on the "Order"; on failure, shows the error
+        /// message and reverts.
         /// </summary>
         public override void Execute()
         {
@@ -29,6 +30,8 @@ namespace Brinevex.Pos.Common.Tasks
                 Context.SetVariable("ErrorMessage", null);
 
                 Singleton<CustomerFacade>.Instance.Save(customer);
+
+                Context.GetVariable<Order>("Order").Customer = customer;
 
                 ChooseTransition();
             }

@@ -6,7 +6,8 @@ using System.Collections.Generic;
 namespace Brinevex.Pos.Common.Tasks
 {
     /// <summary>
-    /// Voids every item in "Items" that is not already canceled, and credits it to "AUTH_USER".
+    /// Voids every item in "Items" that is not already canceled, and credits it to "AUTH_USER", or
+    /// to the signed-in user when no authorization was asked.
     /// </summary>
     public class VoidItemsTask : BrinevexWorkflowTask
     {
@@ -19,8 +20,8 @@ namespace Brinevex.Pos.Common.Tasks
         {
             var items = Context.GetVariable<List<OrderItem>>("Items");
 
-            // Get authenticated user
-            var user = Session.Get<User>("AUTH_USER");
+            // The user who authorized the void, else the signed-in user who voids
+            var user = Session.Get<User>("AUTH_USER") ?? Session.Get<User>();
 
             // Void items
             foreach (var item in items)

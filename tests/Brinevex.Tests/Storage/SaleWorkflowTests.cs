@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
+using Brinevex.Pos.Common;
+using Brinevex.Pos.Common.Services;
 using Brinevex.Pos.Common.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
@@ -247,6 +249,85 @@ namespace Brinevex.Tests.Storage
                 Assert.Equal(PaidStatus.Paid, till.Documents.GetDocument(sale.Id).PaidStatus);
                 Assert.Equal(7.2m, till.Documents.GetDocument(stored.Id).Payments.Single().Amount);
                 Assert.Equal(0m, till.Documents.GetShiftReport(till.User.Id).Total);
+            }
+        }
+
+        [Fact]
+        public void CustomerAddedOnThePaymentScreenIsOnTheStoredDocument()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)), ("Payments.ValidatePaymentsTask", typeof(FirstTransitionStep)), ("Payments.PrintFiscalReceipt", typeof(FirstTransitionStep)));
+                till.Run("Brinevex.Pos.Payment", ("Order", order));
+                var payment = PaymentViewModel.Current;
+
+                // The payment page's "New customer", the add page's save, then the payment page again.
+                payment.OnContinue("NewCustomer");
+                new AddCustomerViewModel { Name = "Ann" }.OnSave();
+                payment.Refresh();
+
+                Assert.Contains(payment.Customers, x => x.Name == "Ann");
+                payment.AddPayment(payment.PaymentTypes.First());
+                payment.Pay();
+                Assert.Null(till.Executor.Current);
+                Assert.Equal("Ann", till.Documents.GetDocument(till.Query("SELECT Id FROM Document").Single()[0]).Customer.Name);
+            }
+        }
+
+        [Fact]
+        public void CashierWithoutTheDiscountKeyIsAskedForAuthorizationAndTheVoidRecordsWhoVoided()
+        {
+            using (var till = new Till())
+            {
+                BrinevexContainer.RegisterType<ISecurityService, SecurityService>();
+                UserFacade.Instance.SetSecurityLevel(new SecurityKey(Constants.SECURITY_KEY_DISCOUNT, 5));
+                var cashier = new User { FirstName = "Cashier", Password = "1111", AccessLevel = 1, IsEnabled = true };
+                BrinevexContainer.Resolve<IUserService>().Save(cashier);
+                Session.Set(cashier);
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                till.Add(order, till.Product("Water", 1m, 10), 1);
+                till.SaveOrder(order);
+
+                till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order[0].Clone() }));
+                till.SaveOrder(order);
+                Assert.Equal(new object[] { "Cola", cashier.FullName }, till.Query("SELECT ProductName, VoidedByName FROM PosVoid").Single());
+
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)));
+                till.Run("Brinevex.Pos.Payment", ("Order", order));
+                var views = new List<string>();
+                Action<ViewRequestPayload> shown = x => views.Add(x.Uri);
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Subscribe(shown);
+                PaymentViewModel.Current.Discount.Execute(null);
+                Assert.Equal(Constants.AUTHENTICATION_WORKFLOW_KEY, till.Executor.Current.Name);
+                till.Executor.Current.SetVariable("Password", "admin");
+                till.Executor.CurrentTask.ChooseTransition(null as string);
+                EventAggregator.Instance.GetEvent<ViewRequestEvent>().Unsubscribe(shown);
+
+                Assert.EndsWith("Payment/DiscountView.xaml", views.Last());
+                Assert.Same(cashier, Session.Get<User>());
+            }
+        }
+
+        [Fact]
+        public void EstimateCanBeClearedAtOnceAndLocksTheLinesOfAnUnsavedOrder()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+
+                // The main view's Estimate step without its printing; the main view follows without a reload.
+                till.Run(Till.Chain("Storage.Order.Estimate", "Estimate.CreateEstimate"), ("Order", order));
+                Assert.True(order.IsLocked);
+                till.SaveOrder(order);
+                Assert.True(till.Orders.GetOrder(order.OrderNumber, till.User.Id).Single().IsLocked);
+
+                till.Run("Brinevex.Pos.Order.Estimate.Clear", ("Order", order));
+                Assert.False(order.IsLocked);
+                Assert.False(till.Orders.GetOrder(order.OrderNumber, till.User.Id).Single().IsLocked);
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Brinevex.Pos.Presentation.Views.BusinessDay
         {
             if (startingCashControl.IsValid)
             {
-                ((StartingCashViewModel)DataContext).Save();
+                ((StartingCashViewModel)DataContext).Continue.Execute(null);
             }
         }
     }

@@ -49,16 +49,6 @@ namespace Brinevex.Pos.Presentation.Views.Payment
             ViewModel.OnContinue("NewCustomer");
         }
 
-        private void OnDiscount(object sender, RoutedEventArgs e)
-        {
-            ViewModel.OnContinue("Discount");
-        }
-
-        private void OnTaxOverride(object sender, RoutedEventArgs e)
-        {
-            ViewModel.OnContinue("TaxOverride");
-        }
-
         private void OnPay(object sender, RoutedEventArgs e)
         {
             ViewModel.Pay();

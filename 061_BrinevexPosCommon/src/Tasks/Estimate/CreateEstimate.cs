@@ -18,6 +18,13 @@ namespace Brinevex.Pos.Common.Tasks.Estimate
 
             BrinevexContainer.Resolve<IOrderService>().LockOrder(user, this.Order);
 
+            foreach (var item in Order)
+            {
+                item.IsLocked = true;
+            }
+
+            Order.IsLocked = true;
+
             this.ChooseTransition();
         }
     }
