@@ -8,6 +8,7 @@ using Brinevex.Pos.Core.Models;
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -25,7 +26,13 @@ namespace Brinevex.Pos.ViewModels
         /// <summary>
         /// True while the view model is created by a designer; read once and kept.
         /// </summary>
-        public static bool IsInDesignMode => isInDesignMode ??= DesignerProperties.GetIsInDesignMode(new DependencyObject());
+        public static bool IsInDesignMode => isInDesignMode ??= ReadDesignMode();
+
+        /// <summary>
+        /// Kept out of the getter, so that the getter names no WPF type: only this read needs WPF.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool ReadDesignMode() => DesignerProperties.GetIsInDesignMode(new DependencyObject());
 
         /// <summary>
         /// Publishes a <see cref="RestartRequiredEvent"/>.

@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
+using Brinevex.Pos.ViewModels;
 using Brinevex.Tests.Storage;
 using Xunit;
 
@@ -30,6 +32,33 @@ namespace Brinevex.Tests.Management
                 Assert.Equal("Bagel", found.Name);
                 Assert.Equal(group.Id.ToString(), found.Group.Id.ToString());
                 Assert.Equal("Reduced", found.Taxes.Single().Name);
+            }
+        }
+
+        /// <summary>
+        /// The products tab lists a product saved in a group under that group, and its search
+        /// finds it.
+        /// </summary>
+        [Fact]
+        public void ProductSavedInAGroupIsListedByTheProductsTabAndFoundByItsSearch()
+        {
+            using (var till = new Till())
+            {
+                var group = new ProductGroup { Name = "Bakery" };
+                till.Products.Save(group);
+                var bagel = till.Product("Bagel", 2m, 10m);
+                bagel.Group = group;
+                till.Products.Save(bagel);
+                till.Product("Tea", 1m, 10m);
+
+                // The WPF designer flag its constructor reads: false outside a designer (no WPF here).
+                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                var tab = new ProductsViewModel();
+                tab.SelectedGroup = tab.GetProductGroupsViewModels().Single(x => x.Name == "Bakery");
+                Assert.Equal("Bagel", tab.Items.Single().Name);
+
+                tab.SearchText = "bag";
+                Assert.Equal("Bagel", tab.Items.Single().Name);
             }
         }
 
