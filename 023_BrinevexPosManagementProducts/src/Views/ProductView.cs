@@ -30,7 +30,7 @@ namespace Brinevex.Pos.Management.Products.Views
 
         #region Members
 
-        private List<IProductPlugin> plugins;
+        private List<Pos.Core.IProductPlugin> plugins;
         private List<IEmbeddedProductPlugin> viewPlugins;
         private GuidedTour tour;
         private bool isLoaded;
@@ -100,7 +100,7 @@ namespace Brinevex.Pos.Management.Products.Views
         {
             var itemsLocator = BrinevexContainer.Resolve<ItemsLocator>();
 
-            this.plugins = itemsLocator.GetItems<IProductPlugin>().OrderBy(x => x.DisplayIndex).ToList();
+            this.plugins = itemsLocator.GetItems<Pos.Core.IProductPlugin>().OrderBy(x => x.DisplayIndex).ToList();
 
             foreach (var plugin in this.plugins)
             {

@@ -9,6 +9,7 @@ using Brinevex.Pos.Mrp;
 using Brinevex.Pos.Mrp.Lite.Data;
 using Brinevex.Pos.Mrp.Services;
 using Brinevex.Pos.Mrp.Services.Impl;
+using Brinevex.Pos.Mrp.ViewModels;
 using Brinevex.Storage.Local;
 using Brinevex.Tests.Storage;
 using Xunit;
@@ -52,6 +53,26 @@ namespace Brinevex.Tests.Lite
                 bad.Preview.Execute(null);
                 Assert.False(bad.IsValidated);
                 Assert.NotNull(bad.ErrorMessage);
+            }
+        }
+
+        /// <summary>
+        /// The maximum retail price entered in the product editor's MRP tab (its view model) is
+        /// stored for the product.
+        /// </summary>
+        [Fact]
+        public void MaximumRetailPriceEnteredInTheProductEditorIsStored()
+        {
+            using (var till = new Till())
+            {
+                // As MrpDataModule registers the service.
+                BrinevexContainer.Register<IMrpService>(new MrpService(SQLiteRepositoryInitializer.Init<MrpRepository>(till.Db.File)));
+                var tea = till.Product("Tea", 2.5m, 10m);
+
+                var tab = new ProductMrpViewModel { Product = tea, MaximumRetailPrice = 3.2m };
+                Assert.True(tab.Save());
+
+                Assert.Equal(3.2m, new ProductMrpViewModel { Product = till.Products.GetProduct(tea.Id) }.MaximumRetailPrice);
             }
         }
     }
