@@ -128,7 +128,8 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
 
         /// <summary>
         /// A line for the product: one piece at its cost for a purchase, at its price otherwise,
-        /// with the product's taxes.
+        /// with the product's taxes; a stock count expects the current stock, as the stock tab's
+        /// quick inventory does.
         /// </summary>
         public DocumentItem CreateItem(Product product)
         {
@@ -138,6 +139,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             {
                 Product = product,
                 Quantity = 1,
+                ExpectedQuantity = Document.IsInventoryCount ? BrinevexContainer.Resolve<IStockService>()?.GetStockQuantity(product.Uid, Document.Warehouse.Uid) ?? 0 : 0,
                 Price = isPurchase ? product.Cost : product.Price,
                 Taxes = new TaxList(product.Taxes)
             };

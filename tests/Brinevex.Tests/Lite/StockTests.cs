@@ -55,5 +55,42 @@ namespace Brinevex.Tests.Lite
                 }
             }
         }
+
+        /// <summary>
+        /// A stock count from the documents tab (its editor's view model) sets the stock to the
+        /// counted quantity.
+        /// </summary>
+        [Fact]
+        public void StockCountSetsTheStockToTheCountedQuantity()
+        {
+            using (var till = new Till())
+            {
+                var stock = new StockService(till.Db.File);
+                BrinevexContainer.Register<IStockService>(stock);
+                try
+                {
+                    var tea = till.Product("Tea", 2m, 10m);
+                    var type = till.Documents.GetDocumentTypes().Single(x => x.Code == "PUR");
+                    var purchase = new DocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now.AddMinutes(-1), User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
+                    var line = purchase.CreateItem(tea);
+                    line.Quantity = 40;
+                    purchase.AddItem(line);
+                    Assert.True(purchase.Save());
+
+                    type = till.Documents.GetDocumentTypes().Single(x => x.Code == "CNT");
+                    var count = new LossAndDamageDocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now, User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
+                    line = count.CreateItem(tea);
+                    line.Quantity = 38;
+                    count.AddItem(line);
+                    Assert.True(count.Save());
+
+                    Assert.Equal(38m, stock.GetStockQuantity(tea.Id, 1));
+                }
+                finally
+                {
+                    BrinevexContainer.Register<IStockService>(null);
+                }
+            }
+        }
     }
 }
