@@ -13,8 +13,9 @@ namespace Brinevex.Tests.Management
     public class CustomerTests
     {
         /// <summary>
-        /// The customer editor saves a customer that is then found by its loyalty card; a second
-        /// customer with the same card is refused, and one with the same name only warned about.
+        /// The customer editor saves a customer on a fresh database, with a country of its list,
+        /// that is then found by its loyalty card; a second customer with the same card is
+        /// refused, and one with the same name only warned about.
         /// </summary>
         [Fact]
         public void SavedCustomerIsFoundAndASecondCustomerWithItsLoyaltyCardIsRefused()
@@ -24,10 +25,12 @@ namespace Brinevex.Tests.Management
                 var editor = new CustomerViewModel { Customer = new Customer { IsCustomer = true, LoyaltyCards = new List<string> { "L-77" } } };
                 Assert.False(editor.IsValid);
                 editor.Name = "Harbour Cafe";
+                Assert.True(editor.IsValid);
                 Assert.True(editor.OnSave());
 
                 var found = Singleton<CustomerFacade>.Instance.FindByLoyaltyCard("L-77");
                 Assert.Equal("Harbour Cafe", found.Name);
+                Assert.NotNull(found.Country);
 
                 var second = new Customer { Name = "Other", LoyaltyCards = new List<string> { "L-77" } };
                 var refused = new UniqueLoyaltyCardValidation().Validate(second);

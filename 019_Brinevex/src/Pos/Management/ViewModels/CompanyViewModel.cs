@@ -57,13 +57,26 @@ namespace Brinevex.Pos.Management.ViewModels
             {
                 if (this._countries == null)
                 {
-                    // Loaded once on first access and cached for the view model's lifetime; later
-                    // country changes need a new instance.
+                    // Loaded on first access and cached until RefreshCountries drops it.
                     this._countries = new List<Country>(Singleton<CustomerFacade>.Instance.GetCountries());
                 }
 
                 return this._countries;
             }
+        }
+
+        /// <summary>
+        /// Reads the countries again, with those changed since (the countries tab), keeping the
+        /// company's country selected.
+        /// </summary>
+        internal void RefreshCountries()
+        {
+            var countryId = this.Company.Country?.Id;
+
+            this._countries = null;
+            this.OnPropertyChanged(nameof(this.Countries));
+
+            this.SelectedCountry = this.Countries.FirstOrDefault(x => x.Id.Equals(countryId));
         }
 
         [Required]

@@ -27,6 +27,9 @@ namespace Brinevex.Pos.Management.Views
 
             this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, this.OnSave, this.CanSave));
 
+            // The tab is loaded each time it is shown: the countries changed meanwhile are listed.
+            this.Loaded += (sender, e) => this.viewModel.RefreshCountries();
+
             // fill tabs, add each plugin in Region to TabItem
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
