@@ -29,12 +29,8 @@ namespace Brinevex.Tests.Lite
                 try
                 {
                     var tea = till.Product("Tea", 2m, 10m);
-                    var type = till.Documents.GetDocumentTypes().Single(x => x.Code == "PUR");
-                    var purchase = new DocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now.AddMinutes(-1), User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
-                    var line = purchase.CreateItem(tea);
-                    line.Quantity = 10;
-                    purchase.AddItem(line);
-                    Assert.True(purchase.Save());
+                    var purchase = Save(new DocumentViewModel(), till, "PUR", tea, 10);
+                    var type = purchase.Document.DocumentType;
                     Assert.Equal(10m, stock.GetStockQuantity(tea.Id, 1));
 
                     var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
@@ -70,19 +66,8 @@ namespace Brinevex.Tests.Lite
                 try
                 {
                     var tea = till.Product("Tea", 2m, 10m);
-                    var type = till.Documents.GetDocumentTypes().Single(x => x.Code == "PUR");
-                    var purchase = new DocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now.AddMinutes(-1), User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
-                    var line = purchase.CreateItem(tea);
-                    line.Quantity = 40;
-                    purchase.AddItem(line);
-                    Assert.True(purchase.Save());
-
-                    type = till.Documents.GetDocumentTypes().Single(x => x.Code == "CNT");
-                    var count = new LossAndDamageDocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now, User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
-                    line = count.CreateItem(tea);
-                    line.Quantity = 38;
-                    count.AddItem(line);
-                    Assert.True(count.Save());
+                    Save(new DocumentViewModel(), till, "PUR", tea, 40);
+                    Save(new LossAndDamageDocumentViewModel(), till, "CNT", tea, 38);
 
                     Assert.Equal(38m, stock.GetStockQuantity(tea.Id, 1));
                 }
@@ -91,6 +76,22 @@ namespace Brinevex.Tests.Lite
                     BrinevexContainer.Register<IStockService>(null);
                 }
             }
+        }
+
+        /// <summary>
+        /// Saves a document of the type with the code through its editor's view model, with one line
+        /// of the product; a purchase's stock date is a minute back, so that what follows comes after.
+        /// </summary>
+        private static DocumentViewModel Save(DocumentViewModel editor, Till till, string code, Product product, decimal quantity)
+        {
+            var type = till.Documents.GetDocumentTypes().Single(x => x.Code == code);
+            editor.Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = DateTime.Now.AddMinutes(code == "PUR" ? -1 : 0), User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid };
+            var line = editor.CreateItem(product);
+            line.Quantity = quantity;
+            editor.AddItem(line);
+            Assert.True(editor.Save());
+
+            return editor;
         }
     }
 }

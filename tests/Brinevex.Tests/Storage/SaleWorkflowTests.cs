@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
@@ -277,12 +278,13 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
-        public void CashierWithoutTheDiscountKeyIsAskedForAuthorizationAndTheVoidRecordsWhoVoided()
+        public void CashierWithoutTheRefundOrDiscountKeyIsAskedForAuthorizationAndTheVoidRecordsWhoVoided()
         {
             using (var till = new Till())
             {
                 BrinevexContainer.RegisterType<ISecurityService, SecurityService>();
                 UserFacade.Instance.SetSecurityLevel(new SecurityKey(Constants.SECURITY_KEY_DISCOUNT, 5));
+                UserFacade.Instance.SetSecurityLevel(new SecurityKey(Constants.SECURITY_KEY_REFUND, 5));
                 var cashier = new User { FirstName = "Cashier", Password = "1111", AccessLevel = 1, IsEnabled = true };
                 BrinevexContainer.Resolve<IUserService>().Save(cashier);
                 Session.Set(cashier);
@@ -294,6 +296,12 @@ namespace Brinevex.Tests.Storage
                 till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order[0].Clone() }));
                 till.SaveOrder(order);
                 Assert.Equal(new object[] { "Cola", cashier.FullName }, till.Query("SELECT ProductName, VoidedByName FROM PosVoid").Single());
+
+                // The main menu's Refund asks for the Refund key's authorization (closed unanswered).
+                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                new MainViewModel().Refund.Execute(null);
+                Assert.Equal(Constants.SECURITY_KEY_REFUND, till.Executor.Current.GetVariable<string>(Constants.SECURITY_KEY_VARIABLE_KEY));
+                till.Executor.CurrentTask.ChooseTransition(TransitionType.Cancel);
 
                 till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)));
                 till.Run("Brinevex.Pos.Payment", ("Order", order));
