@@ -57,7 +57,7 @@ namespace Brinevex.Tests.Modules
             private static readonly FieldInfo Handlers = typeof(PrinterHandlerFactory).GetField("_receiptHandlers", BindingFlags.NonPublic | BindingFlags.Static);
             private readonly ReceiptPrinterService service = new ReceiptPrinterService();
 
-            public ReceiptPrinter(Till till, PosPrinterSettings settings)
+            public ReceiptPrinter(Till till, Action<PosPrinterSettings> settings)
             {
                 var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
                 culture.NumberFormat.CurrencySymbol = "$";
@@ -71,18 +71,17 @@ namespace Brinevex.Tests.Modules
 
                 // The module's row of the print settings page, initialized as the page shows it:
                 // the printer chosen from those the page lists and switched on, then saved as the
-                // page saves it; the printer's settings as its flyout stores them.
+                // page saves it; the printer's settings edited in its flyout and saved by the page.
                 var page = new PrintSettingsViewModel();
                 var row = new GenericFiscalPrinterProvider();
                 row.Initialize();
                 var selection = row.Configuration.Selection;
                 (selection.PrinterName, selection.IsEnabled) = (page.Printers.Single(), true);
-                var printers = BrinevexContainer.Resolve<IPrinterProviderService>();
-                printers.SaveSelection(selection);
-                settings.PrinterType = PosPrinterType.EscPos;
-                settings.PaperWidth = 32;
-                settings.NumberOfCopies = 1;
-                printers.Save(selection, settings);
+                BrinevexContainer.Resolve<IPrinterProviderService>().SaveSelection(selection);
+                page.Configuration = row.Configuration;
+                (page.PrinterSettings.PrinterType, page.PrinterSettings.PaperWidth) = (PosPrinterType.EscPos, 32);
+                settings(page.PrinterSettings);
+                page.Save();
                 BrinevexContainer.Resolve<ICompanyService>().Save(new Company { Name = "Corner Shop", TaxNumber = "HR-1", Country = new Country { Name = "Croatia", Code = "HR" } });
 
                 Handlers.SetValue(null, null);
@@ -115,7 +114,7 @@ namespace Brinevex.Tests.Modules
                 TranslationService.LanguageDictionary["ReceiptPrinter.Receipt." + key] = key.Split('.').Last();
             }
             using (var till = new Till())
-            using (var printer = new ReceiptPrinter(till, new PosPrinterSettings { IsFormattingEnabled = true, CutPaper = true, OpenCashDrawer = true, CashDrawerCommand = "27,112,0,50,50" }))
+            using (var printer = new ReceiptPrinter(till, x => (x.IsFormattingEnabled, x.CutPaper, x.OpenCashDrawer, x.CashDrawerCommand) = (true, true, true, "27,112,0,50,50")))
             {
                 var cash = new PaymentType { Name = "Cash", MarkAsPaid = true, IsFiscal = true, OpenCashDrawer = true };
                 till.Documents.SavePaymentType(cash);
@@ -161,7 +160,7 @@ namespace Brinevex.Tests.Modules
             TranslationService.LanguageDictionary["ReceiptPrinter.DailyReport.Items.Products"] = "PRODUCTS";
             TranslationService.LanguageDictionary["ReceiptPrinter.DailyReport.Items.ReportNumber"] = "Z report";
             using (var till = new Till())
-            using (var printer = new ReceiptPrinter(till, new PosPrinterSettings { CutPaper = true }))
+            using (var printer = new ReceiptPrinter(till, x => x.CutPaper = true))
             {
                 var cash = new PaymentType { Name = "Cash", MarkAsPaid = true, IsFiscal = true };
                 till.Documents.SavePaymentType(cash);

@@ -299,7 +299,10 @@ namespace Brinevex.Tests.Storage
 
                 // The main menu's Refund asks for the Refund key's authorization (closed unanswered).
                 typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-                new MainViewModel().Refund.Execute(null);
+                using (var main = new MainViewModel())
+                {
+                    main.Refund.Execute(null);
+                }
                 Assert.Equal(Constants.SECURITY_KEY_REFUND, till.Executor.Current.GetVariable<string>(Constants.SECURITY_KEY_VARIABLE_KEY));
                 till.Executor.CurrentTask.ChooseTransition(TransitionType.Cancel);
 
