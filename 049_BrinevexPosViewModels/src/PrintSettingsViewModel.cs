@@ -24,7 +24,7 @@ namespace Brinevex.Pos.ViewModels
         /// </summary>
         public PrintSettingsViewModel()
         {
-            Printers = BrinevexContainer.Resolve<ItemsLocator>()?.GetItems<IPrinterProvider>().SelectMany(x => x.Printers).ToList();
+            Printers = BrinevexContainer.Resolve<ItemsLocator>().GetItems<IPrinterProvider>().SelectMany(x => x.Printers).ToList();
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Brinevex.Tests.Db
         {
             var created = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
             var creation = new Statements();
-            var migrations = Directory.GetFiles(Path.Combine(Root(), "004_BrinevexNetworking", "Migrations", "Pro"), "*.sql").Order().Select(File.ReadAllText);
+            var migrations = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Migrations", "Pro"), "*.sql").Order().Select(File.ReadAllText);
             foreach (var script in new[] { Resources.T1, Resources.T2, Resources.T3, Resources.T4 }.Concat(migrations))
             {
                 Parse(script.Replace("[Path]", "Pos").Replace("[DatabaseName]", "Pos")).Accept(creation);
@@ -134,16 +134,6 @@ namespace Brinevex.Tests.Db
                 // The screens' types need WPF, which does not load here.
                 return ex.Types.Where(t => t != null).ToArray();
             }
-        }
-
-        private static string Root()
-        {
-            var directory = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(directory.FullName, "004_BrinevexNetworking")))
-            {
-                directory = directory.Parent;
-            }
-            return directory.FullName;
         }
 
         private class Statements : TSqlFragmentVisitor
