@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Print.Stations.Models;
 using Brinevex.Pos.ViewModels;
@@ -30,6 +31,27 @@ namespace Brinevex.Pos.Print.Stations.Management.ViewModels
         /// Every print station, for choosing which are assigned.
         /// </summary>
         public IEnumerable<PrintStation> PrintStations => Service.GetPrintStations();
+
+        /// <summary>
+        /// Whether the station is in Items, for its check box in the tab.
+        /// </summary>
+        public bool IsAssigned(PrintStation station) => Items.Any(x => Equals(x.Id, station.Id));
+
+        /// <summary>
+        /// Puts the station in Items or takes it out, as its check box in the tab is ticked or cleared.
+        /// </summary>
+        public void Assign(PrintStation station, bool isAssigned)
+        {
+            foreach (var item in Items.Where(x => Equals(x.Id, station.Id)).ToList())
+            {
+                Items.Remove(item);
+            }
+
+            if (isAssigned)
+            {
+                Items.Add(station);
+            }
+        }
 
         protected void LoadPrintStations()
         {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Pos.ViewModels;
@@ -60,6 +61,45 @@ namespace Brinevex.Tests.Management
                 tab.SearchText = "bag";
                 Assert.Equal("Bagel", tab.Items.Single().Name);
             }
+        }
+
+        /// <summary>
+        /// A product moved to the top of its group by the sorter and saved stays first when the
+        /// sorter is opened again.
+        /// </summary>
+        [Fact]
+        public void ProductMovedToTheTopBySorterKeepsItsPlaceAfterAReload()
+        {
+            using (var till = new Till())
+            {
+                var group = new ProductGroup { Name = "Bakery" };
+                till.Products.Save(group);
+                foreach (var name in new[] { "Bagel", "Bun", "Scone" })
+                {
+                    var product = till.Product(name, 2m, 10m);
+                    product.Group = group;
+                    till.Products.Save(product);
+                }
+
+                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                var sorter = OpenSorter("Bakery");
+                sorter.SelectedItem = sorter.Items.Single(x => x.Name == "Scone");
+                sorter.MoveToTop.Execute(null);
+                sorter.Save();
+                for (int i = 0; i < 100 && sorter.IsBusy; i++)
+                {
+                    Thread.Sleep(50);
+                }
+
+                Assert.Equal(new[] { "Scone", "Bagel", "Bun" }, OpenSorter("Bakery").Items.Select(x => x.Name));
+            }
+        }
+
+        private static ProductsSorterViewModel OpenSorter(string group)
+        {
+            var sorter = new ProductsSorterViewModel();
+            sorter.SelectedGroup = sorter.ProductGroups.Single().Groups.Cast<ProductGroupViewModel>().Single(x => x.Name == group);
+            return sorter;
         }
 
         /// <summary>

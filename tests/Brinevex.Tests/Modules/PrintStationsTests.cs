@@ -34,7 +34,8 @@ namespace Brinevex.Tests.Modules
 
         /// <summary>
         /// The kitchen and the bar with their printers chosen in the printer settings, the food
-        /// group printed in the kitchen and the beer at the bar, on the Lite storage of the module.
+        /// group printed in the kitchen and the beer at the bar as ticked in the group and product
+        /// editors' tabs, on the Lite storage of the module.
         /// Each printer is a file that the spooler stand-in writes.
         /// </summary>
         [Fact]
@@ -70,8 +71,13 @@ namespace Brinevex.Tests.Modules
                         product.Group = food;
                         till.Products.Save(product);
                     }
-                    stations.SaveProductGroupPrintStations(food.Id, new[] { kitchen });
-                    stations.SaveProductPrintStations(beer.Id, new[] { bar });
+                    // What the group and product editors' print stations tabs do when a station's box is ticked.
+                    var groupTab = new ProductGroupPrintStationsViewModel { ProductGroup = food };
+                    groupTab.Assign(groupTab.PrintStations.Single(x => x.Name == "Kitchen"), true);
+                    Assert.True(groupTab.Save());
+                    var productTab = new ProductPrintStationsViewModel { Product = beer };
+                    productTab.Assign(productTab.PrintStations.Single(x => x.Name == "Bar"), true);
+                    Assert.True(productTab.Save());
 
                     // What the printer settings page does: the selections first, then the stations.
                     var printers = BrinevexContainer.Resolve<IPrinterProviderService>();
