@@ -43,16 +43,25 @@ namespace Brinevex.Migration
         }
 
         /// <summary>
-        /// The SQL Server database of the Pro edition, opened with the Windows login as the Pro
-        /// MigrationService names only the server and the database.
+        /// The SQL Server database of the Pro edition, opened with the SQL Server login that the Pro
+        /// MigrationService names when the settings have one, else with the Windows login.
         /// </summary>
-        public Migrator(string server, string database, string directory, TextWriter output)
+        public Migrator(string server, string database, string directory, TextWriter output, string username = null, string password = null)
         {
-            this.database = database + " on " + server;
+            this.database = database + " on " + server + (username == null ? "" : " as " + username);
             this.directory = directory;
             this.output = output;
             createHistory = CREATE_HISTORY_SQL_SERVER;
-            connect = () => new SqlConnection(new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, IntegratedSecurity = true }.ConnectionString);
+
+            var builder = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, IntegratedSecurity = username == null };
+
+            if (username != null)
+            {
+                builder.UserID = username;
+                builder.Password = password;
+            }
+
+            connect = () => new SqlConnection(builder.ConnectionString);
         }
 
         /// <summary>

@@ -349,6 +349,14 @@ namespace Brinevex.Networking.ViewModels
             }
         }
 
+        /// <summary>
+        /// The SQL Server login of the settings, which ConnectToDatabase uses and Save keeps; empty
+        /// for the Windows login.
+        /// </summary>
+        public string Username { get => Configuration<Config>.Instance.Username; set => Configuration<Config>.Instance.Username = value; }
+
+        public string Password { get => Configuration<Config>.Instance.Password; set => Configuration<Config>.Instance.Password = value; }
+
         public bool IsLoading
         {
             get => this._isLoading;

@@ -23,6 +23,15 @@ namespace Brinevex.Networking.Views
 		public DatabaseSelectionView()
 		{
 			InitializeComponent();
+			passwordBox.Password = viewModel.Password;
+		}
+
+		/// <summary>
+		/// A PasswordBox has no bindable password: the view model takes each change.
+		/// </summary>
+		private void OnPasswordChanged(object sender, RoutedEventArgs e)
+		{
+			viewModel.Password = passwordBox.Password;
 		}
 
 		public void Initialize()

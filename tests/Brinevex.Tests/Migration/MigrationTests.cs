@@ -102,6 +102,31 @@ namespace Brinevex.Tests.Migration
             }
         }
 
+        /// <summary>
+        /// A till set to a SQL Server login: the arguments carry it, and migration.exe takes that form
+        /// and opens the database with it.
+        /// </summary>
+        [Fact]
+        public void TheProMigrationServicesArgumentsCarryTheSqlServerLoginOfTheSettings()
+        {
+            var config = Configuration<Config>.Instance;
+            var (server, database, username, password) = (config.Server, config.Database, config.Username, config.Password);
+            try
+            {
+                (config.Server, config.Database, config.Username, config.Password) = (@"(localdb)\MSSQLLocalDB", "Pos", "till", "secret");
+
+                var (exitCode, output) = Start("up " + new MigrationService().GetMigrationArguments());
+
+                Assert.Equal(1, exitCode);
+                Assert.Equal(@"Database Pos on (localdb)\MSSQLLocalDB as till", output[0]);
+                Assert.StartsWith("Migration failed: ", output[1]);
+            }
+            finally
+            {
+                (config.Server, config.Database, config.Username, config.Password) = (server, database, username, password);
+            }
+        }
+
         private static (int, List<string>) Run(params string[] args) => Start(string.Join(" ", args.Select(x => $"\"{x}\"")));
 
         /// <summary>
