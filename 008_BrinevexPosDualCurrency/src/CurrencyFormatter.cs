@@ -73,11 +73,12 @@ namespace Brinevex.Pos.DualCurrency
 
         /// <summary>
         /// An amount of the shop's currency in the second currency: one unit of the second
-        /// currency costs Rate of the shop's.
+        /// currency costs Rate of the shop's. Nothing while dual currency is off, when the sale
+        /// screen's hidden total still asks and the locale may not be set.
         /// </summary>
         public static string FormatInSecondCurrency(decimal amount)
         {
-            return Format(amount / Configuration<Config>.Instance.Rate);
+            return Configuration<Config>.Instance.IsEnabled ? Format(amount / Configuration<Config>.Instance.Rate) : null;
         }
 
         private static string GetPositivePattern(NumberFormatInfo numberFormat)

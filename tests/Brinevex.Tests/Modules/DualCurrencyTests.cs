@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using Brinevex.Pos.Core;
+using Brinevex.Pos.DualCurrency.ViewModels;
 using Brinevex.Tests.Storage;
 using Xunit;
 using Config = Brinevex.Pos.DualCurrency.Config;
@@ -12,19 +13,18 @@ namespace Brinevex.Tests.Modules
     public class DualCurrencyTests
     {
         /// <summary>
-        /// What the second currency's converter shows for an order's total: one euro costs 7.5345
-        /// of the shop's currency, written in the euro's own pattern ("n $" and "-n $").
+        /// What the second currency's converter shows for an order's total once dual currency is
+        /// switched on and saved on its settings page: one euro costs 7.5345 of the shop's
+        /// currency, written in the euro's own pattern ("n $" and "-n $").
         /// </summary>
         [Fact]
-        public void OrderTotalIsShownInTheSecondCurrencyAtTheExchangeRate()
+        public void DualCurrencySwitchedOnInItsSettingsShowsAnOrderTotalInTheSecondCurrency()
         {
             var formatter = typeof(Config).Assembly.GetType("Brinevex.Pos.DualCurrency.CurrencyFormatter");
             var clear = formatter.GetMethod("ClearCurrencyFormat", BindingFlags.NonPublic | BindingFlags.Static);
-            var config = Configuration<Config>.Instance;
-            var stored = (Config)config.Clone();
+            string InEuro(decimal amount) => (string)formatter.GetMethod("FormatInSecondCurrency").Invoke(null, new object[] { amount });
+            var stored = (Config)Configuration<Config>.Instance.Clone();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            (config.Locale, config.CurrencySymbol, config.Rate, config.PositivePattern, config.NegativePattern) = ("de-DE", "€", 7.5345m, 3, 8);
-            clear.Invoke(null, null);
             try
             {
                 using (var till = new Till())
@@ -32,8 +32,12 @@ namespace Brinevex.Tests.Modules
                     var order = till.NewOrder();
                     till.Add(order, till.Product("Tea", 11m, 10), 2);
                     till.Add(order, till.Product("Cake", 24m, 20), 1);
+                    Assert.Null(InEuro(order.Total));
 
-                    string InEuro(decimal amount) => (string)formatter.GetMethod("FormatInSecondCurrency").Invoke(null, new object[] { amount });
+                    // The page's Save, then the module's answer to the settings screen's change.
+                    new DualCurrencyReceiptSettingsViewModel { IsEnabled = true, Locale = "de-DE", SecondaryCurrencySymbol = "€", Rate = 7.5345m, PositivePattern = 3, NegativePattern = 8 }.Save();
+                    clear.Invoke(null, null);
+
                     Assert.Equal(46m, order.Total);
                     Assert.Equal("6.11 €", InEuro(order.Total));
                     Assert.Equal("-6.11 €", InEuro(-order.Total));
@@ -41,7 +45,8 @@ namespace Brinevex.Tests.Modules
             }
             finally
             {
-                (config.Locale, config.CurrencySymbol, config.Rate, config.PositivePattern, config.NegativePattern) = (stored.Locale, stored.CurrencySymbol, stored.Rate, stored.PositivePattern, stored.NegativePattern);
+                stored.Save();
+                stored.Reload();
                 clear.Invoke(null, null);
             }
         }
