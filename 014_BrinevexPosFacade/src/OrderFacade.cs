@@ -133,17 +133,23 @@ namespace Brinevex.Pos.Facade
 
         public void ResetPrices(Order order)
         {
-            // Values are restored from the stored copy of the order; each item must exist there by
-            // Id or First throws.
+            // Values are restored from the stored copy of the order; a line never stored (or an
+            // order never stored) falls back to its product's own price and taxes, as the sale
+            // screen sets them.
             var storedOrder = GetOrder(order.OrderNumber, order.User.Id);
 
             foreach (var item in order)
             {
-                var product = storedOrder.First(x => x.Id.Equals(item.Id));
+                var product = storedOrder?.FirstOrDefault(x => x.Id.Equals(item.Id));
 
+                if (product == null)
+                {
+                    item.Taxes = new TaxList(item.Product.Taxes);
+                    item.Price = item.Product.Price;
+                }
                 // For a tax-exempt customer the product's own taxes are restored and the stored
                 // price is recomputed with them.
-                if (storedOrder.Customer?.IsTaxExempt ?? false)
+                else if (storedOrder.Customer?.IsTaxExempt ?? false)
                 {
                     item.Taxes = product.Product.Taxes;
                     item.Price = TaxHandlerResolver.GetInstance().GetPriceAfterTax(product.Price, item.Taxes);
@@ -158,7 +164,7 @@ namespace Brinevex.Pos.Facade
 
                 // Only default-applied discounts are reset; any other discount on the item is
                 // kept.
-                if (item.DiscountAppliedType == DiscountAppliedType.None)
+                if (product != null && item.DiscountAppliedType == DiscountAppliedType.None)
                 {
                     item.Discount = product.Discount;
                     item.DiscountAppliedType = product.DiscountAppliedType;

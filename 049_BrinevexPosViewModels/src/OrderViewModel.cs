@@ -2,6 +2,7 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 
 namespace Brinevex.Pos.ViewModels
 {
@@ -14,6 +15,11 @@ namespace Brinevex.Pos.ViewModels
         {
             Model = order;
             Model.CollectionChanged += OnItemsChanged;
+
+            foreach (var item in Model)
+            {
+                item.PropertyChanged += OnItemChanged;
+            }
         }
 
         public Order Model { get; }
@@ -32,12 +38,32 @@ namespace Brinevex.Pos.ViewModels
 
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            foreach (OrderItem item in e.OldItems ?? new OrderItem[0])
+            {
+                item.PropertyChanged -= OnItemChanged;
+            }
+
+            foreach (OrderItem item in e.NewItems ?? new OrderItem[0])
+            {
+                item.PropertyChanged += OnItemChanged;
+            }
+
+            Refresh();
+        }
+
+        private void OnItemChanged(object sender, PropertyChangedEventArgs e)
+        {
             Refresh();
         }
 
         protected override void OnDisposing()
         {
             Model.CollectionChanged -= OnItemsChanged;
+
+            foreach (var item in Model)
+            {
+                item.PropertyChanged -= OnItemChanged;
+            }
         }
     }
 }

@@ -100,6 +100,10 @@ namespace Brinevex.Pos.Common.Services
 
             // Always raised, with a null user when canceled or when no user was entered.
             AuthorizationCompleted?.Invoke(this, new AuthorizationEventArgs(user) { IsAuthorized = isAuthorized });
+
+            // The authorized user is credited only for the action run on this completion, not for
+            // a later one that asked no authorization.
+            Session.Remove(Constants.AUTHORIZED_USER);
         }
 
         private void NotifyAccessDenied()

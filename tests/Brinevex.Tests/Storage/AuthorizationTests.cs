@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Brinevex.Common.Text;
 using Brinevex.Modularity.Infrastructure;
@@ -34,9 +35,29 @@ namespace Brinevex.Tests.Storage
 
                 Assert.True(authorized.IsAuthorized);
                 Assert.Equal("Admin", authorized.User.FirstName);
-                Assert.Equal("Admin", Session.Get<User>(Constants.AUTHORIZED_USER).FirstName);
                 Assert.Same(cashier, Session.Get<User>());
                 Assert.Null(till.Executor.Current);
+            }
+        }
+
+        [Fact]
+        public void VoidAfterAnAuthorizationForAnotherActionIsCreditedToTheSignedInCashier()
+        {
+            using (var till = new Till())
+            {
+                var cashier = new User { FirstName = "Cashier", Password = "1111", AccessLevel = 1, IsEnabled = true };
+                BrinevexContainer.Resolve<IUserService>().Save(cashier);
+                Session.Set(cashier);
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                till.SaveOrder(order);
+
+                // A manager authorizes a refund that is then not taken.
+                Assert.True(till.Authorize(Constants.SECURITY_KEY_REFUND, "admin").Single().IsAuthorized);
+                till.Run("Brinevex.Pos.Void", ("Order", order), ("Items", new List<OrderItem> { (OrderItem)order[0].Clone() }));
+                till.SaveOrder(order);
+
+                Assert.Equal(new object[] { "Cola", cashier.FullName }, till.Query("SELECT ProductName, VoidedByName FROM PosVoid").Single());
             }
         }
     }

@@ -323,6 +323,45 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void NoCustomerChosenOnThePaymentPageKeepsTheProductPriceOfALineNeverStored()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                till.SaveOrder(order);
+                till.Add(order, till.Product("Water", 1m, 10), 1);
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)));
+                till.Run("Brinevex.Pos.Payment", ("Order", order));
+
+                // The payment page's "Select" with no customer chosen.
+                PaymentViewModel.Current.SelectCustomer(null);
+
+                Assert.Equal("Payment", till.Executor.CurrentTask.Name);
+                Assert.Equal((1m, 10m), (order.Last().Price, order.Last().Taxes.Single().Rate));
+            }
+        }
+
+        [Fact]
+        public void SameProductAddedTwiceRaisesTheSummaryWithTheDoubledTotal()
+        {
+            using (var till = new Till())
+            {
+                var cola = till.Product("Cola", 2.4m, 20);
+                var order = till.NewOrder();
+                till.Add(order, cola, 1);
+                var view = new OrderViewModel(order);
+                var changed = new List<string>();
+                view.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+                till.Add(order, cola, 1);
+
+                Assert.Contains(nameof(OrderViewModel.Summary), changed);
+                Assert.Equal(4.8m, view.Summary.Total);
+            }
+        }
+
+        [Fact]
         public void EstimateCanBeClearedAtOnceAndLocksTheLinesOfAnUnsavedOrder()
         {
             using (var till = new Till())
