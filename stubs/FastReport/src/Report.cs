@@ -1,5 +1,7 @@
-// Stand-in for FastReport's Report: keeps the template text, the pages, the registered data and
-// the parameters; preparing, showing, printing and exporting render nothing.
+// Stand-in for FastReport's Report: keeps the template text, the pages with the bands and objects
+// that the template declares, the registered data and the parameters; preparing, showing, printing
+// and exporting render nothing.
+using FastReport.Barcode;
 using FastReport.Export;
 using FastReport.Preview;
 using System;
@@ -7,11 +9,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace FastReport
 {
     public class Report : Base, IDisposable
     {
+        private static readonly Type[] ObjectTypes = { typeof(DataBand), typeof(ChildBand), typeof(TextObject), typeof(BarcodeObject) };
+
         private string text;
 
         public Report()
@@ -59,14 +64,65 @@ namespace FastReport
         }
 
         /// <summary>
-        /// Keeps the text as it is; the stand-in does not read the template format, so a loaded
-        /// report has one empty page. Registered data and parameters stay.
+        /// Keeps the text as it is and reads the report's pages from it (FastReport's XML format).
+        /// Registered data and parameters stay.
         /// </summary>
         public void LoadFromString(string text)
         {
             this.text = text;
             Pages.Clear();
-            Pages.Add(new ReportPage());
+
+            foreach (var element in XElement.Parse(text).Elements(nameof(ReportPage)))
+            {
+                var page = new ReportPage();
+                Read(element, page);
+                Pages.Add(page);
+            }
+        }
+
+        /// <summary>
+        /// Gives the object its name and the objects that its element holds: on a page the fixed
+        /// bands (ReportTitleBand, PageHeaderBand, ColumnHeaderBand, ReportSummaryBand,
+        /// ColumnFooterBand, PageFooterBand) and the data bands, in a band its child band and its
+        /// text and barcode objects. A data band keeps the name of its data source; other elements
+        /// and attributes are left out.
+        /// </summary>
+        private static void Read(XElement element, Base obj)
+        {
+            obj.Name = (string)element.Attribute("Name");
+
+            if (obj is DataBand dataBand)
+            {
+                dataBand.DataSourceName = (string)element.Attribute("DataSource");
+            }
+
+            foreach (var child in element.Elements())
+            {
+                var name = child.Name.LocalName;
+                var fixedBand = obj is ReportPage && name.EndsWith("Band") ? typeof(ReportPage).GetProperty(name.Remove(name.Length - 4), typeof(BandBase)) : null;
+                var type = fixedBand != null ? typeof(BandBase) : ObjectTypes.FirstOrDefault(x => x.Name == name && (obj is BandBase || x == typeof(DataBand)));
+
+                if (type == null)
+                {
+                    continue;
+                }
+
+                var item = (Base)Activator.CreateInstance(type);
+                Read(child, item);
+
+                if (fixedBand != null)
+                {
+                    fixedBand.SetValue(obj, item);
+                }
+                else if (obj is ReportPage page)
+                {
+                    page.Bands.Add((BandBase)item);
+                }
+                else
+                {
+                    ((BandBase)obj).AddChild(item);
+                }
+            }
         }
 
         public string SaveToString()

@@ -39,7 +39,7 @@ namespace Brinevex.Tests.EInvoice
         /// Runs the body with the module initialized as the program starts it, then takes its two
         /// print handlers off the events again.
         /// </summary>
-        private static void WithModule(Action body)
+        internal static void WithModule(Action body)
         {
             var module = new EInvoiceModule();
             module.Initialize();
@@ -74,7 +74,7 @@ namespace Brinevex.Tests.EInvoice
                 WithModule(() =>
                 {
                     var template = Path.Combine(till.Db.Folder, "Receipt.frx");
-                    File.WriteAllText(template, "<Report />");
+                    File.WriteAllText(template, "<Report><ReportPage /></Report>");
                     using (var report = Report.FromFile(template))
                     {
                         var parameters = new Dictionary<string, object>();
@@ -109,7 +109,7 @@ namespace Brinevex.Tests.EInvoice
                     WithModule(() =>
                     {
                         var template = Path.Combine(till.Db.Folder, "Receipt.frx");
-                        File.WriteAllText(template, "<Report />");
+                        File.WriteAllText(template, "<Report><ReportPage /></Report>");
                         using (var report = Report.FromFile(template))
                         {
                             var parameters = new Dictionary<string, object>();

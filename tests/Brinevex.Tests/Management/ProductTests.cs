@@ -1,10 +1,16 @@
+using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Brinevex.Common.Text;
+using Brinevex.Pos.Common.Helpers;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Pos.ViewModels;
 using Brinevex.Tests.Storage;
+using FastReport;
+using Report = FastReport.Report;
 using Xunit;
 
 namespace Brinevex.Tests.Management
@@ -59,6 +65,48 @@ namespace Brinevex.Tests.Management
 
                 tab.SearchText = "bag";
                 Assert.Equal("Bagel", tab.Items.Single().Name);
+            }
+        }
+
+        /// <summary>
+        /// The price tags dialog's report of two products chosen in it. Its view (ProductPriceTags,
+        /// a WPF control) cannot be made here, so the test takes the steps of its GetReport: the
+        /// dialog's products as its CreateDataSet tables them, then the template it opens, under the
+        /// name the program opens it by; the dialog then lays out the page's first band, which
+        /// prints a tag for each row of its data source, and the tag's objects.
+        /// </summary>
+        [Fact]
+        public void PriceTagsOfTwoProductsMakeAReportWithATagForEach()
+        {
+            using (var till = new Till())
+            {
+                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                var dialog = new ProductPriceTagsViewModel();
+                dialog.AddProduct(till.Product("Tea", 2m, 10m));
+                dialog.AddProduct(till.Product("Cake", 3m, 10m));
+                var products = new DataTable("Product");
+                products.Columns.Add("Name");
+                dialog.PrintProducts.ToList().ForEach(x => products.Rows.Add(x.Name));
+
+                var fileName = ReportFileHelper.GetLocalFileName("ProductsPriceTags", TranslationService.IsRightToLeft);
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Templates", TranslationService.IsRightToLeft ? "Rtl" : "Ltr", "ProductsPriceTags.frx"), fileName, true);
+                try
+                {
+                    using (var report = new Report())
+                    {
+                        report.RegisterData(new DataSet { Tables = { products } }, "ProductsDataSet");
+                        report.Load(fileName);
+
+                        var tag = (DataBand)((ReportPage)report.Pages[0]).Bands[0];
+                        Assert.Equal(new object[] { "Tea", "Cake" }, tag.DataSource.Table.Rows.Cast<DataRow>().Select(x => x["Name"]));
+                        Assert.All(new[] { "TextCode", "TextPrice", "TextName" }, x => Assert.Same(tag, Assert.IsType<TextObject>(report.FindObject(x)).Parent));
+                        Assert.Same(tag, Assert.IsType<FastReport.Barcode.BarcodeObject>(report.FindObject("Barcode1")).Parent);
+                    }
+                }
+                finally
+                {
+                    File.Delete(fileName);
+                }
             }
         }
 

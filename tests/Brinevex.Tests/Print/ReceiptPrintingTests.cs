@@ -16,6 +16,7 @@ using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
 using Brinevex.Pos.Print.Services;
 using Brinevex.Pos.Facade;
+using Brinevex.Tests.EInvoice;
 using Brinevex.Tests.Storage;
 using Report = FastReport.Report;
 using Xunit;
@@ -187,8 +188,9 @@ namespace Brinevex.Tests.Print
 
         /// <summary>
         /// A sale's invoice through the print service that the print module registers, with the
-        /// module's shipped language file and the sale's document type's shipped template, each
-        /// under the name the program opens it by on Windows (where '\' parts folders).
+        /// e-invoice module started, the module's shipped language file and the sale's document
+        /// type's shipped template, each under the name the program opens it by on Windows (where
+        /// '\' parts folders).
         /// </summary>
         [Fact]
         public void InvoiceOfASaleIsPrintedWithItsDocumentTypesTemplateAndTheLabels()
@@ -209,11 +211,15 @@ namespace Brinevex.Tests.Print
                 {
                     var sale = Sell(till);
                     new PrintModule().Initialize();
-                    BrinevexContainer.Resolve<IPrintService>().PrintInvoice(sale);
+                    EInvoiceQrCodeTests.WithModule(() => BrinevexContainer.Resolve<IPrintService>().PrintInvoice(sale));
                 }
 
                 Assert.Equal(opened[1].Item2, printed.FileName);
                 Assert.Contains(printed.Dictionary.ChildObjects, x => x.Name == "Labels");
+                // The e-invoice QR code under the summary, with the code of the sale.
+                var page = (FastReport.ReportPage)printed.Pages[0];
+                Assert.Same(page.ReportSummary, printed.FindObject("E_INVOICE_QR_CODE").Parent.Parent);
+                Assert.Contains(printed.Dictionary.ChildObjects, x => x.Name == "E_INVOICE_QR_CODE_GENERATED_VALUE");
             }
             finally
             {
