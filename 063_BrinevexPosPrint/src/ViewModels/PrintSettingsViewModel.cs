@@ -1,4 +1,5 @@
 using Brinevex.Modularity.Infrastructure;
+using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
@@ -16,6 +17,11 @@ namespace Brinevex.Pos.Print.ViewModels
     {
         private readonly Dictionary<PosPrinterSelectionConfiguration, PosPrinterSettings> opened = new Dictionary<PosPrinterSelectionConfiguration, PosPrinterSettings>();
         private PosPrinterSelectionConfiguration _configuration;
+
+        public PrintSettingsViewModel()
+        {
+            EventAggregator.Instance.GetEvent<TestPrinterCommandEvent>().Subscribe(OnTestPrinterCommand);
+        }
 
         public PosPrinterSelectionConfiguration Configuration
         {
@@ -58,6 +64,21 @@ namespace Brinevex.Pos.Print.ViewModels
 
             Configuration<Config>.Instance.Save();
             return true;
+        }
+
+        /// <summary>
+        /// A printer settings tab's Test (the cash drawer's) sends its command to the printer chosen
+        /// for the opened selection.
+        /// </summary>
+        private void OnTestPrinterCommand(string command)
+        {
+            new GenericTextPrinter(new PosPrinterSettings { PrinterName = Configuration.Selection.PrinterName }).Execute(command);
+        }
+
+        protected override void OnDisposing()
+        {
+            EventAggregator.Instance.GetEvent<TestPrinterCommandEvent>().Unsubscribe(OnTestPrinterCommand);
+            base.OnDisposing();
         }
     }
 }

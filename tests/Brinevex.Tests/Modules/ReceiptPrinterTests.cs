@@ -56,6 +56,7 @@ namespace Brinevex.Tests.Modules
         {
             private static readonly FieldInfo Handlers = typeof(PrinterHandlerFactory).GetField("_receiptHandlers", BindingFlags.NonPublic | BindingFlags.Static);
             private readonly ReceiptPrinterService service = new ReceiptPrinterService();
+            private readonly PrintSettingsViewModel page;
 
             public ReceiptPrinter(Till till, Action<PosPrinterSettings> settings)
             {
@@ -72,7 +73,7 @@ namespace Brinevex.Tests.Modules
                 // The module's row of the print settings page, initialized as the page shows it:
                 // the printer chosen from those the page lists and switched on, then saved as the
                 // page saves it; the printer's settings edited in its flyout and saved by the page.
-                var page = new PrintSettingsViewModel();
+                page = new PrintSettingsViewModel();
                 var row = new GenericFiscalPrinterProvider();
                 row.Initialize();
                 var selection = row.Configuration.Selection;
@@ -97,6 +98,7 @@ namespace Brinevex.Tests.Modules
 
             public void Dispose()
             {
+                page.Dispose();
                 typeof(PrinterFactory).GetMethod("ClearCache", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
                 Handlers.SetValue(null, null);
 
@@ -145,6 +147,21 @@ namespace Brinevex.Tests.Modules
                 Assert.Contains(Line("Discount(10%):", "-$4.60"), lines);
                 Assert.Equal(new[] { Line("Subtotal:", "$36.00"), Line("Tax 10%:", "$1.80"), Line("Tax 20%:", "$3.60") }, lines.SkipWhile(x => !x.StartsWith("Subtotal")).Take(3));
                 Assert.Contains(Line("Cash:", "$41.40"), lines);
+            }
+        }
+
+        /// <summary>
+        /// The cash drawer tab of the print settings page, open on the receipt printer's row: its
+        /// Test sends the command typed into it to the printer chosen on that row.
+        /// </summary>
+        [Fact]
+        public void CashDrawerTestOnThePrintSettingsPageSendsItsCommandToTheReceiptPrinter()
+        {
+            using (var till = new Till())
+            using (var printer = new ReceiptPrinter(till, x => { }))
+            {
+                EventAggregator.Instance.GetEvent<TestPrinterCommandEvent>().Publish("27,112,0,50,50");
+                Assert.Equal("\u001b@\u001bp\0" + "22", printer.Sent);
             }
         }
 
