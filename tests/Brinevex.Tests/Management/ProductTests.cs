@@ -71,9 +71,10 @@ namespace Brinevex.Tests.Management
         /// <summary>
         /// The price tags dialog's report of two products chosen in it. Its view (ProductPriceTags,
         /// a WPF control) cannot be made here, so the test takes the steps of its GetReport: the
-        /// dialog's products as its CreateDataSet tables them, then the template it opens, under the
-        /// name the program opens it by; the dialog then lays out the page's first band, which
-        /// prints a tag for each row of its data source, and the tag's objects.
+        /// dialog's products registered as the "Product" table of its CreateDataSet (their names
+        /// only), then the template it opens, under the name the program opens it by; the dialog
+        /// then lays out the page's first band, which prints a tag for each row of its data source,
+        /// and the tag's objects.
         /// </summary>
         [Fact]
         public void PriceTagsOfTwoProductsMakeAReportWithATagForEach()
