@@ -28,6 +28,7 @@ namespace Brinevex.Tests.ViewModels
             try
             {
                 using (var till = new Till())
+                using (var print = new PrintSettingsViewModel())
                 {
                     typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                     var display = new CustomerDisplaySettingsViewModel();
@@ -35,7 +36,7 @@ namespace Brinevex.Tests.ViewModels
                     var updater = new UpdaterSettingsViewModel();
 
                     var screen = new SettingsViewModel();
-                    screen.Items.Add(new Page(new PrintSettingsViewModel().Save));
+                    screen.Items.Add(new Page(print.Save));
                     screen.Items.Add(new Page(new DualCurrencyReceiptSettingsViewModel().Save));
                     screen.Items.Add(new Page(display.Save));
                     screen.Partials.Add(new Page(() => { updater.Save(); updater.Dispose(); }));
