@@ -56,6 +56,17 @@ namespace Brinevex.Pos.Presentation.Views
         }
 
         /// <summary>
+        /// Leaving the page closes its settings pages, whose view models release what they hold
+        /// (the print settings' printer test).
+        /// </summary>
+        protected override void OnPageUnloaded()
+        {
+            base.OnPageUnloaded();
+
+            ViewModel.Dispose();
+        }
+
+        /// <summary>
         /// The settings panels that the plugin presenters of a page hold, the ones the user edits.
         /// </summary>
         private static IEnumerable<ISettingsPartialPlugin> PartialsOf(object element)

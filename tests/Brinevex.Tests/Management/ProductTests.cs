@@ -2,13 +2,11 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Brinevex.Common.Text;
 using Brinevex.Pos.Common.Helpers;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.Products.ViewModels;
-using Brinevex.Pos.ViewModels;
 using Brinevex.Tests.Storage;
 using FastReport;
 using Report = FastReport.Report;
@@ -58,8 +56,6 @@ namespace Brinevex.Tests.Management
                 till.Products.Save(bagel);
                 till.Product("Tea", 1m, 10m);
 
-                // The WPF designer flag its constructor reads: false outside a designer (no WPF here).
-                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 var tab = new ProductsViewModel();
                 tab.SelectedGroup = tab.GetProductGroupsViewModels().Single(x => x.Name == "Bakery");
                 Assert.Equal("Bagel", tab.Items.Single().Name);
@@ -87,7 +83,6 @@ namespace Brinevex.Tests.Management
                     till.Products.Save(product);
                 }
 
-                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 var sorter = OpenSorter("Bakery");
                 sorter.SelectedItem = sorter.Items.Single(x => x.Name == "Scone");
                 sorter.MoveToTop.Execute(null);
@@ -121,7 +116,6 @@ namespace Brinevex.Tests.Management
         {
             using (var till = new Till())
             {
-                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 var dialog = new ProductPriceTagsViewModel();
                 dialog.AddProduct(till.Product("Tea", 2m, 10m));
                 dialog.AddProduct(till.Product("Cake", 3m, 10m));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Brinevex.Modularity.Infrastructure;
 using Brinevex.Modularity.Infrastructure.Events;
 using Brinevex.Pos.Common;
@@ -298,7 +297,6 @@ namespace Brinevex.Tests.Storage
                 Assert.Equal(new object[] { "Cola", cashier.FullName }, till.Query("SELECT ProductName, VoidedByName FROM PosVoid").Single());
 
                 // The main menu's Refund asks for the Refund key's authorization (closed unanswered).
-                typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 using (var main = new MainViewModel())
                 {
                     main.Refund.Execute(null);

@@ -73,6 +73,9 @@ namespace Brinevex.Tests.Storage
             new CustomerFacade();
             new ProductFacade();
 
+            // The WPF designer flag that view models read: false outside a designer (no WPF here).
+            typeof(Pos.ViewModels.ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+
             Session.Clear();
             Session.Set(User = new UserService(file).Authenticate(null, "admin"));
             EventAggregator.Instance.GetEvent<ModalDialogEvent>().Subscribe(shell);

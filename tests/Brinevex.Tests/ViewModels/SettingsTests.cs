@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Brinevex.Pos.Common;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.CustomerDisplay.ViewModels;
@@ -30,7 +29,6 @@ namespace Brinevex.Tests.ViewModels
                 using (var till = new Till())
                 using (var print = new PrintSettingsViewModel())
                 {
-                    typeof(ViewModelBase).GetField("isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                     var display = new CustomerDisplaySettingsViewModel();
                     display.Config.IsEnabled = true;
                     var updater = new UpdaterSettingsViewModel();
