@@ -134,8 +134,8 @@ namespace Brinevex.Pos.Facade
         public void ResetPrices(Order order)
         {
             // Values are restored from the stored copy of the order; a line never stored (or an
-            // order never stored) falls back to its product's own price and taxes, as the sale
-            // screen sets them.
+            // order never stored) keeps its own price, and only where an exemption took its taxes
+            // are its product's taxes restored with its price recomputed.
             var storedOrder = GetOrder(order.OrderNumber, order.User.Id);
 
             foreach (var item in order)
@@ -144,8 +144,11 @@ namespace Brinevex.Pos.Facade
 
                 if (product == null)
                 {
-                    item.Taxes = new TaxList(item.Product.Taxes);
-                    item.Price = item.Product.Price;
+                    if (item.IsTaxOverride)
+                    {
+                        item.Taxes = new TaxList(item.Product.Taxes);
+                        item.Price = TaxHandlerResolver.GetInstance().GetPriceAfterTax(item.Price, item.Taxes);
+                    }
                 }
                 // For a tax-exempt customer the product's own taxes are restored and the stored
                 // price is recomputed with them.
@@ -162,12 +165,20 @@ namespace Brinevex.Pos.Facade
 
                 item.IsTaxOverride = false;
 
-                // Only default-applied discounts are reset; any other discount on the item is
-                // kept.
-                if (product != null && item.DiscountAppliedType == DiscountAppliedType.None)
+                // Only customer discounts are reset, to the stored line's own discount where it had
+                // another kind; manual and promotion discounts are kept.
+                if (item.DiscountAppliedType == DiscountAppliedType.CustomerDiscount)
                 {
-                    item.Discount = product.Discount;
-                    item.DiscountAppliedType = product.DiscountAppliedType;
+                    if (product != null && product.DiscountAppliedType != DiscountAppliedType.CustomerDiscount)
+                    {
+                        item.Discount = product.Discount;
+                        item.DiscountAppliedType = product.DiscountAppliedType;
+                    }
+                    else
+                    {
+                        item.Discount.Reset();
+                        item.DiscountAppliedType = DiscountAppliedType.None;
+                    }
                 }
             }
         }

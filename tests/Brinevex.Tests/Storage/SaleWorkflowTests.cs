@@ -321,22 +321,36 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
-        public void NoCustomerChosenOnThePaymentPageKeepsTheProductPriceOfALineNeverStored()
+        public void NoCustomerAfterADiscountedOneKeepsTheEnteredPriceAndLeavesNoCustomerDiscount()
         {
             using (var till = new Till())
             {
                 var order = till.NewOrder();
-                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                var cola = till.Product("Cola", 2.4m, 20);
+                till.Add(order, cola, 1);
                 till.SaveOrder(order);
-                till.Add(order, till.Product("Water", 1m, 10), 1);
+                // An open-price product priced at the till, as the item workflow asks for one.
+                var service = till.Product("Service", 0m, 10);
+                Till.Chain("Brinevex.Pos.Order.Item", "ChangePriceTask", "AddItemPreprocessingTask", "PromotionsTask", "AddItem");
+                Till.Keyboard.Entry = 5m;
+                till.Add(order, service, 1);
+                var customer = new Customer { Name = "Acme" };
+                customer.Discounts = new[] { cola, service }.Select(x => new CustomerDiscount { DiscountType = DiscountTarget.Product, Item = x, Value = 10m }).ToList();
+                BrinevexContainer.Resolve<ICustomerService>().Save(customer);
                 till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)));
                 till.Run("Brinevex.Pos.Payment", ("Order", order));
 
-                // The payment page's "Select" with no customer chosen.
+                // The payment page's "Select" with the discounted customer, then with no customer,
+                // on the order the page pays.
+                var paying = PaymentViewModel.Current.Order;
+                PaymentViewModel.Current.SelectCustomer(customer);
+                Assert.Equal(6.66m, paying.Total);
                 PaymentViewModel.Current.SelectCustomer(null);
 
                 Assert.Equal("Payment", till.Executor.CurrentTask.Name);
-                Assert.Equal((1m, 10m), (order.Last().Price, order.Last().Taxes.Single().Rate));
+                Assert.Equal((5m, 10m), (paying.Last().Price, paying.Last().Taxes.Single().Rate));
+                Assert.All(paying, x => Assert.Equal((DiscountAppliedType.None, 0m), (x.DiscountAppliedType, x.Discount.Value)));
+                Assert.Equal(7.4m, paying.Total);
             }
         }
 
