@@ -14,6 +14,7 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Print;
+using Brinevex.Pos.ReceiptPrinter.Handlers;
 using Brinevex.Pos.Print.Services;
 using Brinevex.Pos.Facade;
 using Brinevex.Tests.EInvoice;
@@ -226,6 +227,113 @@ namespace Brinevex.Tests.Print
                 EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Unsubscribe(loaded);
                 Array.ForEach(opened, x => File.Delete(x.Item2));
             }
+        }
+
+        /// <summary>
+        /// The print template resolver plugin of the tests: the shipped template of the name on
+        /// this machine, where the program's own paths ('\' parting folders) name no folder.
+        /// </summary>
+        public class ShippedTemplateResolver : IPrintTemplateFileResolver
+        {
+            public bool CanResolve(string templateName) => File.Exists(Resolve(templateName));
+
+            public string Resolve(string templateName) => Path.Combine(AppContext.BaseDirectory, "Templates", "Ltr", templateName.Replace('\\', '/') + ".frx");
+
+            public void Initialize()
+            {
+            }
+        }
+
+        /// <summary>
+        /// A sale on a till whose template resolvers give the shipped templates, with the print
+        /// module started as the program starts it, its shipped language file under the name the
+        /// program opens it by on Windows.
+        /// </summary>
+        private static void WithPrinting(Action<Document> body)
+        {
+            const string lang = @"Modules\Brinevex.Pos.Print\Lang\en.lang";
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Modules/Brinevex.Pos.Print/Lang/en.lang"), lang, true);
+            try
+            {
+                using (var till = new Till())
+                {
+                    var sale = Sell(till);
+                    var manager = new ModuleManager(new DirectoryModuleCatalog(till.Db.Folder));
+                    manager.Catalog.Add(new CatalogItem(typeof(ShippedTemplateResolver).FullName, typeof(ShippedTemplateResolver)) { InitializationType = InitializationType.OnDemand });
+                    BrinevexContainer.Register(new ItemsLocator(manager));
+                    new PrintModule().Initialize();
+                    body(sale);
+                }
+            }
+            finally
+            {
+                File.Delete(lang);
+            }
+        }
+
+        /// <summary>
+        /// Two cash receipts of a sale on a POS80 printer with the KSA e-invoice module started: the
+        /// second is rebuilt from the handler's prepared copy of the first, without the module's
+        /// load step, and still holds the QR code that the module fills.
+        /// </summary>
+        [Fact]
+        public void KsaReceiptsPrintedOneAfterAnotherBothHoldTheQrCode()
+        {
+            var printed = new List<BeforePrintPayload>();
+            Action<BeforePrintPayload> before = printed.Add;
+            WithPrinting(sale =>
+            {
+                Configuration<Pos.EInvoice.Ksa.Config>.Instance.PrintDocumentTitle = false;
+                var handler = new POS80ReceiptPrinterHandler();
+                EventAggregator.Instance.GetEvent<SettingsChangedEvent>().Publish(new SettingsChangedPayload());
+                printer.Settings = new PosPrinterSettings { PrinterName = "Counter", NumberOfCopies = 1 };
+                EInvoiceQrCodeTests.WithModule(() =>
+                {
+                    EventAggregator.Instance.GetEvent<BeforePrintEvent>().Subscribe(before);
+                    handler.PrintReceipt(sale, printer);
+                    handler.PrintReceipt(sale, printer);
+                    EventAggregator.Instance.GetEvent<BeforePrintEvent>().Unsubscribe(before);
+                });
+            });
+
+            Assert.Equal(2, printed.Count);
+            Assert.All(printed, x => Assert.True(x.Report.FindObject("E_INVOICE_QR_CODE") is FastReport.Barcode.BarcodeObject && x.Parameters.ContainsKey("E_INVOICE_QR_CODE_GENERATED_VALUE")));
+            // The bands that the e-invoice title and the dual currency total go beside (both made
+            // with Windows Forms and GDI+ types, which do not load here).
+            var page = (FastReport.ReportPage)printed[1].Report.Pages[0];
+            Assert.Equal("CompanyDetailsChildBand", page.ReportTitle.Child.Name);
+            Assert.IsType<FastReport.DataHeaderBand>(page.FindObject("TotalDataHeader"));
+        }
+
+        /// <summary>
+        /// A sale's invoice through the print service with the MRP module started and its shipped
+        /// partial template: the invoice takes the partial's page header and item data source.
+        /// </summary>
+        [Fact]
+        public void InvoiceWithTheMrpModuleTakesThePartialsPageHeaderAndItemDataSource()
+        {
+            Report printed = null;
+            Action<LoadedReportPayload> loaded = x => printed = x.Report;
+            var mrp = new Pos.Mrp.MrpModule();
+            WithPrinting(sale =>
+            {
+                mrp.Initialize();
+                EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Subscribe(loaded);
+                try
+                {
+                    BrinevexContainer.Resolve<IPrintService>().PrintInvoice(sale);
+                }
+                finally
+                {
+                    EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Unsubscribe(loaded);
+                    EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Unsubscribe((Action<LoadedReportPayload>)Delegate.CreateDelegate(typeof(Action<LoadedReportPayload>), mrp, "OnReportLoaded"));
+                    EventAggregator.Instance.GetEvent<BeforePrintEvent>().Unsubscribe((Action<BeforePrintPayload>)Delegate.CreateDelegate(typeof(Action<BeforePrintPayload>), mrp, "OnBeforePrint"));
+                }
+            });
+
+            var page = (FastReport.ReportPage)printed.Pages[0];
+            Assert.Equal("PageHeader1", page.PageHeader.Name);
+            Assert.Equal("MrpItems", ((FastReport.DataBand)printed.FindObject("Data1")).DataSource.Name);
         }
 
         [Fact]
