@@ -26,7 +26,16 @@ namespace Brinevex.Pos.DualCurrency.ViewModels
 
         public string SecondaryCurrencySymbol { get => config.CurrencySymbol; set => config.CurrencySymbol = value; }
 
-        public string Locale { get => config.Locale; set => config.Locale = value; }
+        /// <summary>
+        /// Picked from <see cref="Locales"/>; a config with none stored starts at the current
+        /// culture's name.
+        /// </summary>
+        public string Locale { get => config.Locale ?? CultureInfo.CurrentCulture.Name; set => config.Locale = value; }
+
+        /// <summary>
+        /// The culture names that the platform knows, as the formatter takes the locale.
+        /// </summary>
+        public List<string> Locales => CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(x => x.Name).OrderBy(x => x).ToList();
 
         public int PositivePattern { get => config.PositivePattern; set => config.PositivePattern = value; }
 

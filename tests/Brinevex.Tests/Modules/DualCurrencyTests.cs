@@ -13,8 +13,9 @@ namespace Brinevex.Tests.Modules
     {
         /// <summary>
         /// What the second currency's converter shows for an order's total once dual currency is
-        /// switched on and saved on its settings page: one euro costs 7.5345 of the shop's
-        /// currency, written in the euro's own pattern ("n $" and "-n $").
+        /// switched on and saved on its settings page of a fresh config, its locale left as the
+        /// page starts it: one euro costs 7.5345 of the shop's currency, written in the euro's own
+        /// pattern ("n $" and "-n $").
         /// </summary>
         [Fact]
         public void DualCurrencySwitchedOnInItsSettingsShowsAnOrderTotalInTheSecondCurrency()
@@ -26,6 +27,8 @@ namespace Brinevex.Tests.Modules
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             try
             {
+                new Config().Save();
+                Configuration<Config>.Instance.Reload();
                 using (var till = new Till())
                 {
                     var order = till.NewOrder();
@@ -34,7 +37,7 @@ namespace Brinevex.Tests.Modules
                     Assert.Null(InEuro(order.Total));
 
                     // The page's Save, then the module's answer to the settings screen's change.
-                    new DualCurrencyReceiptSettingsViewModel { IsEnabled = true, Locale = "de-DE", SecondaryCurrencySymbol = "€", Rate = 7.5345m, PositivePattern = 3, NegativePattern = 8 }.Save();
+                    new DualCurrencyReceiptSettingsViewModel { IsEnabled = true, SecondaryCurrencySymbol = "€", Rate = 7.5345m, PositivePattern = 3, NegativePattern = 8 }.Save();
                     clear.Invoke(null, null);
 
                     Assert.Equal(46m, order.Total);
