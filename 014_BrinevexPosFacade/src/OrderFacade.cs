@@ -134,8 +134,8 @@ namespace Brinevex.Pos.Facade
         public void ResetPrices(Order order)
         {
             // Values are restored from the stored copy of the order; a line never stored (or an
-            // order never stored) keeps its own price, and only where an exemption took its taxes
-            // are its product's taxes restored with its price recomputed.
+            // order never stored) keeps its own price, and only where an exemption or override took
+            // its taxes are its product's taxes restored with its price recomputed.
             var storedOrder = GetOrder(order.OrderNumber, order.User.Id);
 
             foreach (var item in order)
@@ -146,8 +146,10 @@ namespace Brinevex.Pos.Facade
                 {
                     if (item.IsTaxOverride)
                     {
+                        // The taxes the line kept are taken out of its price before its product's are added.
+                        var priceBeforeTax = item.Price - TaxHandlerResolver.GetInstance().GetTaxAmount(item.Price, item.Taxes);
                         item.Taxes = new TaxList(item.Product.Taxes);
-                        item.Price = TaxHandlerResolver.GetInstance().GetPriceAfterTax(item.Price, item.Taxes);
+                        item.Price = TaxHandlerResolver.GetInstance().GetPriceAfterTax(priceBeforeTax, item.Taxes);
                     }
                 }
                 // For a tax-exempt customer the product's own taxes are restored and the stored

@@ -259,6 +259,7 @@ namespace Brinevex.Pos.Loyalty
             if (promotionItem.PriceType == PromotionPriceType.Discount)
             {
                 item.Discount.Value = promotionItem.Value;
+                item.DiscountAppliedType = DiscountAppliedType.Promotion;
             }
             else
             {

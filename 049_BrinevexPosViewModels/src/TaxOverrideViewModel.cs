@@ -79,7 +79,9 @@ namespace Brinevex.Pos.ViewModels
         {
             OrderItem orderItem;
             // Works on a clone, so the order itself is untouched until Save copies values back.
-            orderItem = this.Order.First(x => x.Id.Equals(item.Item.Id)).Clone() as OrderItem;
+            // Rows are clones of the lines selected for payment, in their order, so a row meets its
+            // line by position (a line never stored has no Id).
+            orderItem = this.Order.Where(x => x.IsSelectedForPayment).ElementAt(Items.IndexOf(item)).Clone() as OrderItem;
 
             orderItem.Taxes = orderItem.Product.Taxes.Clone() as Core.Models.TaxList;
             // Tax-inclusive products keep their list price; otherwise the default taxes are added
@@ -237,10 +239,11 @@ namespace Brinevex.Pos.ViewModels
         public void Save()
         {
             // Update values
+            int index = 0;
             foreach(var item in this.Order.Where(x=>x.IsSelectedForPayment))
             {
-                // Each item selected for payment must have a matching row by id, or First throws.
-                var target = this.Items.First(x => x.Item.Id.Equals(item.Id));
+                // Each item selected for payment has its row at the same position.
+                var target = this.Items[index++];
 
                 // The override flag follows HasChanges, so an item set back to product defaults is
                 // saved as not overridden.

@@ -355,6 +355,39 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void TaxOverrideOnAnUnsavedSaleIsSavedAndACustomerBringsBackBothTaxes()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.5m, 20, 5), 1);
+                var customer = new Customer { Name = "Acme" };
+                BrinevexContainer.Resolve<ICustomerService>().Save(customer);
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)));
+                till.Run("Brinevex.Pos.Payment", ("Order", order));
+                var paying = PaymentViewModel.Current.Order;
+
+                // The payment page's Tax override; its page, on the order it takes as the view does,
+                // unticks the 5 % tax of the line and saves.
+                PaymentViewModel.Current.TaxOverride.Execute(null);
+                var page = new TaxOverrideViewModel { Order = till.Executor.Current.GetVariable<PaymentViewModel>(Constants.VIEW_MODEL_VARIABLE_KEY).Order };
+                page.SelectedItem = page.Items.Single();
+                var levy = page.Taxes.Single(x => x.Tax.Rate == 5m);
+                levy.IsSelected = false;
+                page.SelectTax.Execute(levy);
+                page.Save();
+                Assert.Equal("Payment", till.Executor.CurrentTask.Name);
+                Assert.Equal((2.4m, 20m, true), (paying.Single().Price, paying.Single().Taxes.Single().Rate, paying.Single().IsTaxOverride));
+
+                PaymentViewModel.Current.SelectCustomer(customer);
+
+                // Rounded to cents as the receipt printer module's decimal handler rounds prices.
+                Assert.Equal((2.5m, false), (Math.Round(paying.Single().Price, 2), paying.Single().IsTaxOverride));
+                Assert.Equal(new[] { 20m, 5m }, paying.Single().Taxes.Select(x => x.Rate));
+            }
+        }
+
+        [Fact]
         public void SameProductAddedTwiceRaisesTheSummaryWithTheDoubledTotal()
         {
             using (var till = new Till())

@@ -140,13 +140,16 @@ namespace Brinevex.Tests.Storage
         }
 
         /// <summary>
-        /// A product with one tax, saved.
+        /// A product with its taxes, saved.
         /// </summary>
-        public Product Product(string name, decimal price, decimal taxRate)
+        public Product Product(string name, decimal price, params decimal[] taxRates)
         {
-            var tax = new Tax { Name = "VAT " + taxRate, Code = "T" + taxRate, Rate = taxRate };
-            Products.SaveTax(tax);
-            var product = new Product { Name = name, Price = price, Taxes = new TaxList(new[] { tax }) };
+            var taxes = taxRates.Select(rate => new Tax { Name = "VAT " + rate, Code = "T" + rate, Rate = rate }).ToList();
+            foreach (var tax in taxes)
+            {
+                Products.SaveTax(tax);
+            }
+            var product = new Product { Name = name, Price = price, Taxes = new TaxList(taxes) };
             Products.Save(product);
             return Products.GetProduct(product.Id);
         }
