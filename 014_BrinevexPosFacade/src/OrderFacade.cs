@@ -146,7 +146,8 @@ namespace Brinevex.Pos.Facade
                 {
                     if (item.IsTaxOverride)
                     {
-                        // The taxes the line kept are taken out of its price before its product's are added.
+                        // The taxes the line kept are taken out of its price, as RemoveAllTaxes takes
+                        // them, before its product's are added.
                         var priceBeforeTax = item.Price - TaxHandlerResolver.GetInstance().GetTaxAmount(item.Price, item.Taxes);
                         item.Taxes = new TaxList(item.Product.Taxes);
                         item.Price = TaxHandlerResolver.GetInstance().GetPriceAfterTax(priceBeforeTax, item.Taxes);
