@@ -232,5 +232,16 @@ namespace Brinevex.Pos.ReceiptPrinter
     #endregion
 
     public bool ShowCashDrawerButton { get; set; } = true;
+
+    public override object Clone()
+    {
+      var clone = base.Clone() as Config;
+
+      // The customer details are cloned separately, so editing the clone's switches leaves the
+      // live instance untouched.
+      clone.CustomerDetails = this.CustomerDetails.Clone() as CustomerDetails;
+
+      return clone;
+    }
   }
 }

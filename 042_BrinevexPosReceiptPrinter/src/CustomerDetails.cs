@@ -1,10 +1,12 @@
+using System;
+
 namespace Brinevex.Pos.ReceiptPrinter
 {
   /// <summary>
   /// Per-field print switches: the plain flags control the value and the Label flags control its
   /// caption.
   /// </summary>
-  public class CustomerDetails
+  public class CustomerDetails : ICloneable
   {
     public bool Name { get; set; } = true;
 
@@ -30,5 +32,10 @@ namespace Brinevex.Pos.ReceiptPrinter
     public bool Email { get; set; }
 
     public bool EmailLabel { get; set; } = true;
+
+    public object Clone()
+    {
+      return MemberwiseClone();
+    }
   }
 }

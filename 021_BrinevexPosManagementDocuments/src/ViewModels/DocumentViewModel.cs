@@ -97,6 +97,12 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             }
         }
 
+        /// <summary>
+        /// The tax of the document's items, from the tax handler's summary, as the document's
+        /// TotalBeforeTax takes it.
+        /// </summary>
+        public decimal TotalTax => Document == null ? 0 : TaxHandlerResolver.GetInstance().GetSummary(Document, Document.Items).TotalTax;
+
         public List<DiscountApplyRuleViewModel> DiscountApplyRules { get; } =
             Enum.GetValues(typeof(DiscountApplyRule)).Cast<DiscountApplyRule>().Select(x => new DiscountApplyRuleViewModel(x)).ToList();
 
@@ -199,6 +205,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             Document.Total = TaxHandlerResolver.GetInstance().GetSummary(Document, Document.Items).Total;
             HasChanges = true;
             OnPropertyChanged(nameof(Document));
+            OnPropertyChanged(nameof(TotalTax));
         }
 
         /// <summary>

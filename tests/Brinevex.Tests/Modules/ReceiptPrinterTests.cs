@@ -203,6 +203,47 @@ namespace Brinevex.Tests.Modules
         }
 
         /// <summary>
+        /// The receipt settings page's decimal places and, on its captions tab (the same view
+        /// model), the customer's tax number caption switched off, saved by the page: a receipt
+        /// printed afterwards, as the program reprints one, shows amounts without decimals and the
+        /// customer's tax number without its caption.
+        /// </summary>
+        [Fact]
+        public void DecimalPlacesAndACustomerCaptionSavedOnTheReceiptSettingsChangeThePrintedReceipt()
+        {
+            var stored = (Pos.ReceiptPrinter.Config)Configuration<Pos.ReceiptPrinter.Config>.Instance.Clone();
+            try
+            {
+                using (var till = new Till())
+                using (var printer = new ReceiptPrinter(till, x => { }))
+                {
+                    var page = new Pos.ReceiptPrinter.ViewModels.SettingsViewModel();
+                    (page.ConfigInstance.DecimalPlaces, page.ConfigInstance.CustomerDetails.TaxNumberLabel) = (0, false);
+                    Assert.True(Configuration<Pos.ReceiptPrinter.Config>.Instance.CustomerDetails.TaxNumberLabel, "The page edits a copy until it saves.");
+                    page.Save();
+
+                    var customer = new Customer { Name = "Acme", TaxNumber = "HR-9", IsCustomer = true };
+                    new CustomerService(till.Db.File).Save(customer);
+                    var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+                    till.Documents.SavePaymentType(cash);
+                    var order = till.NewOrder();
+                    order.Customer = customer;
+                    till.Add(order, till.Product("Tea", 11.4m), 1);
+                    EventAggregator.Instance.GetEvent<PrintDocumentEvent>().Publish(new PrintDocumentPayload(till.Pay(order, new Payment(cash, 11.4m))));
+
+                    var lines = printer.Sent.Split('\n');
+                    Assert.Contains(Line("1 x $11", "$11"), lines);
+                    Assert.Contains("HR-9", lines);
+                }
+            }
+            finally
+            {
+                stored.Save();
+                stored.Reload();
+            }
+        }
+
+        /// <summary>
         /// The module's IMoneyRoundPlugin rounds to the receipt printer's decimal places, half to
         /// even.
         /// </summary>
