@@ -160,6 +160,51 @@ namespace Brinevex.Tests.Modules
         }
 
         /// <summary>
+        /// The back office's print stations tab: a station made and then renamed in the editor is
+        /// listed, stored under its new name, and selected for Delete.
+        /// </summary>
+        [Fact]
+        public void StationCreatedAndRenamedInTheEditorIsListedAndSelectedForDelete()
+        {
+            var defaultFile = typeof(SQLiteRepositoryInitializer).GetField("_defaultDatabaseFile", BindingFlags.NonPublic | BindingFlags.Static);
+            var previous = defaultFile.GetValue(null);
+            using (var till = new Till())
+            {
+                defaultFile.SetValue(null, till.Db.File);
+                try
+                {
+                    new PrintStationsLiteModule().Initialize();
+                    var stations = BrinevexContainer.Resolve<IPrintStationService>();
+                    var list = new PrintStationsViewModel();
+                    Assert.False(list.HasPrintStations);
+
+                    // What the tab does with the editor's saves, as a new station and then as the
+                    // copy of the listed one that Edit opens.
+                    var editor = new PrintStationViewModel { PrintStation = new PrintStation() };
+                    editor.Name = "Kitchen";
+                    Assert.True(editor.Save());
+                    list.AddPrintStation(editor.PrintStation);
+                    editor = new PrintStationViewModel { PrintStation = stations.GetPrintStation(list.SelectedItem.Id) };
+                    editor.Name = "Grill";
+                    Assert.True(editor.Save());
+                    list.UpdatePrintStation(editor.PrintStation);
+
+                    Assert.Equal(new[] { "Grill" }, list.Items.Select(x => x.Name));
+                    Assert.Equal(new[] { "Grill" }, new PrintStationsViewModel().Items.Select(x => x.Name));
+
+                    // The tab's Delete acts on the saved station; its confirmation is a WPF message
+                    // box (MessageBoxButton), which cannot load here.
+                    Assert.True(list.HasPrintStations);
+                    Assert.True(list.Delete.CanExecute(null));
+                }
+                finally
+                {
+                    defaultFile.SetValue(null, previous);
+                }
+            }
+        }
+
+        /// <summary>
         /// The item lines of a kitchen ticket, once the router's background print has cut it.
         /// </summary>
         private static List<string> Read(string printer)
