@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
+using Brinevex.Pos.Loyalty.ViewModels;
 using Brinevex.Pos.Management.Customers.Validation;
 using Brinevex.Pos.Management.Customers.ViewModels;
 using Brinevex.Tests.Storage;
@@ -41,6 +43,55 @@ namespace Brinevex.Tests.Management
                 var sameName = new ExistingCustomerValidator().Validate(new Customer { Name = "Harbour Cafe" });
                 Assert.False(sameName.IsValid);
                 Assert.True(sameName.CanIgnore);
+            }
+        }
+
+        /// <summary>
+        /// The loyalty cards tab adds a card to the customer of the editor, which its save stores
+        /// with the customer, found by the card's number.
+        /// </summary>
+        [Fact]
+        public void CardAddedOnTheLoyaltyCardsTabIsStoredWithTheCustomer()
+        {
+            using (var till = new Till())
+            {
+                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe", IsCustomer = true } };
+                var cards = new LoyaltyCardsViewModel { Customer = editor.Customer, CardNumber = "L-5" };
+                cards.AddCard.Execute(null);
+                cards.ApplyLoyaltyCards();
+                Assert.True(editor.OnSave());
+
+                Assert.Equal(editor.Customer.Id, Singleton<CustomerFacade>.Instance.FindByLoyaltyCard("L-5").Id);
+            }
+        }
+
+        /// <summary>
+        /// The discounts tab adds discounts on two products and a group of the loaded catalog,
+        /// one removed; the editor's save stores the others with their values.
+        /// </summary>
+        [Fact]
+        public void DiscountsEditedOnTheDiscountsTabAreStoredWithTheCustomer()
+        {
+            using (var till = new Till())
+            {
+                till.Product("Tea", 4m);
+                till.Product("Water", 1m);
+                till.Products.Save(new ProductGroup { Name = "Drinks" });
+                var catalog = Singleton<ProductFacade>.Instance;
+                catalog.LoadProducts();
+                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe", IsCustomer = true } };
+                var tab = new DiscountsViewModel { Customer = editor.Customer };
+                tab.AddItem.Execute(catalog.ProductList.Single(x => x.Name == "Tea"));
+                tab.AddItem.Execute(catalog.ProductList.Single(x => x.Name == "Water"));
+                tab.AddItem.Execute(catalog.ProductGroups.Values.Single(x => x.Name == "Drinks"));
+                tab.RemoveDiscount.Execute(tab.Discounts[1]);
+                tab.Discounts[0].Value = 5m;
+                tab.Discounts[1].Value = 10m;
+                tab.ApplyDiscounts();
+                Assert.True(editor.OnSave());
+
+                var stored = Singleton<CustomerFacade>.Instance.GetCustomerDiscounts(editor.Customer);
+                Assert.Equal(new[] { ("Drinks", 10m), ("Tea", 5m) }, stored.Select(x => (x.Item.Name, x.Value)).OrderBy(x => x.Name));
             }
         }
     }
