@@ -94,5 +94,29 @@ namespace Brinevex.Tests.Management
                 Assert.Equal(new[] { ("Drinks", 10m), ("Tea", 5m) }, stored.Select(x => (x.Item.Name, x.Value)).OrderBy(x => x.Name));
             }
         }
+
+        /// <summary>
+        /// The customers tab, its search options read as the view binds them, finds a customer by
+        /// part of its name by default and, with the phone number chosen, by part of its number.
+        /// </summary>
+        [Fact]
+        public void CustomersTabFindsACustomerByNameAndByPhoneNumber()
+        {
+            using (var till = new Till())
+            {
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Harbour Cafe", PhoneNumber = "555-0101", IsCustomer = true });
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Dock Bar", PhoneNumber = "777-0202", IsCustomer = true });
+                var tab = new CustomersViewModel();
+                var options = tab.SearchOptions;
+                Assert.Contains(tab.Items, x => x.Name == "Dock Bar");
+
+                tab.SearchText = "harb";
+                Assert.Equal("Harbour Cafe", tab.Items.Single().Name);
+
+                tab.SearchOption = options.Single(x => x.Type == CustomersViewModel.CustomerSearchOption.SearchOptionType.PhoneNumber);
+                tab.SearchText = "0202";
+                Assert.Equal("Dock Bar", tab.Items.Single().Name);
+            }
+        }
     }
 }
