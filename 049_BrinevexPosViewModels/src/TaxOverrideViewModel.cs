@@ -84,9 +84,10 @@ namespace Brinevex.Pos.ViewModels
             orderItem = this.Order.Where(x => x.IsSelectedForPayment).ElementAt(Items.IndexOf(item)).Clone() as OrderItem;
 
             orderItem.Taxes = orderItem.Product.Taxes.Clone() as Core.Models.TaxList;
-            // Tax-inclusive products keep their list price; otherwise the default taxes are added
-            // to the product price.
-            orderItem.Price = orderItem.Product.IsTaxInclusivePrice ? orderItem.Product.Price : TaxHandlerResolver.GetInstance().GetPriceAfterTax(orderItem.Product.Price, orderItem.Product.Taxes);
+            // Tax-inclusive products keep their list price, and so does a line never stored, whose
+            // product comes from the sale screen's list with its taxes added; otherwise the default
+            // taxes are added to the product price.
+            orderItem.Price = orderItem.Product.IsTaxInclusivePrice || orderItem.IsNew ? orderItem.Product.Price : TaxHandlerResolver.GetInstance().GetPriceAfterTax(orderItem.Product.Price, orderItem.Product.Taxes);
             orderItem.IsTaxOverride = false;
 
             TaxOverrideItem newItem =  new TaxOverrideItem(orderItem);

@@ -110,7 +110,8 @@ namespace Brinevex.Storage.Local.Data
         private static readonly string GET_MAX_RANK = "SELECT IFNULL(MAX(Rank), 0) FROM Product";
 
         private static readonly ProductExtractor productExtractor = new ProductExtractor();
-        private static readonly ProductGroupHierarchyExtractor productGroupHierarchyExtractor = new ProductGroupHierarchyExtractor();
+        private static readonly ProductGroupHierarchyExtractor productGroupHierarchyExtractor = new ProductGroupHierarchyExtractor(productExtractor);
+        private static readonly ProductGroupHierarchyExtractor posProductGroupHierarchyExtractor = new ProductGroupHierarchyExtractor(new PosProductExtractor());
         private static readonly FiscalProductRowMapper fiscalProductRowMapper = new FiscalProductRowMapper();
         private static readonly BarcodeRowMapper barcodeRowMapper = new BarcodeRowMapper();
 
@@ -304,7 +305,7 @@ namespace Brinevex.Storage.Local.Data
         public ProductGroup GetRootGroupWithEnabledProducts(ProductGroupsDictionary productGroupsDictionary, ProductSort productSort)
         {
             return GetList(productSort == ProductSort.Code ? SELECT_POS_PRODUCTS_SORTED_BY_CODE : SELECT_POS_PRODUCTS_SORTED_BY_NAME,
-                                productGroupHierarchyExtractor, productGroupsDictionary).First();
+                                posProductGroupHierarchyExtractor, productGroupsDictionary).First();
         }
 
         public override bool Insert(Product product)

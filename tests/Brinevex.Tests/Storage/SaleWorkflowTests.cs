@@ -388,6 +388,40 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void ProductPricedBeforeTaxSellsFromTheStartsListWithItsTaxAndResetAllOfItsOverrideKeepsIt()
+        {
+            using (var till = new Till())
+            {
+                till.Product("Net", 10m, 20);
+                var gross = till.Product("Gross", 12m, 20);
+                gross.IsTaxInclusivePrice = true;
+                till.Products.Save(gross);
+                ProductFacade.Instance.LoadProducts();
+                var order = till.NewOrder();
+                ProductFacade.Instance.ProductList.OrderBy(x => x.Name).ToList().ForEach(x => till.Add(order, x, 1));
+                till.Replace("Brinevex.Pos.Payment", ("Payments.DisplayTotal", typeof(FirstTransitionStep)), ("Payments.ValidatePaymentsTask", typeof(FirstTransitionStep)), ("Payments.PrintFiscalReceipt", typeof(FirstTransitionStep)));
+                till.Run("Brinevex.Pos.Payment", ("Order", order));
+
+                // The payment page's Tax override clears Net's tax, then Reset all, and saves.
+                PaymentViewModel.Current.TaxOverride.Execute(null);
+                var page = new TaxOverrideViewModel { Order = till.Executor.Current.GetVariable<PaymentViewModel>(Constants.VIEW_MODEL_VARIABLE_KEY).Order };
+                page.SelectedItem = page.Items.Single(x => x.Item.Product.Name == "Net");
+                page.ClearTaxes.Execute(null);
+                Assert.Equal(10m, page.SelectedItem.Item.Price);
+                page.ResetAll.Execute(null);
+                Assert.Equal(new[] { 12m, 12m }, page.Items.Select(x => x.Item.Price));
+                page.Save();
+                PaymentViewModel.Current.AddPayment(PaymentViewModel.Current.PaymentTypes.First());
+                PaymentViewModel.Current.Pay();
+
+                Assert.Null(till.Executor.Current);
+                var document = till.Documents.GetDocument(till.Query("SELECT Id FROM Document").Single()[0]);
+                Assert.Equal((24m, 4m), (document.Total, till.Documents.GetDocumentTaxes(document.Id).Sum(x => x.Value)));
+                Assert.Equal(new[] { ("Gross", 12m), ("Net", 12m) }, document.Items.Select(x => (x.Product.Name, x.Price)).OrderBy(x => x.Item1));
+            }
+        }
+
+        [Fact]
         public void SameProductAddedTwiceRaisesTheSummaryWithTheDoubledTotal()
         {
             using (var till = new Till())

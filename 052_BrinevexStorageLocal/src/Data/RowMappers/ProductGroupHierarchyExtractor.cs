@@ -11,9 +11,16 @@ namespace Brinevex.Storage.Local.Data.RowMappers
     /// </summary>
     public class ProductGroupHierarchyExtractor : IDataExtractor<ProductGroup, ProductGroupsDictionary>
     {
+        private readonly ProductExtractor productExtractor;
+
+        public ProductGroupHierarchyExtractor(ProductExtractor productExtractor)
+        {
+            this.productExtractor = productExtractor;
+        }
+
         public IEnumerable<ProductGroup> Extract(IDataReader reader, ProductGroupsDictionary args)
         {
-            ProductExtractor.Extract(reader, (Product product) =>
+            foreach (var product in productExtractor.Extract(reader))
             {
                 if (product.Group != null)
                 {
@@ -30,7 +37,7 @@ namespace Brinevex.Storage.Local.Data.RowMappers
 
                     args.Root.Add(product);
                 }
-            });
+            }
 
             return new List<ProductGroup> { args.Root };
         }
