@@ -40,5 +40,15 @@ namespace Brinevex.Pos.Loyalty.Views
                 viewModel.AddItem.Execute(product);
             }
         }
+
+        private void OnDayChecked(object sender, System.Windows.RoutedEventArgs e)
+        {
+            viewModel.AddDayOfWeek((PromotionDayOfWeek)((CheckBox)sender).Tag);
+        }
+
+        private void OnDayUnchecked(object sender, System.Windows.RoutedEventArgs e)
+        {
+            viewModel.RemoveDayOfWeek((PromotionDayOfWeek)((CheckBox)sender).Tag);
+        }
     }
 }

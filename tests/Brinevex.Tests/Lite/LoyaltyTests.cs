@@ -14,6 +14,7 @@ using Brinevex.Pos.Loyalty;
 using Brinevex.Pos.Loyalty.Local.Services;
 using Brinevex.Pos.Loyalty.Models;
 using Brinevex.Pos.Loyalty.Services;
+using Brinevex.Pos.Loyalty.ViewModels.Promotions;
 using Brinevex.Pos.ViewModels;
 using Brinevex.Tests.Storage;
 using Xunit;
@@ -27,7 +28,9 @@ namespace Brinevex.Tests.Lite
         /// A promotion saved in the Lite storage, active all day, gives its discount to the order
         /// item of its product through the promotion handler the sale's promotions step runs, and
         /// leaves an item of another product alone; on the payment page a customer with a discount
-        /// on that product, and then no customer, leave the promotion's discount.
+        /// on that product, and then no customer, leave the promotion's discount. Its editor then
+        /// removes the tea, gives the water a fixed price with a limited condition and ticks the
+        /// weekdays, as PromotionView does, and the promotion is stored and read back with them.
         /// </summary>
         [Fact]
         public void PromotionAppliesItsDiscountToAMatchingItemOnlyAndACustomerDiscountLeavesIt()
@@ -70,6 +73,28 @@ namespace Brinevex.Tests.Lite
                     Assert.Equal(3m, paying.Single().Total);
                     PaymentViewModel.Current.SelectCustomer(null);
                     Assert.Equal(3m, paying.Single().Total);
+
+                    var editor = new PromotionViewModel { Promotion = loyalty.GetPromotion(promotion.Id) };
+                    editor.AddItem.Execute(editor.Products.Single(x => x.Name == "Water"));
+                    editor.RemovePromotionItem.Execute(editor.Items.First());
+                    var fixedPrice = editor.Items.Single();
+                    fixedPrice.PriceType = PromotionPriceType.FixedPrice;
+                    fixedPrice.IsConditional = true;
+                    fixedPrice.ConditionType = PromotionConditionType.Limit;
+                    fixedPrice.Condition.Quantity = 2m;
+                    fixedPrice.Condition.QuantityLimit = 1m;
+                    editor.AllDays = false;
+                    foreach (var day in new[] { PromotionDayOfWeek.Monday, PromotionDayOfWeek.Tuesday, PromotionDayOfWeek.Wednesday, PromotionDayOfWeek.Thursday, PromotionDayOfWeek.Friday })
+                    {
+                        typeof(PromotionViewModel).GetMethod("AddDayOfWeek", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { day });
+                    }
+                    typeof(PromotionViewModel).GetMethod("Save", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+
+                    var stored = loyalty.GetPromotion(promotion.Id);
+                    var item = stored.Items.Single();
+                    Assert.Equal(("Water", PromotionPriceType.FixedPrice, true, PromotionConditionType.Limit, 2m, 1m), (item.Item.Name, item.PriceType, item.IsConditional, item.Condition.ConditionType, item.Condition.Quantity, item.Condition.QuantityLimit));
+                    Assert.Equal((PromotionDayOfWeek)31, stored.DaysOfWeek);
+                    Assert.Equal(DateTime.Today.DayOfWeek != DayOfWeek.Saturday && DateTime.Today.DayOfWeek != DayOfWeek.Sunday, stored.IsActive);
                 }
                 finally
                 {

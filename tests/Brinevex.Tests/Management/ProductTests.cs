@@ -104,21 +104,26 @@ namespace Brinevex.Tests.Management
         }
 
         /// <summary>
-        /// The price tags dialog's report of two products chosen in it. Its view (ProductPriceTags,
-        /// a WPF control) cannot be made here, so the test takes the steps of its GetReport: the
-        /// dialog's products registered as the "Product" table of its CreateDataSet (their names
-        /// only), then the template it opens, under the name the program opens it by; the dialog
-        /// then lays out the page's first band, which prints a tag for each row of its data source,
-        /// and the tag's objects.
+        /// The price tags dialog's report of two products found by its search and chosen in it, in
+        /// two copies each. Its view (ProductPriceTags, a WPF control) cannot be made here, so the
+        /// test takes the steps of its GetReport: the dialog's products registered as the "Product"
+        /// table of its CreateDataSet (their names only), then the template it opens, under the name
+        /// the program opens it by; the dialog then lays out the page's first band, which prints a
+        /// tag for each row of its data source, and the tag's objects.
         /// </summary>
         [Fact]
-        public void PriceTagsOfTwoProductsMakeAReportWithATagForEach()
+        public void PriceTagsOfTwoProductsInTwoCopiesMakeAReportWithATagForEachCopy()
         {
             using (var till = new Till())
             {
-                var dialog = new ProductPriceTagsViewModel();
-                dialog.AddProduct(till.Product("Tea", 2m, 10m));
-                dialog.AddProduct(till.Product("Cake", 3m, 10m));
+                till.Product("Tea", 2m, 10m);
+                till.Product("Cake", 3m, 10m);
+                var dialog = new ProductPriceTagsViewModel { NumberOfCopies = 2 };
+                foreach (var name in new[] { "Tea", "Cake" })
+                {
+                    dialog.SearchText = name;
+                    dialog.AddProduct(dialog.FilteredProducts.Single());
+                }
                 var products = new DataTable("Product");
                 products.Columns.Add("Name");
                 dialog.PrintProducts.ToList().ForEach(x => products.Rows.Add(x.Name));
@@ -133,7 +138,7 @@ namespace Brinevex.Tests.Management
                         report.Load(fileName);
 
                         var tag = (DataBand)((ReportPage)report.Pages[0]).Bands[0];
-                        Assert.Equal(new object[] { "Tea", "Cake" }, tag.DataSource.Table.Rows.Cast<DataRow>().Select(x => x["Name"]));
+                        Assert.Equal(new object[] { "Tea", "Tea", "Cake", "Cake" }, tag.DataSource.Table.Rows.Cast<DataRow>().Select(x => x["Name"]));
                         Assert.All(new[] { "TextCode", "TextPrice", "TextName" }, x => Assert.Same(tag, Assert.IsType<TextObject>(report.FindObject(x)).Parent));
                         Assert.Same(tag, Assert.IsType<FastReport.Barcode.BarcodeObject>(report.FindObject("Barcode1")).Parent);
                     }
