@@ -9,7 +9,7 @@ namespace Brinevex.Pos.ViewModels
 {
     /// <summary>
     /// View model of the first-run pages: moves through the onboarding workflow and keeps the
-    /// language and layout chosen there in the application settings.
+    /// language, layout and price display chosen there in the application settings.
     /// </summary>
     public class OnboardingViewModel : WorkflowViewModel
     {
@@ -63,6 +63,26 @@ namespace Brinevex.Pos.ViewModels
         {
             get => ApplicationData.Instance.Layout == MainWindowLayout.Keyboard;
             set { if (value) SetLayout(MainWindowLayout.Keyboard); }
+        }
+
+        public bool IsTaxInclusivePrice
+        {
+            get => ApplicationData.Instance.UseTaxInclusiveSalesPrice;
+            set { if (value) SetTaxInclusivePrice(true); }
+        }
+
+        public bool IsTaxExclusivePrice
+        {
+            get => !ApplicationData.Instance.UseTaxInclusiveSalesPrice;
+            set { if (value) SetTaxInclusivePrice(false); }
+        }
+
+        private void SetTaxInclusivePrice(bool isTaxInclusive)
+        {
+            ApplicationData.Instance.UseTaxInclusiveSalesPrice = isTaxInclusive;
+            ApplicationData.Instance.Save();
+            OnPropertyChanged(nameof(IsTaxInclusivePrice));
+            OnPropertyChanged(nameof(IsTaxExclusivePrice));
         }
 
         private void SetLayout(MainWindowLayout layout)

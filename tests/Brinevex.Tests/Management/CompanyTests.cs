@@ -1,5 +1,8 @@
 using System.Linq;
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Core.Validation;
+using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Management.ViewModels;
 using Brinevex.Storage.Local.Services;
 using Brinevex.Tests.Storage;
@@ -32,6 +35,27 @@ namespace Brinevex.Tests.Management
                 Assert.Equal("Corner Shop", read.Name);
                 Assert.Equal("HR12 3456", read.BankAccount.Number);
                 Assert.Equal("Croatia", new CustomerService(db.File).GetCountry(read.Country.Id).Name);
+            }
+        }
+
+        /// <summary>
+        /// The onboarding setup step's company page, which its Next saves: the name and country
+        /// entered on its CompanyViewModel, checked and stored as its Save does (whose body names a
+        /// WPF type, so it can't run here), are what the page opened again shows.
+        /// </summary>
+        [Fact]
+        public void SetupStepCompanyPageIsSavedAndReadBack()
+        {
+            using (var till = new Till())
+            {
+                var page = new CompanyViewModel { Name = "Corner Shop" };
+                page.SelectedCountry = page.Countries.Single(x => x.Code == "HR");
+                Assert.True(ModelValidator.Validate(page.Company).IsValid);
+                BrinevexContainer.Resolve<ICompanyService>().Save(page.Company);
+
+                var read = new CompanyViewModel();
+                Assert.Equal("Corner Shop", read.Name);
+                Assert.Same(read.Countries.Single(x => x.Code == "HR"), read.SelectedCountry);
             }
         }
 

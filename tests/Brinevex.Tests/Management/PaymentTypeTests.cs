@@ -1,6 +1,7 @@
 using System.Linq;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.PaymentTypes.ViewModels;
+using Brinevex.Pos.Management.Products.ViewModels;
 using Brinevex.Tests.Storage;
 using Xunit;
 
@@ -27,6 +28,32 @@ namespace Brinevex.Tests.Management
                 Assert.NotNull(saved.Id);
                 Assert.True(saved.IsCustomerRequired);
                 Assert.False(saved.IsChangeAllowed);
+            }
+        }
+
+        /// <summary>
+        /// The onboarding setup step's VAT rate and payment type pages store each entry on their
+        /// Add: a rate, "No tax" and a payment type are listed by the pages opened again, and a
+        /// rate deleted is gone.
+        /// </summary>
+        [Fact]
+        public void SetupStepPagesStoreEachVatRateAndPaymentTypeOnAdd()
+        {
+            using (var till = new Till())
+            {
+                var rates = new OnboardingVATRatesViewModel();
+                Assert.Empty(rates.Items);
+                rates.Name = "VAT 25";
+                rates.Rate = 25m;
+                rates.Add.Execute(null);
+                rates.AddDefaultTaxRate.Execute(null);
+                Assert.Equal(new[] { "VAT 25 (25%)", "No tax (0%)" }, new OnboardingVATRatesViewModel().Items.Select(x => x.ToString()));
+
+                rates.DeleteTax.Execute(rates.Items[0]);
+                Assert.Equal("No tax", new OnboardingVATRatesViewModel().Items.Single().Name);
+
+                new OnboardingPaymentTypeViewModel { Name = "Card" }.Add.Execute(null);
+                Assert.Equal(new[] { "Cash", "Card" }, new OnboardingPaymentTypeViewModel().Items.Select(x => x.Name));
             }
         }
     }

@@ -18,6 +18,7 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade;
 using Brinevex.Pos.Facade.Services;
+using Brinevex.Pos.ViewModels;
 using Brinevex.Storage.Local;
 using Brinevex.Storage.Local.Services;
 using Brinevex.Tests.Storage;
@@ -159,6 +160,31 @@ namespace Brinevex.Tests.Program
 
                 Assert.True(completed);
                 Assert.Empty(views);
+            }
+        }
+
+        /// <summary>
+        /// "Prices exclude tax" chosen on the onboarding's price display page is kept in the
+        /// application settings, which it then saves (their file is written by XmlSerializer, which
+        /// reads WPF's FlowDirection here and throws), and the page opened again shows it.
+        /// </summary>
+        [Fact]
+        public void PriceDisplayChosenOnTheOnboardingIsKeptInTheApplicationSettings()
+        {
+            var stored = ApplicationData.Instance.UseTaxInclusiveSalesPrice;
+            try
+            {
+                var page = new OnboardingViewModel();
+                Assert.Throws<InvalidOperationException>(() => page.IsTaxExclusivePrice = true);
+
+                Assert.False(ApplicationData.Instance.UseTaxInclusiveSalesPrice);
+                var read = new OnboardingViewModel();
+                Assert.True(read.IsTaxExclusivePrice);
+                Assert.False(read.IsTaxInclusivePrice);
+            }
+            finally
+            {
+                ApplicationData.Instance.UseTaxInclusiveSalesPrice = stored;
             }
         }
 

@@ -1,6 +1,4 @@
-using Brinevex.Pos.Management.Core;
-using Brinevex.Pos.Management.PaymentTypes.ViewModels;
-using System.Windows;
+using Brinevex.Pos.Core;
 using System.Windows.Controls;
 
 namespace Brinevex.Pos.Management.PaymentTypes.Views.Onboarding
@@ -8,7 +6,7 @@ namespace Brinevex.Pos.Management.PaymentTypes.Views.Onboarding
     /// <summary>
     /// Interaction logic for OnboardingPaymentType.xaml
     /// </summary>
-    public partial class OnboardingPaymentType : UserControl
+    public partial class OnboardingPaymentType : UserControl, IOnboardingPlugin
     {
         public OnboardingPaymentType()
         {
@@ -33,7 +31,7 @@ namespace Brinevex.Pos.Management.PaymentTypes.Views.Onboarding
             get
 
             {
-                return "Payent type";
+                return "Payment type";
             }
         }
 

@@ -1,3 +1,4 @@
+using Brinevex.Pos.Core;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -6,7 +7,7 @@ namespace Brinevex.Pos.Management.Products.Views.Onboarding
     /// <summary>
     /// Interaction logic for OnboardingVatRate.xaml
     /// </summary>
-    public partial class OnboardingVATRate : UserControl
+    public partial class OnboardingVATRate : UserControl, IOnboardingPlugin
     {
         /// <summary>
         /// Never assigned, so always false.

@@ -11,8 +11,7 @@ namespace Brinevex.Pos.Presentation.Views.Bootstrap.Onboarding
 
         public ChoosePriceDisplay()
         {
-            // The XAML checks rbTax, so "Prices include tax" is preselected until the user changes
-            // it.
+            // The choice shown and kept is the application settings' UseTaxInclusiveSalesPrice.
             this.InitializeComponent();
         }
 

@@ -1,9 +1,10 @@
+using Brinevex.Pos.Core;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Brinevex.Pos.Management.Views.Onboarding
 {
-    public partial class CompanyOnboardingControl : UserControl
+    public partial class CompanyOnboardingControl : UserControl, IOnboardingPlugin
     {
         /// <summary>
         /// Fixed at true, so the wizard may always save or skip this step.
