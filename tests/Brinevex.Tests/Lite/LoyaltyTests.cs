@@ -86,9 +86,9 @@ namespace Brinevex.Tests.Lite
                     editor.AllDays = false;
                     foreach (var day in new[] { PromotionDayOfWeek.Monday, PromotionDayOfWeek.Tuesday, PromotionDayOfWeek.Wednesday, PromotionDayOfWeek.Thursday, PromotionDayOfWeek.Friday })
                     {
-                        typeof(PromotionViewModel).GetMethod("AddDayOfWeek", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { day });
+                        editor.AddDayOfWeek(day);
                     }
-                    typeof(PromotionViewModel).GetMethod("Save", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+                    editor.Save();
 
                     var stored = loyalty.GetPromotion(promotion.Id);
                     var item = stored.Items.Single();
