@@ -15,7 +15,7 @@ namespace Brinevex.Tests.Management
     {
         /// <summary>
         /// The company details as CompanyViewModel saves them through the company service (its
-        /// constructor reads the WPF designer flag, so the view model itself can't run here).
+        /// Save names a WPF type, so it can't run here).
         /// </summary>
         [Fact]
         public void CompanyDetailsAreSavedAndReadBack()
