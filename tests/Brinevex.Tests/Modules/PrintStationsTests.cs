@@ -126,37 +126,25 @@ namespace Brinevex.Tests.Modules
         [Fact]
         public void StationsChosenInTheProductEditorAreStoredForTheProductAlone()
         {
-            var defaultFile = typeof(SQLiteRepositoryInitializer).GetField("_defaultDatabaseFile", BindingFlags.NonPublic | BindingFlags.Static);
-            var previous = defaultFile.GetValue(null);
-            using (var till = new Till())
+            OnStations((till, stations) =>
             {
-                defaultFile.SetValue(null, till.Db.File);
-                try
-                {
-                    new PrintStationsLiteModule().Initialize();
-                    var stations = BrinevexContainer.Resolve<IPrintStationService>();
-                    var kitchen = new PrintStation { Name = "Kitchen" };
-                    var bar = new PrintStation { Name = "Bar" };
-                    stations.Insert(kitchen);
-                    stations.Insert(bar);
-                    var group = new ProductGroup { Name = "Drinks" };
-                    till.Products.Save(group);
-                    var beer = till.Product("Beer", 3m, 10);
+                var kitchen = new PrintStation { Name = "Kitchen" };
+                var bar = new PrintStation { Name = "Bar" };
+                stations.Insert(kitchen);
+                stations.Insert(bar);
+                var group = new ProductGroup { Name = "Drinks" };
+                till.Products.Save(group);
+                var beer = till.Product("Beer", 3m, 10);
 
-                    var editor = new ProductPrintStationsViewModel { Product = beer };
-                    Assert.Empty(editor.Items);
-                    editor.Items.Add(bar);
-                    editor.Items.Add(kitchen);
-                    Assert.True(editor.Save());
+                var editor = new ProductPrintStationsViewModel { Product = beer };
+                Assert.Empty(editor.Items);
+                editor.Items.Add(bar);
+                editor.Items.Add(kitchen);
+                Assert.True(editor.Save());
 
-                    Assert.Equal(new[] { "Bar", "Kitchen" }, new ProductPrintStationsViewModel { Product = beer }.Items.Select(x => x.Name));
-                    Assert.Empty(new ProductGroupPrintStationsViewModel { ProductGroup = group }.Items);
-                }
-                finally
-                {
-                    defaultFile.SetValue(null, previous);
-                }
-            }
+                Assert.Equal(new[] { "Bar", "Kitchen" }, new ProductPrintStationsViewModel { Product = beer }.Items.Select(x => x.Name));
+                Assert.Empty(new ProductGroupPrintStationsViewModel { ProductGroup = group }.Items);
+            });
         }
 
         /// <summary>
@@ -166,6 +154,37 @@ namespace Brinevex.Tests.Modules
         [Fact]
         public void StationCreatedAndRenamedInTheEditorIsListedAndSelectedForDelete()
         {
+            OnStations((till, stations) =>
+            {
+                var list = new PrintStationsViewModel();
+                Assert.False(list.HasPrintStations);
+
+                // What the tab does with the editor's saves, as a new station and then as the
+                // copy of the listed one that Edit opens.
+                var editor = new PrintStationViewModel { PrintStation = new PrintStation() };
+                editor.Name = "Kitchen";
+                Assert.True(editor.Save());
+                list.AddPrintStation(editor.PrintStation);
+                editor = new PrintStationViewModel { PrintStation = stations.GetPrintStation(list.SelectedItem.Id) };
+                editor.Name = "Grill";
+                Assert.True(editor.Save());
+                list.UpdatePrintStation(editor.PrintStation);
+
+                Assert.Equal(new[] { "Grill" }, list.Items.Select(x => x.Name));
+                Assert.Equal(new[] { "Grill" }, new PrintStationsViewModel().Items.Select(x => x.Name));
+
+                // The tab's Delete acts on the saved station; its confirmation is a WPF message
+                // box (MessageBoxButton), which cannot load here.
+                Assert.True(list.HasPrintStations);
+                Assert.True(list.Delete.CanExecute(null));
+            });
+        }
+
+        /// <summary>
+        /// Runs a test on a Till whose database the Lite print stations module keeps its stations in.
+        /// </summary>
+        private static void OnStations(Action<Till, IPrintStationService> test)
+        {
             var defaultFile = typeof(SQLiteRepositoryInitializer).GetField("_defaultDatabaseFile", BindingFlags.NonPublic | BindingFlags.Static);
             var previous = defaultFile.GetValue(null);
             using (var till = new Till())
@@ -174,28 +193,7 @@ namespace Brinevex.Tests.Modules
                 try
                 {
                     new PrintStationsLiteModule().Initialize();
-                    var stations = BrinevexContainer.Resolve<IPrintStationService>();
-                    var list = new PrintStationsViewModel();
-                    Assert.False(list.HasPrintStations);
-
-                    // What the tab does with the editor's saves, as a new station and then as the
-                    // copy of the listed one that Edit opens.
-                    var editor = new PrintStationViewModel { PrintStation = new PrintStation() };
-                    editor.Name = "Kitchen";
-                    Assert.True(editor.Save());
-                    list.AddPrintStation(editor.PrintStation);
-                    editor = new PrintStationViewModel { PrintStation = stations.GetPrintStation(list.SelectedItem.Id) };
-                    editor.Name = "Grill";
-                    Assert.True(editor.Save());
-                    list.UpdatePrintStation(editor.PrintStation);
-
-                    Assert.Equal(new[] { "Grill" }, list.Items.Select(x => x.Name));
-                    Assert.Equal(new[] { "Grill" }, new PrintStationsViewModel().Items.Select(x => x.Name));
-
-                    // The tab's Delete acts on the saved station; its confirmation is a WPF message
-                    // box (MessageBoxButton), which cannot load here.
-                    Assert.True(list.HasPrintStations);
-                    Assert.True(list.Delete.CanExecute(null));
+                    test(till, BrinevexContainer.Resolve<IPrintStationService>());
                 }
                 finally
                 {
