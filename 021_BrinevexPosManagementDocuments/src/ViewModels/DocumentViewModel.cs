@@ -107,7 +107,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             Enum.GetValues(typeof(DiscountApplyRule)).Cast<DiscountApplyRule>().Select(x => new DiscountApplyRuleViewModel(x)).ToList();
 
         /// <summary>
-        /// Suppliers for a document that takes stock in, customers otherwise, filtered by the
+        /// Customers, and suppliers too for a document that takes stock in, filtered by the
         /// searched name.
         /// </summary>
         public IEnumerable<Customer> Customers
@@ -115,7 +115,7 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
             get
             {
                 var isIn = Document?.DocumentType?.StockDirection == StockDirection.In;
-                var customers = Singleton<CustomerFacade>.Instance.GetEnabledCustomers(isIn, !isIn);
+                var customers = Singleton<CustomerFacade>.Instance.GetEnabledCustomers(isIn, true);
 
                 return string.IsNullOrEmpty(SearchCustomersText) ? customers : customers.Where(x => x.Name?.IndexOf(SearchCustomersText, StringComparison.OrdinalIgnoreCase) >= 0);
             }

@@ -23,7 +23,7 @@ namespace Brinevex.Pos.Core.Models
 
         public bool IsEnabled { get; set; } = true;
 
-        public bool IsCustomer { get; set; }
+        public bool IsCustomer { get; set; } = true;
 
         public bool IsSupplier { get; set; }
 

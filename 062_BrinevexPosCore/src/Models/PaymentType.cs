@@ -44,7 +44,7 @@ namespace Brinevex.Pos.Core.Models
 
         public bool OpenCashDrawer { get; set; }
 
-        public bool MarkAsPaid { get; set; }
+        public bool MarkAsPaid { get; set; } = true;
 
         public string ShortcutKey { get; set; }
 

@@ -6,6 +6,7 @@ using Brinevex.Pos.Facade;
 using Brinevex.Pos.Loyalty.ViewModels;
 using Brinevex.Pos.Management.Customers.Validation;
 using Brinevex.Pos.Management.Customers.ViewModels;
+using Brinevex.Pos.ViewModels;
 using Brinevex.Tests.Storage;
 using Xunit;
 
@@ -15,20 +16,22 @@ namespace Brinevex.Tests.Management
     public class CustomerTests
     {
         /// <summary>
-        /// The customer editor saves a customer on a fresh database, with a country of its list,
-        /// that is then found by its loyalty card; a second customer with the same card is
-        /// refused, and one with the same name only warned about.
+        /// The customer editor, opened on a new customer as the tab's New opens it, saves it on a
+        /// fresh database with a country of its list; it is offered on the payment page and found
+        /// by its loyalty card; a second customer with the same card is refused, and one with the
+        /// same name only warned about.
         /// </summary>
         [Fact]
         public void SavedCustomerIsFoundAndASecondCustomerWithItsLoyaltyCardIsRefused()
         {
             using (var till = new Till())
             {
-                var editor = new CustomerViewModel { Customer = new Customer { IsCustomer = true, LoyaltyCards = new List<string> { "L-77" } } };
+                var editor = new CustomerViewModel { Customer = new Customer { LoyaltyCards = new List<string> { "L-77" } } };
                 Assert.False(editor.IsValid);
                 editor.Name = "Harbour Cafe";
                 Assert.True(editor.IsValid);
                 Assert.True(editor.OnSave());
+                Assert.Contains(new PaymentViewModel().Customers, x => x.Name == "Harbour Cafe");
 
                 var found = Singleton<CustomerFacade>.Instance.FindByLoyaltyCard("L-77");
                 Assert.Equal("Harbour Cafe", found.Name);

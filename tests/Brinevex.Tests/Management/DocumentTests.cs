@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
+using Brinevex.Pos.Facade;
 using Brinevex.Pos.Management.Documents;
 using Brinevex.Pos.Management.Documents.ViewModels;
 using Brinevex.Tests.Storage;
@@ -23,9 +24,10 @@ namespace Brinevex.Tests.Management
         }
 
         /// <summary>
-        /// A purchase document with two items is saved through the document workflow, keeps the
-        /// number it showed, and is deleted again through the delete workflow (the stock date
-        /// check, a WPF step, left out).
+        /// A purchase document offers a customer made as the customers tab's New makes it; with
+        /// two items it is saved through the document workflow, keeps the number it showed, and
+        /// is deleted again through the delete workflow (the stock date check, a WPF step, left
+        /// out).
         /// </summary>
         [Fact]
         public void PurchaseWithTwoItemsIsSavedAndDeletedAgain()
@@ -33,8 +35,10 @@ namespace Brinevex.Tests.Management
             using (var till = new Till())
             {
                 Till.Chain("Brinevex.Pos.Document.Delete", "Documents.ValidateDocumentDeleteTask", "Documents.DeleteDocument", "Documents.UpdateStockQuantitiesTask");
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Walk-in Deli" });
                 var editor = NewDocument(till, "PUR");
                 var number = editor.Document.Number;
+                Assert.Contains(editor.Customers, x => x.Name == "Walk-in Deli");
 
                 editor.AddItem(editor.CreateItem(till.Product("Flour", 2m, 10m)));
                 var sugar = editor.CreateItem(till.Product("Sugar", 3m, 10m));

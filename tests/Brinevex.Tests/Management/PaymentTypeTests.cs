@@ -1,4 +1,5 @@
 using System.Linq;
+using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Management.PaymentTypes.ViewModels;
 using Brinevex.Pos.Management.Products.ViewModels;
@@ -34,7 +35,7 @@ namespace Brinevex.Tests.Management
         /// <summary>
         /// The onboarding setup step's VAT rate and payment type pages store each entry on their
         /// Add: a rate, "No tax" and a payment type are listed by the pages opened again, and a
-        /// rate deleted is gone.
+        /// rate deleted is gone; a sale paid with the payment type added is stored paid.
         /// </summary>
         [Fact]
         public void SetupStepPagesStoreEachVatRateAndPaymentTypeOnAdd()
@@ -53,7 +54,12 @@ namespace Brinevex.Tests.Management
                 Assert.Equal("No tax", new OnboardingVATRatesViewModel().Items.Single().Name);
 
                 new OnboardingPaymentTypeViewModel { Name = "Card" }.Add.Execute(null);
-                Assert.Equal(new[] { "Cash", "Card" }, new OnboardingPaymentTypeViewModel().Items.Select(x => x.Name));
+                var types = new OnboardingPaymentTypeViewModel().Items;
+                Assert.Equal(new[] { "Cash", "Card" }, types.Select(x => x.Name));
+
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Tea", 4m), 1);
+                Assert.Equal(PaidStatus.Paid, till.Pay(order, new Payment(types[1], 4m)).PaidStatus);
             }
         }
     }

@@ -226,7 +226,7 @@ namespace Brinevex.Tests.Storage
             using (var till = new Till())
             {
                 var cola = till.Product("Cola", 2.4m, 20);
-                var transfer = new PaymentType { Name = "Transfer" };
+                var transfer = new PaymentType { Name = "Transfer", MarkAsPaid = false };
                 till.Documents.SavePaymentType(transfer);
                 var order = till.NewOrder();
                 till.Add(order, cola, 3);

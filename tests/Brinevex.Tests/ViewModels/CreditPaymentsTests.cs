@@ -26,7 +26,7 @@ namespace Brinevex.Tests.ViewModels
             {
                 var customer = new Customer { Name = "Acme", IsCustomer = true };
                 new CustomerService(till.Db.File).Save(customer);
-                var credit = new PaymentType { Name = "Credit" };
+                var credit = new PaymentType { Name = "Credit", MarkAsPaid = false };
                 till.Documents.SavePaymentType(credit);
                 var order = till.NewOrder();
                 order.Customer = customer;
