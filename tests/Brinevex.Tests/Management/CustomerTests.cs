@@ -58,7 +58,7 @@ namespace Brinevex.Tests.Management
         {
             using (var till = new Till())
             {
-                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe", IsCustomer = true } };
+                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe" } };
                 var cards = new LoyaltyCardsViewModel { Customer = editor.Customer, CardNumber = "L-5" };
                 cards.AddCard.Execute(null);
                 cards.ApplyLoyaltyCards();
@@ -82,7 +82,7 @@ namespace Brinevex.Tests.Management
                 till.Products.Save(new ProductGroup { Name = "Drinks" });
                 var catalog = Singleton<ProductFacade>.Instance;
                 catalog.LoadProducts();
-                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe", IsCustomer = true } };
+                var editor = new CustomerViewModel { Customer = new Customer { Name = "Harbour Cafe" } };
                 var tab = new DiscountsViewModel { Customer = editor.Customer };
                 tab.AddItem.Execute(catalog.ProductList.Single(x => x.Name == "Tea"));
                 tab.AddItem.Execute(catalog.ProductList.Single(x => x.Name == "Water"));
@@ -107,8 +107,8 @@ namespace Brinevex.Tests.Management
         {
             using (var till = new Till())
             {
-                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Harbour Cafe", PhoneNumber = "555-0101", IsCustomer = true });
-                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Dock Bar", PhoneNumber = "777-0202", IsCustomer = true });
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Harbour Cafe", PhoneNumber = "555-0101" });
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Dock Bar", PhoneNumber = "777-0202" });
                 var tab = new CustomersViewModel();
                 var options = tab.SearchOptions;
                 Assert.Contains(tab.Items, x => x.Name == "Dock Bar");
