@@ -157,14 +157,15 @@ namespace Brinevex.Common.Logging
 
             if (File.Exists(logConfigPath))
 		    {
-                // A config that fails to parse is replaced with defaults.
+                // A config that fails to parse is kept on disk and defaults are used in memory.
                 try
                 {
                     instance = Deserialize(logConfigPath);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    CreateNewProperties(logConfigPath);
+                    System.Diagnostics.Trace.TraceError("Log.properties could not be read: " + ex);
+                    instance = new LogProperties();
                 }
             }
             else
