@@ -149,7 +149,7 @@ namespace Brinevex.Export
                 {
                     ToValidString(item.Name),
                     ToValidString(ProductGroupResolver.GetPathById(item.Group?.Id)),
-                    item.Code,
+                    ToValidString(item.Code),
                     string.Join("|", item.Barcodes),
                     item.MeasurementUnit?.Name,
                     ToNumberString(item.Cost),
