@@ -73,8 +73,8 @@ namespace Brinevex.Modularity.Infrastructure
             // The sort is stable, so among items of equal order the catalog's insertion order
             // decides. Order is read with inherit set to false.
             var item = ItemsOf<T>()
-                .OrderByDescending(t => t.Type.GetCustomAttributes<OrderAttribute>()
-                    .FirstOrDefault()?.Order ?? int.MinValue).FirstOrDefault();
+                .OrderBy(t => t.Type.GetCustomAttributes<OrderAttribute>()
+                    .FirstOrDefault()?.Order ?? int.MinValue).LastOrDefault();
 
             if (item != null)
             {
