@@ -9,9 +9,9 @@ namespace Brinevex.Modularity.Infrastructure
 
         private static Key GetKeyFromString(string input)
         {
-            // The key is the first '+'-separated part that is not a modifier. If there is none,
+            // The key is the first part, separated by '+', '-', ' ' or '.', that is not a modifier. If there is none,
             // the gesture uses Key.None.
-            var key = input.Split('+').Where(x => !modifiers.Contains(x.ToUpper())).FirstOrDefault();
+            var key = input.Split(new[] { '+', '-', ' ', '.' }, System.StringSplitOptions.RemoveEmptyEntries).Where(x => !modifiers.Contains(x.ToUpper())).FirstOrDefault();
 
             if (!string.IsNullOrEmpty(key))
             {
