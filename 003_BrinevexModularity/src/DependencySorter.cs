@@ -39,10 +39,10 @@ namespace Brinevex.Modularity
                 // Add throws if the same CatalogItem instance appears twice in the input.
                 this.matrix.Add(item, new Dictionary<CatalogItem, object>());
 
-                // Dependencies are resolved by name within the given items only, with a
-                // case-sensitive match. Names that are not found are ignored, so a missing
+                // Dependencies are resolved by name within the given items only, ignoring
+                // case. Names that are not found are ignored, so a missing
                 // dependency never blocks sorting.
-                var dependencies = items.Where(x => item.Dependencies.Contains(x.Name));
+                var dependencies = items.Where(x => item.Dependencies.Contains(x.Name, StringComparer.OrdinalIgnoreCase));
 
                 this.SetDependencies(item, dependencies.ToArray());
             }

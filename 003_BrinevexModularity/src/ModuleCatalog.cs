@@ -132,8 +132,8 @@ namespace Brinevex.Modularity
         public virtual IEnumerable<CatalogItem> GetDependentModules(CatalogItem catalogItem)
         {
             // This returns the items that the given item depends on, despite the method name. The
-            // match is case-sensitive, unlike AreAllDependenciesAvailable.
-            return this.Items.Where(dependantModule => catalogItem.Dependencies.Contains(dependantModule.Name));
+            // match ignores case, like AreAllDependenciesAvailable.
+            return this.Items.Where(dependantModule => catalogItem.Dependencies.Contains(dependantModule.Name, StringComparer.OrdinalIgnoreCase));
         }
 
         protected virtual void RaiseModuleLoadingEvent(ModuleLoadingEventArgs e)

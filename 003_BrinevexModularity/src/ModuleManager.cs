@@ -115,11 +115,11 @@ namespace Brinevex.Modularity
                 return true;
             }
 
-            // Dependencies are matched by exact, case-sensitive name against every catalog item. A
+            // Dependencies are matched by name, ignoring case, against every catalog item. A
             // dependency counts as available even if it was never initialized or its
             // initialization was canceled.
             var modules = Catalog.Items.Select(x => x.Name).ToArray();
-            return catalogItem.Dependencies.All(dependency => modules.Contains(dependency));
+            return catalogItem.Dependencies.All(dependency => modules.Contains(dependency, StringComparer.OrdinalIgnoreCase));
         }
 
         /// <summary>
