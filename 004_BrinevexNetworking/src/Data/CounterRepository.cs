@@ -11,6 +11,7 @@ namespace Brinevex.Networking.Data
         private static readonly string SELECT_COUNTER = "SELECT Value FROM Counter WHERE Name=@Name";
         private static readonly string INSERT_COUNTER = "INSERT INTO Counter (Name, Value) VALUES (@Name, @Value)";
         private static readonly string UPDATE_COUNTER = "UPDATE Counter SET [Value]=@Value WHERE [Name]=@Name";
+        private static readonly string INCREMENT_COUNTER = "UPDATE Counter SET [Value]=[Value]+1 OUTPUT INSERTED.[Value] WHERE [Name]=@Name";
 
         public int GetValue(string name)
         {
@@ -37,17 +38,19 @@ namespace Brinevex.Networking.Data
         }
 
         /// <summary>
-        /// Read and write are two separate statements, so two callers running together can read the
-        /// same value and both return it.
+        /// Read and write happen in one statement, so two callers running together each get their own value.
         /// </summary>
         internal int Increment(string name)
         {
-            // The read returns the stored value of the named counter, so an existing value of 41
+            // The update returns the new stored value of the named counter, so an existing value of 41
             // yields 42 here.
-            int value = GetValue(name);
-            value++;
+            int value = Get<int>(INCREMENT_COUNTER, QueryParameter.Single("Name", name));
 
-            SetCounter(name, value);
+            if (value == 0)
+            {
+                value = 1;
+                SetCounter(name, value);
+            }
 
             return value;
         }
