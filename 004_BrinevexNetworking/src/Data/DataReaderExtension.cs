@@ -20,9 +20,9 @@ namespace Brinevex.Networking.Data
 
         public static float ToFloat(this IDataRecord record, int index)
         {
-            // Reads the value as a whole number before widening to float, so any fractional part
-            // is rounded away.
-            return Convert.ToInt64(record[index]);
+            // Reads the value as a float, so any fractional part
+            // is kept.
+            return Convert.ToSingle(record[index]);
         }
 
         public static decimal ToDecimalOrZero(this IDataRecord record, int index)
