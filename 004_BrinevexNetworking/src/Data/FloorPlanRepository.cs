@@ -4,6 +4,7 @@ using Brinevex.Networking.Data.RowMappers;
 using Brinevex.Pos.Core.Models;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Reflection;
 
 namespace Brinevex.Networking.Data
@@ -52,15 +53,20 @@ namespace Brinevex.Networking.Data
 
                     using (var tran = conn.BeginTransaction())
                     {
+                        // Keys given to new plans and tables are cleared again if the save rolls
+                        // back, so a retry inserts them anew.
+                        var newPlans = request.FloorPlans.Where(x => x.Id == null).ToList();
+                        var newTables = request.FloorPlans.SelectMany(x => x.Items).Where(x => x.Id == null).ToList();
+
                         try
                         {
                             foreach (var entity in request.FloorPlans)
                             {
                                 if (entity.Id == null)
                                 {
-                                    // This insert is passed no transaction, unlike the other
+                                    // This insert runs in the same transaction as the other
                                     // statements in this method.
-                                    entity.Id = Get<int>(INSERT_FLOOR_PLAN, new[] { new QueryParameter("Name", entity.Name), new QueryParameter("Color", entity.Color) });
+                                    entity.Id = connector.SelectValue<int>(INSERT_FLOOR_PLAN, new List<QueryParameter> { new QueryParameter("Name", entity.Name), new QueryParameter("Color", entity.Color) }, null, tran);
                                 }
                                 else
                                 {
@@ -129,6 +135,9 @@ namespace Brinevex.Networking.Data
                                 // raises the original exception.
                                 logger.Error("Error occured while trying to rollback transaction", exRb);
                             }
+
+                            newPlans.ForEach(x => x.Id = null);
+                            newTables.ForEach(x => x.Id = null);
 
                             throw;
                         }
