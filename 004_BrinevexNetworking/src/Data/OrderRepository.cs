@@ -133,6 +133,8 @@ namespace Brinevex.Networking.Data
 
         private static readonly string UPDATE_ORDER_TOTAL = "UPDATE PosOrder SET Total = @Total WHERE Id = @Id";
 
+        private static readonly string ADD_TO_ORDER_TOTAL = "UPDATE PosOrder SET Total = Total + @Total WHERE Id = @Id";
+
         private static readonly string UPDATE_ORDER_DISCOUNT = "UPDATE PosOrder SET DiscountType=@DiscountType, Discount=@Discount WHERE Id=@Id";
 
         private static readonly string UPDATE_ORDER_NAME = "UPDATE PosOrder SET Number=@Number WHERE Id=@Id";
@@ -198,6 +200,11 @@ namespace Brinevex.Networking.Data
 
                 using (var transaction = connection.BeginTransaction())
                 {
+                    // Keys given to a new order and new items are cleared again if the save rolls
+                    // back, so a retry inserts them anew.
+                    var isNewOrder = order.Id == null;
+                    var newItems = order.Where(x => x.IsNew).ToList();
+
                     try
                     {
                         // A null Id marks an order that has never been stored. After the insert,
@@ -249,6 +256,13 @@ namespace Brinevex.Networking.Data
                         {
                             logger.Error("Error occured while trying to rollback transaction", ex2);
                         }
+
+                        if (isNewOrder)
+                        {
+                            order.Id = null;
+                        }
+
+                        newItems.ForEach(x => x.Id = null);
 
                         throw;
                     }
@@ -350,6 +364,7 @@ namespace Brinevex.Networking.Data
                                 // Reuses the existing target row and adds the target's items to
                                 // it.
                                 target.Id = targetRowId;
+                                connector.Execute(ADD_TO_ORDER_TOTAL, new[] { new QueryParameter("Id", targetRowId), new QueryParameter("Total", target.Total) }, transaction);
                             }
 
                             // Insert target items
