@@ -19,8 +19,8 @@ namespace Brinevex.Networking.Data
         /// </summary>
         private static readonly string SELECT_PAYMENT_TYPES = _COLUMNS + " ORDER BY Ordinal, Id";
 
-        private static readonly string INSERT = "INSERT INTO PaymentType (Name, Code, IsCustomerRequired, IsFiscal, IsChangeAllowed, Ordinal, IsEnabled, IsQuickPayment, OpenCashDrawer, ShortcutKey, MarkAsPaid) OUTPUT INSERTED.[Id] VALUES (@Name, @Code, @IsCustomerRequired, @IsFiscal, @IsChangeAllowed, @Ordinal, @IsEnabled, @IsQuickPayment, @OpenCashDrawer, @ShortcutKey, @MarkAsPaid)";
-        private static readonly string UPDATE = "UPDATE PaymentType SET Name=@Name, Code=@Code, IsCustomerRequired=@IsCustomerRequired, IsFiscal=@IsFiscal, IsChangeAllowed=@IsChangeAllowed, Ordinal=@Ordinal, IsEnabled=@IsEnabled, IsQuickPayment=@IsQuickPayment, OpenCashDrawer=@OpenCashDrawer, ShortcutKey=@ShortcutKey, MarkAsPaid=@MarkAsPaid WHERE Id=@Id";
+        private static readonly string INSERT = "INSERT INTO PaymentType (Name, Code, IsCustomerRequired, IsFiscal, IsSlipRequired, IsChangeAllowed, Ordinal, IsEnabled, IsQuickPayment, OpenCashDrawer, ShortcutKey, MarkAsPaid) OUTPUT INSERTED.[Id] VALUES (@Name, @Code, @IsCustomerRequired, @IsFiscal, @IsSlipRequired, @IsChangeAllowed, @Ordinal, @IsEnabled, @IsQuickPayment, @OpenCashDrawer, @ShortcutKey, @MarkAsPaid)";
+        private static readonly string UPDATE = "UPDATE PaymentType SET Name=@Name, Code=@Code, IsCustomerRequired=@IsCustomerRequired, IsFiscal=@IsFiscal, IsSlipRequired=@IsSlipRequired, IsChangeAllowed=@IsChangeAllowed, Ordinal=@Ordinal, IsEnabled=@IsEnabled, IsQuickPayment=@IsQuickPayment, OpenCashDrawer=@OpenCashDrawer, ShortcutKey=@ShortcutKey, MarkAsPaid=@MarkAsPaid WHERE Id=@Id";
 
         /// <summary>
         /// Nothing in this query makes ShortcutKey unique, so several rows may match it.
@@ -41,6 +41,7 @@ namespace Brinevex.Networking.Data
                 new QueryParameter("IsChangeAllowed", paymentType.IsChangeAllowed),
                 new QueryParameter("IsCustomerRequired", paymentType.IsCustomerRequired),
                 new QueryParameter("IsFiscal", paymentType.IsFiscal),
+                new QueryParameter("IsSlipRequired", paymentType.IsSlipRequired),
                 new QueryParameter("Ordinal", paymentType.Ordinal),
                 new QueryParameter("IsEnabled", paymentType.IsEnabled),
                 new QueryParameter("IsQuickPayment", paymentType.IsQuickPayment),
