@@ -302,7 +302,7 @@ namespace Brinevex.Networking.Data
                                                                                     INNER JOIN Payment P ON P.DocumentId = D.Id
                                                                                     INNER JOIN PaymentType PT ON PT.Id = P.PaymentTypeId
                                                                                     INNER JOIN ZReport Z ON D.Id BETWEEN Z.FromDocumentId AND Z.ToDocumentId
-                                                                                WHERE DT.DocumentCategoryId = 2 AND DT.StockDirection <> 0 AND Z.Id = @Id
+                                                                                WHERE DT.DocumentCategoryId = 2 AND DT.StockDirection <> 0 AND Z.Id = @Id AND D.CashRegisterId = @CashRegisterId
                                                                             ) AS T
                                                                             GROUP BY UserId, FirstName, LastName, PaymentTypeId, PaymentTypeName, IsPaid
                                                                             ORDER BY IsPaid DESC, UserId, PaymentTypeName";
