@@ -248,9 +248,14 @@ namespace Brinevex.Networking.Services
         /// <param name="customers">True to remove customers</param>
         public void ResetDatabase(bool products, bool customers)
         {
-            // A backup is taken before records are removed; its result is not checked, so the
-            // reset runs even when the backup failed.
-            BackupDatabase();
+            // A backup is taken before records are removed; when it fails, the reset throws and
+            // removes nothing.
+            var backupResult = BackupDatabase();
+
+            if (!backupResult.Success)
+            {
+                throw new InvalidOperationException($"Database backup failed, records were not removed: {backupResult.ErrorMessage}");
+            }
 
             backupRepository.ResetDatabase(products, customers);
         }
