@@ -186,7 +186,7 @@ namespace Brinevex.Pos.DualCurrency
         {
             // Case-insensitive match against the file name without extension, so Receipt.frx and
             // RECEIPT.FRX both qualify.
-            return RECEIPT_FILE_NAME == templateName.ToUpper();
+            return RECEIPT_FILE_NAME == templateName.ToUpperInvariant();
         }
     }
 }
