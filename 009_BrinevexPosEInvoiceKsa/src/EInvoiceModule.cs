@@ -62,7 +62,7 @@ namespace Brinevex.Pos.EInvoice.Ksa
                     Config.Instance.QrCodePosition == QrCodePosition.Bottom ? new ChildBand() : (BandBase)(e.Report.Pages[0] as ReportPage).ReportTitle;
                 reportObjectContainer.CanGrow = true;
 
-                float printableArea = (e.Printer?.Settings.PaperWidth ?? (page.PaperWidth - e.Printer?.Settings.LeftMargin) ?? (page.LeftMargin - e.Printer?.Settings.RightMargin) ?? page.RightMargin) *
+                float printableArea = ((e.Printer?.Settings.PaperWidth ?? page.PaperWidth) - (e.Printer?.Settings.LeftMargin ?? page.LeftMargin) - (e.Printer?.Settings.RightMargin ?? page.RightMargin)) *
                     Units.Millimeters - 2 * Units.Millimeters;
 
                 // MaxWidth caps the size. With MaxWidth 40 and 80 mm paper, 78 mm is clamped to 40
@@ -203,9 +203,9 @@ namespace Brinevex.Pos.EInvoice.Ksa
                     {
                         companyName,
                         new TagedValue(2, company.TaxNumber ?? string.Empty),
-                        new TagedValue(3, e.Document.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss")),
-                        new TagedValue(4, string.Format("{0:R}", Convert.ToDouble(e.Document.Total))),
-                        new TagedValue(5, string.Format("{0:R}", Convert.ToDouble(e.Document.Total - e.Document.TotalBeforeTax)))
+                        new TagedValue(3, e.Document.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)),
+                        new TagedValue(4, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}", Convert.ToDouble(e.Document.Total))),
+                        new TagedValue(5, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:R}", Convert.ToDouble(e.Document.Total - e.Document.TotalBeforeTax)))
                     });
 
                     //Max length of EC level L QR is 2493 if input is binary, 195 for ksa
