@@ -286,19 +286,21 @@ namespace Brinevex.Pos.Email.Reporting.ViewModels
 
         private void SendTestEmail()
 		{
-			using (var tester = new TestMailSender())
+			var tester = new TestMailSender();
 			{
 				// If the check fails, the user gets an error and no save or send happens.
 				if (!tester.CanSend)
 				{
 					ShowNotification(TranslationService.GetTranslation(i.a(13295)), NotificationMessageType.Error);
 
+					tester.Dispose();
+
 					return;
 				}
 
 				IsTestInProgress = true;
 
-				using (var backgroundWorker = new BackgroundWorker())
+				var backgroundWorker = new BackgroundWorker();
 				{
 					backgroundWorker.DoWork += (sender, e) =>
 					{
@@ -321,10 +323,13 @@ namespace Brinevex.Pos.Email.Reporting.ViewModels
 						}
 
 						IsTestInProgress = false;
+
+						backgroundWorker.Dispose();
+						tester.Dispose();
 					};
 
-					// Once this returns, the using blocks dispose the worker and tester while the
-					// work may still be running.
+					// The completion handler disposes the worker and tester once the work has
+					// finished.
 					backgroundWorker.RunWorkerAsync();
 				}
 			}
