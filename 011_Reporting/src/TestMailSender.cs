@@ -166,9 +166,9 @@ internal class TestMailSender : IDisposable
                         // mailed twice.
                         if (fiscalDay.HasValue || Configuration<Config>.Instance.SendIfEmpty || (counter > 0 && counter != this.BusinessDayCounter))
                         {
-                            this.BusinessDayCounter = counter;
-
                             this.SendReportEmail(fiscalDay, businessDay);
+
+                            this.BusinessDayCounter = counter;
 
                             // The counter is stored only after the email has been sent, so a
                             // failed send leaves the stored value unchanged.
@@ -241,9 +241,12 @@ internal class TestMailSender : IDisposable
 
             printInvoice?.SaveXZReport(destination, fiscalDay);
 
-            logger.Info($"{nameof(SendBusinessDayReport)}: report file saved to '{destination}'.");
+            if (File.Exists(destination))
+            {
+                logger.Info($"{nameof(SendBusinessDayReport)}: report file saved to '{destination}'.");
 
-            attachments.Add(destination);
+                attachments.Add(destination);
+            }
         }
 
         foreach (string reportName in Configuration<Config>.Instance.Reports)
