@@ -51,16 +51,16 @@ namespace Brinevex.Pos.ExpirationDate.Pro.Data
                                     // Try the update first. Zero affected rows means the item has
                                     // no row yet, so insert with the same parameters. This keeps
                                     // at most one row per item.
-                                    if (connector.Execute(UPDATE_EXPIRATION_DATE, parameters, false) == 0)
+                                    if (connector.Execute(UPDATE_EXPIRATION_DATE, parameters, transaction) == 0)
                                     {
-                                        connector.Execute(INSERT_EXPIRATION_DATE, parameters, false);
+                                        connector.Execute(INSERT_EXPIRATION_DATE, parameters, transaction);
                                     }
                                 }
                                 else
                                 {
                                     // Deleting a row that does not exist affects nothing, so
                                     // clearing an item that never had a date is harmless.
-                                    connector.Execute(DELETE_EXPIRATION_DATE, QueryParameter.Single("Id", item.DocumentItem.Id), false);
+                                    connector.Execute(DELETE_EXPIRATION_DATE, QueryParameter.Single("Id", item.DocumentItem.Id), transaction);
                                 }
                             }
 
