@@ -57,7 +57,7 @@ namespace Brinevex.Pos.Facade.Services.Impl
                 // payment.
                 var dueAmountBefore = GetAmountDueFor(document);
 
-                foreach (Payment documentPayment in document.Payments)
+                foreach (Payment documentPayment in document.Payments.Where(x => !x.PaymentType.MarkAsPaid))
                 {  
                     // Capped so neither a payment nor the remaining amount goes below zero.
                     decimal amountToUse = Math.Min(documentPayment.Amount, amount);
