@@ -26,6 +26,8 @@ namespace Brinevex.Pos.FiscalPrinter.Views.Dialogs
         {
             this.InitializeComponent();
 
+            this.IsXReportEnabled = true;
+
             service = BrinevexContainer.Resolve<IFiscalPrinterService>();
 
             if (service == null)
