@@ -95,6 +95,8 @@ namespace Brinevex.Pos.Management.Customers.ViewModels
                 {
                     Singleton<CustomerFacade>.Instance.Delete(SelectedItem);
 
+                    customers = customers.Where(c => !Equals(c, SelectedItem)).ToList();
+
                     // Removed from the list only after the facade delete returns, so a failed
                     // delete keeps the row on screen.
                     Items.Remove(SelectedItem);
@@ -372,6 +374,8 @@ namespace Brinevex.Pos.Management.Customers.ViewModels
         {
             Items.Add(customer);
 
+            customers = customers.Concat(new[] { customer }).ToList();
+
             ShowNotification(
                 TranslationService.GetTranslation("Management.Customers.Customer.Saved.Created"), NotificationMessageType.Success);
 
@@ -385,6 +389,8 @@ namespace Brinevex.Pos.Management.Customers.ViewModels
             // Replaces the row at the selected item's position; if nothing is selected, IndexOf
             // returns -1 and the assignment throws.
             var index = Items.IndexOf(SelectedItem);
+
+            customers = customers.Select(c => Equals(c, SelectedItem) ? customer : c).ToList();
 
             Items[index] = customer;
 
