@@ -215,8 +215,9 @@ namespace Brinevex.Pos.Management.Customers.ViewModels
             else
             {
                 // Failures in PrepareCustomers already set ErrorMessage and show a notification,
-                // so only the busy flag needs clearing.
+                // so only the busy flag needs clearing along with its combined notice.
                 IsBusy = false;
+                OnPropertyChanged("IsFileSelectedAndNotBusy");
             }
         }
 
