@@ -203,7 +203,7 @@ namespace Brinevex.Pos.Management.Customers.Views
 
                     foreach (var plugin in paymentTermsPluginPresenter.Items.Cast<IEmbeddedCustomerPlugin>())
                     {
-                        result = plugin.Save();
+                        result = result && plugin.Save();
 
                         if (!result)
                         {
