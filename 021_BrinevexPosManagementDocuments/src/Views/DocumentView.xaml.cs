@@ -308,6 +308,11 @@ namespace Brinevex.Pos.Management.Documents.Views
         {
             // The editor works on a clone so a cancelled edit leaves the selected payment
             // untouched; the view model receives the copy through UpdatePayment.
+            if (viewModel.SelectedPayment == null)
+            {
+                return;
+            }
+
             var view = new EditPaymentView(viewModel.SelectedPayment.Clone() as Payment, EditMode.Edit)
             {
                 Title = viewModel.SelectedPayment.PaymentType.Name
