@@ -428,7 +428,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
                                         // fixed-amount tax. "5F" gives rate 5 with IsFixed true,
                                         // while "5" gives a percentage rate of 5.
                                         var isFixed = importedTax.IndexOf("F", StringComparison.OrdinalIgnoreCase) >= 0;
-                                        var rate = ParseDecimal(justRate.Replace("F", string.Empty));
+                                        var rate = ParseDecimal(justRate.Replace("F", string.Empty).Replace("f", string.Empty));
                                         // With an explicit name, an existing tax must match on
                                         // name (case-insensitive), rate and fixed flag. Without
                                         // one, the first tax with that rate and flag matches
