@@ -129,13 +129,13 @@ namespace Brinevex.Pos.Management.Products.ViewModels
                                 }
 
                                 // Remove tax rate F/S value
-                                var rateValueWithoutFS = Regex.Replace(taxRateValue, @"/\d+\.?\d*/", "");
+                                var rateValueWithoutFS = Regex.Replace(taxRateValue, @"[FS]\s*$", "", RegexOptions.IgnoreCase);
 
                                 // Check if tax is of type fixed
                                 var isFixed = taxRateValue.IndexOf("F", StringComparison.OrdinalIgnoreCase) >= 0;
 
-                                // Every 'F' is stripped before parsing, so "20F" parses as 20. An
-                                // 'S' suffix is not removed here.
+                                // A trailing 'F' or 'S' in either case is stripped before parsing,
+                                // so "20F" and "20S" parse as 20.
                                 var rate = ParseDecimal(rateValueWithoutFS.Replace("F", string.Empty));
 
                                 // Existing and earlier rows' taxes are reused when name, rate and
@@ -203,7 +203,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
 
                             // Unparseable quantities are ignored. Zero or negative amounts are
                             // kept only when UseInventoryCount is set.
-                            if (decimal.TryParse(quantity, out result))
+                            if (decimal.TryParse(quantity, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out result))
                             {
                                 if (this.UseInventoryCount || result > decimal.Zero)
                                 {
