@@ -288,8 +288,8 @@ namespace Brinevex.Pos.Management.Products.ViewModels
 
                 StockItem stockItem;
                 // The UseInventoryCount check comes first so stockItems is only read in that mode;
-                // it relies on stockItems being set whenever that flag is true.
-                if (UseInventoryCount && stockItems.TryGetValue(documentItem.Product.Id, out stockItem))
+                // stockItems may still be null when no stock service is registered.
+                if (UseInventoryCount && stockItems != null && stockItems.TryGetValue(documentItem.Product.Id, out stockItem))
                 {
                     documentItem.ExpectedQuantity = stockItem.Quantity;
                 }
