@@ -102,6 +102,8 @@ namespace Brinevex.Pos.Management.Products.ViewModels
             {
                 Items.Add(Tax);
 
+                this.OnPropertyChanged(nameof(HasItems));
+
                 Tax = new Tax();
             }
             else
