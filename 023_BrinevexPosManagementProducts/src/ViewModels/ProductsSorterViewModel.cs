@@ -136,8 +136,8 @@ namespace Brinevex.Pos.Management.Products.ViewModels
         {
             var oldIndex = Items.IndexOf(this.SelectedItem);
 
-            // An item already at the bottom is left in place.
-            if (oldIndex < Items.Count - 1)
+            // An item already at the bottom, or not found (-1), is left in place.
+            if (oldIndex >= 0 && oldIndex < Items.Count - 1)
             {
                 Items.Move(oldIndex, Items.Count - 1);
             }
@@ -338,6 +338,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
                 }
 
                 this.ChangedItems.Clear();
+                this.isResetRequested = false;
                 this.OnPropertyChanged(nameof(HasChanges));
             }
 
