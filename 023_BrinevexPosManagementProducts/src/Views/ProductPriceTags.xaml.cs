@@ -229,8 +229,8 @@ namespace Brinevex.Pos.Management.Products.Views
 
         private void RefreshReport(bool reset = false)
         {
-			// A refresh is ignored while a previous build is still running; IsBusy is cleared only
-			// when the report finishes.
+			// A refresh is ignored while a previous build is still running; IsBusy is cleared when
+			// the report finishes or the build fails.
 			if (printPreview != null && !viewModel.IsBusy)
             {
 	            viewModel.IsBusy = true;
@@ -247,6 +247,7 @@ namespace Brinevex.Pos.Management.Products.Views
                     }
                     catch (Exception ex)
                     {
+                        viewModel.IsBusy = false;
                         viewModel.ShowNotification(ex.Message, NotificationMessageType.Error);
                     }
                 }
