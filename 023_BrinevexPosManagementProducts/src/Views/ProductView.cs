@@ -248,7 +248,7 @@ namespace Brinevex.Pos.Management.Products.Views
                 // A null result counts as invalid, just like an explicit failure.
                 if (validationResult?.IsValid != true)
                 {
-                    this.viewModel.ShowNotification(validationResult.Error, NotificationMessageType.Error);
+                    this.viewModel.ShowNotification(validationResult?.Error ?? TranslationService.GetTranslation("Management.Products.Product.Error.Invalid"), NotificationMessageType.Error);
 
                     return;
                 }
@@ -349,15 +349,17 @@ namespace Brinevex.Pos.Management.Products.Views
 
             // Adding tax to item in item list included removing tax first, so intercept
             // the removed value and apply it in list too
-            if (e.RemovedItems.Count > 0)
+            if (e.RemovedItems.Count > 0 && e.AddedItems.Count > 0)
             {
                 var dependencyObj = this.taxesItemsControl.ItemContainerGenerator.ContainerFromItem((e.OriginalSource as ComboBox).DataContext);
 
                 var index = this.taxesItemsControl.ItemContainerGenerator.IndexFromContainer(dependencyObj);
 
-                // AddedItems[0] is read without a count check; this branch runs only when a
-                // previous selection was replaced.
-                this.viewModel.ProductTaxes[index] = new EditProductViewModel.TaxItem((e.AddedItems[0] as Tax).Clone() as Tax);
+                // This branch runs only when a previous selection was replaced by a new one.
+                if (index >= 0)
+                {
+                    this.viewModel.ProductTaxes[index] = new EditProductViewModel.TaxItem((e.AddedItems[0] as Tax).Clone() as Tax);
+                }
             }
         }
 
