@@ -53,9 +53,8 @@ namespace Brinevex.Pos.MovingAveragePrice
         {
             MovingAveragetPriceChangeResult result = new MovingAveragetPriceChangeResult();
 
-            // Lines for the same product are merged: quantities add up and the net price is a
-            // plain average per line, not weighted by quantity. Lines at 10 x 2 and 14 x 6 give
-            // quantity 8 at price 12.
+            // Lines for the same product are merged: quantities add up and the net price is
+            // weighted by quantity. Lines at 10 x 2 and 14 x 6 give quantity 8 at price 13.
             var items = request.Document.Items
               .Where(item => !item.Product.IsService)
               .GroupBy(item => item.Product.Id)
@@ -63,7 +62,9 @@ namespace Brinevex.Pos.MovingAveragePrice
               {
                   Document = request.Document,
                   Quantity = g.Sum(x => x.Quantity),
-                  Price = g.Average(x => GetNetPriceAfterDiscounts(request.Document, x)),
+                  Price = g.Sum(x => x.Quantity) != 0
+                      ? g.Sum(x => x.Quantity * GetNetPriceAfterDiscounts(request.Document, x)) / g.Sum(x => x.Quantity)
+                      : g.Average(x => GetNetPriceAfterDiscounts(request.Document, x)),
                   Product = g.First().Product,
                   PriceChangeOption = request.PriceChangeOption
               });
