@@ -91,9 +91,9 @@ namespace Brinevex.Pos.Mrp
 
         private static decimal ParseDecimal(string val)
         {
-            // Uses the current culture and yields 0 for unparsable text, so "abc" imports as price
-            // 0.
-            decimal.TryParse(val, out var result);
+            // Uses the invariant culture, matching Export, and yields 0 for unparsable text, so
+            // "abc" imports as price 0.
+            decimal.TryParse(val, NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out var result);
 
             return result;
         }
