@@ -50,9 +50,24 @@ namespace Brinevex.Pos.Presentation.Behaviors
         {
             Button button = (Button)depObj;
 
-            // Both handlers are removed on Unloaded and are added again only when the key changes.
+            // Both handlers are removed on Unloaded and are added again on Loaded; each is
+            // removed before it is added so it is attached only once.
+            button.PreviewMouseUp -= OnPreviewMouseUp;
             button.PreviewMouseUp += OnPreviewMouseUp;
 
+            button.Unloaded -= OnButtonUnloaded;
+            button.Unloaded += OnButtonUnloaded;
+
+            button.Loaded -= OnButtonLoaded;
+            button.Loaded += OnButtonLoaded;
+        }
+
+        private static void OnButtonLoaded(object sender, RoutedEventArgs e)
+        {
+            Button button = (Button)sender;
+            button.PreviewMouseUp -= OnPreviewMouseUp;
+            button.PreviewMouseUp += OnPreviewMouseUp;
+            button.Unloaded -= OnButtonUnloaded;
             button.Unloaded += OnButtonUnloaded;
         }
 
