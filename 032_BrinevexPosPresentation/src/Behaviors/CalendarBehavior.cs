@@ -19,7 +19,7 @@ namespace Brinevex.Pos.Presentation.Behaviors
 
         public static bool GetReleaseMouseCapture(Calendar calendar)
         {
-            return (bool)calendar.GetValue(ReleaseMouseCaptureProperty);
+            return ((bool?)calendar.GetValue(ReleaseMouseCaptureProperty)) ?? false;
         }
 
         public static void SetReleaseMouseCapture(Calendar calendar, bool value)
