@@ -18,9 +18,9 @@ namespace Brinevex.Pos.Presentation.Behaviors
            DependencyProperty.RegisterAttached("FeatureName", typeof(string), typeof(FeatureAccessBehavior),
            new UIPropertyMetadata(null, OnFeatureNameChanged));
 
-        public static bool GetFeatureName(FrameworkElement el)
+        public static string GetFeatureName(FrameworkElement el)
         {
-            return (bool)el.GetValue(FeatureNameProperty);
+            return (string)el.GetValue(FeatureNameProperty);
         }
 
         public static void SetFeatureName(FrameworkElement el, string value)
