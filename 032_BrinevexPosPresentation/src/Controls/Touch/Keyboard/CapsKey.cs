@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
@@ -20,9 +21,36 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 		{
 			this.SpecialKey = Keyboard.SpecialKey.CapsLock;
 
-			// The class handler fires for caps-lock events from any VirtualKeyboard, and the
+			// The handler is attached to the enclosing VirtualKeyboard while loaded, and the
 			// sender is always cast to one.
-			EventManager.RegisterClassHandler(typeof(VirtualKeyboard), VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+			this.Loaded += this.OnLoaded;
+			this.Unloaded += this.OnUnloaded;
+		}
+
+		private VirtualKeyboard keyboard;
+
+		private void OnLoaded(object sender, RoutedEventArgs e)
+		{
+			this.OnUnloaded(sender, e);
+			DependencyObject parent = VisualTreeHelper.GetParent(this);
+			while (parent != null && !(parent is VirtualKeyboard))
+			{
+				parent = (parent is Visual ? VisualTreeHelper.GetParent(parent) : null) ?? LogicalTreeHelper.GetParent(parent);
+			}
+			this.keyboard = parent as VirtualKeyboard;
+			if (this.keyboard != null)
+			{
+				this.keyboard.AddHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+			}
+		}
+
+		private void OnUnloaded(object sender, RoutedEventArgs e)
+		{
+			if (this.keyboard != null)
+			{
+				this.keyboard.RemoveHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+				this.keyboard = null;
+			}
 		}
 
 		private void OnCapsLockPressed(object sender, RoutedEventArgs e)
