@@ -1,10 +1,12 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
 	internal class ShiftableKey : VirtualKey
 	{
 		private string[] _keyStrings = new string[2];
+		private VirtualKeyboard _keyboard;
 
 
 		/// <summary>
@@ -15,8 +17,31 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 			_keyStrings[0] = displayKey;
 			_keyStrings[1] = alternateKey;
 
-			EventManager.RegisterClassHandler(typeof(VirtualKeyboard), VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
-			EventManager.RegisterClassHandler(typeof(VirtualKeyboard), VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+			this.Loaded += this.OnKeyLoaded;
+			this.Unloaded += this.OnKeyUnloaded;
+		}
+
+		private void OnKeyLoaded(object sender, RoutedEventArgs e)
+		{
+			OnKeyUnloaded(sender, e);
+			DependencyObject parent = VisualTreeHelper.GetParent(this);
+			while (parent != null && !(parent is VirtualKeyboard))
+				parent = VisualTreeHelper.GetParent(parent);
+			_keyboard = parent as VirtualKeyboard;
+			if (_keyboard != null)
+			{
+				_keyboard.AddHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+				_keyboard.AddHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+			}
+		}
+
+		private void OnKeyUnloaded(object sender, RoutedEventArgs e)
+		{
+			if (_keyboard == null)
+				return;
+			_keyboard.RemoveHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+			_keyboard.RemoveHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));
+			_keyboard = null;
 		}
 
 		public ShiftableKey(string displayKey, string alternateKey, int row, int column)
