@@ -1,16 +1,40 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
 	internal class StandardKey : VirtualKey
 	{
 		private string _displayKey;        
+		private VirtualKeyboard _keyboard;
 
 		public StandardKey()
 		{
-			EventManager.RegisterClassHandler(typeof(VirtualKeyboard), VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+			Loaded += OnKeyLoaded;
+			Unloaded += OnKeyUnloaded;
+		}
+
+		private void OnKeyLoaded(object sender, RoutedEventArgs e)
+		{
+			OnKeyUnloaded(sender, e);
+			DependencyObject parent = this;
+			while (parent != null && !(parent is VirtualKeyboard))
+				parent = parent is Visual ? VisualTreeHelper.GetParent(parent) ?? LogicalTreeHelper.GetParent(parent) : LogicalTreeHelper.GetParent(parent);
+			_keyboard = parent as VirtualKeyboard;
+			if (_keyboard == null)
+				return;
+			_keyboard.AddHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
 			// Caps lock shares the shift handler, so either state gives uppercase.
-			EventManager.RegisterClassHandler(typeof(VirtualKeyboard), VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+			_keyboard.AddHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+		}
+
+		private void OnKeyUnloaded(object sender, RoutedEventArgs e)
+		{
+			if (_keyboard == null)
+				return;
+			_keyboard.RemoveHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+			_keyboard.RemoveHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnShiftPressed));
+			_keyboard = null;
 		}
 
 		public StandardKey(string content)
