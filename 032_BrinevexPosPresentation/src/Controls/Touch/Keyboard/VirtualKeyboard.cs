@@ -414,8 +414,11 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
         {
             if(disposing)
             {
-                _keys.Clear();
-                _keys = null;
+                if (_keys != null)
+                {
+                    _keys.Clear();
+                    _keys = null;
+                }
             }
         }
     }
