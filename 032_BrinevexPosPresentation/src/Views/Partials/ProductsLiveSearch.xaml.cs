@@ -142,6 +142,7 @@ namespace Brinevex.Pos.Presentation.Views.Partials
                 this.OnPropertyChanged(nameof(this.ProductSearchType));
                 // The watermark is built from the search type, so its change is raised too.
                 this.OnPropertyChanged(nameof(this.SearchWatermark));
+                this.OnPropertyChanged(nameof(FilteredProducts));
             }
         }
 
