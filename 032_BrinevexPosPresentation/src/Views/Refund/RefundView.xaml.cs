@@ -32,7 +32,7 @@ namespace Brinevex.Pos.Presentation.Views.Refund
             // that same type.
             if (!toggleCopyPaymentTypes.IsChecked.GetValueOrDefault())
             {
-                paymentsContextVariable.Add(new Payment(SelectedPaymentType, Order.TotalSelectedForPayment));
+                paymentsContextVariable.Add(new Payment(SelectedPaymentType, -OrderTotal));
 
                 if (payments != null && paymentsContextVariable.Count() == 1 && payments.Count() == 1 &&
                     paymentsContextVariable.First().PaymentType.Id.Equals(payments.First().PaymentType.Id) &&
