@@ -220,6 +220,11 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
                 _productSearchType = value;
                 OnPropertyChanged(nameof(ProductSearchType));
                 OnPropertyChanged(nameof(SearchWatermark));
+
+                if (IsSearchInProgress && SelectedItem != null)
+                {
+                    LoadPriceListItems();
+                }
             }
         }
 
@@ -459,6 +464,8 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
 
                 var totalItems = Items.Count;
 
+                var itemsToUpdate = Items.ToList();
+
                 // NOTE: check if there is any point in displaying progress
                 var isReportingProgress = totalItems > 2;
 
@@ -476,9 +483,9 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
                     worker.WorkerSupportsCancellation = true;
                     worker.DoWork += (sender, e) =>
                     {
-                        // totalItems is read once before the worker starts, so the loop covers
-                        // only the items shown when the copy was confirmed; changing Items during
-                        // the copy can leave the index out of range.
+                        // totalItems and the item snapshot are taken once before the worker
+                        // starts, so the loop covers only the items shown when the copy was
+                        // confirmed.
                         for (int i = 0; i < totalItems; i++)
                         {
                             // Cancel only sets a flag; the loop checks it before each item, so
@@ -489,9 +496,9 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
                                 break;
                             }
 
-                            // This runs on the worker thread, so any handlers raised by the Markup
-                            // setter also run off the UI thread.
-                            Items[i].Markup = item.Markup;
+                            // The Markup setter is called on the UI thread, so any handlers it
+                            // raises also run there.
+                            Application.Current.Dispatcher.Invoke(() => itemsToUpdate[i].Markup = item.Markup);
 
                             System.Threading.Thread.Sleep(10);
 
@@ -525,7 +532,7 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
                     worker.RunWorkerCompleted += (sender, e) =>
                     {
                         // catch exceptions
-                        if (e.Cancelled == false && e.Result is Exception x)
+                        if (e.Cancelled == false && (e.Error ?? e.Result) is Exception x)
                         {
                             ShowNotification(x.Message, NotificationMessageType.Error);
                         }
