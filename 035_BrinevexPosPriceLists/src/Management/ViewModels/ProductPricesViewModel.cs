@@ -58,7 +58,7 @@ namespace Brinevex.Pos.PriceLists.Management.ViewModels
             // ToList takes a snapshot first, because resetting an item changes its state while the
             // loop runs.
             foreach (var item in Items
-                .Where(x => x.HasChanges || IsUsingCustomPrice(x))
+                .Where(x => x.IsPriceList && (x.HasChanges || IsUsingCustomPrice(x)))
                 .ToList())
             {
                 OnDeleteSelectedPrice(item);
