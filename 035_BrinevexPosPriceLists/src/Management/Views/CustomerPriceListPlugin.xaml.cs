@@ -93,6 +93,10 @@ namespace Brinevex.Pos.PriceLists.Management.Views
             {
                 this._selectedItem = this.Items.First();
             }
+
+            // Re-assigning the data context makes the view pick up the reloaded list and selection.
+            (Content as FrameworkElement).DataContext = null;
+            (Content as FrameworkElement).DataContext = this;
         }
 
         public PriceList SelectedItem
