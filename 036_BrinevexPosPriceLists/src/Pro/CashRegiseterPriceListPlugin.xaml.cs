@@ -91,8 +91,8 @@ namespace Brinevex.Pos.PriceLists.Pro
                 {
                     var current = Service.GetActivePriceList(CashRegister);
 
-                    // This id is read once, when the register is assigned. HasChanges compares
-                    // against it, and Save does not update it.
+                    // This id is read when the register is assigned. HasChanges compares
+                    // against it, and Save updates it after each save.
                     currentPriceListId = current?.Id;
 
                     if(current != null)
@@ -151,6 +151,8 @@ namespace Brinevex.Pos.PriceLists.Pro
                     .GetEvent<PriceListPriceChangedEvent>()
                     .Publish(new PriceListPriceChangedEventArgs(SelectedPriceList.Id));
             }
+
+            currentPriceListId = SelectedPriceList.Id;
 
             return true;
         }
