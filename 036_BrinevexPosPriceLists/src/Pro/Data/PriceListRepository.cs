@@ -239,7 +239,7 @@ namespace Brinevex.Pos.PriceLists.Pro.Data
                         if (priceList.Items?.Any() == true)
                             priceList.Items.ForEach(x =>
                             {
-                                connector.Execute(INSERT_ITEM, GetItemArgs(priceList.Id, x), transaction);
+                                x.Id = connector.SelectValue<int>(INSERT_ITEM, GetItemArgs(priceList.Id, x), null, transaction);
                             });
 
                         transaction.Commit();
@@ -290,7 +290,7 @@ namespace Brinevex.Pos.PriceLists.Pro.Data
                                 // A null Id marks an item not yet stored, so it is inserted. Any
                                 // other item is updated in place by its Id.
                                 if (item.Id == null)
-                                    connector.Execute(INSERT_ITEM, GetItemArgs(priceList.Id, item), transaction);
+                                    item.Id = connector.SelectValue<int>(INSERT_ITEM, GetItemArgs(priceList.Id, item), null, transaction);
                                 else
                                     connector.Execute(UPDATE_ITEM, GetItemUpdateArgs(item), transaction);
                             });
