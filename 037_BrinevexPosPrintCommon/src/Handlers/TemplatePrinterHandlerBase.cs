@@ -28,11 +28,13 @@ namespace Brinevex.Pos.Print.Common.Handlers
             var page = (FastReport.ReportPage)fastReport.Pages[0];
 
             // && binds tighter than ||, so any non-zero margin forces a resize even when
-            // PaperWidth is 0; in that case the page width is set to 0.
+            // PaperWidth is 0; in that case the template's page width is kept.
+            var paperWidth = PaperWidth > 0 ? PaperWidth : page.PaperWidth;
+
             if (PaperWidth > 0 && page.PaperWidth != PaperWidth || IsAnyMarginSet(printer))
             {
                 // Set page width
-                page.PaperWidth = PaperWidth;
+                page.PaperWidth = paperWidth;
 
                 // Set page margins.
                 page.LeftMargin = printer.Settings.LeftMargin;
@@ -41,7 +43,7 @@ namespace Brinevex.Pos.Print.Common.Handlers
                 page.BottomMargin = printer.Settings.BottomMargin;
 
                 // Set band width
-                var width = (PaperWidth - (printer.Settings.LeftMargin + printer.Settings.RightMargin)) * FastReport.Utils.Units.Millimeters;
+                var width = (paperWidth - (printer.Settings.LeftMargin + printer.Settings.RightMargin)) * FastReport.Utils.Units.Millimeters;
 
                 if (page.ReportTitle != null)
                 {
