@@ -194,11 +194,13 @@ namespace Brinevex.Pos.Print.Common.Services
             builder.AppendLine(printer.Separator('-'));
             
           
-            // Unlike the refund slip, this has no null check. A document without a Customer throws
-            // here, after the print job has already begun.
-            builder.AppendLine(StringHelper.Wrap(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Customer"), document.Customer.Name), printer.Settings.PaperWidth));
-            builder.AppendLine(StringHelper.Wrap(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Address"), document.Customer.FullAddress), printer.Settings.PaperWidth));
-            builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.VatNumber"), document.Customer.TaxNumber));
+            // Customer details are printed only when the document has a customer.
+            if (document.Customer != null)
+            {
+                builder.AppendLine(StringHelper.Wrap(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Customer"), document.Customer.Name), printer.Settings.PaperWidth));
+                builder.AppendLine(StringHelper.Wrap(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Address"), document.Customer.FullAddress), printer.Settings.PaperWidth));
+                builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.VatNumber"), document.Customer.TaxNumber));
+            }
           
 
             builder.AppendLine();
