@@ -24,6 +24,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
     private static Dictionary<object, List<object>> _productGroupConnections;
     private static Dictionary<object, PrintStation> _stations;
     private static List<PrintStationPrinterSelectionConfiguration> _selectionConfigurations;
+    private static readonly object _connectionsLock = new object();
     private IPrintStationService _printStationServiceInstance;
 
     private IPrintStationService _printStationService => _printStationServiceInstance ?? (_printStationServiceInstance = BrinevexContainer.Resolve<IPrintStationService>());
@@ -71,7 +72,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
         // matches a real station from _stations.
         PrintStation stationAny = new PrintStation() { Id = -1 };
 
-        Dictionary<PrintStation, List<OrderItem>> itemsByStation = new Dictionary<PrintStation, List<OrderItem>>();
+        Dictionary<object, List<OrderItem>> itemsByStation = new Dictionary<object, List<OrderItem>>();
 
         foreach (var item in items)
         {
@@ -81,13 +82,15 @@ public class KitchenOrderRouter : IKitchenOrderHandler
 
             foreach (var station in connectedStations.Any() ? connectedStations : new[] { stationAny })
             {
-                if (itemsByStation.ContainsKey(station) == false)
+                object stationKey = station == stationAny ? stationAny : (object)station.Id;
+
+                if (itemsByStation.ContainsKey(stationKey) == false)
                 {
-                    itemsByStation.Add(station, new List<OrderItem>() { item });
+                    itemsByStation.Add(stationKey, new List<OrderItem>() { item });
                 }
                 else
                 {
-                    itemsByStation[station].Add(item);
+                    itemsByStation[stationKey].Add(item);
                 }
             }
         }
@@ -100,15 +103,14 @@ public class KitchenOrderRouter : IKitchenOrderHandler
             // Throws KeyNotFoundException if a selection names a station id missing from
             // _stations, which stops printing for the remaining selections.
             var station = _stations[app.PrintStation.Id];
-            // Lookup relies on the PrintStation instances in itemsByStation being the same objects
-            // held in _stations. Reloading _stations mid-print breaks that match.
-            if (itemsByStation.ContainsKey(station))
+            // Lookup is by station id, so it still matches if _stations is reloaded mid-print.
+            if (itemsByStation.ContainsKey(station.Id))
             {
                 IPrinter printerForApp = PrinterFactory.Get(app.Key);
 
                 if (printerForApp != null)
                 {
-                    PrinterHandlerFactory.GetServicePrinterHandler(printerForApp.Settings.PrinterType)?.PrintKitchenTicket(itemsByStation[station], printerForApp);
+                    PrinterHandlerFactory.GetServicePrinterHandler(printerForApp.Settings.PrinterType)?.PrintKitchenTicket(itemsByStation[station.Id], printerForApp);
                 }
             }
         }
@@ -132,9 +134,12 @@ public class KitchenOrderRouter : IKitchenOrderHandler
     /// </summary>
     private IEnumerable<PrintStation> GetIdsForProduct(OrderItem t)
     {
-        if (_productConnections.ContainsKey(t.Product.Id))
+        var productConnections = _productConnections;
+        var productGroupConnections = _productGroupConnections;
+
+        if (productConnections.ContainsKey(t.Product.Id))
         {
-            using var enumerator = _productConnections[t.Product.Id].GetEnumerator();
+            using var enumerator = productConnections[t.Product.Id].GetEnumerator();
 
             while (enumerator.MoveNext())
             {
@@ -151,9 +156,9 @@ public class KitchenOrderRouter : IKitchenOrderHandler
         // with no link anywhere yields nothing.
         while (productGroup != null)
         {
-            if (_productGroupConnections.ContainsKey(productGroup.Id))
+            if (productGroupConnections.ContainsKey(productGroup.Id))
             {
-                using var enumerator = _productGroupConnections[productGroup.Id].GetEnumerator();
+                using var enumerator = productGroupConnections[productGroup.Id].GetEnumerator();
 
                 while (enumerator.MoveNext())
                 {
@@ -173,15 +178,22 @@ public class KitchenOrderRouter : IKitchenOrderHandler
     {
         SystemHelper.RunInBackground(() =>
         {
-            // The entry is removed first so that a group whose links were all cleared drops out
-            // instead of keeping stale ids.
-            _productGroupConnections.Remove(args.ProductGroup.Id);
-
-            var productPrintStations = _printStationService.GetProductGroupPrintStations(args.ProductGroup.Id).ToList();
-
-            if (productPrintStations.Any())
+            lock (_connectionsLock)
             {
-                _productGroupConnections.Add(args.ProductGroup.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                var connections = new Dictionary<object, List<object>>(_productGroupConnections);
+
+                // The entry is removed first so that a group whose links were all cleared drops out
+                // instead of keeping stale ids.
+                connections.Remove(args.ProductGroup.Id);
+
+                var productPrintStations = _printStationService.GetProductGroupPrintStations(args.ProductGroup.Id).ToList();
+
+                if (productPrintStations.Any())
+                {
+                    connections.Add(args.ProductGroup.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                }
+
+                _productGroupConnections = connections;
             }
         });
     }
@@ -190,20 +202,28 @@ public class KitchenOrderRouter : IKitchenOrderHandler
     {
         SystemHelper.RunInBackground(() =>
         {
-            _productConnections.Remove(args.Product.Id);
-
-            // Deleted or disabled products keep no entry, so any of their items fall back to group
-            // routing.
-            if (args.EditMode == EditMode.Delete || args.Product.IsEnabled == false)
+            lock (_connectionsLock)
             {
-                return;
-            }
+                var connections = new Dictionary<object, List<object>>(_productConnections);
 
-            var productPrintStations = _printStationService.GetProductPrintStations(args.Product.Id).ToList();
+                connections.Remove(args.Product.Id);
 
-            if (productPrintStations.Any())
-            {
-                _productConnections.Add(args.Product.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                // Deleted or disabled products keep no entry, so any of their items fall back to group
+                // routing.
+                if (args.EditMode == EditMode.Delete || args.Product.IsEnabled == false)
+                {
+                    _productConnections = connections;
+                    return;
+                }
+
+                var productPrintStations = _printStationService.GetProductPrintStations(args.Product.Id).ToList();
+
+                if (productPrintStations.Any())
+                {
+                    connections.Add(args.Product.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                }
+
+                _productConnections = connections;
             }
         });
     }
