@@ -207,12 +207,11 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                 }
                 else
                 {
-                    // Here the street line is appended without a line break, so it runs into the
-                    // postal code and city; the formatted branch above inserts a newline between
-                    // them.
+                    // Here the street line is ended with a line break, so the postal code and
+                    // city go on their own line, as in the formatted branch above.
                     if (!string.IsNullOrEmpty(company.StreetName) || !string.IsNullOrEmpty(company.BuildingNumber))
                     {
-                        builder.Append((company.StreetName + " " + company.BuildingNumber).Trim());
+                        builder.AppendLine((company.StreetName + " " + company.BuildingNumber).Trim());
                     }
 
                     if (!string.IsNullOrEmpty(company.PostalCode) || !string.IsNullOrEmpty(company.City))
