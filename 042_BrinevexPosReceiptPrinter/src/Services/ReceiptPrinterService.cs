@@ -176,6 +176,16 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
                     worker.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (e.Error != null)
+                        {
+                            this.Error?.Invoke(this, new FiscalPrinterStatusEventArgs()
+                            {
+                                IsConnected = false
+                            });
+
+                            return;
+                        }
+
                         this.NotifyCompleted();
                     };
 
@@ -376,9 +386,9 @@ namespace Brinevex.Pos.ReceiptPrinter.Services
 
         public void PrintReceipt(Document document)
         {
-            // A document whose quantities are all zero or negative prints nothing, such as a
-            // refund made up of returned lines only. Completed still fires.
-            bool hasItemsToPrint = document.Items.Any(x => x.Quantity > 0);
+            // A document whose quantities are all zero prints nothing. Returned lines with
+            // negative quantities are printed. Completed still fires.
+            bool hasItemsToPrint = document.Items.Any(x => x.Quantity != 0);
 
             if (hasItemsToPrint)
             {
