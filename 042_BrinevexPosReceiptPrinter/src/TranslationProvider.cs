@@ -24,7 +24,7 @@ namespace Brinevex.Pos.ReceiptPrinter
       this.Register("Print.Labels.General.TaxNumber", Configuration<Config>.Instance.TaxNumberText);
       this.Register("Print.Labels.Documents.Invoice.BillTo", Configuration<Config>.Instance.CustomerText);
       this.Register("Print.Labels.Documents.Invoice.InvoiceNumber", Configuration<Config>.Instance.ReceiptNumberText);
-      this.Register("Print.Labels.General.Phone", Configuration<Config>.Instance.CustomerTaxNumberText);
+      this.Register("Print.Labels.General.TaxNumber", Configuration<Config>.Instance.CustomerTaxNumberText);
       this.Register("Print.Labels.General.Code", Configuration<Config>.Instance.CustomerCodeText);
       this.Register("Print.Labels.General.Phone", Configuration<Config>.Instance.CustomerPhoneNumberText);
       this.Register("Print.Labels.General.Email", Configuration<Config>.Instance.CustomerEmailText);
