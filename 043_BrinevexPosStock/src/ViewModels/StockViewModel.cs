@@ -283,12 +283,12 @@ namespace Brinevex.Pos.Stock.ViewModels
 
         /// <summary>
         /// Yields the selected group and its children only when it has a Uid. Otherwise the
-        /// sequence is empty, which the stock filter and Print treat as "all groups". This
-        /// dereferences SelectedProductGroup, so it must not be null when called.
+        /// sequence is empty, which the stock filter and Print treat as "all groups". A null
+        /// SelectedProductGroup also yields an empty sequence.
         /// </summary>
         private IEnumerable<ProductGroup> GetSelectedGroups()
         {
-            if (SelectedProductGroup.Uid != null)
+            if (SelectedProductGroup?.Uid != null)
             {
                 yield return SelectedProductGroup;
 
@@ -674,9 +674,15 @@ namespace Brinevex.Pos.Stock.ViewModels
                         // or the selection has no matching item in the group list.
                         this.SelectedGroup = this.SearchViewModel;
 
-                        SearchProducts(value);
-
-                        IsBusy = false;
+                        try
+                        {
+                            SearchProducts(value);
+                        }
+                        finally
+                        {
+                            searchInProgress = false;
+                            IsBusy = false;
+                        }
                     }
                     else
                     {
@@ -697,6 +703,11 @@ namespace Brinevex.Pos.Stock.ViewModels
         /// </summary>
         public void SearchProducts(string value)
         {
+            if (this.Items == null)
+            {
+                this.Items = new System.Collections.ObjectModel.ObservableCollection<StockItem>();
+            }
+
             this.Items.Clear();
 
             foreach (var item in FindMatchesBySelectedType(value))
