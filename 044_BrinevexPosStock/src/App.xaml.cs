@@ -5,7 +5,7 @@ namespace Brinevex.Pos.Stock
     /// <summary>
     /// Partial with App.xaml, which merges toolkit themes and sets MainWindow as startup.
     /// </summary>
-    public class App : Application
+    public partial class App : Application
     {
         public App()
             : base()
