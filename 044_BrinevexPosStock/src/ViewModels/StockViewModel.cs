@@ -787,9 +787,15 @@ namespace Brinevex.Pos.Stock.ViewModels
                         // next line.
                         SelectedGroup = SearchViewModel;
 
-                        SearchProducts(value);
-
-                        IsBusy = false;
+                        try
+                        {
+                            SearchProducts(value);
+                        }
+                        finally
+                        {
+                            searchInProgress = false;
+                            IsBusy = false;
+                        }
                     }
                     else
                     {
@@ -809,6 +815,11 @@ namespace Brinevex.Pos.Stock.ViewModels
         /// </summary>
         public void SearchProducts(string value)
         {
+            if (Items == null)
+            {
+                Items = new ObservableCollection<StockItem>();
+            }
+
             Items.Clear();
 
             foreach (var item in FindMatchesBySelectedType(value))
