@@ -14,8 +14,8 @@ namespace Brinevex.Pos.Users.Converters
         {
             if (value.Length == 3)
             {
-                // A non-bool first value throws when cast.
-                if ((bool)value[0] == false)
+                // A non-bool first value hides the warning.
+                if (!(value[0] is bool) || (bool)value[0] == false)
                 {
                     return Visibility.Collapsed;
                 }
