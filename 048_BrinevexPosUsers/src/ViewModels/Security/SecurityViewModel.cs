@@ -90,9 +90,9 @@ namespace Brinevex.Pos.Users.ViewModels.Security
                         }
                     }
 
-                    // Groups allKeys, not the de-duplicated dictionary, so a name registered twice
-                    // appears twice; only the last instance got the stored level.
-                    var keyGroups = from key in allKeys
+                    // Groups the de-duplicated dictionary, so each name appears once with its
+                    // stored level.
+                    var keyGroups = from key in keys.Values
                                     group key by key.SecurityGroup into g
                                     select new SecuritySection()
                                     {
