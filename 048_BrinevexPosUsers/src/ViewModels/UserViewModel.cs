@@ -286,9 +286,9 @@ namespace Brinevex.Pos.Users.ViewModels
                     {
                         User duplicateUser = Singleton<UserFacade>.Instance.GetUserByEmail(User.Email);
 
-                        // The duplicate check applies only to existing users; a new user with a
-                        // taken email passes this check.
-                        if (duplicateUser != null && IsNewUser == false && !duplicateUser.Id.Equals(User.Id))
+                        // The duplicate check applies to new and existing users; only the edited
+                        // user itself may already hold the email.
+                        if (duplicateUser != null && !duplicateUser.Id.Equals(User.Id))
                         {
                             ShowNotification(TranslationService.GetTranslation("Users.User.Error.DuplicateEmail"), NotificationMessageType.Error);
                             return null;
