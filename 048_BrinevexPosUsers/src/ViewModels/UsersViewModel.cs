@@ -96,6 +96,7 @@ namespace Brinevex.Pos.Users.ViewModels
                     Singleton<UserFacade>.Instance.Delete(user);
 
                     this.Items.Remove(user);
+                    _users = _users.Where(x => !x.Equals(user)).ToList();
                 }
                 catch (DataViolationException)
                 {
@@ -212,6 +213,7 @@ namespace Brinevex.Pos.Users.ViewModels
             if (idx < 0)
                 return;
 
+            _users = _users.Select(x => x.Equals(SelectedItem) ? user : x).ToList();
             Items[idx] = user;
 
             // Selection is reset to the new instance, because the old reference is no longer in
