@@ -59,6 +59,8 @@ namespace Brinevex.Storage.Local.Data
 
                     using (var transaction = connection.BeginTransaction())
                     {
+                        var resetInsertedIds = new List<System.Action>();
+
                         try
                         {
                             foreach (var plan in request.FloorPlans)
@@ -74,9 +76,10 @@ namespace Brinevex.Storage.Local.Data
                                         new SQLiteQueryParameter("Color", plan.Color) }, connection, out lastInsertRowId);
 
                                     // The id is written back onto the request object, so the
-                                    // caller sees the new keys after a successful save, and they
-                                    // stay set even if a later step rolls back.
+                                    // caller sees the new keys after a successful save; they are
+                                    // cleared again if a later step rolls back.
                                     plan.Id = lastInsertRowId;
+                                    resetInsertedIds.Add(() => plan.Id = null);
                                 }
                                 else
                                 {
@@ -114,6 +117,7 @@ namespace Brinevex.Storage.Local.Data
                                         c.Execute(INSERT_PLAN_TABLE, parameters, connection, out lastInsertRowId);
 
                                         item.Id = lastInsertRowId;
+                                        resetInsertedIds.Add(() => item.Id = null);
                                     }
                                     else
                                     {
@@ -155,6 +159,11 @@ namespace Brinevex.Storage.Local.Data
                             catch (System.Exception error)
                             {
                                 logger.Error("Error occured while trying to rollback transaction", error);
+                            }
+
+                            foreach (var reset in resetInsertedIds)
+                            {
+                                reset();
                             }
 
                             // Rethrowing keeps the original stack trace for the caller.
