@@ -128,6 +128,7 @@ namespace Brinevex.Storage.Local.Data
         private static readonly string ORDER_EXISTS_BY_USER_ID = "SELECT EXISTS(SELECT 1 FROM PosOrder WHERE UserID=:UserId)";
 
         private static readonly string UPDATE_ORDER_TOTAL = "UPDATE PosOrder SET Total = :Total WHERE Id = :Id";
+        private static readonly string ADD_TO_ORDER_TOTAL = "UPDATE PosOrder SET Total = Total + :Total WHERE Id = :Id";
         private static readonly string UPDATE_ORDER_DISCOUNT = "UPDATE PosOrder SET DiscountType = :DiscountType, Discount=:Discount WHERE Id = :Id";
 
         private static readonly string DELETE_ORDER_ITEM_BY_ID = "DELETE FROM PosOrderItem WHERE Id=:Id";
@@ -196,6 +197,9 @@ namespace Brinevex.Storage.Local.Data
 
                     using (var transaction = (SQLiteTransaction)connection.BeginTransaction())
                     {
+                        var isNewOrder = order.Id == null;
+                        var insertedItems = new List<OrderItem>();
+
                         try
                         {
                             long id = 0;
@@ -228,6 +232,7 @@ namespace Brinevex.Storage.Local.Data
                                     // Written back so the item is treated as existing on the next
                                     // save.
                                     item.Id = id;
+                                    insertedItems.Add(item);
                                 }
                                 else if (item.HasChanges)
                                 {
@@ -258,8 +263,18 @@ namespace Brinevex.Storage.Local.Data
                                 logger.Error("Error occured while trying to rollback transaction", ex2);
                             }
 
-                            // Rethrown so the caller sees the save failed; the in-memory ids set
-                            // before the failure are not reset.
+                            // Rethrown so the caller sees the save failed; the ids assigned by
+                            // this save are cleared, so a retry inserts those rows again.
+                            if (isNewOrder)
+                            {
+                                order.Id = null;
+                            }
+
+                            foreach (var item in insertedItems)
+                            {
+                                item.Id = null;
+                            }
+
                             throw;
                         }
                     }
@@ -393,6 +408,11 @@ namespace Brinevex.Storage.Local.Data
                                 else
                                 {
                                     target.Id = targetId;
+
+                                    connector.Execute(ADD_TO_ORDER_TOTAL, new SQLiteQueryParameter[]{
+                                        new SQLiteQueryParameter("Id", target.Id),
+                                        new SQLiteQueryParameter("Total", target.Total)
+                                        }, connection);
                                 }
 
                                 foreach (var item in target)
