@@ -19,11 +19,11 @@ namespace Brinevex.Storage.Local.Data
 		static readonly string SELECT_LAST_Z_REPORT_NUMBER = $"SELECT IFNULL(MAX({nameof(ZReport.Number)}), 0) FROM {nameof(ZReport)}";
 		static readonly string INSERT = $"INSERT INTO {nameof(ZReport)} ({nameof(ZReport.Number)}, {nameof(ZReport.FromDocumentId)}, {nameof(ZReport.ToDocumentId)}, {nameof(ZReport.DateCreated)}) VALUES (:{nameof(ZReport.Number)}, :{nameof(ZReport.FromDocumentId)}, :{nameof(ZReport.ToDocumentId)}, :{nameof(ZReport.DateCreated)})";
 		/// <summary>
-		/// Gives 0 when no documents are open. The subquery is MAX over IFNULL, so with no reports
-		/// it returns null, the comparison matches nothing, and both results fall back to 0.
+		/// Gives 0 when no documents are open. The subquery is IFNULL over MAX, so with no reports
+		/// it returns 0 and every document counts as open.
 		/// </summary>
-		static readonly string SELECT_FIRST_OPEN_DOCUMENT_ID = $"SELECT IFNULL(MIN({nameof(ZReport.Id)}),0) FROM {nameof(Document)} WHERE Id > (SELECT MAX(IFNULL({nameof(ZReport.ToDocumentId)},0)) FROM {nameof(ZReport)})";
-		static readonly string SELECT_LAST_OPEN_DOCUMENT_ID = $"SELECT IFNULL(MAX({nameof(ZReport.Id)}),0) FROM {nameof(Document)} WHERE Id > (SELECT MAX(IFNULL({nameof(ZReport.ToDocumentId)},0)) FROM {nameof(ZReport)})";
+		static readonly string SELECT_FIRST_OPEN_DOCUMENT_ID = $"SELECT IFNULL(MIN({nameof(ZReport.Id)}),0) FROM {nameof(Document)} WHERE Id > (SELECT IFNULL(MAX({nameof(ZReport.ToDocumentId)}),0) FROM {nameof(ZReport)})";
+		static readonly string SELECT_LAST_OPEN_DOCUMENT_ID = $"SELECT IFNULL(MAX({nameof(ZReport.Id)}),0) FROM {nameof(Document)} WHERE Id > (SELECT IFNULL(MAX({nameof(ZReport.ToDocumentId)}),0) FROM {nameof(ZReport)})";
 		/// <summary>
 		/// Reports with number 0 or lower are left out. The date bounds are inclusive at both ends.
 		/// </summary>
