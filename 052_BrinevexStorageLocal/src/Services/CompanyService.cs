@@ -50,7 +50,7 @@ namespace Brinevex.Storage.Local.Services
                 exists = countryRepository.Exists(company.Country.Id);
             }
 
-            if (!exists)
+            if (!exists && company.Country != null)
             {
                 // Looked up only when the country id is missing or unknown, matching by code so a
                 // second row with the same code is not inserted.
