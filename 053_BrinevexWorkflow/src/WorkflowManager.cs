@@ -36,6 +36,10 @@ namespace Brinevex.Workflow
         /// Pooled contexts per upper-cased name, filled by background threads.
         /// </summary>
         static Dictionary<string, List<WorkflowContext>> dictWorkflowContexts = new Dictionary<string, List<WorkflowContext>>();
+        /// <summary>
+        /// Guards dictWorkflowContexts and the pooled lists.
+        /// </summary>
+        static readonly object poolLock = new object();
 
         /// <summary>
         /// Loads workflows from the "Workflows" directory in the application base directory.
@@ -117,24 +121,27 @@ namespace Brinevex.Workflow
 
             logger.Debug(string.Format("Creating workflow {0}", workflowName));
 
-            // Lookup only upper-cases, so a name containing whitespace is not found even if Add
-            // stripped it.
-            if (!workflowDocumentsDictionary.ContainsKey(workflowName.ToUpper()))
+            // Lookup normalises the name the same way Add does.
+            string key = Regex.Replace(workflowName, @"\s", "").ToUpper();
+            if (!workflowDocumentsDictionary.ContainsKey(key))
             {
                 throw new WorkflowNotFoundException(workflowName);
             }
 
-            workflowName = workflowName.ToUpper();
+            workflowName = key;
 
-            WorkflowContext context;
+            WorkflowContext context = null;
 
             // Reuses the first pooled context instead of building a new one.
-            if (dictWorkflowContexts.ContainsKey(workflowName) && dictWorkflowContexts[workflowName].Count > 0)
+            lock (poolLock)
             {
-                context = dictWorkflowContexts[workflowName][0];
-                dictWorkflowContexts[workflowName].RemoveAt(0);
+                if (dictWorkflowContexts.ContainsKey(workflowName) && dictWorkflowContexts[workflowName].Count > 0)
+                {
+                    context = dictWorkflowContexts[workflowName][0];
+                    dictWorkflowContexts[workflowName].RemoveAt(0);
+                }
             }
-            else
+            if (context == null)
             {
                 context = CreateWorkflowFromXmlDocument(workflowDocumentsDictionary[workflowName]);
             }
@@ -151,13 +158,16 @@ namespace Brinevex.Workflow
 
         public static bool Exists(string workflowName)
         {
-            return workflowDocumentsDictionary.ContainsKey(workflowName.ToUpper());
+            return workflowDocumentsDictionary.ContainsKey(Regex.Replace(workflowName, @"\s", "").ToUpper());
         }
 
         private static void CheckWorkflowPool(string workflowName)
         {
             // Refills once five or fewer remain; each call may start another thread.
-            if (!dictWorkflowContexts.ContainsKey(workflowName) || dictWorkflowContexts[workflowName].Count <= 5)
+            bool refill;
+            lock (poolLock)
+                refill = !dictWorkflowContexts.ContainsKey(workflowName) || dictWorkflowContexts[workflowName].Count <= 5;
+            if (refill)
                 new Thread(new ParameterizedThreadStart(CreateWorflowPool)).Start(workflowName);
         }
 
@@ -166,39 +176,39 @@ namespace Brinevex.Workflow
             if (string.IsNullOrEmpty((string)workflowName))
                 throw new ArgumentNullException(nameof(workflowName));
 
-            if (!dictWorkflowContexts.ContainsKey((string)workflowName))
+            try
             {
-                try
+                // Errors while filling the pool are logged.
+                lock (poolLock)
                 {
-                    // Adding the key here can throw if another thread already added it; the error
-                    // is logged.
-                    dictWorkflowContexts.Add((string)workflowName, new List<WorkflowContext>());
-                    CreatePool((string)workflowName);
+                    if (!dictWorkflowContexts.ContainsKey((string)workflowName))
+                        dictWorkflowContexts.Add((string)workflowName, new List<WorkflowContext>());
                 }
-                catch (Exception ex)
-                {
-                    logger.Error(string.Format("Error checking workflow pool for workflow {0}", workflowName), ex);
-                }
-            }
-            else
                 CreatePool((string)workflowName);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(string.Format("Error checking workflow pool for workflow {0}", workflowName), ex);
+            }
         }
 
         private static void CreatePool(string workflowName)
         {
-            int count = dictWorkflowContexts[workflowName].Count;
+            int count;
+            lock (poolLock)
+                count = dictWorkflowContexts.ContainsKey(workflowName) ? dictWorkflowContexts[workflowName].Count : 0;
 
-            // Tops the pool up to ten contexts, counting from the size read at the start.
+            // Tops the pool up to ten contexts; contexts are built outside the lock.
             while (count < 10)
             {
-                if (dictWorkflowContexts.ContainsKey(workflowName))
+                WorkflowContext created = CreateWorkflowFromXmlDocument(workflowDocumentsDictionary[workflowName]);
+                lock (poolLock)
                 {
-                    dictWorkflowContexts[workflowName].Add(CreateWorkflowFromXmlDocument(workflowDocumentsDictionary[workflowName]));
-                }
-                else
-                {
-                    dictWorkflowContexts.Add(workflowName, new List<WorkflowContext>());
-                    dictWorkflowContexts[workflowName].Add(CreateWorkflowFromXmlDocument(workflowDocumentsDictionary[workflowName]));
+                    if (!dictWorkflowContexts.ContainsKey(workflowName))
+                        dictWorkflowContexts.Add(workflowName, new List<WorkflowContext>());
+                    if (dictWorkflowContexts[workflowName].Count >= 10)
+                        break;
+                    dictWorkflowContexts[workflowName].Add(created);
                 }
                 count++;
             }
@@ -250,8 +260,10 @@ namespace Brinevex.Workflow
 
                 foreach (var t in tasks.ChildNodes)
                 {
-                    // Non-element children such as comments give null here.
+                    // Non-element children such as comments give null here and are skipped.
                     elem = t as XmlElement;
+                    if (elem == null)
+                        continue;
 
                     Task task = null;
 
@@ -313,7 +325,7 @@ namespace Brinevex.Workflow
                     XmlNode transitions = elem.SelectSingleNode("Transitions");
                     if (transitions != null)
                     {
-                        foreach (XmlElement e in transitions.ChildNodes)
+                        foreach (XmlElement e in transitions.SelectNodes("*"))
                         {
                             Transition transition = new Transition();
 
@@ -331,7 +343,7 @@ namespace Brinevex.Workflow
                     XmlNode variables = elem.SelectSingleNode("Variables");
                     if (variables != null)
                     {
-                        foreach (XmlElement e1 in variables.ChildNodes)
+                        foreach (XmlElement e1 in variables.SelectNodes("*"))
                         {
                             task.Variables.Add(new WorkflowVariable(e1.GetAttribute("name"), e1.InnerText));
                         }
@@ -345,7 +357,7 @@ namespace Brinevex.Workflow
             if (generalvariables != null)
             {
                 // Workflow-level variables are added after all tasks.
-                foreach (XmlElement elem in generalvariables)
+                foreach (XmlElement elem in generalvariables.SelectNodes("*"))
                 {
                     context.Variables.Add(new WorkflowVariable(elem.GetAttribute("name"), elem.InnerText));
                 }
