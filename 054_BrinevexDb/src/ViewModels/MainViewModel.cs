@@ -563,6 +563,17 @@ namespace Brinevex.Db.ViewModels
                     RestoreDatabaseName = Databases.FirstOrDefault();
                 }
             }
+            else
+            {
+                Databases = new List<string>();
+                RestoreDatabaseName = null;
+
+                IsBusy = false;
+
+                Message = "Error!";
+                RestoreErrorMessage = error.Message;
+                return;
+            }
 
             IsBusy = false;
 
