@@ -30,7 +30,7 @@ namespace Brinevex.Pos.Common
 
 					// Continues only when the user answers Yes to an ignorable error; a closed
 					// dialog or a non-ignorable error blocks.
-					if (dialogResult == false || !result.CanIgnore)
+					if (dialogResult != true || !result.CanIgnore)
 					{
 						return false;
 					}
