@@ -49,7 +49,7 @@ namespace Brinevex.Pos.Common.Tasks
                        (isQuantitySplit || !ApplicationData.Instance.RowPerItem) &&
                        x.Product.Id.Equals(item.Product.Id) &&
                        x.Price.Equals(item.Price) &&
-                       (x.Bundle == null || x.Bundle.Equals(item.Bundle)) &&
+                       object.Equals(x.Bundle, item.Bundle) &&
                        x.Discount.Equals(item.Discount) &&
                        x.Comment == item.Comment &&
                        x.VoidReason == item.VoidReason &&
