@@ -64,9 +64,9 @@ namespace Brinevex.Pos.Common.Tasks.Bootstrap
                     logger.Debug(output);
                 }
 
-                // A positive exit code only raises a critical notification; startup still
+                // A non-zero exit code only raises a critical notification; startup still
                 // continues.
-                if (exitCode > 0)
+                if (exitCode != 0)
                 {
                     logger.Error($"Migrations failed. Exit code {exitCode}.\nExecution log: {output}");
 
