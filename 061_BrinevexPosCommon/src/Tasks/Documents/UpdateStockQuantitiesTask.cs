@@ -56,7 +56,7 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                                 else
                                 {
                                     // Calculate based on item delivered quantity
-                                    newQuantity = item.Quantity - (existing.UOMQuantity * (Document.DocumentType.StockDirection == StockDirection.Out ? -1 : 1));
+                                    newQuantity = (item.UOMQuantity - existing.UOMQuantity) * (Document.DocumentType.StockDirection == StockDirection.Out ? -1 : 1);
                                 }
                             }
 
@@ -87,6 +87,11 @@ namespace Brinevex.Pos.Common.Tasks.Documents
                     {
                         // Calculate quantity to revert to stock
                         newQuantity = existingItem.UOMQuantity * (Document.DocumentType.StockDirection == StockDirection.Out ? 1 : -1);
+
+                        if (Document.IsInventoryCount)
+                        {
+                            newQuantity += existingItem.ExpectedQuantity;
+                        }
 
                         stockService.UpdateStockQuantity(existingItem.Product, Document.Warehouse, newQuantity);
                     }
