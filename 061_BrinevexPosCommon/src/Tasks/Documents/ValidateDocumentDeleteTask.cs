@@ -26,13 +26,14 @@ namespace Brinevex.Pos.Common.Tasks.Documents
             }
         }
         /// <summary>
-        /// The index is never reset in Execute, so running the same instance a second time starts
-        /// after the validators already run.
+        /// The index of the next validator to run; Execute resets it so each run starts
+        /// from the first validator.
         /// </summary>
         private int index;
 
         public override void Execute()
         {
+            index = 0;
             if (Handlers.Any())
             {
                 RunNextValidator();
