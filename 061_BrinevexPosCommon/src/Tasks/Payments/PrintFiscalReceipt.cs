@@ -168,7 +168,7 @@ namespace Brinevex.Pos.Common.Tasks.Payments
                         if(shouldRemoveZeroPriceItems)
                         {
                             // Remove zero price items if any.
-                            if (Order.Any(x => x.Price == 0))
+                            if (copy.Any(x => x.Price == 0))
                             {
                                 RemoveZeroPriceItems(copy);
                             }
