@@ -20,6 +20,7 @@ namespace Brinevex.Pos.Common.Tasks
                 // start timer
                 var timer = new Timer(duration);
 
+                timer.AutoReset = false;
                 timer.Elapsed += OnTimerElapsed;
                 timer.Start();
             }
@@ -32,6 +33,7 @@ namespace Brinevex.Pos.Common.Tasks
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
             ((Timer)sender).Elapsed -= OnTimerElapsed;
+            ((Timer)sender).Dispose();
 
             ChooseTransition();
         }
