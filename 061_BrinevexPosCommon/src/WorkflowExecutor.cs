@@ -55,13 +55,16 @@ namespace Brinevex.Pos.Common
 
         public void ExecuteTask(Task task)
         {
-            task.Execute();
-
-            // Execute runs before CurrentTask is set, so an OnTaskExecuting assignment made during
-            // it is overwritten with this task.
+            // CurrentTask is set before Execute, so OnTaskExecuting and OnTaskExecuted assignments
+            // made during it are kept.
             this.CurrentTask = task;
 
-            this.Current.CurrentTask = task;
+            if (this.Current != null)
+            {
+                this.Current.CurrentTask = task;
+            }
+
+            task.Execute();
         }
 
         public void ExecuteCurrentTask(bool setRefreshFlag = false)
