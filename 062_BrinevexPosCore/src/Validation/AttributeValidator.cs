@@ -67,8 +67,9 @@ namespace Brinevex.Pos.Core.Validation
             if (propName.Contains("."))
             {
                 var temp = propName.Split(new char[] { '.' }, 2);
-                // A null intermediate value throws ArgumentException in the inner call.
-                return GetPropertyValue(GetPropertyValue(src, temp[0]), temp[1]);
+                // A null intermediate value gives null, which counts as passing.
+                var parent = GetPropertyValue(src, temp[0]);
+                return parent == null ? null : GetPropertyValue(parent, temp[1]);
             }
             else
             {
@@ -140,13 +141,13 @@ namespace Brinevex.Pos.Core.Validation
                     {
                         var itemName = string.IsNullOrEmpty(item.Value.LanguageKey) ? item.Key : TranslationService.GetTranslation(item.Value.LanguageKey);
 
+                        result = new ValidationResult(true);
                         result.IsValid = false;
                         result.Data = obj;
                         result.Error = error;
                         result.Message = string.Format(TranslationService.GetTranslation("Validations.MaxLength.Error.Message"), itemName, item.Value.Length);
 
-                        // The same result instance is mutated and yielded again, so keeping
-                        // earlier yields shows the latest values.
+                        // Each violation is yielded as its own result instance.
                         yield return result;
                     }
                 }
