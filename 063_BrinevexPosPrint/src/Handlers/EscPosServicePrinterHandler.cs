@@ -186,6 +186,8 @@ namespace Brinevex.Pos.Print.Handlers
             for (int i = 0; i < printer.Settings.NumberOfCopies; i++)
             {
                 printer.BeginJob();
+                try
+                {
 
                 var builder = new StringBuilder();
 
@@ -229,8 +231,11 @@ namespace Brinevex.Pos.Print.Handlers
                 }
 
                 PrintTextWithFooter(printer, builder);
-
-                printer.EndJob();
+                }
+                finally
+                {
+                    printer.EndJob();
+                }
             }
         }
 
