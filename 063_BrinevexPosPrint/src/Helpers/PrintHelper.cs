@@ -54,7 +54,7 @@ namespace Brinevex.Pos.Print.Helpers
                         case "CapabilityDescriptions":
                             // These properties come back as string arrays and are joined with
                             // commas inside one printer's entry.
-                            result[pd.Name] = String.Concat(result[pd.Name], "\t", string.Join(",", (string[])pd.Value));
+                            result[pd.Name] = String.Concat(result[pd.Name], "\t", string.Join(",", (string[])pd.Value ?? new string[0]));
                             break;
                         case "Capabilities":
                         case "PaperSizesSupported":
@@ -158,7 +158,7 @@ namespace Brinevex.Pos.Print.Helpers
             {
                 var pageSizes = printer.Properties["PrinterPaperNames"];
 
-                if(pageSizes != null)
+                if(pageSizes != null && pageSizes.Value != null)
                 {
                     return ((string[])pageSizes.Value).Any(x => x.Equals("A4", StringComparison.InvariantCultureIgnoreCase));
                 }
