@@ -24,8 +24,8 @@ namespace Brinevex.Pos.Common.Tasks
         private static readonly ILogger logger = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         
         /// <summary>
-        /// The index is not reset in Execute, so each run assumes a new task instance that starts
-        /// at 0.
+        /// The index of the next validator to run; Execute resets it so each run starts from the
+        /// first validator.
         /// </summary>
         private int index;
 
@@ -67,6 +67,7 @@ namespace Brinevex.Pos.Common.Tasks
 
 		public override void Execute()
 		{
+			index = 0;
 			if (Handlers.Any())
 			{
                 // A repeated round ends the workflow at once if any validator does not allow

@@ -28,6 +28,8 @@ namespace Brinevex.Pos.Print.Tasks
             // the built-in kitchen ticket is not printed.
             if (handlers.Any(x => x.IsEnabled))
             {
+                // Each run starts from the first handler.
+                index = 0;
                 RunNextHandler();
             }
             else
@@ -49,8 +51,6 @@ namespace Brinevex.Pos.Print.Tasks
 
         private void RunNextHandler()
         {
-            // index is per instance and never reset, so Execute on the same instance runs only
-            // once.
             var handler = handlers[index];
 
             index++;
