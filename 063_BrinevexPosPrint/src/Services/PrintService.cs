@@ -434,9 +434,12 @@ namespace Brinevex.Pos.Print.Services
             builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Date"), GetBusinessDateString()));
             builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.ReceiptNumber"), nextNumber));
             builder.AppendLine(printer.Separator('-'));
-            builder.AppendLine((string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Customer"), document.Customer.Name)).Wrap(printer.Settings.PaperWidth));
-            builder.AppendLine((string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Address"), document.Customer.GetAddressFromPattern(template))).Wrap(printer.Settings.PaperWidth));
-            builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.VatNumber"), document.Customer.TaxNumber));
+            if (document.Customer != null)
+            {
+                builder.AppendLine((string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Customer"), document.Customer.Name)).Wrap(printer.Settings.PaperWidth));
+                builder.AppendLine((string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.Address"), document.Customer.GetAddressFromPattern(template))).Wrap(printer.Settings.PaperWidth));
+                builder.AppendLine(string.Format("{0}: {1}", TranslationService.GetTranslation("Invoices.Documents.Print.CashReceipt.VatNumber"), document.Customer.TaxNumber));
+            }
             builder.AppendLine();
             builder.AppendLine(printer.Separator('-'));
 
