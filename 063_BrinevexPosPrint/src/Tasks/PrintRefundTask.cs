@@ -11,8 +11,9 @@ namespace Brinevex.Pos.Print.Tasks
         {
             var document = Context.GetVariable<Core.Models.Document>("Document");
 
-            // Prints only if at least one item has positive quantity; Document must not be null.
-            if (document.Items.Any(x => x.Quantity > 0))
+            // Prints only if at least one item has a quantity other than zero, returned lines
+            // included; Document must not be null.
+            if (document.Items.Any(x => x.Quantity != 0))
             {
                 PrintService.PrintRefund(document);
             }
