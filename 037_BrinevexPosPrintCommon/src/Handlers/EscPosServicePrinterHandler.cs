@@ -108,6 +108,8 @@ namespace Brinevex.Pos.Print.Common.Handlers
             for (int i = 0; i < printer.Settings.NumberOfCopies; i++)
             {
                 printer.BeginJob();
+                try
+                {
 
                 var kitchenTicket = new StringBuilder();
 
@@ -157,8 +159,11 @@ namespace Brinevex.Pos.Print.Common.Handlers
                 }
 
                 PrintTextWithFooter(printer, kitchenTicket);
-
-                printer.EndJob();
+                }
+                finally
+                {
+                    printer.EndJob();
+                }
             }
         }
 
