@@ -167,7 +167,7 @@ namespace Brinevex.Pos.Mrp
         {
             // Comparison is case-insensitive; both full and A5 invoices share the invoice layout
             // changes.
-            switch (templateName.ToUpper())
+            switch (templateName.ToUpperInvariant())
             {
                 case RECEIPT_FILE_NAME:
                     return TemplateType.Receipt;
