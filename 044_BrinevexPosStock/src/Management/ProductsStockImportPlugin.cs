@@ -28,9 +28,11 @@ namespace Brinevex.Pos.Stock.Management
             {
                 if (_quantities == null)
                 {
+                    // No stock service is registered in an edition without stock control;
+                    // every product then exports as 0.
                     _quantities = BrinevexContainer.Resolve<IStockService>()
-                        .GetStockItems(new StockFilter())
-                        .ToDictionary(x => x.Product.Id, x => x.Quantity);
+                        ?.GetStockItems(new StockFilter())
+                        .ToDictionary(x => x.Product.Id, x => x.Quantity) ?? new Dictionary<object, decimal>();
                 }
 
                 return _quantities;
