@@ -114,16 +114,20 @@ namespace Brinevex.Data.SQLite
         internal void Execute(IEnumerable<PreparedCommand> commands)
         {
             var open = Open();
+            var inserted = new List<Action>();
 
             using (var transaction = open.BeginTransaction())
             {
                 foreach (var command in commands)
                 {
-                    Execute(command.Sql, command.Parameters, open);
+                    Execute(command.Sql, command.Parameters, open, out long id);
+                    inserted.Add(() => command.Inserted?.Invoke(id));
                 }
 
                 transaction.Commit();
             }
+
+            inserted.ForEach(x => x());
         }
 
         internal TResult Query<TResult>(string sql, IEnumerable<SQLiteQueryParameter> parameters, Func<SQLiteDataReader, TResult> read)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Brinevex.Data.SQLite
@@ -16,5 +17,10 @@ namespace Brinevex.Data.SQLite
         public string Sql { get; }
 
         public IEnumerable<SQLiteQueryParameter> Parameters { get; }
+
+        /// <summary>
+        /// Given the row id of the row that the statement inserted, once its batch is committed.
+        /// </summary>
+        public Action<long> Inserted { get; set; }
     }
 }

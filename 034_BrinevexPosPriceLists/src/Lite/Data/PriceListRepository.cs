@@ -205,7 +205,7 @@ namespace Brinevex.Pos.PriceLists.Lite.Data
                 // per item.
                 priceList.Items.ForEach(x =>
                 {
-                    cmds.Add(new PreparedCommand(INSERT_ITEM, GetItemArgs(priceList.Id, x)));
+                    cmds.Add(new PreparedCommand(INSERT_ITEM, GetItemArgs(priceList.Id, x)) { Inserted = id => x.Id = id });
                 });
 
                 Execute(cmds);
@@ -241,7 +241,7 @@ namespace Brinevex.Pos.PriceLists.Lite.Data
                 {
                     if (item.Id == null)
                     {
-                        cmds.Add(new PreparedCommand(INSERT_ITEM, GetItemArgs(priceList.Id, item)));
+                        cmds.Add(new PreparedCommand(INSERT_ITEM, GetItemArgs(priceList.Id, item)) { Inserted = id => item.Id = id });
                     }
                     else
                     {
