@@ -77,18 +77,33 @@ namespace Brinevex.Tests.EInvoice
                     File.WriteAllText(template, "<Report><ReportPage /></Report>");
                     using (var report = Report.FromFile(template))
                     {
+                        var page = (FastReport.ReportPage)report.Pages[0];
+                        (page.PaperWidth, page.LeftMargin, page.RightMargin) = (50, 5, 5);
                         var parameters = new Dictionary<string, object>();
                         EventAggregator.Instance.GetEvent<ReportLoadedEvent>().Publish(new LoadedReportPayload(template, report));
                         EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = sale, Parameters = parameters, Report = report });
 
                         var barcode = (FastReport.Barcode.BarcodeObject)report.FindObject("E_INVOICE_QR_CODE");
                         Assert.True(barcode.Visible);
+                        // With no printer, the receipt's code spans the page's paper less both
+                        // margins and 2 mm: 50 - 5 - 5 - 2 = 38 mm.
+                        Assert.Equal(38 * FastReport.Utils.Units.Millimeters, barcode.Width, 2);
                         var value = (string)parameters["E_INVOICE_QR_CODE_GENERATED_VALUE"];
                         var fields = Decode(value);
                         Assert.Equal(new[] { "متجر الزاوية", "310122393500003", sale.DateCreated.ToString("yyyy-MM-ddTHH:mm:ss"), "23" }, new[] { fields[1], fields[2], fields[3], fields[4] });
                         // The tax as the document's unrounded tax summary gives it.
                         Assert.Equal(3, double.Parse(fields[5], CultureInfo.InvariantCulture), 6);
                         Assert.Equal(5, fields.Count);
+
+                        // Under Saudi Arabic, whose calendar is Umm al-Qura and decimal separator
+                        // "٫", the code still carries the Gregorian time and invariant amounts.
+                        CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+                        parameters = new Dictionary<string, object>();
+                        var document = new Document { DateCreated = new DateTime(2026, 5, 4, 13, 2, 3), Total = 11.5m };
+                        EventAggregator.Instance.GetEvent<BeforePrintEvent>().Publish(new BeforePrintPayload { Document = document, Parameters = parameters, Report = report });
+                        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                        fields = Decode((string)parameters["E_INVOICE_QR_CODE_GENERATED_VALUE"]);
+                        Assert.Equal(new[] { "2026-05-04T13:02:03", "11.5" }, new[] { fields[3], fields[4] });
                     }
                 });
             }

@@ -4,9 +4,11 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
+using Brinevex.Modularity.Infrastructure;
 using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Email;
+using Brinevex.Pos.Facade.Services;
 using Brinevex.Tests.Storage;
 using netDumbster.smtp;
 using Xunit;
@@ -80,6 +82,28 @@ namespace Brinevex.Tests.Email
                 Assert.Equal(new[] { "owner@shop.test" }, mail.ToAddresses.Select(x => x.ToString()));
                 Assert.Equal(new[] { "accountant@shop.test" }, mail.CcAddresses.Select(x => x.ToString()));
                 Assert.Equal("Total " + 25m.ToString("c2") + Environment.NewLine + "Cash: " + 25m.ToString("c2"), mail.MessageParts[0].BodyData.Trim());
+            }
+        }
+
+        /// <summary>
+        /// With the X report option on and no fiscal printer that saves reports, the report goes
+        /// out without the X report file.
+        /// </summary>
+        [Fact]
+        public void XReportOptionWithoutAPrinterThatSavesReportsStillSendsTheReport()
+        {
+            using (var till = new Till())
+            {
+                BrinevexContainer.Register<IFiscalPrinterService>(null);
+                Configuration<Reporting>.Instance.IsXReportEnabled = true;
+
+                Call("SendDailyEmail");
+                for (int wait = 0; wait < 100 && smtp.ReceivedEmailCount == 0; wait++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.EndsWith(": 0 sales", smtp.ReceivedEmail.Single().Subject);
             }
         }
 

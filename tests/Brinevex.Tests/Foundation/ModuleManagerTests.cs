@@ -8,6 +8,13 @@ using Xunit;
 
 namespace Brinevex.Tests.Foundation
 {
+    [Module(Name = "Test.Third")]
+    [ModuleDependency("test.second")]
+    public class ThirdTestModule : IModule
+    {
+        public void Initialize() => ModuleManagerTests.Initialized.Add("Test.Third");
+    }
+
     [Module(Name = "Test.Second")]
     [ModuleDependency("Test.First")]
     public class SecondTestModule : IModule
@@ -49,7 +56,8 @@ namespace Brinevex.Tests.Foundation
                 manager.ModuleRemoved += (sender, e) => removed.Add(e.CatalogItem.Name);
                 manager.Initialize();
 
-                Assert.Equal(new[] { "Test.First", "Test.Second" }, Initialized);
+                // Test.Third names its dependency in other letter case, and still comes after it.
+                Assert.Equal(new[] { "Test.First", "Test.Second", "Test.Third" }, Initialized);
                 Assert.Equal(new[] { "Test.Orphan" }, removed);
                 Assert.DoesNotContain(manager.Catalog.Items, x => x.Name == "Test.Orphan");
             }

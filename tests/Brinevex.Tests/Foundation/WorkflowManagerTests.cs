@@ -64,6 +64,24 @@ namespace Brinevex.Tests.Foundation
         }
 
         [Fact]
+        public void WorkflowWithCommentsIsFoundByItsFileNameWithTheSpace()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Noted Flow.wf"),
+                "<Workflow><Name>Noted Flow</Name><Tasks><!-- start -->" +
+                $"<StartTask id=\"{Start}\" name=\"Start\"><Transitions><!-- on -->{To("DefaultTransition", Set)}</Transitions></StartTask>" +
+                External(Set, "SetGreetingTask", $"<Transitions>{To("DefaultTransition", End)}</Transitions>", "<Variables><!-- text --><Variable name=\"Text\">Hello</Variable></Variables>") +
+                $"<EndTask id=\"{End}\" name=\"End\" /></Tasks><Variables><!-- none --></Variables></Workflow>");
+            WorkflowManager.Load(dir);
+
+            var context = WorkflowManager.GetInstance("Noted Flow");
+            context.Run();
+
+            Assert.Equal("Hello", context.GetVariable("Greeting"));
+        }
+
+        [Fact]
         public void ErrorTransitionReachesTheAbortTaskAndCancels()
         {
             var context = Load(true);

@@ -20,7 +20,8 @@ namespace Brinevex.Tests.Lite
         /// <summary>
         /// With the moving average price on, a saved purchase sets the product's cost to the
         /// average of the stock before it at the earlier cost and the units bought: 10 at 10, then
-        /// 10 more at 15, give 12.5; the sale price keeps the markup.
+        /// 10 more at 15, give 12.5; the sale price keeps the markup. Two lines of one product in a
+        /// purchase count at the price weighted by their quantities.
         /// </summary>
         [Fact]
         public void PurchaseAtANewCostMovesTheAverageCostPrice()
@@ -44,6 +45,11 @@ namespace Brinevex.Tests.Lite
                     var product = till.Products.GetProduct(oil.Id);
                     Assert.Equal(12.5m, product.Cost);
                     Assert.Equal(12.5m, service.GetProductCostPriceBefore(DateTime.Now, oil.Id));
+
+                    // Two lines of one product cost 2 x 10 + 6 x 14 = 104 for 8, so 13 a piece.
+                    var salt = till.Product("Salt", 20m, 0m);
+                    Purchase(till, salt, 2, 10m, DateTime.Now.AddMinutes(-1), (6m, 14m));
+                    Assert.Equal(13m, till.Products.GetProduct(salt.Id).Cost);
                 }
                 finally
                 {
@@ -54,7 +60,7 @@ namespace Brinevex.Tests.Lite
             }
         }
 
-        private static void Purchase(Till till, Product product, decimal quantity, decimal cost, DateTime stockDate)
+        private static void Purchase(Till till, Product product, decimal quantity, decimal cost, DateTime stockDate, params (decimal Quantity, decimal Cost)[] moreLines)
         {
             var type = till.Documents.GetDocumentTypes().Single(x => x.Code == "PUR");
             var editor = new DocumentViewModel { Document = new Document { DocumentType = type, Date = DateTime.Today, DueDate = DateTime.Today, StockDate = stockDate, User = till.User, Warehouse = type.Warehouse, PaidStatus = PaidStatus.NotPaid } };
@@ -62,6 +68,13 @@ namespace Brinevex.Tests.Lite
             line.Quantity = quantity;
             line.Price = cost;
             editor.AddItem(line);
+            foreach (var more in moreLines)
+            {
+                var moreLine = editor.CreateItem(product);
+                moreLine.Quantity = more.Quantity;
+                moreLine.Price = more.Cost;
+                editor.AddItem(moreLine);
+            }
             Assert.True(editor.Save());
         }
     }

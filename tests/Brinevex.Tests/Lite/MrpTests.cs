@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Brinevex.Modularity;
@@ -21,7 +22,8 @@ namespace Brinevex.Tests.Lite
     {
         /// <summary>
         /// The products import with the MRP column that the MRP import plugin adds: the products
-        /// take their maximum retail prices; a row whose price is no number is reported.
+        /// take their maximum retail prices, read with a dot in any culture; a row whose price is
+        /// no number is reported.
         /// </summary>
         [Fact]
         public void ImportedFileSetsTheMaximumRetailPricesAndABadRowIsReported()
@@ -42,7 +44,17 @@ namespace Brinevex.Tests.Lite
 
                 // What the import's worker runs after the products: each plugin's own import.
                 till.Products.Import(import.Products);
-                BrinevexContainer.Resolve<ItemsLocator>().GetItems<IProductsImportPlugin>().Single().Import(import.Products.Cast<ImportedProduct>());
+                // The file's dot is the decimal point, as Export writes it, whatever the culture.
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    BrinevexContainer.Resolve<ItemsLocator>().GetItems<IProductsImportPlugin>().Single().Import(import.Products.Cast<ImportedProduct>());
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
 
                 var service = BrinevexContainer.Resolve<IMrpService>();
                 var prices = till.Products.GetProducts().ToDictionary(x => x.Name, x => service.GetMaximumRetailPrice(x.Id));

@@ -53,6 +53,13 @@ namespace Brinevex.Tests.Lite
 
                     Assert.Equal(1.5m, item.Price);
                     Assert.Equal(2m, otherItem.Price);
+
+                    // A list saved a second time keeps one row of the item that its first save
+                    // inserted.
+                    var retail = new PriceList { Name = "Retail", Items = new List<PriceListItem> { new PriceListItem { Product = tea, Price = 1.8m } } };
+                    service.Save(retail);
+                    service.Save(retail);
+                    Assert.Equal(2, till.Query("SELECT Id FROM PriceListItem").Count);
                 }
                 finally
                 {

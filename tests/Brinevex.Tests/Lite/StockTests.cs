@@ -5,6 +5,7 @@ using Brinevex.Pos.Core;
 using Brinevex.Pos.Core.Models;
 using Brinevex.Pos.Facade.Services;
 using Brinevex.Pos.Management.Documents.ViewModels;
+using Brinevex.Pos.Stock.ViewModels;
 using Brinevex.Pos.StockControl.Local.Services;
 using Brinevex.Tests.Storage;
 using Xunit;
@@ -70,6 +71,72 @@ namespace Brinevex.Tests.Lite
                     Save(new LossAndDamageDocumentViewModel(), till, "CNT", tea, 38);
 
                     Assert.Equal(38m, stock.GetStockQuantity(tea.Id, 1));
+                }
+                finally
+                {
+                    BrinevexContainer.Register<IStockService>(null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A line taken out of a saved stock count gives its product back the stock it had before
+        /// the count (the update workflow without its stock date check, a WPF step).
+        /// </summary>
+        [Fact]
+        public void LineRemovedFromASavedStockCountRestoresTheStockBeforeTheCount()
+        {
+            using (var till = new Till())
+            {
+                var stock = new StockService(till.Db.File);
+                BrinevexContainer.Register<IStockService>(stock);
+                try
+                {
+                    till.Replace("Brinevex.Pos.Document.Update", ("Documents.ValidateStockDateTask", typeof(FirstTransitionStep)));
+                    var tea = till.Product("Tea", 2m, 10m);
+                    var coffee = till.Product("Coffee", 3m, 10m);
+                    Save(new DocumentViewModel(), till, "PUR", tea, 40);
+                    Save(new DocumentViewModel(), till, "PUR", coffee, 10);
+                    var count = Save(new LossAndDamageDocumentViewModel(), till, "CNT", tea, 38);
+                    var line = count.CreateItem(coffee);
+                    line.Quantity = 9;
+                    count.AddItem(line);
+                    Assert.True(count.Save());
+                    Assert.Equal(9m, stock.GetStockQuantity(coffee.Id, 1));
+
+                    count.Document = till.Documents.GetDocument(count.Document.Id);
+                    count.RemoveItem(count.Document.Items.Single(x => x.Product.Id.Equals(coffee.Id)));
+                    Assert.True(count.Save());
+
+                    Assert.Equal(10m, stock.GetStockQuantity(coffee.Id, 1));
+                    Assert.Equal(38m, stock.GetStockQuantity(tea.Id, 1));
+                }
+                finally
+                {
+                    BrinevexContainer.Register<IStockService>(null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The stock screen's search, typed before any group's stock has been loaded, lists the
+        /// matching products.
+        /// </summary>
+        [Fact]
+        public void SearchTypedBeforeTheStockListLoadsListsTheMatches()
+        {
+            using (var till = new Till())
+            {
+                BrinevexContainer.Register<IStockService>(new StockService(till.Db.File));
+                try
+                {
+                    till.Product("Tea", 2m, 10m);
+                    till.Product("Cake", 3m, 10m);
+
+                    var screen = new StockViewModel { ProductSearchType = ProductSearchType.Name };
+                    screen.SearchText = "Tea";
+
+                    Assert.Equal(new[] { "Tea" }, screen.Items.Select(x => x.Product.Name));
                 }
                 finally
                 {

@@ -121,5 +121,35 @@ namespace Brinevex.Tests.Management
                 Assert.Equal("Dock Bar", tab.Items.Single().Name);
             }
         }
+
+        /// <summary>
+        /// A customer added on the tab and one edited there (the editor hands back the customer
+        /// reloaded, a new instance) stay as saved once a search is cleared.
+        /// </summary>
+        [Fact]
+        public void CustomersTabKeepsAnAddedAndAnEditedCustomerAfterASearchIsCleared()
+        {
+            using (var till = new Till())
+            {
+                Singleton<CustomerFacade>.Instance.Save(new Customer { Name = "Harbour Cafe" });
+                var tab = new CustomersViewModel();
+                var options = tab.SearchOptions;
+
+                var added = new Customer { Name = "Dock Bar" };
+                Singleton<CustomerFacade>.Instance.Save(added);
+                tab.AddCustomer(added);
+                tab.SelectedItem = tab.Items.Single(x => x.Name == "Harbour Cafe");
+                var edited = Singleton<CustomerFacade>.Instance.GetCustomer(tab.SelectedItem.Id);
+                edited.Name = "Harbour Bistro";
+                Singleton<CustomerFacade>.Instance.Save(edited);
+                tab.UpdateCustomer(edited);
+
+                tab.SearchText = "dock";
+                tab.SearchText = string.Empty;
+                Assert.Contains(added, tab.Items);
+                Assert.Contains(edited, tab.Items);
+                Assert.DoesNotContain(tab.Items, x => x.Name == "Harbour Cafe");
+            }
+        }
     }
 }

@@ -38,6 +38,22 @@ namespace Brinevex.Tests.Management
         }
 
         /// <summary>
+        /// The user editor refuses a new user whose email another user already has.
+        /// </summary>
+        [Fact]
+        public void NewUserWithTheEmailOfAnotherUserIsNotSaved()
+        {
+            using (var till = new Till())
+            {
+                UserFacade.Instance.Save(new User { FirstName = "Ann", Password = "4321", AccessLevel = 2, Email = "ann@shop.example" });
+
+                var editor = new UserViewModel { User = new User { FirstName = "Bob", AccessLevel = 2, Email = "ann@shop.example" }, Password = "8765", PasswordConfirmation = "8765" };
+                Assert.Null(editor.Save());
+                Assert.Single(new UserService(till.Db.File).GetUsers(), x => x.Email == "ann@shop.example");
+            }
+        }
+
+        /// <summary>
         /// The level the security screen sets on a key decides who holds it.
         /// </summary>
         [Fact]

@@ -244,6 +244,28 @@ namespace Brinevex.Tests.Modules
         }
 
         /// <summary>
+        /// A refund made up of a returned line only (its quantity negative), stored and sent
+        /// through the refund print event, is printed.
+        /// </summary>
+        [Fact]
+        public void RefundOfAReturnedLineOnlyIsPrinted()
+        {
+            using (var till = new Till())
+            using (var printer = new ReceiptPrinter(till, x => { }))
+            {
+                var cash = new PaymentType { Name = "Cash", MarkAsPaid = true };
+                till.Documents.SavePaymentType(cash);
+                var tea = till.Product("Tea", 11m, 10);
+                var order = new Order { User = till.User };
+                order.Add(new OrderItem { Product = tea, Quantity = -1, Price = tea.Price, Taxes = new TaxList(tea.Taxes) });
+                var context = till.Run(Till.Chain("ReceiptPrinter.Refund", typeof(RefundDocumentStep).FullName), ("Order", order), ("PAYMENTS", new[] { new Payment(cash, -11m) }.ToList()));
+                EventAggregator.Instance.GetEvent<PrintRefundEvent>().Publish(new PrintDocumentPayload(context.GetVariable<Document>("Document")));
+
+                Assert.Contains(printer.Sent.Split('\n'), x => x.StartsWith("Tea"));
+            }
+        }
+
+        /// <summary>
         /// The module's IMoneyRoundPlugin rounds to the receipt printer's decimal places, half to
         /// even.
         /// </summary>

@@ -84,6 +84,18 @@ namespace Brinevex.Tests.Networking
         }
 
         [Fact]
+        public void PosPrinterRowMapperKeepsTheFractionOfTheMarginsAndFontSize()
+        {
+            var reader = Rows(Row(24, (0, 1), (1, "Receipt"), (2, 48), (5, 3), (6, true), (7, false), (8, true), (10, 0), (11, 0), (12, true), (13, 0), (14, 1),
+                (15, 0), (16, 0), (17, 2.5), (18, 0.75), (19, 2.5), (20, 10.25), (21, false), (23, 87.5)));
+            reader.Read();
+
+            var settings = new PosPrinterRowMapper().Map(reader);
+
+            Assert.Equal((2.5f, 0.75f, 2.5f, 10.25f, 87.5f), (settings.LeftMargin, settings.TopMargin, settings.RightMargin, settings.BottomMargin, settings.FontSizePercent));
+        }
+
+        [Fact]
         public void PrintStationConfigurationMapperReadsTheStationAndItsPrinterSelection()
         {
             var reader = Rows(Row(6, (0, 4), (1, "Kitchen"), (2, 9), (3, "Kitchen printer"), (4, null), (5, true)));

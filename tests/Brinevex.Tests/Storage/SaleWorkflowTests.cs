@@ -104,6 +104,25 @@ namespace Brinevex.Tests.Storage
         }
 
         [Fact]
+        public void OrderWhoseSaveFailedIsStoredWithItsLinesWhenSavedAgain()
+        {
+            using (var till = new Till())
+            {
+                var order = till.NewOrder();
+                till.Add(order, till.Product("Cola", 2.4m, 20), 1);
+                var water = till.Product("Water", 1m, 10);
+                till.Add(order, water, 1);
+                till.Products.Delete(water);
+
+                Assert.ThrowsAny<Exception>(() => till.Orders.Save(order));
+                order.Remove(order.Single(x => x.Product.Name == "Water"));
+                till.Orders.Save(order);
+
+                Assert.Equal(new[] { "Cola" }, till.Orders.GetOrder(order.OrderNumber, till.User.Id).Select(x => x.Product.Name));
+            }
+        }
+
+        [Fact]
         public void TransferOfTheSecondRoundToAnotherTableMovesItsTwoLinesAndLeavesTheFirst()
         {
             using (var till = new Till())
