@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Brinevex.Pos.Mrp
 {
     [MinVersionAttribute(Constants.MIN_VERSION)]
-    public class MprReportProvider : IReportProvider
+    public class MrpReportProvider : IReportProvider
     {
         /// <summary>
         /// Contributes no reports of its own; this provider only adds a translation label.

@@ -201,8 +201,8 @@ namespace Brinevex.Storage.Local.Data
         }
 
         /// <summary>
-        /// On an empty table MAX gives NULL, which reaches Convert.ToInt32 as a database null
-        /// rather than 0.
+        /// On an empty table MAX gives NULL, which Get returns as null and Convert.ToInt32 reads
+        /// as 0.
         /// </summary>
         public int GetMaxRank()
         {
