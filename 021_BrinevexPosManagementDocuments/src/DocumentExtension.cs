@@ -74,11 +74,11 @@ namespace Brinevex.Pos.Management.Documents
                     // other errors.
                     ShowNotification(te.Message, NotificationMessageType.Error);
                 }
-                catch (ReflectionTypeLoadException rlt)
+                catch (ReflectionTypeLoadException typeLoadException)
                 {
-                    SystemHelper.LogTypeLoadException(rlt, logger);
+                    SystemHelper.LogTypeLoadException(typeLoadException, logger);
 
-                    ShowNotification(rlt.Message, NotificationMessageType.Error);
+                    ShowNotification(typeLoadException.Message, NotificationMessageType.Error);
                 }
                 catch (Exception ex)
                 {

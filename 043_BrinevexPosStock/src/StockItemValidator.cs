@@ -91,7 +91,7 @@ namespace Brinevex.Pos.Stock
                 // Users already holding the key skip the supervisor prompt.
                 if (!Singleton<UserFacade>.Instance.IsAuthorized(SECURITY_KEY))
                 {
-                    var instance2 = BrinevexContainer.GetInstance<ISecurityService>();
+                    var securityService = BrinevexContainer.GetInstance<ISecurityService>();
 
                     var payload = new AuthorizationPayload(SECURITY_KEY, false, false);
                     payload.UnauthorizedMessage = TranslationService.GetTranslation("Stock.Control.NegativeQuantity.PermissionDenied");
@@ -99,8 +99,8 @@ namespace Brinevex.Pos.Stock
 
                     // Subscribing before Authorize ensures the completion is not missed if it
                     // fires synchronously.
-                    instance2.AuthorizationCompleted += OnAuthorizationCompleted;
-                    instance2.Authorize(payload);
+                    securityService.AuthorizationCompleted += OnAuthorizationCompleted;
+                    securityService.Authorize(payload);
 
                     // The result arrives later through OnAuthorizationCompleted, so nothing is
                     // reported here.

@@ -306,11 +306,11 @@ namespace Brinevex.Workflow
 				}
 				else
 				{
-					taskTransition = Transitions.FirstOrDefault(t1 => t1.Type == TransitionType.DefaultTransition);
+					taskTransition = Transitions.FirstOrDefault(t => t.Type == TransitionType.DefaultTransition);
 
 					if (taskTransition == null)
 					{
-						taskTransition = Transitions.FirstOrDefault(t1 => t1.Type == TransitionType.SuccessTransition);
+						taskTransition = Transitions.FirstOrDefault(t => t.Type == TransitionType.SuccessTransition);
 
 						if (taskTransition == null)
 							taskTransition = Transitions[0];

@@ -234,10 +234,10 @@ namespace Brinevex.Workflow
             var useWorkflowPool = xmlDoc.SelectSingleNode("Workflow/UseWorkflowPool");
             if (useWorkflowPool != null)
             {
-                var flag = true;
-                // An unparsable value sets flag to false, not the initial true.
-                bool.TryParse(useWorkflowPool.InnerText, out flag);
-                context.UseWorkflowPool = flag;
+                bool usePool;
+                // An unparsable value sets usePool to false.
+                bool.TryParse(useWorkflowPool.InnerText, out usePool);
+                context.UseWorkflowPool = usePool;
             }
 
             var action = xmlDoc.SelectSingleNode("Workflow/Action");
@@ -343,9 +343,9 @@ namespace Brinevex.Workflow
                     XmlNode variables = elem.SelectSingleNode("Variables");
                     if (variables != null)
                     {
-                        foreach (XmlElement e1 in variables.SelectNodes("*"))
+                        foreach (XmlElement variableElement in variables.SelectNodes("*"))
                         {
-                            task.Variables.Add(new WorkflowVariable(e1.GetAttribute("name"), e1.InnerText));
+                            task.Variables.Add(new WorkflowVariable(variableElement.GetAttribute("name"), variableElement.InnerText));
                         }
                     }
 

@@ -15,7 +15,7 @@ namespace Brinevex.Common.Helpers
         public const string REGEX_PATTERN_CHARS_ONLY = "[^a-zA-Z]";
         public const string REGEX_PATTERN_CHARS_AND_NUMBERS = "[^a-zA-Z0-9]";
 
-        private static NumberFormatInfo ni;
+        private static NumberFormatInfo numberFormat;
 
         public const string ALPHA = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         public const string NUMERIC = "0123456789";
@@ -87,9 +87,9 @@ namespace Brinevex.Common.Helpers
         {
 
             // Only the separator matters here; the custom pattern below sets the decimal count.
-            ni = (NumberFormatInfo)CultureInfo.InstalledUICulture.NumberFormat.Clone();
-            ni.NumberDecimalSeparator = decimalSeparator;
-            ni.NumberDecimalDigits = numberOfDecimals;
+            numberFormat = (NumberFormatInfo)CultureInfo.InstalledUICulture.NumberFormat.Clone();
+            numberFormat.NumberDecimalSeparator = decimalSeparator;
+            numberFormat.NumberDecimalDigits = numberOfDecimals;
 
             // For 2 decimals the pattern is "{0:0.00}". 3.14159m with separator "," gives "3,14".
             StringBuilder pattern = new StringBuilder("{0:0.");
@@ -101,7 +101,7 @@ namespace Brinevex.Common.Helpers
 
             pattern.Append("}");
 
-            return string.Format(ni, pattern.ToString(), value);
+            return string.Format(numberFormat, pattern.ToString(), value);
         }
 
         public static string GetRandomHash()

@@ -16,17 +16,17 @@ namespace Brinevex.Networking.Data
         /// <summary>
         /// Stores a tax rate and sets its Id to the returned identity, even when that is 0.
         /// </summary>
-        internal static bool Insert(this Tax rate, Connector connector, SqlTransaction transaction)
+        internal static bool Insert(this Tax tax, Connector connector, SqlTransaction transaction)
         {
             // The transaction argument is not passed here, unlike ProductGroupHelper.
-            var result = connector.SelectValue<int>(INSERT, new[] { new QueryParameter("Code", rate.Code),
-                new QueryParameter("Name", rate.Name),
-                new QueryParameter("Rate", rate.Rate),
-                new QueryParameter("IsFixed", rate.IsFixed),
-                new QueryParameter("IsTaxOnTotal", rate.IsTaxOnTotal),
-                new QueryParameter("IsEnabled", rate.IsEnabled) });
+            var result = connector.SelectValue<int>(INSERT, new[] { new QueryParameter("Code", tax.Code),
+                new QueryParameter("Name", tax.Name),
+                new QueryParameter("Rate", tax.Rate),
+                new QueryParameter("IsFixed", tax.IsFixed),
+                new QueryParameter("IsTaxOnTotal", tax.IsTaxOnTotal),
+                new QueryParameter("IsEnabled", tax.IsEnabled) });
 
-            rate.Id = result;
+            tax.Id = result;
 
             return result > 0;
         }

@@ -319,11 +319,11 @@ namespace Brinevex.Pos.Management.Documents.ViewModels
         {
             // A self-join on tax Id finds any tax that appears on the line more than once; a row
             // is never paired with itself.
-            var duplicateTaxResult = (from c in this.ItemTaxes
-                                      join c2 in this.ItemTaxes on c.Tax.Id equals c2.Tax.Id
-                                      select new { c, c2 })
-                                     .Where(c => c.c != c.c2)
-                                     .Select(c => c.c);
+            var duplicateTaxResult = (from tax in this.ItemTaxes
+                                      join sameTax in this.ItemTaxes on tax.Tax.Id equals sameTax.Tax.Id
+                                      select new { tax, sameTax })
+                                     .Where(pair => pair.tax != pair.sameTax)
+                                     .Select(pair => pair.tax);
 
             if (duplicateTaxResult.Any())
             {

@@ -40,11 +40,11 @@ namespace Brinevex.Pos.Management.PaymentTypes.ViewModels
                 // record itself, so it is not a clash.
                 if (!string.IsNullOrEmpty(this.PaymentType.ShortcutKey))
                 {
-                    var pt = Singleton<DocumentFacade>.Instance.GetPaymentTypeByShortcutKey(PaymentType.ShortcutKey);
+                    var existingPaymentType = Singleton<DocumentFacade>.Instance.GetPaymentTypeByShortcutKey(PaymentType.ShortcutKey);
 
-                    if (pt != null && !pt.Id.Equals(this.PaymentType.Id))
+                    if (existingPaymentType != null && !existingPaymentType.Id.Equals(this.PaymentType.Id))
                     {
-                        this.ShowDialog(string.Format(TranslationService.GetTranslation("Management.PaymentTypes.PaymentType.Error.ExistingShortcutKey"), pt.Name), TranslationService.GetTranslation("Management.PaymentTypes.PaymentType.Error.ExistingShortcutKey.Title"), DialogType.Error);
+                        this.ShowDialog(string.Format(TranslationService.GetTranslation("Management.PaymentTypes.PaymentType.Error.ExistingShortcutKey"), existingPaymentType.Name), TranslationService.GetTranslation("Management.PaymentTypes.PaymentType.Error.ExistingShortcutKey.Title"), DialogType.Error);
 
                         return false;
                     }

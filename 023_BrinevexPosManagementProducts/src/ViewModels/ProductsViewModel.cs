@@ -316,7 +316,7 @@ namespace Brinevex.Pos.Management.Products.ViewModels
                 yield return viewModel;
             }
             // Recurses depth-first through group children, so matches come back in tree order.
-            if (viewModel is ProductGroupViewModel && ((ProductGroupViewModel)viewModel).HasItems) { foreach (var item in ((ProductGroupViewModel)viewModel).Items) { foreach (var item2 in FindMatchesBySelectedType(searchText, item)) { yield return item2; } } }
+            if (viewModel is ProductGroupViewModel && ((ProductGroupViewModel)viewModel).HasItems) { foreach (var item in ((ProductGroupViewModel)viewModel).Items) { foreach (var match in FindMatchesBySelectedType(searchText, item)) { yield return match; } } }
         }
 
         /// <summary>

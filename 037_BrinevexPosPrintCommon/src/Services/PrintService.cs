@@ -567,13 +567,13 @@ namespace Brinevex.Pos.Print.Common.Services
             return string.Format("{0}:{1}{2}", payment.PaymentType.Name, spaces > 0 ? new string(' ', spaces) : string.Empty, totalAmount);
         }
 
-        private string AddSpaces(IPrinter printer, string str1, string str2)
+        private string AddSpaces(IPrinter printer, string left, string right)
         {
             // No separator is reserved. When the two strings exceed the paper width, they are
             // joined directly.
-            int spaces = printer.Settings.PaperWidth - str1.Length - str2.Length;
+            int spaces = printer.Settings.PaperWidth - left.Length - right.Length;
 
-            return string.Format("{0}{1}{2}", str1, spaces > 0 ? new string(' ', spaces) : string.Empty, str2);
+            return string.Format("{0}{1}{2}", left, spaces > 0 ? new string(' ', spaces) : string.Empty, right);
         }
 
         private static void LoadAndSetParameters(PrintPayload payload, FastReport.Report report)

@@ -400,7 +400,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
 
             buffer.AppendLine();
 
-            decimal total2 = default(decimal);
+            decimal paymentsTotal = default(decimal);
             buffer.AppendLine(TranslationService.GetTranslation("ReceiptPrinter.DailyReport.PaymentTypes"));
             foreach (var payment in report.Payments)
             {
@@ -409,7 +409,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
                     payment.PaymentType.Name ?? salesPaymentTypeNotSetLabel,
                     ToMoneyString(payment.Amount)));
 
-                total2 += payment.Amount;
+                paymentsTotal += payment.Amount;
             }
 
             buffer.AppendLine(PrintHelper.GetSeparator(printer, '-'));
@@ -417,7 +417,7 @@ namespace Brinevex.Pos.ReceiptPrinter.Handlers
             buffer.AppendLine(PrintHelper.AddSpaces(
                 printer,
                 TranslationService.GetTranslation("ReceiptPrinter.DailyReport.PaymentTypes.Total"),
-                ToMoneyString(total2)));
+                ToMoneyString(paymentsTotal)));
 
             buffer.AppendLine(PrintHelper.GetSeparator(printer, '-'));
             buffer.AppendLine();

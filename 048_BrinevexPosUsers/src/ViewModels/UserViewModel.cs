@@ -311,11 +311,11 @@ namespace Brinevex.Pos.Users.ViewModels
                 }
             }
 
-            var result2 = ModelValidator.Validate(User);
+            var validationResult = ModelValidator.Validate(User);
 
-            if (!result2.IsValid)
+            if (!validationResult.IsValid)
             {
-                ShowNotification(result2.Message, NotificationMessageType.Error);
+                ShowNotification(validationResult.Message, NotificationMessageType.Error);
                 return null;
             }
             else

@@ -73,17 +73,17 @@ namespace Brinevex.Storage.Local.Data
                 target.Close();
             }
 
-            using (var v2 = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", path)))
+            using (var connection = new SQLiteConnection(String.Format("Data Source={0}; Version=3;", path)))
             {
-                v2.Open();
+                connection.Open();
 
-                using (var cmd = v2.CreateCommand())
+                using (var cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = "pragma schema_version";
                     cmd.ExecuteNonQuery();
                 }
 
-                v2.Close();
+                connection.Close();
             }
         }
     }

@@ -66,10 +66,10 @@ namespace Brinevex.Pos.Core.Validation
 
             if (propName.Contains("."))
             {
-                var temp = propName.Split(new char[] { '.' }, 2);
+                var pathParts = propName.Split(new char[] { '.' }, 2);
                 // A null intermediate value gives null, which counts as passing.
-                var parent = GetPropertyValue(src, temp[0]);
-                return parent == null ? null : GetPropertyValue(parent, temp[1]);
+                var parent = GetPropertyValue(src, pathParts[0]);
+                return parent == null ? null : GetPropertyValue(parent, pathParts[1]);
             }
             else
             {

@@ -168,8 +168,7 @@ namespace Brinevex.Pos.Print.Handlers
 
                 builder.AppendLine(new string('=', printer.Settings.PaperWidth));
 
-                var decimalValue1 = decimalTotal;
-                var totalValue = decimalValue1.ToString("N2");
+                var totalValue = decimalTotal.ToString("N2");
                 var totalStringLabel = TranslationService.GetTranslation("Order.Print.Estimate.Total");
                 int numSpaces = printer.Settings.PaperWidth - totalStringLabel.Length - totalValue.Length;
                 builder.AppendLine(string.Format("{0}{1}{2}", totalStringLabel, numSpaces > 0 ? new string(' ', numSpaces) : string.Empty, totalValue));

@@ -64,11 +64,7 @@ namespace Brinevex.Pos.Print.Helpers
                             // printers stay aligned by position.
                             if (pd.Value != null)
                             {
-                                values = ((ushort[])pd.Value).Select(val =>
-                                {
-                                    var uintVar = val;
-                                    return uintVar.ToString();
-                                });
+                                values = ((ushort[])pd.Value).Select(val => val.ToString());
                             }
                             else
                             {
@@ -89,39 +85,39 @@ namespace Brinevex.Pos.Print.Helpers
             return result;
         }
 
-        public static string AddSpaces(this IPrinter printer, string str1, string str2)
+        public static string AddSpaces(this IPrinter printer, string left, string right)
         {
-            return AddSpaces(printer, str1, str2, false);
+            return AddSpaces(printer, left, right, false);
         }
 
         /// <summary>
-        /// Pads between str1 and str2 so the line fills PaperWidth. For example, width 32 with
+        /// Pads between left and right so the line fills PaperWidth. For example, width 32 with
         /// "Tea" and "4.50" gives 25 spaces. If the texts are already too long, they are joined
         /// with no space and the line overflows.
         /// </summary>
-        public static string AddSpaces(this IPrinter printer, string str1, string str2, bool wrap)
+        public static string AddSpaces(this IPrinter printer, string left, string right, bool wrap)
         {
-            if (str1 == null)
-                throw new ArgumentNullException("str1");
+            if (left == null)
+                throw new ArgumentNullException("left");
 
             int spaces;
 
-            // Wrapping happens only on request and only when str1 minus str2 reaches the width,
+            // Wrapping happens only on request and only when left minus right reaches the width,
             // and the padding is then measured against the last wrapped line only.
-            if (wrap && str1.Length - (str2?.Length ?? 0) >= printer.Settings.PaperWidth)
+            if (wrap && left.Length - (right?.Length ?? 0) >= printer.Settings.PaperWidth)
             {
-                str1 = StringHelper.Wrap(str1, printer.Settings.PaperWidth);
+                left = StringHelper.Wrap(left, printer.Settings.PaperWidth);
                 // LastIndexOf returns -1 when there is no newline, so adding NewLine.Length would
                 // skip characters. The condition above is what makes the wrap insert a break here.
-                var lastIndexOf = str1.LastIndexOf(Environment.NewLine) + Environment.NewLine.Length;
-                spaces = printer.Settings.PaperWidth - str1.Substring(lastIndexOf).Length - (str2?.Length ?? 0);
+                var lastIndexOf = left.LastIndexOf(Environment.NewLine) + Environment.NewLine.Length;
+                spaces = printer.Settings.PaperWidth - left.Substring(lastIndexOf).Length - (right?.Length ?? 0);
             }
             else
             {
-                spaces = printer.Settings.PaperWidth - (str1?.Length ?? 0) - (str2?.Length ?? 0);
+                spaces = printer.Settings.PaperWidth - (left?.Length ?? 0) - (right?.Length ?? 0);
             }
 
-            return string.Format("{0}{1}{2}", str1, spaces > 0 ? new string(' ', spaces) : string.Empty, str2);
+            return string.Format("{0}{1}{2}", left, spaces > 0 ? new string(' ', spaces) : string.Empty, right);
         }
 
         public static void PrintSeparator(this IPrinter printer, char separator = '-')

@@ -206,15 +206,15 @@ namespace Brinevex.Pos.Print.Services
                 Document = document
             };
 
-            var num = 0;
+            var categoryId = 0;
             // Parses the category id through its string form so any numeric id type can be
-            // compared with DOCUMENT_CATEGORY_SALE. If parsing fails, num stays 0 and no invoice
+            // compared with DOCUMENT_CATEGORY_SALE. If parsing fails, categoryId stays 0 and no invoice
             // settings are added.
-            int.TryParse(document.DocumentType.DocumentCategory.Id.ToString(), out num);
+            int.TryParse(document.DocumentType.DocumentCategory.Id.ToString(), out categoryId);
 
             // The invoice column and footer switches are passed only for sale documents. Templates
             // for other categories get just the "Id" parameter.
-            if (num == DOCUMENT_CATEGORY_SALE)
+            if (categoryId == DOCUMENT_CATEGORY_SALE)
             {
                 payload.Parameters["PrintTaxColumn"] = Configuration<Config>.Instance.InvoiceSettings.TaxColumn;
                 payload.Parameters["PrintDiscountColumn"] = Configuration<Config>.Instance.InvoiceSettings.DiscountColumn;

@@ -16,19 +16,19 @@ namespace Brinevex.Pos.Print.Stations.Lite.Data.RowMappers
 
             while (reader.Read())
             {
-                var column1 = reader.GetValue(0);
-                var column2 = reader.GetValue(1);
+                var entityId = reader.GetValue(0);
+                var stationId = reader.GetValue(1);
 
                 // Dictionary keys are compared with the boxed values' Equals, so equal ids read as
                 // the same type land in one entry, and a NULL first column becomes DBNull.Value,
                 // which also forms its own key.
-                if (!entityCollection.ContainsKey(column1))
+                if (!entityCollection.ContainsKey(entityId))
                 {
-                    entityCollection.Add(column1, new List<object>() { column2 });
+                    entityCollection.Add(entityId, new List<object>() { stationId });
                 }
                 else
                 {
-                    entityCollection[column1].Add(column2);
+                    entityCollection[entityId].Add(stationId);
                 }
             }
 
