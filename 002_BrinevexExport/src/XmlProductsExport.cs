@@ -114,7 +114,7 @@ namespace Brinevex.Export
 
                     // ToDictionary forces the lazy flatten now, while Items still hold only
                     // groups. Once products are added below, the Cast to ProductGroup would throw.
-                    var groupsDictionary = groupsFlatten.ToDictionary(x => (object)x.Id);
+                    var groupsDictionary = groupsFlatten.ToDictionary(x => x.Id);
 
                     foreach (Product product in products)
                     {

@@ -40,7 +40,7 @@ internal class ReportPlaceholders
     /// </summary>
     private static List<T> GetConstants<T>()
     {
-        return ((IEnumerable<FieldInfo>)typeof(ReportPlaceholders).GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy)).Where<FieldInfo>((Func<FieldInfo, bool>)(fieldInfo =>
+        return typeof(ReportPlaceholders).GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).Where<FieldInfo>((Func<FieldInfo, bool>)(fieldInfo =>
         {
             // Literal and not init-only selects const fields and excludes static readonly ones.
             if (!fieldInfo.IsLiteral || fieldInfo.IsInitOnly)

@@ -58,14 +58,12 @@ namespace Brinevex.Pos.Facade
 		{
 			// The null-conditional only matters if the container returns null; in that case
 			// callers get null, not an empty sequence.
-			return CustomerService?.GetCustomers()
-				   ?? (IEnumerable<Customer>)null;
+			return CustomerService?.GetCustomers();
 		}
 
 		public IEnumerable<Customer> GetEnabledCustomers(bool suppliers = true, bool customers = true)
 		{
-			return CustomerService?.GetEnabledCustomers(suppliers, customers)
-				   ?? (IEnumerable<Customer>)null;
+			return CustomerService?.GetEnabledCustomers(suppliers, customers);
 		}
 
 		public IEnumerable<CustomerDiscount> GetCustomerDiscounts(Customer customer)

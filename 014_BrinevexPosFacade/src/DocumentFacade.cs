@@ -184,7 +184,7 @@ namespace Brinevex.Pos.Facade
                     result.Messages = payload.Messages;
                 }
 
-                workflow.SetVariable("Document", (object)payload.Document);
+                workflow.SetVariable("Document", payload.Document);
                 workflow.Error += onError;
                 workflow.Completed += onCompleted;
 

@@ -190,7 +190,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
 
                 if (productPrintStations.Any())
                 {
-                    connections.Add(args.ProductGroup.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                    connections.Add(args.ProductGroup.Id, productPrintStations.Select(x => x.Id).ToList());
                 }
 
                 _productGroupConnections = connections;
@@ -220,7 +220,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
 
                 if (productPrintStations.Any())
                 {
-                    connections.Add(args.Product.Id, productPrintStations.Select(x => (object)x.Id).ToList());
+                    connections.Add(args.Product.Id, productPrintStations.Select(x => x.Id).ToList());
                 }
 
                 _productConnections = connections;
@@ -271,7 +271,7 @@ public class KitchenOrderRouter : IKitchenOrderHandler
     {
         // Replaces the whole dictionary, so a print already running keeps reading the previous
         // instance through the static field.
-        _stations = _printStationService.GetPrintStations().ToDictionary(x => (object)x.Id, x => x);
+        _stations = _printStationService.GetPrintStations().ToDictionary(x => x.Id, x => x);
     }
 
     public void Initialize()

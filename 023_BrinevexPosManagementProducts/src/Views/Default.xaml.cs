@@ -729,7 +729,7 @@ namespace Brinevex.Pos.Management.Products.Views
                 }
             }
 
-            ((ViewModelBase)this.ViewModel).Dispose();
+            this.ViewModel.Dispose();
         }
         #endregion
     }

@@ -145,9 +145,9 @@ FROM    Promotion P";
             {
                 new SQLiteQueryParameter("Id", promotion.Id),
                 new SQLiteQueryParameter("Name", promotion.Name),
-                new SQLiteQueryParameter("StartDate", (object)promotion.StartDate?.Date ?? promotion.StartDate),
+                new SQLiteQueryParameter("StartDate", promotion.StartDate?.Date),
                 new SQLiteQueryParameter("StartTime", promotion.StartTime),
-                new SQLiteQueryParameter("EndDate", (object)promotion.EndDate?.Date ?? promotion.EndDate),
+                new SQLiteQueryParameter("EndDate", promotion.EndDate?.Date),
                 new SQLiteQueryParameter("EndTime", promotion.EndTime),
                 new SQLiteQueryParameter("DaysOfWeek", (int)promotion.DaysOfWeek),
                 new SQLiteQueryParameter("IsEnabled", promotion.IsEnabled)
@@ -281,7 +281,7 @@ FROM    Promotion P";
                 new SQLiteQueryParameter("Uid", item.Item.Id ?? 0),
                 new SQLiteQueryParameter("PriceType", (int)item.PriceType),
                 new SQLiteQueryParameter("Value", item.Value),
-                new SQLiteQueryParameter("IsConditional", (object)item.IsConditional),
+                new SQLiteQueryParameter("IsConditional", item.IsConditional),
                 new SQLiteQueryParameter("Quantity", item.Condition.Quantity),
                 new SQLiteQueryParameter("ConditionType", (int)item.Condition.ConditionType),
                 new SQLiteQueryParameter("QuantityLimit", item.Condition.QuantityLimit)

@@ -54,7 +54,7 @@ namespace Brinevex.Pos.Print.Views
         {
             // The hint is shown only when no listed printer has a name yet; any one named printer
             // turns it off.
-            shouldDisplayGuidedTour = !((PluginPresenter)this.printerSettingsPluginPresenter).Items.Cast<IPrinterSelectionProvider>().Any(x => !string.IsNullOrEmpty(x.Configuration.Selection.PrinterName));
+            shouldDisplayGuidedTour = !this.printerSettingsPluginPresenter.Items.Cast<IPrinterSelectionProvider>().Any(x => !string.IsNullOrEmpty(x.Configuration.Selection.PrinterName));
         }
 
         private void LoadPlugins()
@@ -171,7 +171,7 @@ namespace Brinevex.Pos.Print.Views
 
             // Printer rows are shown in DisplayIndex order; every item must be an
             // IPrinterSelectionProvider or the cast throws.
-            itemsSource.Items = ((IEnumerable<IPlugin>)itemsSource.Items).OrderBy(x => ((IPrinterSelectionProvider)x).DisplayIndex).ToList();
+            itemsSource.Items = itemsSource.Items.OrderBy(x => ((IPrinterSelectionProvider)x).DisplayIndex).ToList();
         }
 
         private void OnFlyoutExpanding(object sender, RoutedEventArgs e)

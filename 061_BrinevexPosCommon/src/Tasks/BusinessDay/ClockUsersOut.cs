@@ -26,7 +26,7 @@ namespace Brinevex.Pos.Common.Tasks.BusinessDay
             if(shiftReports != null && shiftReports.Any())
             {
                 // Clock IN and OUT all items
-                Singleton<OrderFacade>.Instance.ClockOut(shiftReports.Select(x => (object)x.User.Id));
+                Singleton<OrderFacade>.Instance.ClockOut(shiftReports.Select(x => x.User.Id));
             }
 
             // A user closing gets a modal confirmation naming that user; other closings get a
