@@ -18,8 +18,7 @@ namespace Brinevex.Pos.Print.Helpers
             if (string.IsNullOrEmpty(templateName))
                 return null;
 
-            var userPath = string.Format(@"{0}\Templates\user\{1}.frx", ApplicationData.Instance.RootDirectory, templateName);
-            string result = userPath;
+            string result = string.Format(@"{0}\Templates\user\{1}.frx", ApplicationData.Instance.RootDirectory, templateName);
 
             if (!File.Exists(result))
             {
