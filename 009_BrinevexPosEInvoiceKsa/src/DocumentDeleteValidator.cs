@@ -25,10 +25,8 @@ namespace Brinevex.Pos.EInvoice.Ksa
         /// <inheritdoc />
         public void Validate(Core.Models.Document document)
         {
-            // Codes 200 and 220 are the sales and refund types, the same values as
-            // SALES_DOCUMENT_TYPE_CODE and REFUND_DOCUMENT_TYPE_CODE. A null document or type
-            // falls through to allowed.
-            if ("200".Equals(document?.DocumentType?.Code) || "220".Equals(document?.DocumentType?.Code))
+            // A null document or type falls through to allowed.
+            if (EInvoiceModule.SALES_DOCUMENT_TYPE_CODE.Equals(document?.DocumentType?.Code) || EInvoiceModule.REFUND_DOCUMENT_TYPE_CODE.Equals(document?.DocumentType?.Code))
             {
                 // The error notification is queued on the UI dispatcher and shows later. The
                 // refusal below is still raised synchronously.

@@ -19,7 +19,7 @@ namespace Brinevex.Pos.EInvoice.Ksa
         {
             // Only documents with an Id are locked, so a new unsaved sale or refund stays editable
             // until it is stored.
-            IsReadOnly = Document?.Id != null && ("200".Equals(Document?.DocumentType?.Code) || "220".Equals(Document?.DocumentType?.Code));
+            IsReadOnly = Document?.Id != null && (EInvoiceModule.SALES_DOCUMENT_TYPE_CODE.Equals(Document?.DocumentType?.Code) || EInvoiceModule.REFUND_DOCUMENT_TYPE_CODE.Equals(Document?.DocumentType?.Code));
         }
 
         /// <inheritdoc />

@@ -10,7 +10,7 @@ using Brinevex.Realm;
 [ModuleDependency("Brinevex.Pos.Print")]
 [ModuleDependency("Brinevex.Pos.Email")]
 [LocalizedAssemblyLocation("Modules\\Brinevex.Pos.Email.Reporting\\Lang")]
-[MinVersion("1.38.1.0")]
+[MinVersion(EmailReportingModule.Version)]
 [LicensedModule("70A98501-3718-404C-BD41-8134389D83BA", "Email reporting", false)]
 public class EmailReportingModule : LocalizedModule
 {

@@ -16,7 +16,7 @@ using Brinevex.Common.Text;
 
 namespace Brinevex.Pos.PriceLists.Pro
 {
-    [MinVersion("1.42.0.0")]
+    [MinVersion(VersionConstants.MIN_VERSION)]
     [Region("CashRegister")]
     public partial class CashRegiseterPriceListPlugin : UserControl, ICashRegisterPlugin, INotifyPropertyChanged
     {

@@ -216,7 +216,7 @@ namespace Brinevex.Storage.Local.Services
             {
                 // SQLite error code 19 is a constraint violation, raised when the payment type is
                 // still referenced.
-                if (ex.ErrorCode == 19)
+                if (ex.ErrorCode == (int)System.Data.SQLite.SQLiteErrorCode.Constraint)
                 {
                     throw new Brinevex.Pos.Core.Exceptions.DataViolationException();
                 }

@@ -305,7 +305,7 @@ namespace Brinevex.Storage.Local.Services
             {
                 // SQLite result code 19 is a constraint violation, reported here as a
                 // DataViolationException.
-                if (ex.ErrorCode == 19)
+                if (ex.ErrorCode == (int)SQLiteErrorCode.Constraint)
                 {
                     throw new DataViolationException();
                 }
@@ -334,7 +334,7 @@ namespace Brinevex.Storage.Local.Services
             }
             catch (SQLiteException ex)
             {
-                if (ex.ErrorCode == 19)
+                if (ex.ErrorCode == (int)SQLiteErrorCode.Constraint)
                 {
                     throw new DataViolationException();
                 }
@@ -505,7 +505,7 @@ namespace Brinevex.Storage.Local.Services
             {
                 // A constraint violation here means the product would end up with the same tax
                 // twice.
-                if (ex.ErrorCode == 19)
+                if (ex.ErrorCode == (int)SQLiteErrorCode.Constraint)
                 {
                     throw new DataViolationException("Cannot set duplicate taxes on product.");
                 }

@@ -184,7 +184,7 @@ namespace Brinevex.Storage.Local.Services
             }
             catch (SQLiteException sqlEx)
             {
-                if (sqlEx.ErrorCode == 19)
+                if (sqlEx.ErrorCode == (int)SQLiteErrorCode.Constraint)
                 {
                     throw new DataViolationException();
                 }

@@ -10,7 +10,7 @@ using Brinevex.Pos.ViewModels;
 namespace Brinevex.Pos.Email.Reporting.Views
 {
     [Region("EmailSettings")]
-    [MinVersion("1.38.1.0")]
+    [MinVersion(EmailReportingModule.Version)]
     public partial class Settings : UserControl, IEmbeddedSettingsPlugin
     {
         public Settings()
