@@ -117,7 +117,7 @@ namespace Brinevex.Pos.Print.Views
         {
             // Every selection plugin must validate before anything is written; the first failure
             // shows its message and stops the save with nothing stored.
-            foreach (var plugin in ((PluginPresenter)pluginPresenterPrinterSelection).Items.Cast<IPrinterSelectionPlugin>())
+            foreach (var plugin in pluginPresenterPrinterSelection.Items.Cast<IPrinterSelectionPlugin>())
             {
                 if (!plugin.Validate(out var message))
                 {
@@ -154,7 +154,7 @@ namespace Brinevex.Pos.Print.Views
                     x.Save();
                 });
 
-                foreach (var plugin in ((PluginPresenter)pluginPresenterPrinterSelection).Items.Cast<IPrinterSelectionPlugin>())
+                foreach (var plugin in pluginPresenterPrinterSelection.Items.Cast<IPrinterSelectionPlugin>())
                 {
                     plugin.Save();
                 }
@@ -260,12 +260,12 @@ namespace Brinevex.Pos.Print.Views
         /// </summary>
         private IEnumerable<PosPrinterSelection> GetPrintSelectionFromPlugins()
         {
-            foreach (var item in ((PluginPresenter)printerSettingsPluginPresenter).Items.Cast<IPrinterSelectionProvider>())
+            foreach (var item in printerSettingsPluginPresenter.Items.Cast<IPrinterSelectionProvider>())
             {
                 yield return item.Configuration.Selection;
             }
 
-            foreach (var item in ((PluginPresenter)pluginPresenterPrinterSelection).Items.Cast<IPrinterSelectionPlugin>().SelectMany(x => x.Configurations))
+            foreach (var item in pluginPresenterPrinterSelection.Items.Cast<IPrinterSelectionPlugin>().SelectMany(x => x.Configurations))
             {
                 yield return item.Selection;
             }
