@@ -18,7 +18,7 @@ namespace Brinevex.Tests.Migration
     public class MigrationTests : IDisposable
     {
         private static readonly string Root = FindRoot();
-        private static readonly string LiteScripts = Path.Combine(Root, "052_BrinevexStorageLocal", "Migrations", "Lite");
+        private static readonly string LiteScripts = Path.Combine(Root, "Brinevex.Storage.Local", "Migrations", "Lite");
 
         private readonly string folder = Directory.CreateTempSubdirectory("migration").FullName;
 

@@ -16,7 +16,7 @@ namespace Brinevex.Tests.Storage
 
             var root = new DirectoryInfo(AppContext.BaseDirectory);
 
-            while (!Directory.Exists(Path.Combine(root.FullName, "052_BrinevexStorageLocal")))
+            while (!Directory.Exists(Path.Combine(root.FullName, "Brinevex.Storage.Local")))
             {
                 root = root.Parent;
             }
@@ -25,7 +25,7 @@ namespace Brinevex.Tests.Storage
             {
                 connection.Open();
 
-                foreach (var script in Directory.GetFiles(Path.Combine(root.FullName, "052_BrinevexStorageLocal", "Migrations", "Lite"), "*.sql").OrderBy(x => x, StringComparer.OrdinalIgnoreCase))
+                foreach (var script in Directory.GetFiles(Path.Combine(root.FullName, "Brinevex.Storage.Local", "Migrations", "Lite"), "*.sql").OrderBy(x => x, StringComparer.OrdinalIgnoreCase))
                 {
                     using (var command = new SQLiteCommand(System.IO.File.ReadAllText(script), connection))
                     {
