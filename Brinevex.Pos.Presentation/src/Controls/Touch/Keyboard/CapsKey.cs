@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
@@ -32,12 +31,7 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 		private void OnLoaded(object sender, RoutedEventArgs e)
 		{
 			this.OnUnloaded(sender, e);
-			DependencyObject parent = VisualTreeHelper.GetParent(this);
-			while (parent != null && !(parent is VirtualKeyboard))
-			{
-				parent = (parent is Visual ? VisualTreeHelper.GetParent(parent) : null) ?? LogicalTreeHelper.GetParent(parent);
-			}
-			this.keyboard = parent as VirtualKeyboard;
+			this.keyboard = this.FindKeyboard();
 			if (this.keyboard != null)
 			{
 				this.keyboard.AddHandler(VirtualKeyboard.CapsLockPressedEvent, new RoutedEventHandler(this.OnCapsLockPressed));

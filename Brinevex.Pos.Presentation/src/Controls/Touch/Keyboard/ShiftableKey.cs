@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
@@ -24,10 +23,7 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 		private void OnKeyLoaded(object sender, RoutedEventArgs e)
 		{
 			OnKeyUnloaded(sender, e);
-			DependencyObject parent = VisualTreeHelper.GetParent(this);
-			while (parent != null && !(parent is VirtualKeyboard))
-				parent = VisualTreeHelper.GetParent(parent);
-			_keyboard = parent as VirtualKeyboard;
+			_keyboard = FindKeyboard();
 			if (_keyboard != null)
 			{
 				_keyboard.AddHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));

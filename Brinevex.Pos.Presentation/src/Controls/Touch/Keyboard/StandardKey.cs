@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
@@ -17,10 +16,7 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 		private void OnKeyLoaded(object sender, RoutedEventArgs e)
 		{
 			OnKeyUnloaded(sender, e);
-			DependencyObject parent = this;
-			while (parent != null && !(parent is VirtualKeyboard))
-				parent = parent is Visual ? VisualTreeHelper.GetParent(parent) ?? LogicalTreeHelper.GetParent(parent) : LogicalTreeHelper.GetParent(parent);
-			_keyboard = parent as VirtualKeyboard;
+			_keyboard = FindKeyboard();
 			if (_keyboard == null)
 				return;
 			_keyboard.AddHandler(VirtualKeyboard.ShiftPressedEvent, new RoutedEventHandler(this.OnShiftPressed));

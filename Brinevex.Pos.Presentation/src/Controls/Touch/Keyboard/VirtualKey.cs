@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 {
@@ -135,6 +136,21 @@ namespace Brinevex.Pos.Presentation.Controls.Touch.Keyboard
 
 			// Runs after base.OnClick has raised Click.
 			KeyPressedCommand.Execute(null, this);
+		}
+
+		/// <summary>
+		/// The keyboard that holds this key, found through its visual parents, or its logical ones
+		/// where a parent is no visual; null when the key is in no keyboard.
+		/// </summary>
+		protected VirtualKeyboard FindKeyboard()
+		{
+			DependencyObject parent = this;
+			while (parent != null && !(parent is VirtualKeyboard))
+			{
+				parent = (parent is Visual ? VisualTreeHelper.GetParent(parent) : null) ?? LogicalTreeHelper.GetParent(parent);
+			}
+
+			return parent as VirtualKeyboard;
 		}
 	}
 }
