@@ -188,8 +188,8 @@ namespace Brinevex.Modularity
 
             foreach (var item in copy)
             {
-                // Removal happens in one pass. If A depends on B, B is removed later in the pass,
-                // and A was checked first, then A stays in the catalog.
+                // A removal starts the check again, so an item checked before the one it
+                // depends on was removed goes too.
                 if (!this.AreAllDependenciesAvailable(item))
                 {
                     // Any strategy other than Remove or Throw leaves the item in place and raises
@@ -199,6 +199,10 @@ namespace Brinevex.Modularity
                         this.Items.Remove(item);
 
                         this.RaiseModuleRemovedEvent(item);
+
+                        this.ValidateDependencies();
+
+                        return;
                     }
                     else if (this.MissingDependencyStrategy == MissingDependencyStrategy.ThrowException)
                     {

@@ -433,7 +433,14 @@ internal sealed class Inflater
 
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            int read = stream.Read(buffer, offset, count);
+            int read = 0;
+            int n;
+
+            while (read < count && (n = stream.Read(buffer, offset + read, count - read)) > 0)
+            {
+                read += n;
+            }
+
             totalBits += read << 3;
         }
     }
@@ -472,7 +479,7 @@ internal sealed class Inflater
 
             if (count >= size)
             {
-                Array.Copy(source, offset, buffer, 0, size);
+                Array.Copy(source, offset + count - size, buffer, 0, size);
                 position = 0;
                 return;
             }

@@ -65,7 +65,7 @@ namespace Brinevex.Pos.Core.Handlers
             {
                 if (taxable.Discount.DiscountType == DiscountType.Fixed)
                 {
-                    if (item.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax)
+                    if (taxable.Discount.DiscountApplyRule == DiscountApplyRule.AfterTax)
                     {
                         // Spreads the fixed cart discount in proportion to the item's gross share.
                         // Example: discount 10, item 30 of 100 gives a discount of 3.
@@ -165,8 +165,8 @@ namespace Brinevex.Pos.Core.Handlers
                     else
                     {
                         decimal taxAmount = GetTaxAmount(item.Price, item.Taxes);
-                        // Unlike the line above, this divides by the signed quantity.
-                        decimal discountedPrice = (item.Price - taxAmount - item.Discount.GetValue() / item.Quantity);
+                        // Like the line above, Math.Abs keeps the per-unit discount positive.
+                        decimal discountedPrice = (item.Price - taxAmount - item.Discount.GetValue() / Math.Abs(item.Quantity));
                         return GetPriceAfterTax(discountedPrice, item.Taxes);
                     }
                 }

@@ -172,11 +172,11 @@ namespace Brinevex.Pos.Print.Helpers
     public class RawPrinterHelper
     {
         [DllImport("winspool.drv", EntryPoint = "OpenPrinter", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
-        public static extern long OpenPrinter(string pPrinterName, ref IntPtr phPrinter, int pDefault);
+        public static extern bool OpenPrinter(string pPrinterName, ref IntPtr phPrinter, int pDefault);
 
         // StartDocPrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "StartDocPrinter", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
-        public static extern long StartDocPrinter(IntPtr hPrinter, Int32 Level, ref DOCINFO pDocInfo);
+        public static extern bool StartDocPrinter(IntPtr hPrinter, Int32 Level, ref DOCINFO pDocInfo);
 
         // StartPagePrinter Win32 API
         [DllImport("winspool.Drv", EntryPoint = "StartPagePrinter", SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
@@ -184,18 +184,18 @@ namespace Brinevex.Pos.Print.Helpers
 
         // WritePrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "WritePrinter", ExactSpelling = true, CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        public static extern long WritePrinter(IntPtr hPrinter, string data, Int32 buf, out Int32 pcWritten);
+        public static extern bool WritePrinter(IntPtr hPrinter, string data, Int32 buf, out Int32 pcWritten);
 
         // EndPagePrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "EndPagePrinter", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
-        public static extern long EndPagePrinter(IntPtr hPrinter);
+        public static extern bool EndPagePrinter(IntPtr hPrinter);
 
         // EndDocPrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "EndDocPrinter", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
-        public static extern long EndDocPrinter(IntPtr hPrinter);
+        public static extern bool EndDocPrinter(IntPtr hPrinter);
 
         // ClosePrinter Win32 API
         [DllImport("winspool.drv", EntryPoint = "ClosePrinter", ExactSpelling = true, CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
-        public static extern long ClosePrinter(IntPtr hPrinter);
+        public static extern bool ClosePrinter(IntPtr hPrinter);
     }
 }

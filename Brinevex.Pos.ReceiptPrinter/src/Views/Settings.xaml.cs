@@ -30,14 +30,14 @@ namespace Brinevex.Pos.ReceiptPrinter.Views
 
             if (!FeatureAccessChecker.IsEnabled("Settings.ReceiptCounterChange"))
             {
-                // An Auto row is sized by its content; these rows are only hidden while their
-                // controls take no height.
-                this.rowReceiptNumber.Height = new System.Windows.GridLength(0, System.Windows.GridUnitType.Auto);
+                // A zero pixel height hides the row; an Auto row would still size to its
+                // controls.
+                this.rowReceiptNumber.Height = new System.Windows.GridLength(0);
             }
 
             if (!FeatureAccessChecker.IsEnabled("Settings.Format.DecimalPlaces"))
             {
-                this.rowDecimalPlaces.Height = new System.Windows.GridLength(0, System.Windows.GridUnitType.Auto);
+                this.rowDecimalPlaces.Height = new System.Windows.GridLength(0);
             }
         }
 

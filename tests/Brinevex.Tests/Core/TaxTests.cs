@@ -58,6 +58,26 @@ namespace Brinevex.Tests.Core
         }
 
         [Fact]
+        public void FixedDiscountsBeforeTaxComeOffTheNetAmounts()
+        {
+            // The cart's rule, not the items' own, spreads the cart discount: net 10 and 10 less
+            // 1 each, with their taxes, as the tax amounts are computed.
+            var order = new Order { Item(12m, 1, Vat20), Item(11m, 1, Vat10) };
+            order.Discount = new Discount(2m, DiscountType.Fixed, DiscountApplyRule.BeforeTax);
+
+            var summary = TaxHandlerResolver.GetInstance().GetSummary(order, order);
+
+            Assert.Equal(20.7m, decimal.Round(order.Total, 2));
+            Assert.Equal(2.7m, decimal.Round(summary.TotalTax, 2));
+
+            // A returned line's discount lowers its unit price as a sold line's does.
+            var returned = Item(12m, -2, Vat20);
+            returned.Discount = new Discount(2m, DiscountType.Fixed, DiscountApplyRule.BeforeTax);
+
+            Assert.Equal(-21.6m, decimal.Round(returned.Total, 2));
+        }
+
+        [Fact]
         public void RemovingAllTaxesTakesThemOutOfThePrices()
         {
             var order = new Order { Item(12m, 1, Vat20), Item(5m, 1) };

@@ -28,6 +28,13 @@ namespace Brinevex.Tests.Foundation
         public void Initialize() => ModuleManagerTests.Initialized.Add("Test.First");
     }
 
+    [Module(Name = "Test.Stray")]
+    [ModuleDependency("Test.Orphan")]
+    public class StrayTestModule : IModule
+    {
+        public void Initialize() => ModuleManagerTests.Initialized.Add("Test.Stray");
+    }
+
     [Module(Name = "Test.Orphan")]
     [ModuleDependency("Test.Missing")]
     public class OrphanTestModule : IModule
@@ -58,8 +65,9 @@ namespace Brinevex.Tests.Foundation
 
                 // Test.Third names its dependency in other letter case, and still comes after it.
                 Assert.Equal(new[] { "Test.First", "Test.Second", "Test.Third" }, Initialized);
-                Assert.Equal(new[] { "Test.Orphan" }, removed);
-                Assert.DoesNotContain(manager.Catalog.Items, x => x.Name == "Test.Orphan");
+                // Test.Stray, checked before the module it depends on was removed, goes too.
+                Assert.Equal(new[] { "Test.Orphan", "Test.Stray" }, removed);
+                Assert.DoesNotContain(manager.Catalog.Items, x => x.Name == "Test.Orphan" || x.Name == "Test.Stray");
             }
         }
 

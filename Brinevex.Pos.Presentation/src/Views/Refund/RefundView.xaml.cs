@@ -125,14 +125,15 @@ namespace Brinevex.Pos.Presentation.Views.Refund
                     {
                         var container = paymentTypesControl.ItemContainerGenerator.ContainerFromItem(pt) as ContentPresenter;
 
+                        SelectedPaymentType = (PaymentType)pt;
+
                         // The container is null when the items control has not generated its items
-                        // yet; no type is preselected then.
+                        // yet; the type is preselected then, but its button is not checked.
                         if (container == null) break;
 
                         var radio = container.FindVisualChildren<RadioButton>().FirstOrDefault();
 
                         radio.IsChecked = true;
-                        SelectedPaymentType = radio.DataContext as PaymentType;
                         break;
                     }
                 }
