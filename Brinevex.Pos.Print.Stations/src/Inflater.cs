@@ -433,14 +433,7 @@ internal sealed class Inflater
 
         internal void ReadBytes(byte[] buffer, int offset, int count)
         {
-            int read = 0;
-            int n;
-
-            while (read < count && (n = stream.Read(buffer, offset + read, count - read)) > 0)
-            {
-                read += n;
-            }
-
+            int read = stream.ReadAtLeast(buffer.AsSpan(offset, count), count, false);
             totalBits += read << 3;
         }
     }
